@@ -1,0 +1,9 @@
+namespace Obdalio.Protocols.CSTLoaderV2{
+    public enum CSTLoaderV2ResponseStatus
+    {
+        OK,
+        ErrorCode,
+        InvalidTelegram,
+        CRCError,
+    }
+}

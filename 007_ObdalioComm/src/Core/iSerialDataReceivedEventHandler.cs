@@ -1,0 +1,7 @@
+namespace Obdalio.Comm.Core
+{
+	/// <summary>
+	/// Receives the port that raised the event.
+	/// </summary>
+	public delegate void iSerialDataReceivedEventHandler(XSerialPort sp);
+}

@@ -1,0 +1,6 @@
+namespace Obdalio.Business;
+
+/// <summary>
+/// Carries the new status.
+/// </summary>
+public delegate void OnMoudleStatusChangedHandler(object sender, ModuleStatus status);

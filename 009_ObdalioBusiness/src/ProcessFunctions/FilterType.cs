@@ -1,0 +1,11 @@
+namespace Obdalio.Business.ProcessFunctions;
+
+/// <summary>
+/// Filter algorithms selectable in FilterConfig.
+/// </summary>
+public enum FilterType
+{
+    FirstOrder,
+    Average,
+    VariableFactorFirstOrder,
+}

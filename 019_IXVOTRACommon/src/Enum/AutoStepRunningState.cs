@@ -1,0 +1,30 @@
+using System;
+
+namespace IXVOTRA.Common.Enum
+{
+    /// <summary>
+    /// 自动步进的运行状态枚举
+    /// </summary>
+    public enum AutoStepRunningState
+    {
+        /// <summary>
+        /// -1 keeps "unknown" apart from Stopped, which is 0, the default value.
+        /// </summary>
+        Unkown = -1,
+
+        /// <summary>
+        /// 停止
+        /// </summary>
+        Stopped = 0,
+
+        /// <summary>
+        /// 运行
+        /// </summary>
+        Running ,
+
+        /// <summary>
+        /// 暂停
+        /// </summary>
+        Pausing 
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+
+namespace IXVOTRA.Common.Enum
+{
+    /// <summary>
+    /// 控制板过程测试类型
+    /// </summary>
+    public enum ControllerProcessTestType : byte
+    {
+        /// <summary>
+        /// Backed by byte, so every value must stay within 0 to 255. The number suffix of each name
+        /// repeats its value.
+        /// </summary>
+        Pressurization_100 = 100,
+
+        LowLeakAndEmpty_101 = 101,
+
+        HighLeakAndEmpty_102 = 102,
+        
+        LiquidPumpEfficiency_103 = 103,
+
+        LiquidPumpAdjustSpeed_104 = 104,
+
+        AccumulatorChargingPressure_105 = 105,
+
+        GridRulerMeasurement_106 = 106,
+
+        BoosterCylinder10MPa_111 = 111,
+
+        BoosterCylinder70MPa_112 = 112,
+
+        BoosterCylinder50mm_113 = 113,
+
+        BoosterCylinderPistonRunningIn_114 = 114,
+
+        BoosterCylinderMotorSpeed_115 = 115,
+
+        PressureControl_130 = 130,
+        SensorZeroPointDetection_150 = 150 ,
+
+        /// <summary>
+        /// Values are not listed in numeric order. Each one is explicit, so reordering lines
+        /// changes nothing.
+        /// </summary>
+        ComponentInitialTest_120 = 120,                       
+        LiquidSelfDiagnosis_121 = 121,
+        PumpTest_200 = 200,
+
+        /// <summary>
+        /// 201 is only one above PumpTest_200, so a new test numbered 201 would clash with Unknow.
+        /// </summary>
+        Unknow =201,
+    }
+}

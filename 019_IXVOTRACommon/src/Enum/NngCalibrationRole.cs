@@ -1,0 +1,12 @@
+namespace IXVOTRA.Common.Enum
+{
+	/// <summary>
+	/// Order differs from PasswordRole, so the two cannot be cast into each other by number.
+	/// </summary>
+	public enum NngCalibrationRole
+	{
+		Manufacturer,
+		User,
+		Engineer
+	}
+}

@@ -1,0 +1,11 @@
+namespace IXVOTRA.Common.Enum
+{
+	/// <summary>
+	/// FirstOrder is the default value (0).
+	/// </summary>
+	public enum NngFilterType
+	{
+		FirstOrder,
+		Average
+	}
+}

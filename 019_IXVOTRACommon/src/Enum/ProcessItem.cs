@@ -1,0 +1,22 @@
+namespace IXVOTRA.Common.Enum
+{
+    /// <summary>
+    /// 程序项
+    /// </summary>
+    public enum ProcessItem
+    {
+        /// <summary>
+        /// CAL 过程(自动标定)
+        /// </summary>
+        CalibrationAuto,
+        /// <summary>
+        /// 气源模块校准 (气源自动开关)
+        /// </summary>
+        CalibrationSourceModule,
+
+        /// <summary>
+        /// 排气过程
+        /// </summary>
+        Exhaust,
+    }
+}

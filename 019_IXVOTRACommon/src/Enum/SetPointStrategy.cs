@@ -1,0 +1,17 @@
+namespace IXVOTRA.Common.Enum
+{
+    /// <summary>
+    /// SetControl is the default value (0).
+    /// </summary>
+    public enum SetPointStrategy
+    {
+        /// <summary>
+        /// 点控到值
+        /// </summary>
+        SetControl,
+        /// <summary>
+        /// 保持当前
+        /// </summary>
+        StayCurrent,
+    }
+}
