@@ -7,7 +7,7 @@ namespace Obdalio.DotNetEx
 	/// Wraps BitConverter so callers choose the byte order; each conversion assumes BitConverter
 	/// itself yields little-endian bytes.
 	/// </summary>
-	public class XBitConverter
+	public static class XBitConverter
     {
 		#region Bytes Convert
 		/// <summary>
@@ -97,11 +97,11 @@ namespace Obdalio.DotNetEx
 		{
 			return isLittleEndian == true ? System.BitConverter.ToInt64(value, startIndex) : BitConverter.ToInt64(ByteReverse(value, startIndex, 8), 0);
 		}
-		public static UInt16 ToUInt16(byte[] value, int startIndex, bool isLittleEndian)
+		public static UInt16 ToUInt16(this byte[] value, int startIndex, bool isLittleEndian)
 		{
 			return isLittleEndian == true ? System.BitConverter.ToUInt16(value, startIndex) : BitConverter.ToUInt16(ByteReverse(value, startIndex, 2), 0);
 		}
-		public static UInt32 ToUInt32(byte[] value, int startIndex, bool isLittleEndian)
+		public static UInt32 ToUInt32(this byte[] value, int startIndex, bool isLittleEndian)
 		{
 			return isLittleEndian == true ? System.BitConverter.ToUInt32(value, startIndex) : BitConverter.ToUInt32(ByteReverse(value, startIndex, 4), 0);
 		}

@@ -178,7 +178,7 @@ namespace Obdalio.DotNetEx
 		/// <param name="decimals">小数点后保留位数，[0,db]</param>
 		/// <param name="maxDatabits">最大小数位数，double最大位数为7，float最大位数为5，对于无效数使用----</param>
 		/// <returns></returns>
-		public static string ToString(double value, int databits, int decimals, int maxDatabits = 7)
+		public static string ToString(this double value, int databits, int decimals, int maxDatabits = 7)
 		{
 			return ToString(value, databits, decimals, maxDatabits, '-');
 		}

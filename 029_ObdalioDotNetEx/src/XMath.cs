@@ -35,7 +35,7 @@ namespace Obdalio.DotNetEx
 		/// </summary>
 		/// <param name="value"></param>
 		/// <returns></returns>
-		public static bool IsNumber(String value)
+		public static bool IsNumber(this String value)
 		{
 			// Throws on null because Trim runs before the empty check.
 			value = value.Trim();
@@ -145,7 +145,7 @@ namespace Obdalio.DotNetEx
 		/// <param name="value1">第1个浮点数</param>
 		/// <param name="value2">第2个浮点数</param>
 		/// <returns>小于返回-1，等于返回0，大于返回1</returns>
-		public static int Compare(double value1, double value2)
+		public static int Compare(this double value1, double value2)
 		{
 			return Compare(value1, value2, ABSOLUTE_DEPSILON, DBL_EPSILON);
 		}
@@ -171,53 +171,53 @@ namespace Obdalio.DotNetEx
 				return -1;
 		}
 
-		public static bool IsEqual(float a, float b)
+		public static bool IsEqual(this float a, float b)
 		{
 			return Compare(a, b) == 0;
 		}
 
-		public static bool IsEqual(double a, double b)
+		public static bool IsEqual(this double a, double b)
 		{
 			return Compare(a, b) == 0;
 		}
 
-		public static bool IsLess(float a, float b)
+		public static bool IsLess(this float a, float b)
 		{
 			// Compare only returns -1, 0 or 1, so testing equality against -1 or 1 is exact.
 			return Compare(a, b) == -1;
 		}
 
-		public static bool IsLess(double a, double b)
+		public static bool IsLess(this double a, double b)
 		{
 			return Compare(a, b) == -1;
 		}
 
-		public static bool IsGreater(float a, float b)
+		public static bool IsGreater(this float a, float b)
 		{
 			return Compare(a, b) == 1;
 		}
 
-		public static bool IsGreater(double a, double b)
+		public static bool IsGreater(this double a, double b)
 		{
 			return Compare(a, b) == 1;
 		}
 
-		public static bool IsLessEqual(float a, float b)
+		public static bool IsLessEqual(this float a, float b)
 		{
 			return Compare(a, b) != 1;
 		}
 
-		public static bool IsLessEqual(double a, double b)
+		public static bool IsLessEqual(this double a, double b)
 		{
 			return Compare(a, b) != 1;
 		}
 
-		public static bool IsGreaterEqual(float a, float b)
+		public static bool IsGreaterEqual(this float a, float b)
 		{
 			return Compare(a, b) != -1;
 		}
 
-		public static bool IsGreaterEqual(double a, double b)
+		public static bool IsGreaterEqual(this double a, double b)
 		{
 			return Compare(a, b) != -1;
 		}

@@ -1,8 +1,8 @@
 namespace Obdalio.DotNetEx;
 
-public class XString
+public static class XString
 {
-	public static bool ParseValueWithUnitText(string valueUnitText, out double value, out string unitText)
+	public static bool ParseValueWithUnitText(this string valueUnitText, out double value, out string unitText)
 	{
 		value = double.NaN;
 		unitText = string.Empty;

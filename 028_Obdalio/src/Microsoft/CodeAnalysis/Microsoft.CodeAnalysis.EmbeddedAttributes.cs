@@ -5,7 +5,7 @@ namespace Microsoft.CodeAnalysis
     /// Marks a type as belonging to this assembly only, so it does not clash with same-named types
     /// in others.
     /// </summary>
-    internal sealed class EmbeddedAttribute : System.Attribute
+    internal sealed partial class EmbeddedAttribute : System.Attribute
     {
     }
 }

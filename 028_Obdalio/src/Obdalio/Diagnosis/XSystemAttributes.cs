@@ -5,6 +5,10 @@ namespace Obdalio.Diagnosis
         None,
         User,
         Factory,
+        Warn,
+        Error,
+        // The publish services read Active for the entries the checks raise as Error.
+        Active = Error,
     }
     public enum ExceptionLevel
     {
@@ -13,6 +17,11 @@ namespace Obdalio.Diagnosis
         III,
         IV,
         V,
-        VI
+        VI,
+        Level1 = I,
+        Level2 = II,
+        Level3 = III,
+        // The most severe level: the controller stops.
+        Stop = VI,
     }
 }
