@@ -4,4 +4,55 @@ using System.Collections.Concurrent;
 
 internal static class Net48Compat
 {
+    // 002 SCPI
+    public static bool StartsWith(this string s, char c) => s.Length > 0 && s[0] == c;
+    public static bool EndsWith(this string s, char c) => s.Length > 0 && s[s.Length - 1] == c;
+    public static bool TryAdd<TKey, TValue>(this Dictionary<TKey, TValue> d, TKey key, TValue value)
+    {
+        if (d.ContainsKey(key)) return false;
+        d.Add(key, value);
+        return true;
+    }
+    public static bool TryPop<T>(this Stack<T> s, out T result)
+    {
+        bool ok = s.Count > 0;
+        result = ok ? s.Pop() : default!;
+        return ok;
+    }
+    extension(Enum)
+    {
+        public static TEnum[] GetValues<TEnum>() where TEnum : struct, Enum => (TEnum[])Enum.GetValues(typeof(TEnum));
+        public static bool IsDefined<TEnum>(TEnum value) where TEnum : struct, Enum => Enum.IsDefined(typeof(TEnum), value);
+    }
+    // 019 CommonMethod, IXVOTRA.Common.ConcurrentBag
+    extension(Convert)
+    {
+        public static string ToHexString(byte[] bytes) => BitConverter.ToString(bytes).Replace("-", "");
+    }
+    extension(File)
+    {
+        public static FileStream Open(string path, System.IO.FileStreamOptions o)
+            => new FileStream(path, o.Mode, o.Access, o.Share, 4096, o.Options);
+    }
+    public static void Clear<T>(this ConcurrentBag<T> bag)
+    {
+        while (bag.TryTake(out _)) { }
+    }
+#if SYSTEM_MEMORY
+    // Projects that reference System.Memory define SYSTEM_MEMORY (007).
+    public static int Send(this System.Net.Sockets.UdpClient c, ReadOnlySpan<byte> datagram, System.Net.IPEndPoint ep)
+        => c.Send(datagram.ToArray(), datagram.Length, ep);
+#endif
+}
+
+namespace System.IO
+{
+    // 019 CommonMethod: the options File.Open takes on .NET 6+.
+    internal sealed class FileStreamOptions
+    {
+        public FileMode Mode { get; set; }
+        public FileAccess Access { get; set; } = FileAccess.Read;
+        public FileShare Share { get; set; } = FileShare.Read;
+        public FileOptions Options { get; set; }
+    }
 }

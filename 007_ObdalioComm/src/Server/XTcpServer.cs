@@ -144,7 +144,7 @@ namespace Obdalio.Comm.Server
             try
             {
                 int count = Connections.Count;
-                foreach (var client in Connections)
+                foreach (var client in Connections.ToArray())   // client threads remove themselves meanwhile
                 {
                     if (client != null)
                     {

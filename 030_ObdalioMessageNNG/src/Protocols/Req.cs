@@ -38,10 +38,11 @@ namespace Obdalio.Message.NNG.Protocols
         }
 
         /// <summary>
-        /// Reads the reply to the last request; on failure msg is left unchanged.
+        /// Reads the reply to the last request; on failure msg is null.
         /// </summary>
-        public int RepRecv(ref NngCommMsg msg)
+        public int RepRecv(out NngCommMsg msg)
         {
+            msg = null;
             byte[] bytes = null;
             int rtn = reqSocket.ReceiveBytes(out bytes);
             if (rtn != 0)

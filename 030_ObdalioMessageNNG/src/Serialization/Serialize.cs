@@ -1,3 +1,5 @@
+using MessagePack;
+using MessagePack.Resolvers;
 using Newtonsoft.Json;
 using ProtoBuf;
 using System.IO;
@@ -13,7 +15,13 @@ namespace Obdalio.Message.NNG.Serialization
     {
         Nothing = 0,
         Json = 1,
-        Protobuf = (1 << 1)
+        Protobuf = (1 << 1),
+        MsgPack = (1 << 2),
+        // Other names the callers use for the same formats.
+        None = Nothing,
+        JsonSerialize = Json,
+        JSON = Json,
+        MessagePack = MsgPack,
     }
     public class Serialize
     {
@@ -43,7 +51,7 @@ namespace Obdalio.Message.NNG.Serialization
         }
 
         /// <summary>
-        /// Returns null for Nothing or any value that is not exactly Json or Protobuf, so combined
+        /// Returns null for Nothing or any value that is not exactly Json, Protobuf or MsgPack, so combined
         /// flags produce no payload.
         /// </summary>
         public static byte[] SerializeByType<T>(SerializeType type, T model)
@@ -54,6 +62,8 @@ namespace Obdalio.Message.NNG.Serialization
                     return Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(model));
                 case SerializeType.Protobuf:
                     return ProtobufSerialize(model);
+                case SerializeType.MsgPack:
+                    return MessagePackSerializer.Serialize(model, ContractlessStandardResolver.Options);
             }
             return null;
         }
@@ -69,6 +79,8 @@ namespace Obdalio.Message.NNG.Serialization
                     return JsonConvert.DeserializeObject<T>(Encoding.UTF8.GetString(bytes));
                 case SerializeType.Protobuf:
                     return ProtobufDeserialize<T>(bytes);
+                case SerializeType.MsgPack:
+                    return MessagePackSerializer.Deserialize<T>(bytes, ContractlessStandardResolver.Options);
             }
             return null;
         }
