@@ -38,6 +38,25 @@ internal static class Net48Compat
     {
         while (bag.TryTake(out _)) { }
     }
+    // 008/009 (sample times, offline detection, accuracy text, auto-range endpoints)
+    extension(Environment)
+    {
+        public static long TickCount64 => System.Diagnostics.Stopwatch.GetTimestamp() / (System.Diagnostics.Stopwatch.Frequency / 1000);
+    }
+    public static string[] Split(this string s, string separator) => s.Split(new[] { separator }, StringSplitOptions.None);
+    extension(string)
+    {
+        public static string Join<T>(char separator, IEnumerable<T> values) => string.Join(separator.ToString(), values);
+    }
+    public static T Min<T>(this IEnumerable<T> source, IComparer<T> comparer)
+    {
+        using var e = source.GetEnumerator();
+        if (!e.MoveNext()) throw new InvalidOperationException("Sequence contains no elements");
+        T min = e.Current;
+        while (e.MoveNext())
+            if (comparer.Compare(e.Current, min) < 0) min = e.Current;
+        return min;
+    }
 #if SYSTEM_MEMORY
     // Projects that reference System.Memory define SYSTEM_MEMORY (007).
     public static int Send(this System.Net.Sockets.UdpClient c, ReadOnlySpan<byte> datagram, System.Net.IPEndPoint ep)

@@ -322,6 +322,8 @@ namespace Obdalio.Business.PressureModule
         /// </summary>
         public PressureModuleOption() { }
 
+        public PressureModuleOption(Pressure.AutoRangeType autoRangeType) : this(autoRangeType, Pressure.PressureRangeLimitType.Normal) { }
+
         public PressureModuleOption(Pressure.AutoRangeType autoRangeType, Pressure.PressureRangeLimitType pressureRangeLimitType)
         {
             this.AutoRangeType = autoRangeType;

@@ -224,6 +224,14 @@ namespace Obdalio.Business.PressureModule
             this.Channel.MethodMgr.Register<IMeasuringRateSettingMethod>(this);
         }
 
+        /// <summary>
+        /// A null option means the default one.
+        /// </summary>
+        public TelveriaPressureModule(string name, bool isInnerModule, PressureModuleOption option)
+            : this(name, isInnerModule, (option ?? new PressureModuleOption()).AutoRangeType)
+        {
+        }
+
         public void SetFeature(TelveriaPressureModuleFeature feature)
         {
             this.Feature = feature;
@@ -330,7 +338,7 @@ namespace Obdalio.Business.PressureModule
                             , out var urv
                             , out var p
                             , out var pt
-                            , out var accuracy))
+                            , out byte accuracy))
                         {
                             // Process Measuring Variable need information of ORAN
                             this.Channel.ORANPType = pt;
@@ -353,7 +361,7 @@ namespace Obdalio.Business.PressureModule
                                         , out var urv_tmp
                                         , out var p_tmp
                                         , out var pt_tmp
-                                        , out var accuracy_tmp))
+                                        , out byte accuracy_tmp))
                                     {
                                         // A failed range ends the loop early. fis is then short,
                                         // and the check below rejects the whole set.

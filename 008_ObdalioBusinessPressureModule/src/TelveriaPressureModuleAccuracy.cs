@@ -43,6 +43,27 @@ namespace Obdalio.Business.PressureModule
         }
 
         /// <summary>
+        /// The code of an accuracy, inverse of AnalyzeAccuracy(byte): a single %FS value gets its fixed
+        /// code 1 to 6, else 100 + fs / 0.0001 when that is a whole number from 101 to 255; anything
+        /// else is 100 (the module keeps the accuracy as text).
+        /// </summary>
+        public static byte AnalyzeAccuracyInteger(TAccuracy accuracy)
+        {
+            if (accuracy is TSingleAccuracy single && single.Category == AccuracyCategory.FS)
+            {
+                for (byte code = 1; code <= 6; code++)
+                {
+                    if (Math.Abs(AnalyzeAccuracy(code) - single.Value) < 1e-9)
+                        return code;
+                }
+                double steps = Math.Round(single.Value / 0.0001, 6);
+                if (steps >= 1 && steps <= 155 && steps == Math.Floor(steps))
+                    return (byte)(100 + steps);
+            }
+            return 100;
+        }
+
+        /// <summary>
         /// A null input throws at Trim. On failure the result is still a TTextualAccuracy holding
         /// the untrimmed text, so callers can show it.
         /// </summary>

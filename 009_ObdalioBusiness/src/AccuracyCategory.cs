@@ -11,4 +11,9 @@ public enum AccuracyCategory
     Textual,
     Absolute,
     Segment,
+    // Names the module commands (008) use.
+    FS = Fullspan,
+    RD = Reading,
+    AbsoluteValue = Absolute,
+    Both = Compound,
 }

@@ -88,6 +88,11 @@ namespace Obdalio.Business
             }
         }
 
+        public void SetFunctionalItems(IFunctionalItem[] items)
+        {
+            SetFunctionalItems(items, 0);
+        }
+
         public virtual void SetFunctionalItems(IFunctionalItem[] items, int selectIndex)
         {
             // Out-of-range indexes are clamped to the ends; an empty array still throws because

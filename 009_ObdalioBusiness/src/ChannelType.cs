@@ -21,4 +21,6 @@ public enum ChannelType
     /// 可测量或激励
     /// </summary>
     Measure_Source,
+    // A pressure module's channel only measures.
+    Pressure = Measure,
 }

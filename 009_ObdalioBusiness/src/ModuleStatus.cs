@@ -10,4 +10,9 @@ public enum ModuleStatus
     Polling = 1,
     Connecting = 10,
     Online = 20,
+    // Names of the direct-connection service (008); Unavailable is a state of its own.
+    Scanning = Polling,
+    Trying = Connecting,
+    Running = Online,
+    Unavailable = 30,
 }

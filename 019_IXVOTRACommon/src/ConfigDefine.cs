@@ -338,7 +338,20 @@ namespace IXVOTRA.Common
                 { ConfigFileName.DO1,Path.Combine(Config_Directory_ExtensionInterface, "DO1")},
                 { ConfigFileName.DO2,Path.Combine(Config_Directory_ExtensionInterface, "DO2")},
                 { ConfigFileName.DO3,Path.Combine(Config_Directory_ExtensionInterface, "DO3")},
-                { ConfigFileName.Switch,Path.Combine(Config_Directory_ExtensionInterface, "Switch")}
+                { ConfigFileName.Switch,Path.Combine(Config_Directory_ExtensionInterface, "Switch")},
+
+            { ConfigFileName.AuthorizationExpirationConfig,"AuthorizationExpirationConfig"},
+            { ConfigFileName.ModuleCalibrationRecord,Path.Combine(Config_Directory_SystemService, "ModuleCalibrationRecord")},
+            { ConfigFileName.ScreenState,Path.Combine(Config_Directory_SystemService, "ScreenState")},
+            { ConfigFileName.SystemBoard,Path.Combine(Config_Directory_SystemService, "SystemBoard")},
+            { ConfigFileName.RemoteProtocol_6270A,Path.Combine(Config_Directory_Protocol,"RemoteProtocol_6270A")},
+            { ConfigFileName.RemoteProtocol_ConST820_822,Path.Combine(Config_Directory_Protocol,"RemoteProtocol_ConST820_822")},
+            { ConfigFileName.RemoteProtocol_Telveria780,Path.Combine(Config_Directory_Protocol,"RemoteProtocol_Telveria780")},
+            { ConfigFileName.RemoteProtocol_7250,Path.Combine(Config_Directory_Protocol,"RemoteProtocol_7250")},
+            { ConfigFileName.RemoteProtocol_8270,Path.Combine(Config_Directory_Protocol,"RemoteProtocol_8270")},
+            { ConfigFileName.RemoteProtocol_Ruska6000,Path.Combine(Config_Directory_Protocol,"RemoteProtocol_Ruska6000")},
+            { ConfigFileName.RemoteProtocol_PPC3,Path.Combine(Config_Directory_Protocol,"RemoteProtocol_PPC3")},
+            { ConfigFileName.RemoteProtocol_WIKA_SCPI,Path.Combine(Config_Directory_Protocol,"RemoteProtocol_WIKA_SCPI")},
         };
         #endregion 配置数据库
 

@@ -1,7 +1,7 @@
 using IXVOTRA.Common.Enum;
 using System.Collections.Generic;
 
-namespace IXVOTRA.NngComm.BusinessModel.Common
+namespace IXVOTRA.NngComm.BusinessModel
 {
     public class NngControlPM
     {
@@ -10,5 +10,7 @@ namespace IXVOTRA.NngComm.BusinessModel.Common
         /// Starts as an empty list, though the setter still accepts null.
         /// </summary>
         public List<NngControlPMRange> Ranges { get; set; } = new List<NngControlPMRange>();
+        public int AutoRangePUnitId { get; set; }
+        public string AutoRangePUnitText { get; set; }
     }
 }

@@ -75,7 +75,7 @@ public partial class TelveriaPressureModuleCommands : IModuleCommands
         {
             value = response.Data;
             if (value != null && value.Contains(':'))
-                value.Replace(':', '.');
+                value = value.Replace(':', '.');
             return true;
         }
         return false;
@@ -262,8 +262,9 @@ public partial class TelveriaPressureModuleCommands : IModuleCommands
     /// <param name="lower"></param>
     /// <param name="upper"></param>
     /// <param name="errorMessage"></param>
+    /// <param name="isReload">false leaves out the final OSRAN:1 (a multi-range transfer follows)</param>
     /// <returns></returns>
-    public virtual bool ReRange(TelveriaPressureModelCategory model, float lower, float upper, PressureUnit pUnit, out string errorMessage)
+    public virtual bool ReRange(TelveriaPressureModelCategory model, float lower, float upper, PressureUnit pUnit, out string errorMessage, bool isReload = true)
     {
         errorMessage = string.Empty;
 
@@ -283,6 +284,8 @@ public partial class TelveriaPressureModuleCommands : IModuleCommands
                 response = this.Dispatcher.Execute(cmd2) as AsciiResponse;
                 if (AsciiResponse.ResponsedDataIsOK(response))
                 {
+                    if (!isReload)
+                        return true;
                     var cmd3 = new AsciiCommand(this.Address, "W:OSRAN:1", this.IsProxied) as ICommand;
                     response = this.Dispatcher.Execute(cmd3) as AsciiResponse;
                     if (AsciiResponse.ResponsedDataIsOK(response))
@@ -1431,7 +1434,7 @@ public partial class TelveriaPressureModuleCommands : IModuleCommands
             {
                 value = response.Data;
                 if (value != null && value.Contains(':'))
-                    value.Replace(':', '.');
+                    value = value.Replace(':', '.');
                 return true;
             }
             return false;

@@ -13,4 +13,9 @@ public enum AutoRangeType
     /// 独立功能项
     /// </summary>
     IndependentFunctionalItem,
+    // Names the module constructors (008, 014, 015) use.
+    Disabled = NoFunctionalItem,
+    single = NoFunctionalItem,
+    OneChannel = NoFunctionalItem,
+    QuickGear = IndependentFunctionalItem,
 }

@@ -521,6 +521,14 @@ namespace Obdalio.Business.Pressure
         /// </summary>
         private void InitUnionRange()
         {
+            UnionRange = CalculateUnionRange(100);
+        }
+
+        /// <summary>
+        /// The union range with gauge and absolute ranges shifted by the given atmosphere.
+        /// </summary>
+        public TPressureRange CalculateUnionRange(double atmosphere_kPa)
+        {
             double lrv = double.PositiveInfinity;
             double urv = double.NegativeInfinity;
             int maxDigits = int.MinValue;
@@ -531,7 +539,7 @@ namespace Obdalio.Business.Pressure
             foreach (PressureFunctionalItem pf in PressureFunctionalItems)
             {
                 TPressureRange range = new TPressureRange(pf.InnerRange);
-                range.Update(range, ORANPType, ORANPUnit, range.Digits);
+                range.Update(range, ORANPType, ORANPUnit, range.Digits, atmosphere_kPa);
                 if (range.LRV.IsLess(lrv))
                 {
                     lrv = range.LRV;
@@ -560,13 +568,14 @@ namespace Obdalio.Business.Pressure
 
             pressureRangeOption = new TPressureRangeOption(minDigitsMin, maxDigitsMax);
 
-            UnionRange = new TPressureRange("", ORANPType, ORANPUnit, lrv, urv, maxDigits, TTextualAccuracy.Empty, pressureRangeOption);
+            var unionRange = new TPressureRange("", ORANPType, ORANPUnit, lrv, urv, maxDigits, TTextualAccuracy.Empty, pressureRangeOption);
             // Digits are raised so the union shows as many decimals as the finest item.
-            if (UnionRange.Decimals < maxDecimals)
+            if (unionRange.Decimals < maxDecimals)
             {
-                int deltaDecimals = maxDecimals - UnionRange.Decimals;
-                UnionRange.Digits += deltaDecimals;
+                int deltaDecimals = maxDecimals - unionRange.Decimals;
+                unionRange.Digits += deltaDecimals;
             }
+            return unionRange;
         }
         #endregion Public
     }

@@ -155,6 +155,11 @@ namespace Obdalio.Business.Pressure
         {
         }
 
+        public TPressureRange(string name, PressureType pType, PressureUnit pUnit, double lrv, double urv)
+            : this(name, pType, pUnit, lrv, urv, 6)
+        {
+        }
+
         public TPressureRange(TPressureRange pRange)
             : this(pRange.Name, pRange.PType, pRange.PUnit, pRange.LRV, pRange.URV, pRange.Digits, pRange.Accuracy, new TPressureRangeOption(pRange.PressureOption))
         {
@@ -227,6 +232,16 @@ namespace Obdalio.Business.Pressure
             Update(this, srcRange, newPType, newPUnit, newDigits);
         }
 
+        public void Update(TPressureRange srcRange, PressureType newPType, PressureUnit newPUnit)
+        {
+            Update(this, srcRange, newPType, newPUnit, srcRange.Digits);
+        }
+
+        public void Update(TPressureRange srcRange, PressureType newPType, PressureUnit newPUnit, int newDigits, double atmosphere_kPa)
+        {
+            Update(this, srcRange, newPType, newPUnit, newDigits, atmosphere_kPa);
+        }
+
         /// <summary>
         /// 用指定的参照量程参数更新本量程，保持参照量程和本量程对于物理测量范围的一致性
         /// </summary>
@@ -235,7 +250,8 @@ namespace Obdalio.Business.Pressure
         /// <param name="newPType">新的压力类型</param>
         /// <param name="newPUnit">新的压力单位</param>
         /// <param name="newDigits">新的显示位数</param>
-        static public void Update(TPressureRange destRange, TPressureRange srcRange, PressureType newPType, PressureUnit newPUnit, int newDigits)
+        /// <param name="atmosphere_kPa">大气压 (kPa)</param>
+        static public void Update(TPressureRange destRange, TPressureRange srcRange, PressureType newPType, PressureUnit newPUnit, int newDigits, double atmosphere_kPa = 100)
         {
             // Updates to the shared Empty instance are ignored.
             if (IsNullOrEmpty(destRange)) return;
@@ -250,13 +266,13 @@ namespace Obdalio.Business.Pressure
                 PressureUnit pUnit1 = srcRange.PUnit;
                 PressureType pType1 = srcRange.PType;
 
-                // The basis shift always assumes 100 kPa. For example, 0..200 kPa gauge becomes
-                // 100..300 kPa absolute. The live atmosphere is not used.
+                // The basis shift assumes 100 kPa unless an atmosphere is given. For example,
+                // 0..200 kPa gauge becomes 100..300 kPa absolute.
                 if (newPType == PressureType.Absolute && pType1 != PressureType.Absolute)
                 {
                     // 切换为绝压类型
                     // 按照大气压为 100 kPa 的假设转换量程范围值
-                    double atm = PressureUnit.ConvertFromKPa(100,pUnit1);
+                    double atm = PressureUnit.ConvertFromKPa(atmosphere_kPa,pUnit1);
                     lrv += atm;
 
                     // 复合量程处理
@@ -272,7 +288,7 @@ namespace Obdalio.Business.Pressure
                 else if (newPType != PressureType.Absolute && pType1 == PressureType.Absolute)
                 {
                     // 从绝压类型设置为表压类型
-                    double atm = PressureUnit.ConvertFromKPa(100, pUnit1);
+                    double atm = PressureUnit.ConvertFromKPa(atmosphere_kPa, pUnit1);
                     lrv -= atm;
                     urv -= atm;
                     lowLimit -= atm;

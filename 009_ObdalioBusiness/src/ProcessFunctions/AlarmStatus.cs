@@ -7,5 +7,9 @@ public enum AlarmStatus
 {
     Normal,
     BelowLowerLimit,
-    AboveUpperLimit
+    AboveUpperLimit,
+    // Without an alarm function a value counts as within its limits.
+    Qualified = Normal,
+    None = Normal,
+    Discharged = Normal,
 }

@@ -95,11 +95,11 @@ namespace Obdalio.Business.ProcessFunctions
         /// </summary>
         /// <param name="targetVar">目标变量</param>
         /// <param name="unit">单位</param>
-        public ProcessFunction(TVar targetVar, Unit unit, Boolean isExternalUpdateTargetVar = false)
+        public ProcessFunction(TVar targetVar, Unit unit, Boolean targetVarMonitored = false)
         {
             _TargetVar = targetVar;
             _Unit = unit;
-            _IsExternalUpdateTargetVar = isExternalUpdateTargetVar;            
+            _IsExternalUpdateTargetVar = targetVarMonitored;            
         }
 
         /// <summary>

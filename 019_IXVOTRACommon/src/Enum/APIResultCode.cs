@@ -29,5 +29,18 @@ namespace IXVOTRA.Common.Enum
         CustomPUnit_NotFound = 3001,
         CustomPUnit_SameNameExist = 3002,
         AutoStep_NoAvailablePoint = 4001,
+        // Used by the project's other parts; appended, so earlier values stay.
+        AUTOSTEP_NOSTEPPOINT = 5001,
+        CheckHighPrecisionPMAvailableFailure = 5002,
+        CheckHighPrecisionPMAvailableFailureEx = 5003,
+        ERROR_CONTROL_M501_NOT_CONNECTED = 5004,
+        Err_SetControlStatus_AuxiliaryModuleDisconnected = 5005,
+        Err_SetControlStatus_MeasureModuleDisconnected = 5006,
+        ExternalModuleOffline = 5007,
+        IHMIsOffline = 5008,
+        ILMIsOffline = 5009,
+        ManualSteItemsetExceed = 5010,
+        PRESSURE_UNIT_NAME_CONFLICT = 5011,
+        PRESSURE_UNIT_NOT_EXISTS = 5012,
     }
 }

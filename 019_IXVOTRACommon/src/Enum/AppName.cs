@@ -45,6 +45,6 @@ namespace IXVOTRA.Common.Enum
         /// <summary>
         /// 气压微调
         /// </summary>
-        PressureFineTune
+        PressureFineTune,
     }
 }

@@ -25,6 +25,13 @@ namespace IXVOTRA.Common.Enum
         /// <summary>
         /// 暂停
         /// </summary>
-        Pausing 
+        Pausing, 
+        // Used by the project's other parts; appended, so earlier values stay.
+        Starting,
+        Checking,
+        Completed,
+        ManualStopped,
+        Unprepared,
+        WaitingPointReached,
     }
 }

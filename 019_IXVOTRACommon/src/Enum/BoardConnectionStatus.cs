@@ -41,5 +41,8 @@ namespace IXVOTRA.Common.Enum
         /// 运行过程中，部分板卡丢失连接
         /// </summary>
         RunningWithoutDiscovered ,
+        // Used by the project's other parts; appended, so earlier values stay.
+        Reconnecting = 14,
+        FirmwareUpgrading = 15,
     }
 }

@@ -16,6 +16,8 @@ namespace IXVOTRA.Common.Enum
         PSPM = 5,
         VSPM = 6,
         Pin = 7,
-        Pctl = 8
+        Pctl = 8,
+        // Used by the project's other parts; appended, so earlier values stay.
+        PM_FILTER_POSITION = 9,
     }
 }

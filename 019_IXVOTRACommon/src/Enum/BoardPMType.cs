@@ -46,6 +46,20 @@ namespace IXVOTRA.Common.Enum
         /// 大气模块
         /// </summary>
         BPM = 7,
+        // Used by the project's other parts; appended, so earlier values stay.
+        ATMRefInner = 8,
+        IPM = 9,
+        ElectricalPM = 10,
+        S1PM = 11,
+        S2PM = 12,
+        // Other spellings used as case labels (see CommonAliases.cs for the rest).
+        IPM_High = PMH,
+        HighPressureModule = PMH,
+        IPM_Low = PML,
+        LowPressureModule = PML,
+        PCW = ExtA,
+        ExtentionModule = ExtA,
+        BarometerModule = ATM,
 
     }
 }

@@ -13,6 +13,30 @@ namespace IXVOTRA.Common.Enum
         IXVOTRA_HPL,
         IXVOTRA_BP,
         IXVOTRA_HHP,
-        IXVOTRA_IDP
+        IXVOTRA_IDP,
+        // Used by the project's other parts; appended, so earlier values stay.
+        BAC,
+        CP,
+        EmptyGaugeStandard,
+        GC1000,
+        Gas,
+        Gas3000Seconds,
+        GasPreassure,
+        Gas_K211,
+        METEOROLOGY,
+        OBV2,
+        Simple_RACK,
+        VA,
+        VB,
+        Vacuum,
+        // Other spellings used as case labels (see CommonAliases.cs for the rest).
+        HP = IXVOTRA_HP,
+        MP = IXVOTRA_MP,
+        DP = IXVOTRA_DP,
+        LP = IXVOTRA_LP,
+        HPL = IXVOTRA_HPL,
+        BP = IXVOTRA_BP,
+        HHP = IXVOTRA_HHP,
+        IDP = IXVOTRA_IDP,
     }
 }

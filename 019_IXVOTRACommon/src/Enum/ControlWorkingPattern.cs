@@ -12,6 +12,6 @@ namespace IXVOTRA.Common.Enum
         /// </summary>
         Fast,
         Standard,
-        Custom
+        Custom,
     }
 }

@@ -11,6 +11,9 @@ namespace IXVOTRA.Common.Enum
         /// Liquid is 0, so an unset board type reads as Liquid.
         /// </summary>
         Liquid,
-        Gas
+        Gas,
+        // Used by the project's other parts; appended, so earlier values stay.
+        PressureBoard,
+        IndoborHostBoard,
     }
 }

@@ -50,5 +50,7 @@ namespace IXVOTRA.Common.Enum
         /// 201 is only one above PumpTest_200, so a new test numbered 201 would clash with Unknow.
         /// </summary>
         Unknow =201,
+        // Other spellings used as case labels (see CommonAliases.cs for the rest).
+        AccumulatorTest = AccumulatorChargingPressure_105,
     }
 }

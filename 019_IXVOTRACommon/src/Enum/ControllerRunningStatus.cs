@@ -37,6 +37,36 @@ namespace IXVOTRA.Common.Enum
         /// <summary>
         /// 虚拟过程测试
         /// </summary>
-        VirtualProcessTest = 256
+        VirtualProcessTest = 256,
+        // Used by the project's other parts; appended, so earlier values stay.
+        Note = 10,
+        Operate = 11,
+        Alarm = 12,
+        Scan = 13,
+        Leak = 14,
+        AutoTuning = 15,
+        Invalid = 16,
+        Diagnostic = 17,
+        AccumulatorCheck = 18,
+        CalibrationMeasure = 19,
+        CalibrationPrepareMeasure = 20,
+        Closed = 21,
+        ControlExhaust = 22,
+        Error = 23,
+        GaugAccumulatorTest = 24,
+        Normal = 25,
+        Purge = 26,
+        RemoteSelfTune = 27,
+        Rest = 28,
+        SINGLE_END = 29,
+        SealedForcontrol = 30,
+        SelfCalibration = 31,
+        SetpointOutput = 32,
+        Unchanged = 33,
+        Up = 34,
+        UpStarting = 35,
+        // Other spellings used as case labels (see CommonAliases.cs for the rest).
+        Controling = Control,
+        Venting = Vent,
     }
 }

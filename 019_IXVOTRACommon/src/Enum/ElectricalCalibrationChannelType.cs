@@ -20,6 +20,6 @@ namespace IXVOTRA.Common.Enum
         /// <summary>
         /// 22mA通道
         /// </summary>
-        _22mA
+        _22mA,
     }
 }

@@ -22,6 +22,10 @@ namespace IXVOTRA.Common.Enum
         S2 = 15,
         Accumulator = 16,
         Switch = 17,
-        ElectricalA = 18
+        ElectricalA = 18,
+        // Used by the project's other parts; appended, so earlier values stay.
+        SP = 19,
+        Pout = 20,
+        VP = 21,
     }
 }

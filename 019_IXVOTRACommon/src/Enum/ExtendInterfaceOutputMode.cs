@@ -55,6 +55,20 @@ namespace IXVOTRA.Common.Enum
         /// <summary>
         /// 气象
         /// </summary>
-        Meteorology
+        Meteorology,
+        // Used by the project's other parts; appended, so earlier values stay.
+        Auto,
+        CalibrationFinished,
+        CalibrationOffset,
+        CheckingSetUp,
+        City,
+        Constant,
+        ElectricalMaster,
+        HomeseatingedValveOutput,
+        MakeSelectionOutput,
+        MoveOutExpander,
+        ReceiveFrDo,
+        SetHigherPressureRange,
+        SetLowerPressureRange,
     }
 }

@@ -26,5 +26,7 @@ namespace IXVOTRA.Common.Enum
         /// 目标值
         /// </summary>
         Target,
+        // Used by the project's other parts; appended, so earlier values stay.
+        ControllingVacuum,
     }
 }

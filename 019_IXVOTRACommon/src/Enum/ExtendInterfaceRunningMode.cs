@@ -53,6 +53,22 @@ namespace IXVOTRA.Common.Enum
         /// <summary>
         /// 气象
         /// </summary>
-        Meteorology
+        Meteorology,
+        // Used by the project's other parts; appended, so earlier values stay.
+        CalFinished,
+        CalOffset,
+        CheckingSet,
+        Constant,
+        ElectricalMasterr,
+        FailPass,
+        MakeSelection,
+        MoveOutExpander,
+        ReceiveFrDo,
+        Set,
+        Span,
+        Manual_RemoteControl,
+        Time,
+        GX_LineAndROOT,
+        硬件诊断本机排气,
     }
 }

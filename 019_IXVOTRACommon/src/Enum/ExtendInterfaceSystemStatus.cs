@@ -38,6 +38,9 @@ namespace IXVOTRA.Common.Enum
         /// <summary>
         /// 负压泵气压不足
         /// </summary>
-        VaccumSupplyPressureOverrange
+        VaccumSupplyPressureOverrange,
+        // Used by the project's other parts; appended, so earlier values stay.
+        PositivePressureEnsureTimeOut,
+        VacuumPressureEnsureTimeOut,
     }
 }

@@ -39,6 +39,12 @@ namespace IXVOTRA.Common.Enum
         /// 开关接口
         /// </summary>
         Switch,
+        // Other spellings used as case labels (see CommonAliases.cs for the rest).
+        DRV_OUT1 = DRV1,
+        DRV_OUT2 = DRV2,
+        DO1_OUT1 = DO1,
+        DO2_OUT1 = DO2,
+        DO3_OUT1 = DO3,
         
     }
 }

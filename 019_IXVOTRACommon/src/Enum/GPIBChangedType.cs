@@ -15,6 +15,8 @@ namespace IXVOTRA.Common.Enum
         /// <summary>
         /// 地址
         /// </summary>
-        Address
+        Address,
+        // Used by the project's other parts; appended, so earlier values stay.
+        Port,
     }
 }

@@ -35,6 +35,10 @@ namespace IXVOTRA.Common.Enum
         /// <summary>
         /// 控制信息
         /// </summary>
-        ControlInformation
+        ControlInformation,
+        // Used by the project's other parts; appended, so earlier values stay.
+        All,
+        Exception,
+        ReadValveStatus,
     }
 }

@@ -40,6 +40,9 @@ namespace IXVOTRA.Common.Enum
         /// <summary>
         /// 控制—水泵和蓄能器信息
         /// </summary>
-        ControlDataInfos
+        ControlDataInfos,
+        // Other spellings used as case labels (see CommonAliases.cs for the rest).
+        CtrlInformation = ControlInformation,
+        CtrlDataInfo = ControlDataInfos,
     }
 }

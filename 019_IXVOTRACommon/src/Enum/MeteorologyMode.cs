@@ -18,7 +18,10 @@ namespace IXVOTRA.Common.Enum
         /// <summary>
         /// 验证箱
         /// </summary>
-        VerificationBox
+        VerificationBox,
+        // Used by the project's other parts; appended, so earlier values stay.
+        Computerized,
+        HighPrecisionMode,
         
     }
 }

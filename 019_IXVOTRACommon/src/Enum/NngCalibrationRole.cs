@@ -7,6 +7,12 @@ namespace IXVOTRA.Common.Enum
 	{
 		Manufacturer,
 		User,
-		Engineer
+		Engineer,
+		// Used by the project's other parts; appended, so earlier values stay.
+		Admin,
+		Calibration,
+		Controller,
+		StandardInstrument,
+		memory,
 	}
 }

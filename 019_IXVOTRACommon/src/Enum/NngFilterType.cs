@@ -6,6 +6,8 @@ namespace IXVOTRA.Common.Enum
 	public enum NngFilterType
 	{
 		FirstOrder,
-		Average
+		Average,
+		// Used by the project's other parts; appended, so earlier values stay.
+		GenericFilter,
 	}
 }

@@ -8,6 +8,6 @@ namespace IXVOTRA.Common.Enum
 	{
         User,
         Manufacturer, 
-        Engineer
+        Engineer,
     }
 }

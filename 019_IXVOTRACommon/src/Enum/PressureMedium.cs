@@ -7,6 +7,8 @@ namespace IXVOTRA.Common.Enum
     {
         Gas,
         Water,
-        Oil
+        Oil,
+        // Used by the project's other parts; appended, so earlier values stay.
+        Liquid,
     }
 }

@@ -18,5 +18,10 @@ namespace IXVOTRA.Common.Enum
         /// 排气过程
         /// </summary>
         Exhaust,
+        // Used by the project's other parts; appended, so earlier values stay.
+        AutoTune,
+        SensorCalibration,
+        Flow,
+        Yoke,
     }
 }

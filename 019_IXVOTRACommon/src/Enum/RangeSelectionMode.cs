@@ -7,5 +7,11 @@ namespace IXVOTRA.Common.Enum
     {
         Manual,
         Auto,
+        // Used by the project's other parts; appended, so earlier values stay.
+        AbleMinRange,
+        Base,
+        SameModule,
+        ToRangeFixed,
+        UseTestPoint,
     }
 }

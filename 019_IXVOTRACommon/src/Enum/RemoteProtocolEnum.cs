@@ -21,6 +21,10 @@ namespace IXVOTRA.Common.Enum
         RemoteProtocol_Ruska6000,
         RemoteProtocol_PPC3,
         RemoteProtocol_WIKA_SCPI,
-        RemoteProtocol_CPC
+        RemoteProtocol_CPC,
+        /// <summary>
+        /// No remote command set chosen (RemoteConfigBase default).
+        /// </summary>
+        None
     }
 }

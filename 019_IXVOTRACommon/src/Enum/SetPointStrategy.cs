@@ -13,5 +13,8 @@ namespace IXVOTRA.Common.Enum
         /// 保持当前
         /// </summary>
         StayCurrent,
+        // Used by the project's other parts; appended, so earlier values stay.
+        NotSave,
+        Split,
     }
 }

@@ -8,6 +8,11 @@ namespace IXVOTRA.Common.Enum
 		Point,
 		Percent,
 		Value,
-		Custom
+		Custom,
+		// Other spellings used as case labels (see CommonAliases.cs for the rest).
+		PointCount = Point,
+		PercentValue = Percent,
+		StepValue = Value,
+		CustomArray = Custom,
 	}
 }

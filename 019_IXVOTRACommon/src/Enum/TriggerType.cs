@@ -6,6 +6,8 @@ namespace IXVOTRA.Common.Enum
         /// Increased is the default value (0).
         /// </summary>
         Increased,
-        Disappeared
+        Disappeared,
+        // Used by the project's other parts; appended, so earlier values stay.
+        NNGTrigger,
     }
 }

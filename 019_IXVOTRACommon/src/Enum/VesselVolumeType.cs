@@ -7,6 +7,12 @@ namespace IXVOTRA.Common.Enum
         /// </summary>
         Adaption,
         Manual,
-        Normal
+        Normal,
+        // Used by the project's other parts; appended, so earlier values stay.
+        None,
+        InfinitProvengind,
+        Small,
+        // Other spellings used as case labels (see CommonAliases.cs for the rest).
+        Fixed = Manual,
     }
 }

@@ -6,6 +6,8 @@ namespace IXVOTRA.Common.Enum
     public enum ZeroPointControlStrategy
     {
         VentToZero,
-        ControlToZero
+        ControlToZero,
+        // Used by the project's other parts; appended, so earlier values stay.
+        None,
     }
 }

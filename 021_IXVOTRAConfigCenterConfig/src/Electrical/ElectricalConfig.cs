@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using IXVOTRA.Common.Enum;
-using System.Runtime.Loader;
 using ICSharpCode.SharpZipLib.Zip;
-using IXVOTRA.Common.JsonConverter;
 using System.CodeDom;
 
 namespace IXVOTRA.ConfigCenter.Config.Electrical

@@ -13,7 +13,7 @@ namespace IXVOTRA.ConfigCenter.Config.Communication.Remote
     {
         public string Prefix { get; set; } 
         public RemoteConfigCPC()
-            :base(RemoteProtocolEnum.CPC)
+            :base(RemoteProtocolEnum.RemoteProtocol_CPC)
         {
             // The command prefix defaults to "E".
             Prefix = "E";

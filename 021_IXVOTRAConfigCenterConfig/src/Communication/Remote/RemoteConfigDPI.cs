@@ -14,7 +14,7 @@ namespace IXVOTRA.ConfigCenter.Config.Communication.Remote
         /// The terminator is stored exactly as given, with no checks.
         /// </summary>
         public RemoteConfigDPI(string terminate)
-            :base(RemoteProtocolEnum.DPI)
+            :base(RemoteProtocolEnum.RemoteProtocol_DPI520)
         {
             Terminator = terminate;
         }

@@ -22,19 +22,19 @@ namespace IXVOTRA.ConfigCenter.Config.Communication.Remote
             {
                 // Pace5000 and Pace6000 share one class and differ only in the ProtocolType passed
                 // in.
-                case RemoteProtocolEnum.Pace5000:
-                    o = new RemoteConfigPace(RemoteProtocolEnum.Pace5000);
+                case RemoteProtocolEnum.RemoteProtocol_PACE5000:
+                    o = new RemoteConfigPace(RemoteProtocolEnum.RemoteProtocol_PACE5000);
                     break;
-                case RemoteProtocolEnum.Pace6000:
-                    o = new RemoteConfigPace(RemoteProtocolEnum.Pace6000);
+                case RemoteProtocolEnum.RemoteProtocol_PACE6000:
+                    o = new RemoteConfigPace(RemoteProtocolEnum.RemoteProtocol_PACE6000);
                     break;
-                case RemoteProtocolEnum.DPI:
+                case RemoteProtocolEnum.RemoteProtocol_DPI520:
                     o = new RemoteConfigDPI();
                     break;
-                case RemoteProtocolEnum.Fluke6270A:
+                case RemoteProtocolEnum.RemoteProtocol_6270A:
                     o = new RemoteConfigFluke6270();
                     break;
-                case RemoteProtocolEnum.CPC:
+                case RemoteProtocolEnum.RemoteProtocol_CPC:
                     o = new RemoteConfigCPC();
                     break;
                 default:
@@ -52,21 +52,21 @@ namespace IXVOTRA.ConfigCenter.Config.Communication.Remote
             RemoteConfigBase o = null;
             switch (protocolType)
             {
-                case RemoteProtocolEnum.Pace5000:
+                case RemoteProtocolEnum.RemoteProtocol_PACE5000:
                     // The protocolType argument only chooses the class here. The ProtocolType on
                     // the result comes from the message contents, not from this argument.
                     o = msg.GetNngModel<RemoteConfigPace>();
                     break;
-                case RemoteProtocolEnum.Pace6000:
+                case RemoteProtocolEnum.RemoteProtocol_PACE6000:
                     o = msg.GetNngModel<RemoteConfigPace>();
                     break;
-                case RemoteProtocolEnum.DPI:
+                case RemoteProtocolEnum.RemoteProtocol_DPI520:
                     o = msg.GetNngModel<RemoteConfigDPI>();
                     break;
-                case RemoteProtocolEnum.Fluke6270A:
+                case RemoteProtocolEnum.RemoteProtocol_6270A:
                     o = msg.GetNngModel<RemoteConfigFluke6270>();
                     break;
-                case RemoteProtocolEnum.CPC:
+                case RemoteProtocolEnum.RemoteProtocol_CPC:
                     o = msg.GetNngModel<RemoteConfigCPC>();
                     break;
                 default:

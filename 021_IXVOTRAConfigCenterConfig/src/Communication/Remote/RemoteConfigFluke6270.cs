@@ -13,7 +13,7 @@ namespace IXVOTRA.ConfigCenter.Config.Communication.Remote
     {
         public string Terminator { get; set; } 
         public RemoteConfigFluke6270()
-            :base(RemoteProtocolEnum.Fluke6270A)
+            :base(RemoteProtocolEnum.RemoteProtocol_6270A)
         {
             // The terminator defaults to the text label "CR/LF".
             Terminator = "CR/LF";

@@ -22,7 +22,7 @@ namespace IXVOTRA.ConfigCenter.Config.Communication.Remote
         /// takes a protocol.
         /// </summary>
         public RemoteConfigPace()
-            : base(RemoteProtocolEnum.Pace6000)
+            : base(RemoteProtocolEnum.RemoteProtocol_PACE6000)
         {
             Terminator = "CR/LF";
         }

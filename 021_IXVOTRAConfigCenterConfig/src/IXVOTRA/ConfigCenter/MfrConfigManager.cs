@@ -25,7 +25,7 @@ namespace IXVOTRA.ConfigCenter
             CommonBoardFeatureConfig _config = new CommonBoardFeatureConfig();
             //从文件中获取数据
             Setting _setting = null;
-            ConfigFileName _fileName = ConfigFileName.CommonBoardFeatureConfig;
+            ConfigFileName _fileName = ConfigFileName.CommonBoardFeature;
 
             // Each key follows the same rule: if the key is missing or the value does not parse,
             // the default from the CommonBoardFeatureConfig constructor is kept.
@@ -166,7 +166,7 @@ namespace IXVOTRA.ConfigCenter
 
         public static void SetCommonBoardFeatureConfig(CommonBoardFeatureConfig config)
         {
-            ConfigFileName _fileName = ConfigFileName.CommonBoardFeatureConfig;
+            ConfigFileName _fileName = ConfigFileName.CommonBoardFeature;
 
             // Enum members are written by name, and the getter parses them back by name.
             SetSetting(_fileName, "Feature_Medium", config.Medium.ToString());
@@ -2238,7 +2238,7 @@ namespace IXVOTRA.ConfigCenter
             ProductFeatureConfig config = new ProductFeatureConfig();
             Setting setting = null;
 
-            setting = GetSetting(ConfigFileName.ProductFeatureConfig, "Product_IsSupportPressureTypeChange");
+            setting = GetSetting(ConfigFileName.ProductInfo, "Product_IsSupportPressureTypeChange");
             if (setting != null)
             {
                 bool IsSupportPressureTypeChange = false;
@@ -2246,7 +2246,7 @@ namespace IXVOTRA.ConfigCenter
                     config.IsSupportPressureTypeChange = IsSupportPressureTypeChange;
             }
 
-            setting = GetSetting(ConfigFileName.ProductFeatureConfig, "Product_DefaultPressureType");
+            setting = GetSetting(ConfigFileName.ProductInfo, "Product_DefaultPressureType");
             if (setting != null)
             {
                 PressureType DefaultPressureType;
@@ -2255,7 +2255,7 @@ namespace IXVOTRA.ConfigCenter
                     config.DefaultPressureType = DefaultPressureType;
             }
 
-            setting = GetSetting(ConfigFileName.ProductFeatureConfig, "Product_Language");
+            setting = GetSetting(ConfigFileName.ProductInfo, "Product_Language");
             if (setting != null)
             {
                 // An empty value keeps the default language.
@@ -2265,7 +2265,7 @@ namespace IXVOTRA.ConfigCenter
                 }
             }
 
-            setting = GetSetting(ConfigFileName.ProductFeatureConfig, "Product_IsCustomLanguage");
+            setting = GetSetting(ConfigFileName.ProductInfo, "Product_IsCustomLanguage");
             if (setting != null)
             {
                 bool IsCustomLanguage = false;
@@ -2273,7 +2273,7 @@ namespace IXVOTRA.ConfigCenter
                     config.IsCustomLanguage = IsCustomLanguage;
             }
 
-            setting = GetSetting(ConfigFileName.ProductFeatureConfig, "Product_Languages");
+            setting = GetSetting(ConfigFileName.ProductInfo, "Product_Languages");
             if (setting != null)
             {
                 // Split always returns at least one element, so only the empty check filters
@@ -2284,7 +2284,7 @@ namespace IXVOTRA.ConfigCenter
                 }
             }
 
-            setting = GetSetting(ConfigFileName.ProductFeatureConfig, "Product_ImportanceUsersDiagnosis");
+            setting = GetSetting(ConfigFileName.ProductInfo, "Product_ImportanceUsersDiagnosis");
             if (setting != null)
             {
                 if (!String.IsNullOrEmpty(setting.Value) && setting.Value.Split(',').ToList().Count > 0)
@@ -2310,7 +2310,7 @@ namespace IXVOTRA.ConfigCenter
             {
                 config.AppList.Add(item);
             }
-            setting = GetSetting(ConfigFileName.ProductFeatureConfig, "Product_AppNameList");
+            setting = GetSetting(ConfigFileName.ProductInfo, "Product_AppNameList");
             // A missing key or a null value leaves the full enum list in place. Split never
             // returns an empty array, so any non-null value enters this block.
             if (setting?.Value?.Split(",")?.ToList()?.Count > 0)
@@ -2337,7 +2337,7 @@ namespace IXVOTRA.ConfigCenter
                 }
             }
 
-            setting = GetSetting(ConfigFileName.ProductFeatureConfig, "Product_IsFactoryRequestFlagSet");
+            setting = GetSetting(ConfigFileName.ProductInfo, "Product_IsFactoryRequestFlagSet");
             if (setting != null)
             {
                 bool IsFactoryRequestFlagSet = false;
@@ -2345,7 +2345,7 @@ namespace IXVOTRA.ConfigCenter
                     config.IsFactoryRequestFlagSet = IsFactoryRequestFlagSet;
             }
 
-            setting = GetSetting(ConfigFileName.ProductFeatureConfig, "Product_Const850Config");
+            setting = GetSetting(ConfigFileName.ProductInfo, "Product_Const850Config");
             if (setting != null)
             {
                 // The value is a bit mask: bit 0 is the expansion interface, bit 1 the external
@@ -2368,7 +2368,7 @@ namespace IXVOTRA.ConfigCenter
 
             // These limits are written onto whichever Const850Config is in place after the mask
             // step above. The order of the two steps must stay as it is.
-            setting = GetSetting(ConfigFileName.ProductFeatureConfig, "Product_AllowedPrecisionLowLimit");
+            setting = GetSetting(ConfigFileName.ProductInfo, "Product_AllowedPrecisionLowLimit");
             if (setting != null)
             {
                 double AllowedPrecisionLowLimit;
@@ -2376,7 +2376,7 @@ namespace IXVOTRA.ConfigCenter
                     config.Const850Config.AllowedPrecisionLowLimit = AllowedPrecisionLowLimit;
             }
 
-            setting = GetSetting(ConfigFileName.ProductFeatureConfig, "Product_AllowedPrecisionHighLimit");
+            setting = GetSetting(ConfigFileName.ProductInfo, "Product_AllowedPrecisionHighLimit");
             if (setting != null)
             {
                 double AllowedPrecisionHighLimit;
@@ -2388,7 +2388,7 @@ namespace IXVOTRA.ConfigCenter
 
         public static bool SetProductFeatureConfig(ProductFeatureConfig config)
         {
-            ConfigFileName fileName = ConfigFileName.ProductFeatureConfig;
+            ConfigFileName fileName = ConfigFileName.ProductInfo;
             SetSetting(fileName, "Product_IsSupportPressureTypeChange", config.IsSupportPressureTypeChange.ToString());
             SetSetting(fileName, "Product_DefaultPressureType", config.DefaultPressureType.ToString());
             SetSetting(fileName, "Product_Languages", String.Join(',', config.Languages));
@@ -2428,49 +2428,49 @@ namespace IXVOTRA.ConfigCenter
 
             // Product identity is kept in the same file as the product features. Values are copied
             // as they are, including empty text, with no parsing.
-            setting = GetSetting(ConfigFileName.ProductFeatureConfig, "Product_SN");
+            setting = GetSetting(ConfigFileName.ProductInfo, "Product_SN");
             if (setting != null)
             {
                 config.SN = setting.Value;
             }
 
-            setting = GetSetting(ConfigFileName.ProductFeatureConfig, "Product_Model");
+            setting = GetSetting(ConfigFileName.ProductInfo, "Product_Model");
             if (setting != null)
             {
                 config.Model = setting.Value;
             }
 
-            setting = GetSetting(ConfigFileName.ProductFeatureConfig, "Product_Tag");
+            setting = GetSetting(ConfigFileName.ProductInfo, "Product_Tag");
             if (setting != null)
             {
                 config.Tag = setting.Value;
             }
 
-            setting = GetSetting(ConfigFileName.ProductFeatureConfig, "Product_Name");
+            setting = GetSetting(ConfigFileName.ProductInfo, "Product_Name");
             if (setting != null)
             {
                 config.Name = setting.Value;
             }
 
-            setting = GetSetting(ConfigFileName.ProductFeatureConfig, "Product_FactoryName");
+            setting = GetSetting(ConfigFileName.ProductInfo, "Product_FactoryName");
             if (setting != null)
             {
                 config.FactoryName = setting.Value;
             }
 
-            setting = GetSetting(ConfigFileName.ProductFeatureConfig, "Product_BoardID");
+            setting = GetSetting(ConfigFileName.ProductInfo, "Product_BoardID");
             if (setting != null)
             {
                 config.BoardID = setting.Value;
             }
 
-            setting = GetSetting(ConfigFileName.ProductFeatureConfig, "Product_ManufactureDate");
+            setting = GetSetting(ConfigFileName.ProductInfo, "Product_ManufactureDate");
             if (setting != null)
             {
                 config.ManufactureDate = setting.Value;
             }
 
-            setting = GetSetting(ConfigFileName.ProductFeatureConfig, "Product_ExfactoryDate");
+            setting = GetSetting(ConfigFileName.ProductInfo, "Product_ExfactoryDate");
             if (setting != null)
             {
                 config.ExfactoryDate = setting.Value;
@@ -2480,7 +2480,7 @@ namespace IXVOTRA.ConfigCenter
 
         public static void SetProductInfoConfig(ProductInfoConfig config)
         {
-            ConfigFileName fileName = ConfigFileName.ProductFeatureConfig;
+            ConfigFileName fileName = ConfigFileName.ProductInfo;
 
             // Null values are passed straight to SetSetting. How they are stored depends on the
             // base class.
@@ -2712,7 +2712,7 @@ namespace IXVOTRA.ConfigCenter
         {
             InstructionConfig config = new InstructionConfig();
             Setting setting = null;
-            ConfigFileName fileName = ConfigFileName.InstructionConfig;
+            ConfigFileName fileName = ConfigFileName.Instruction;
 
             setting = GetSetting(fileName, "Items");
             if (setting != null)
@@ -2735,7 +2735,7 @@ namespace IXVOTRA.ConfigCenter
         /// </summary>
         public static void SetInstructionConfig(InstructionConfig insCfg)
         {
-            ConfigFileName fileName = ConfigFileName.InstructionConfig;
+            ConfigFileName fileName = ConfigFileName.Instruction;
 
             // The items go back as a single text value that ParaseItemsFromText reads on load, so
             // the two methods must keep the same format.
