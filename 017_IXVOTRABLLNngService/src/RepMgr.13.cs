@@ -9,7 +9,6 @@ using IXVOTRA.NngComm.BusinessModel;
 using IXVOTRA.NngComm.BusinessModel.PublishModel;
 using IXVOTRA.NngComm.BusinessModel.ReportModel;
 
-using nng;
 
 using Obdalio.Core;
 using Obdalio.Core.Controllers;

@@ -11,7 +11,6 @@ using IXVOTRA.DataCenter;
 using IXVOTRA.NngComm.BusinessModel;
 using IXVOTRA.NngComm.BusinessModel.ReportModel;
 
-using nng;
 
 using Obdalio.Message.NNG.CommMsg;
 using Obdalio.Message.NNG.Interfaces;
