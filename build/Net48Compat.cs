@@ -57,6 +57,15 @@ internal static class Net48Compat
             if (comparer.Compare(e.Current, min) < 0) min = e.Current;
         return min;
     }
+    // 013 ControlBoardFeature, PressureStatisticalDataMgr
+    extension(Enum)
+    {
+        public static TEnum Parse<TEnum>(string value, bool ignoreCase = false) where TEnum : struct, Enum => (TEnum)Enum.Parse(typeof(TEnum), value, ignoreCase);
+    }
+    public static void Clear<T>(this ConcurrentQueue<T> queue)
+    {
+        while (queue.TryDequeue(out _)) { }
+    }
 #if SYSTEM_MEMORY
     // Projects that reference System.Memory define SYSTEM_MEMORY (007).
     public static int Send(this System.Net.Sockets.UdpClient c, ReadOnlySpan<byte> datagram, System.Net.IPEndPoint ep)

@@ -254,4 +254,21 @@ namespace IXVOTRA.NngComm.BusinessModel
         public List<int> DigtalsList { get; set; } = new List<int>();
         public int CurrentDigitals { get; set; }
     }
+    /// <summary>
+    /// Bluetooth adapter state as the service publishes it.
+    /// </summary>
+    public class NngBluetooth
+    {
+        public bool IsOnline { get; set; }
+        public bool IsTurnON { get; set; }
+        public bool IsConnected { get; set; }
+        public string Name { get; set; }
+        public string MAC { get; set; }
+        public List<NngBluetoothDevice> ConnectedDevices { get; set; } = new List<NngBluetoothDevice>();
+    }
+    public class NngBluetoothDevice
+    {
+        public string Name { get; set; }
+        public string MacAddress { get; set; }
+    }
 }

@@ -78,3 +78,15 @@ public static class XResultExtensions
 		public static bool IsSuccess(XResult result) => result == XResult.Success;
 	}
 }
+
+/// <summary>
+/// Ordering of versions by their numbers (XVersion.CompareTo), as 001 compares firmware versions.
+/// </summary>
+public static class XVersionOperators
+{
+	extension(XVersion)
+	{
+		public static bool operator >(XVersion a, XVersion b) => a is not null && a.CompareTo(b) > 0;
+		public static bool operator <(XVersion a, XVersion b) => b > a;
+	}
+}

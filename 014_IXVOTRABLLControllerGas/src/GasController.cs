@@ -3,7 +3,6 @@ using IXVOTRA.BLL.Controller.Gas.Board;
 using IXVOTRA.Common.Enum;
 using Obdalio.Business;
 using Obdalio.Business.Config;
-using Obdalio.Business.Parameters;
 using Obdalio.Business.Pressure;
 using Obdalio.Business.PressureModule;
 using Obdalio.Business.ProcessFunctions;

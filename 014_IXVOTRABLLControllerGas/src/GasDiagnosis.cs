@@ -1,5 +1,5 @@
 using IXVOTRA.BLL.Controller.Gas.Board;
-using IXVOTRA.BLL.Diagnosis.LiveDiagnosis;
+using static IXVOTRA.BLL.Diagnosis.LiveDiagnosis;
 using IXVOTRA.BLL.ExtInterface;
 using IXVOTRA.Common;
 using IXVOTRA.Common.Dictionary;

@@ -527,7 +527,7 @@ namespace IXVOTRA.BLL.NngService
         /// </summary>
         private static void InitHandler_Remote()
         {
-            RepService.RegisterMessageHandler(IXVOTRA.Common.Enum.MethodName.Remote_Forward, RemoteForward);
+            RepService.RegisterMessageHandler(IXVOTRA.Common.Enum.MethodName.RemoteForward, RemoteForward);
             
 
             RepService.RegisterMessageHandler(IXVOTRA.Common.Enum.MethodName.Remote_ForwardController, RemoteForwardController);

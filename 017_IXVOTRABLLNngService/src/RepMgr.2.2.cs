@@ -164,31 +164,31 @@ namespace IXVOTRA.BLL.NngService
         {
             RepService.RegisterMessageHandler(MethodName.SysVolume_Get, GetVolumeInfo);
             RepService.RegisterMessageHandler(MethodName.SysVolume_Set, SetVolume);
-            RepService.RegisterMessageHandler(MethodName.SysSettings_TouchTone_SetEnable, SetTouchToneEnable);
-            RepService.RegisterMessageHandler(MethodName.SysSettings_SetPromptToneEnable, SetPromptToneEnable);
-            RepService.RegisterMessageHandler(MethodName.SysSettings_SetOverrangeToneEnable, SetOverrangeToneEnable);
-            RepService.RegisterMessageHandler(MethodName.SysSettings_PressureSwitch_SetToneEnable, SetPressureSwitchToneEnable);
-            RepService.RegisterMessageHandler(MethodName.SysAbout_GetDateTimeFormat, GetDateTimeFormat);
-            RepService.RegisterMessageHandler(MethodName.SysTime_SetDateTimeFormat, SetDateTimeFormat);
-            RepService.RegisterMessageHandler(MethodName.SysTime_SetSystemDate, SetSystemDate);
-            RepService.RegisterMessageHandler(MethodName.SysTime_GetSystemDate, GetSystemDate);
-            RepService.RegisterMessageHandler(MethodName.SysTime_SetSystemTime, SetSystemTime);
-            RepService.RegisterMessageHandler(MethodName.SysTime_GetSystemTime, GetSystemTime);
-            RepService.RegisterMessageHandler(MethodName.SysTime_SetTimeZone, SetTimeZone);
+            RepService.RegisterMessageHandler(MethodName.SetTouchToneEnable, SetTouchToneEnable);
+            RepService.RegisterMessageHandler(MethodName.SetPromptToneEnable, SetPromptToneEnable);
+            RepService.RegisterMessageHandler(MethodName.SetOverrangeToneEnable, SetOverrangeToneEnable);
+            RepService.RegisterMessageHandler(MethodName.SetPressureSwitchToneEnable, SetPressureSwitchToneEnable);
+            RepService.RegisterMessageHandler(MethodName.GetDateTimeFormat, GetDateTimeFormat);
+            RepService.RegisterMessageHandler(MethodName.SetDateTimeFormat, SetDateTimeFormat);
+            RepService.RegisterMessageHandler(MethodName.SetSystemDate, SetSystemDate);
+            RepService.RegisterMessageHandler(MethodName.GetSystemDate, GetSystemDate);
+            RepService.RegisterMessageHandler(MethodName.SetSystemTime, SetSystemTime);
+            RepService.RegisterMessageHandler(MethodName.GetSystemTime, GetSystemTime);
+            RepService.RegisterMessageHandler(MethodName.SetTimeZone, SetTimeZone);
             RepService.RegisterMessageHandler(MethodName.SysSettings_SetBrightness, SetSystemBright);
             RepService.RegisterMessageHandler(MethodName.SysSettings_GetBrightness, GetSystemBright);
-            RepService.RegisterMessageHandler(MethodName.SysSettings_GetTheme, GetTheme);
-            RepService.RegisterMessageHandler(MethodName.SysSettings_SetTheme, SetTheme);
-            RepService.RegisterMessageHandler(MethodName.SysSettings_GetLanguages, GetLanguage);
-            RepService.RegisterMessageHandler(MethodName.SysSettings_SetLanguages, SetLanguage);
+            RepService.RegisterMessageHandler(MethodName.GetTheme, GetTheme);
+            RepService.RegisterMessageHandler(MethodName.SetTheme, SetTheme);
+            RepService.RegisterMessageHandler(MethodName.GetLanguage, GetLanguage);
+            RepService.RegisterMessageHandler(MethodName.SetLanguage, SetLanguage);
             RepService.RegisterMessageHandler(MethodName.SysSettings_GetLanguages_All, GetLanguages);
             RepService.RegisterMessageHandler(MethodName.SysSettings_GetPressureUnit, GetAllPressureUnits);
             RepService.RegisterMessageHandler(MethodName.SysSettings_GetPressureUnit_Config, GetPressureUnitsConfig);
             RepService.RegisterMessageHandler(MethodName.SysSettings_SetPressureUnit_Config, SetPressureUnitsConfig);
             RepService.RegisterMessageHandler(MethodName.SysSettings_SetPressureUnit_Reset, RestPressureUnitsConfig);
             RepService.RegisterMessageHandler(MethodName.SysSettings_SetWarningWindowPromptsSetting_Enable, SetWarningWindowSetting);
-            RepService.RegisterMessageHandler(MethodName.SysSettings_GetSystem_SetAutoRunRDPServer, GetAutoRunRDPServer);
-            RepService.RegisterMessageHandler(MethodName.SysSettings_SetSystem_SetAutoRunRDPServer, SetAutoRunRDPServer);
+            RepService.RegisterMessageHandler(MethodName.GetAutoRunRDPServer, GetAutoRunRDPServer);
+            RepService.RegisterMessageHandler(MethodName.SetAutoRunRDPServer, SetAutoRunRDPServer);
         }
         private static NngBooleanModel GetAutoRunRDPServer(NngCommMsg msg)
         {

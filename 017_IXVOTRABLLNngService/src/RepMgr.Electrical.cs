@@ -26,7 +26,7 @@ namespace IXVOTRA.BLL.NngService
             RepService.RegisterMessageHandler(MethodName.WriteElectricalCalibrationData, WriteElectricalCalibrationData);
 
             RepService.RegisterMessageHandler(MethodName.SetElectricalDigitals, SetElectricalDigitals);
-            RepService.RegisterMessageHandler(MethodName.GetCurrentElectricalInfo, GetElectricalInfo);
+            RepService.RegisterMessageHandler(MethodName.GetElectricalInfo, GetElectricalInfo);
         }
 
         static NngEletricalInfo GetElectricalInfo(NngCommMsg msg)

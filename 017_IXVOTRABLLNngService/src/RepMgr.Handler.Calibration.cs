@@ -50,37 +50,37 @@ namespace IXVOTRA.BLL.NngService
         /// </summary>
         private static void InitHandler_Calibration()
         {
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_GET_CALIBRATION_PMS, GetCalibrationPMs);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_RESET_ZERO, ResetZero);
+            RepService.RegisterMessageHandler(MethodName.GetCalibrationPMs, GetCalibrationPMs);
+            RepService.RegisterMessageHandler(MethodName.ResetZero, ResetZero);
             RepService.RegisterMessageHandler(MethodName.NNG_METHOD_SET_ZERO_BY_MODULE, SetZeroByModule);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_CALIBRATION_RESTORE, Restore);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_GET_CAL_STATE, GetCalState);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_READ_CAL_POINT_LIST, ReadCalPointList);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_READ_MODULE_CAL_POINT_LIST, ReadModuleCalPointList);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_CAL_START, CalStart);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_WRITE_CAL_POINT, WriteCalPoint);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_CAL_ABORT, CalAbort);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_CAL_SUBMIT_WITH_DATE, CalSubmitWithDate);
+            RepService.RegisterMessageHandler(MethodName.Restore, Restore);
+            RepService.RegisterMessageHandler(MethodName.GetCalState, GetCalState);
+            RepService.RegisterMessageHandler(MethodName.ReadCalPointList, ReadCalPointList);
+            RepService.RegisterMessageHandler(MethodName.ReadModuleCalPointList, ReadModuleCalPointList);
+            RepService.RegisterMessageHandler(MethodName.CalStart, CalStart);
+            RepService.RegisterMessageHandler(MethodName.WriteCalPoint, WriteCalPoint);
+            RepService.RegisterMessageHandler(MethodName.CalAbort, CalAbort);
+            RepService.RegisterMessageHandler(MethodName.CalSubmitWithDate, CalSubmitWithDate);
             RepService.RegisterMessageHandler(MethodName.NNG_METHOD_ABS_ZERO, AbsZero);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_GET_CAL_DATE, GetCalDate);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_GET_CAL_DATE_WITHOUT_ROLE, GetCalDateWithoutRole);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_SAVE_CALIBRATION_RECORD, SaveCalibrationRecord);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_READ_CALIBRATION_RECORDS, ReadCalibrationRecords);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_DELETE_CALIBRATION_RECORDS, DeleteCalibrationRecords);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_GET_MODULE_CALIBRATION_REMIND_CONFIG, GetModuleCalibrationRemindConfig);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_SET_MODULE_CALIBRATION_REMIND_CONFIG, SetModuleCalibrationRemindConfig);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_START_AUTO_TUNE, StartAutoTune);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_STOP_AUTO_TUNE, StopAutoTune);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_SET_AUTO_TUNING_TIME, SetAutoTuningTime);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_GET_AUTO_TUNING_TIME, GetAutoTuningTime);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_RESTORE_AUTO_TUNE, RestoreAutoTune);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_GET_AUTO_TUNE_SUPPLY_RANGE, GetAutoTuneSupplyRange);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_GET_AUTO_TUNE_VACCUM_RANGE, GetAutoTuneVaccumRange);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_LIQUID_SOURCE_MODEL_CALIBRATION_DATA_CLEAR, SetLiquidSourceModelCalibrationDataClear);
+            RepService.RegisterMessageHandler(MethodName.GetCalDate, GetCalDate);
+            RepService.RegisterMessageHandler(MethodName.GetCalDateWithoutRole, GetCalDateWithoutRole);
+            RepService.RegisterMessageHandler(MethodName.SaveCalibrationRecord, SaveCalibrationRecord);
+            RepService.RegisterMessageHandler(MethodName.ReadCalibrationRecords, ReadCalibrationRecords);
+            RepService.RegisterMessageHandler(MethodName.DeleteCalibrationRecords, DeleteCalibrationRecords);
+            RepService.RegisterMessageHandler(MethodName.GetModuleCalibrationRemindConfig, GetModuleCalibrationRemindConfig);
+            RepService.RegisterMessageHandler(MethodName.SetModuleCalibrationRemindConfig, SetModuleCalibrationRemindConfig);
+            RepService.RegisterMessageHandler(MethodName.StartAutoTune, StartAutoTune);
+            RepService.RegisterMessageHandler(MethodName.StopAutoTune, StopAutoTune);
+            RepService.RegisterMessageHandler(MethodName.SetAutoTuningTime, SetAutoTuningTime);
+            RepService.RegisterMessageHandler(MethodName.GetAutoTuningTime, GetAutoTuningTime);
+            RepService.RegisterMessageHandler(MethodName.RestoreAutoTune, RestoreAutoTune);
+            RepService.RegisterMessageHandler(MethodName.GetAutoTuneSupplyRange, GetAutoTuneSupplyRange);
+            RepService.RegisterMessageHandler(MethodName.GetAutoTuneVaccumRange, GetAutoTuneVaccumRange);
+            RepService.RegisterMessageHandler(MethodName.SetLiquidSourceModelCalibrationDataClear, SetLiquidSourceModelCalibrationDataClear);
             RepService.RegisterMessageHandler(MethodName.NNG_METHOD_READ_CAL_POINT_COUNT_MULTI_RANGE, ReadCalPointCount_MultiRange);
             RepService.RegisterMessageHandler(MethodName.NNG_METHOD_WRITE_CAL_POINT_COUNT_MULTI_RANGE, WriteCalPointCount_MultiRange);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_GET_CURRENT_PM, GetCurrentPM);
-            RepService.RegisterMessageHandler(MethodName.NNG_METHOD_GET_GAS_SOURCE_MODULE, GetGasSourceModule);
+            RepService.RegisterMessageHandler(MethodName.GetCurrentPM, GetCurrentPM);
+            RepService.RegisterMessageHandler(MethodName.GetGasSourceModule, GetGasSourceModule);
             RepService.RegisterMessageHandler(MethodName.NNG_METHOD_CHECK_AUTO_CALIBRATION_ACCURACY, CheckAutoCalibratioAccuracy);
         }
 

@@ -464,7 +464,7 @@ namespace IXVOTRA.BLL.NngService
 
         static void InitHandler_APP_ErrorCalculation()
         {
-            RepService.RegisterMessageHandler(MethodName.APP_ErrorCalculation_GetErrorPMRange, GetErrorCalculationPMRange);
+            RepService.RegisterMessageHandler(MethodName.GetErrorCalculationPMCollections, GetErrorCalculationPMRange);
         }
         /// <summary>
         /// 為壓力模塊（主模、智能壓頭）設置“誤差設定”中檢定點的量程上下限 

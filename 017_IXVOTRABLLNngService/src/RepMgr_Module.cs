@@ -40,7 +40,7 @@ namespace IXVOTRA.BLL.NngService
             RepService.RegisterMessageHandler(MethodName.GetCurrentPressureUnitList, GetCustomPressureUnitList);
             RepService.RegisterMessageHandler(MethodName.GetRateUnit, GetRateUnits);
             RepService.RegisterMessageHandler(MethodName.SetRateUnit, SetRateUnit);
-            RepService.RegisterMessageHandler(MethodName.GetTUnit, GetTUnits);
+            RepService.RegisterMessageHandler(MethodName.GetTUnits, GetTUnits);
             RepService.RegisterMessageHandler(MethodName.SetTUnit, SetSystemTemperatureUnit);
             RepService.RegisterMessageHandler(MethodName.GetCurrentModuleIndex, GetCurrentModuleIndex);
             RepService.RegisterMessageHandler(MethodName.SetCurrentModuleIndex, SetCurrentModuleIndex);

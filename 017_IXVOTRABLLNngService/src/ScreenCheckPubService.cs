@@ -46,26 +46,26 @@ internal class ScreenCheckPubService : ServiceBase
     {
         // The topic alone carries the notification; the payload is always 0 and PubSend's result
         // is dropped.
-        Send<int>(Topic.ScPubTouchScreenTest, 0);
+        Send<int>(Topic.TouchTest, 0);
     }
 
     internal static void ScreenCheckDeadPixelsTest()
     {
-        Send<int>(Topic.ScPubDeadPixelTest, 0);
+        Send<int>(Topic.DeadPixelsTest, 0);
     }
 
     internal static void ScreenCheckAudioTest()
     {
-        Send<int>(Topic.ScPubAudioTest, 0);
+        Send<int>(Topic.AudioTest, 0);
     }
 
     internal static void ScreenCheckLightTest()
     {
-        Send<int>(Topic.ScPubLightTest, 0);
+        Send<int>(Topic.LightTest, 0);
     }
 
     internal static void ScreenCheckGoHomepage()
     {
-        Send<int>(Topic.ScPubScreenCheckGoHomepage, 0);
+        Send<int>(Topic.MenuPage, 0);
     }
 }

@@ -119,7 +119,7 @@ namespace IXVOTRA.Common
         /// <summary>
         /// 系统服务订阅SC发布过来的
         /// </summary>
-        public static string ScSubIpcURI = "ipc://./pipe/ScSubIpcURI";
+        public static string ScSubIpcURI = "ipc://./pipe/ScPubIpcURI";
 
         /// <summary>
         /// This is the connecting side of ScPubTcpURI. The module and system subscribers reuse the

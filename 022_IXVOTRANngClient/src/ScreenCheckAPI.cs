@@ -17,43 +17,43 @@ namespace IXVOTRA.NngClient
         {
             // SendAndReceive returns null when the request client is not yet connected, so this
             // line throws until initialization has connected it.
-            NngCommMsg reply = ReqClient.SendAndReceive(MethodName.ScreenCheckStartUp);
+            NngCommMsg reply = ReqClient.SendAndReceive(MethodName.StartUpScreenCheck);
             return reply.GetNngModel<NngBooleanModel>().BooleanValue;
         }
 
         public static bool ShutDownScreenCheck()
         {
-            NngCommMsg reply = ReqClient.SendAndReceive(MethodName.ScreenCheckShutDown);
+            NngCommMsg reply = ReqClient.SendAndReceive(MethodName.ShutdownScreenCheck);
             return reply.GetNngModel<NngBooleanModel>().BooleanValue;
         }
 
         public static bool ScreenCheckMenuPage()
         {
-            NngCommMsg reply = ReqClient.SendAndReceive(MethodName.ScreenCheckMenuPage);
+            NngCommMsg reply = ReqClient.SendAndReceive(MethodName.GoBack);
             return reply.GetNngModel<NngBooleanModel>().BooleanValue;
         }
 
         public static bool ScreenCheckAudioTest()
         {
-            NngCommMsg reply = ReqClient.SendAndReceive(MethodName.ScreenCheckAudioTest);
+            NngCommMsg reply = ReqClient.SendAndReceive(MethodName.AudioTest);
             return reply.GetNngModel<NngBooleanModel>().BooleanValue;
         }
 
         public static bool ScreenCheckDeadPixelTest()
         {
-            NngCommMsg reply = ReqClient.SendAndReceive(MethodName.ScreenCheckDeadPixelTest);
+            NngCommMsg reply = ReqClient.SendAndReceive(MethodName.DeadPixelsTest);
             return reply.GetNngModel<NngBooleanModel>().BooleanValue;
         }
 
         public static bool ScreenCheckLightTest()
         {
-            NngCommMsg reply = ReqClient.SendAndReceive(MethodName.ScreenCheckLightTest);
+            NngCommMsg reply = ReqClient.SendAndReceive(MethodName.LightTest);
             return reply.GetNngModel<NngBooleanModel>().BooleanValue;
         }
 
         public static bool ScreenCheckTouchTest()
         {
-            NngCommMsg reply = ReqClient.SendAndReceive(MethodName.ScreenCheckTouchTest);
+            NngCommMsg reply = ReqClient.SendAndReceive(MethodName.TouchTest);
             return reply.GetNngModel<NngBooleanModel>().BooleanValue;
         }
 
@@ -62,7 +62,7 @@ namespace IXVOTRA.NngClient
         /// </summary>
         public static NngIntgerArrayModel ScreenCheckReadTestResult()
         {
-            NngCommMsg reply = ReqClient.SendAndReceive(MethodName.ScreenCheckReadTestResult);
+            NngCommMsg reply = ReqClient.SendAndReceive(MethodName.ReadTestResult);
             return reply.GetNngModel<NngIntgerArrayModel>();
         }
 
@@ -72,7 +72,7 @@ namespace IXVOTRA.NngClient
         /// </summary>
         public static bool ScreenCheckWriteTestResult(NngIntgerArrayModel data)
         {
-            NngCommMsg reply = ReqClient.SendAndReceive(MethodName.ScreenCheckWriteTestResult, data);
+            NngCommMsg reply = ReqClient.SendAndReceive(MethodName.WriteTestResult, data);
             return reply.GetNngModel<NngBooleanModel>().BooleanValue;
         }
 

@@ -46,11 +46,11 @@ namespace IXVOTRA.NngClient
         {
             // Each topic is bound to exactly one forwarding method; adding a topic needs both a
             // subscription here and an event in ScreenCheckAPI.
-            RegisterMessageHandler(Topic.ScreenCheckMenuPage, MenuPage);
-            RegisterMessageHandler(Topic.ScreenCheckDeadPixel, DeadPixelsTest);
-            RegisterMessageHandler(Topic.ScreenCheckAudioTest, AudioTest);
-            RegisterMessageHandler(Topic.ScreenCheckLightTest, LightTest);
-            RegisterMessageHandler(Topic.ScreenCheckTouchTest, TouchTest);
+            RegisterMessageHandler(Topic.MenuPage, MenuPage);
+            RegisterMessageHandler(Topic.DeadPixelsTest, DeadPixelsTest);
+            RegisterMessageHandler(Topic.AudioTest, AudioTest);
+            RegisterMessageHandler(Topic.LightTest, LightTest);
+            RegisterMessageHandler(Topic.TouchTest, TouchTest);
         }
 
         /// <summary>

@@ -1,9 +1,6 @@
 using IXVOTRA.NngClient.API;
 using IXVOTRA.NngComm.BusinessModel.Controller;
 using IXVOTRA.NngComm.BusinessModel.SysData;
-using IXVOTRA.Scripts.Python.Model;
-using IXVOTRA.Platform.Common.Product;
-using IXVOTRA.Scripts.Python.Platform;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -15,16 +12,9 @@ using Obdalio.Log;
 using Obdalio.Protocols.Scpi;
 using Obdalio.Protocols.Scpi.Command;
 using IXVOTRA.Scripts.Python;
-using ceShi;
-using Obdalio.IO;
 using IXVOTRA.Platform;
-using static Obdalio.Devices.VOCC.LHandler;
-using IXVOTRA.Platform.Common;
-using IXVOTRA.Scripts.Python.SimulatedComponents;
 using IXVOTRA.Common;
 using System.Windows.Forms;
-using Obdalio.Security;
-using static IXVOTRA.Scripts.Python.Platform.UpgradeManager;
 using System.IO;
 
 namespace IXVOTRA.Remote.Commands

@@ -82,7 +82,7 @@ namespace IXVOTRA.Remote.Commands
                     case ControllerRunningStatus.Note:
                         break;
                     case ControllerRunningStatus.Measure:
-                        isSucc = ControllerAPI.SetMeasure(UseDigtimeZero: false,IsVentTimeout: true);
+                        isSucc = ControllerAPI.SetMeasure(false, true);
                         break;
                     case ControllerRunningStatus.Control:
                         isSucc = ControllerAPI.SetControl().IsSuccess;

@@ -1,4 +1,5 @@
 using IXVOTRA.Common;
+using IXVOTRA.Common.Enum;
 using IXVOTRA.NngClient.Model;
 using IXVOTRA.Remote.Commands;
 using Obdalio.Core;

@@ -1,9 +1,7 @@
 using System;
 using IXVOTRA.Common.Enum;
 using IXVOTRA.NngClient.API;
-using Obdalio.Business.Business.Model.AirSource;
 using Obdalio.Core;
-using Obdalio.Log.Logging;
 using Obdalio.Protocols.Scpi;
 using static IXVOTRA.NngClient.API.ControllerAPI;
 using static IXVOTRA.NngClient.API.SystemAPI;

@@ -4,10 +4,7 @@ using IXVOTRA.Common.Enum;
 using IXVOTRA.NngClient.API;
 using Obdalio.Business.Config;
 using Obdalio.Core;
-using Obdalio.Core.Data;
 using Obdalio.Core.Switch;
-using Obdalio.Core.Utilities;
-using Obdalio.License;
 using Obdalio.Protocols.Scpi;
 
 namespace IXVOTRA.Remote.Commands

@@ -1,19 +1,11 @@
 using IXVOTRA.Common;
 using IXVOTRA.Common.Enum;
-using IXVOTRA.Common.Model;
 using IXVOTRA.Communication.BLE;
-using IXVOTRA.Hardware;
-using IXVOTRA.Hardware.CommunicationProtocol;
-using IXVOTRA.Interface;
 using IXVOTRA.NngClient.API;
 using IXVOTRA.NngComm.BusinessModel;
 using IXVOTRA.NngComm.BusinessModel.Controller;
-using IXVOTRA.NngComm.BusinessModel.ControlCurve;
-using IXVOTRA.NngComm.BusinessModel.ControlPressureMessage;
 using IXVOTRA.NngComm.BusinessModel.Module;
 using IXVOTRA.NngComm.BusinessModel.SysData;
-using IXVOTRA.NngComm.Device;
-using IXVOTRA.NngComm.JsonInfo;
 using IXVOTRA.Platform;
 using System.Buffers.Text;
 using System.Drawing.Printing;
@@ -22,15 +14,12 @@ using System.Text;
 using Obdalio.Protocols.Scpi;
 using static IXVOTRA.Remote.CommonMethod;
 using Console = System.Console;
-using Tuple = Microsoft.Scripting.Actions.Calls.Tuple;
 
 namespace IXVOTRA.Remote.Commands
 {
     using Obdalio.Core;
     using Obdalio.Log;
     using Obdalio.OS;
-    using IXVOTRA.NngComm.BusinessModel.ControlCurve;
-    using IXVOTRA.NngComm.BusinessModel.ControlPressureMessage;
     using IXVOTRA.NngComm.BusinessModel.Module;
     using IXVOTRA.NngComm.BusinessModel.SysData;
     using static IXVOTRA.Remote.CommonMethod;
@@ -310,7 +299,7 @@ namespace IXVOTRA.Remote.Commands
             int mode = 0;
             //辅助工序状态时为辅助工序进度，放空时为0
             int result = 0;
-            if (data.ControlStatus == MachineState.Exhaust)
+            if (data.ControlStatus == ControllerRunningStatus.Exhaust)
             {
                 result = data.ControlExecutinngProgress;
                 if (result >= 100)

@@ -242,7 +242,7 @@ namespace Obdalio.DotNetEx
 		/// <param name="value"></param>
 		/// <param name="decimals">小数点后保留位数，[0,11]</param>
 		/// <returns></returns>
-		public static string ToString(double value, int decimals, bool isDecimalsTextFixed = true)
+		public static string ToString(this double value, int decimals, bool isDecimalsTextFixed = true)
 		{
 			string stringValue = value.ToString();
 			if (decimals >= 0 && decimals < XMath.MAX_Range_Double_Decimals)

@@ -267,7 +267,7 @@ namespace IXVOTRA.NngComm.BusinessModel.Controller
         public bool V5 { get; set; }
         public bool V6 { get; set; }
         public bool IV { get; set; }
-        public bool VExtVent { get; set; }
+        public float VExtVent { get; set; }
     }
     public class NngGasControlOutput
     {
@@ -337,7 +337,7 @@ namespace IXVOTRA.NngComm.BusinessModel.Controller
         public double ExtAPressure { get; set; }
         public double ExtBPressure { get; set; }
         public double Atmosphere { get; set; }
-        public double AtmReferenceValue { get; set; }
+        public byte AtmReferenceValue { get; set; }
         public byte SwitchByte { get; set; }
         public double ExternalVentValveOpendRatio { get; set; }
         public byte[] ExceptionBytes { get; set; }
@@ -473,7 +473,7 @@ namespace IXVOTRA.NngComm.BusinessModel.Controller
         public string InnerPVText { get; set; }
         public string OuterPVText { get; set; }
         public bool NormalDisplay { get; set; }
-        public int ExtendInterfaceStatus { get; set; }
+        public byte ExtendInterfaceStatus { get; set; }
         public List<ExtendInterfaceOutputMode> ExtendInterfaceDOMode { get; set; } = new List<ExtendInterfaceOutputMode>();
         public NngAutoStepRunningInfo AutoStepInfo { get; set; } = new NngAutoStepRunningInfo();
         public NngFrontDoorInfo FrontDoorInfo { get; set; } = new NngFrontDoorInfo();

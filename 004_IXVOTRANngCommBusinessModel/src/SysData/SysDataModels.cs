@@ -116,7 +116,7 @@ namespace IXVOTRA.NngComm.BusinessModel.SysData
     }
     public class NngEthernets
     {
-        public List<NngSetEthernet> Enthernets { get; set; } = new List<NngSetEthernet>();
+        public List<NngEthernet> Enthernets { get; set; } = new List<NngEthernet>();
     }
     public class NngFirmwareBuildInfo
     {
@@ -224,7 +224,7 @@ namespace IXVOTRA.NngComm.BusinessModel.SysData
         public int ExtPM_Decimals { get; set; }
         public double S1 { get; set; }
         public string S1ValueText { get; set; }
-        public int? SupplySourceState { get; set; }
+        public PressureSourceState? SupplySourceState { get; set; }
         public double S2 { get; set; }
         public string S2ValueText { get; set; }
         public int? VacuumSourceState { get; set; }
@@ -306,7 +306,7 @@ namespace IXVOTRA.NngComm.BusinessModel.SysData
         public bool IsConnected { get; set; }
         public string ConnectedSsid { get; set; }
         public uint SignalStrength { get; set; }
-        public NngSetEthernet Ethernet { get; set; } = new NngSetEthernet();
+        public NngEthernet Ethernet { get; set; } = new NngEthernet();
     }
     public class NngWifiConnect
     {
@@ -324,5 +324,20 @@ namespace IXVOTRA.NngComm.BusinessModel.SysData
     public class NngWlanPoints
     {
         public List<NngWlanPoint> WlanPoints { get; set; } = new List<NngWlanPoint>();
+    }
+    /// <summary>
+    /// State of one network adapter as the service publishes it (NngSetEthernet is the request).
+    /// </summary>
+    public class NngEthernet
+    {
+        public string AdapterName { get; set; }
+        public bool IPEnabled { get; set; }
+        public bool DhcpEnabled { get; set; }
+        public string IpAddress { get; set; }
+        public string SubnetMask { get; set; }
+        public string Gateway { get; set; }
+        public string DhcpIpAddress { get; set; }
+        public string DhcpSubnetMask { get; set; }
+        public string DhcpGateway { get; set; }
     }
 }

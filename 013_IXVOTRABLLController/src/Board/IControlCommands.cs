@@ -85,20 +85,23 @@ namespace IXVOTRA.BLL.Controller.Board
 
         bool SetFixedATMPV_kPa_Abs(float value_kPa_Abs);
 
-        #region sugar
+    }
 
-
+    /// <summary>
+    /// Sugar over IControlCommands (an extension, as net48 has no default interface methods).
+    /// </summary>
+    public static class ControlCommandsExtensions
+    {
         /// <summary>
         /// 按放空参数执行放空.
         /// </summary>
-        bool SetToVent(VentSettings ventSettingParam)
+        public static bool SetToVent(this IControlCommands commands, VentSettings ventSettingParam)
         {
             // The double settings are narrowed to float for the board command, so precision beyond
             // float is lost.
-            return SetToVent(
+            return commands.SetToVent(
                     (float)ventSettingParam.InternalVentPressure_kPa,
                     (float)ventSettingParam.VentSlewRateOption.SlewRate_kPa_sec_ForControlCommand);
         }
-        #endregion
     }
 }

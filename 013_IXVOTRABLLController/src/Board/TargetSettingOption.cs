@@ -1,4 +1,4 @@
-using IXVOTRA.BLL.Controller.Enums;
+using IXVOTRA.Common.Enum;
 
 namespace IXVOTRA.BLL.Controller.Board
 {

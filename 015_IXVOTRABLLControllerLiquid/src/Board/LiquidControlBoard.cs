@@ -6,10 +6,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using IXVOTRA.BLL.Controller;
 using IXVOTRA.BLL.Controller.Board;
-using IXVOTRA.BLL.Controller.Board.Protocol;
 using IXVOTRA.BLL.Controller.ControlTask;
 using IXVOTRA.BLL.Controller.Liquid.Board;
-using IXVOTRA.BLL.Controller.Liquid.Internal;
 using IXVOTRA.BLL.ExtInterface;
 using IXVOTRA.BLL.ExtInterface.Modes;
 using IXVOTRA.Common;
@@ -29,7 +27,6 @@ using Obdalio.Business.PressureModule.Commands;
 using Obdalio.Business.ProcessFunctions;
 using Obdalio.Comm.Dispatcher;
 using Obdalio.Core;
-using Obdalio.Core.BitStatus;
 using Obdalio.DotNetEx;
 using Obdalio.Log;
 using Obdalio.Protocols.Ascii;
@@ -1359,7 +1356,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                     SwitchByte = boardLiveData.SwitchByte,
                     SwitchActionValue = boardLiveData.SwitchActionValue,
                     ExpanderInfo = boardLiveData.ExpanderInfo,
-                    ExpanderStep = boardLiveData.ExpanderStep,
+                    ExpanderStep = (byte)boardLiveData.ExpanderStep,
                     Exception= boardLiveData.Exception._exceptionBytes== null ? string.Empty : BitConverter.ToString(boardLiveData.Exception._exceptionBytes),
                     Setting = GetOperationDataSetting()
                 };
@@ -1693,7 +1690,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
             return Commands.SetSwichTestParameters(state, mode, pressLower, pressUpper, maxSlewRate);
         }
 
-        internal bool PowerOnPistonPositionReset(Func<int, int> setProgress, int min, int max, float hpmPV_kPa, float epmPV_kPa, bool drv1IsLoadVolumeExpander, EventWaitHandle[] waitEvents)
+        internal bool PowerOnPistonPositionReset(Func<int, int> setProgress, int min, int max, float hpmPV_kPa, float epmPV_kPa, bool drv1IsLoadVolumeExpander, params EventWaitHandle[] waitEvents)
         {
             bool success = false;
             try
@@ -2075,7 +2072,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
             return true;
         }
 
-        internal bool CheckingAccumulatorByHost(Func<int, int> setProgress, int min, int max, EventWaitHandle[] waitEvents)
+        internal bool CheckingAccumulatorByHost(Func<int, int> setProgress, int min, int max, params EventWaitHandle[] waitEvents)
         {
             bool changeExpanderMode = false;
             bool changeCtrlModuleRange = false;

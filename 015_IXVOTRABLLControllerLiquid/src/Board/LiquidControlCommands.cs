@@ -8,7 +8,6 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
     using IXVOTRA.BLL.ExtInterface.Modes;
     using IXVOTRA.Common;
     using IXVOTRA.Common.Enum;
-    using IXVOTRA.OperationData;
     using Obdalio.Business;
     using Obdalio.Comm.Client;
     using Obdalio.Comm.Dispatcher;

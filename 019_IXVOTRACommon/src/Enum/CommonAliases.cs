@@ -31,6 +31,8 @@ public static class ControllerRunningStatusAliases
         public static ControllerRunningStatus Exhausting => ControllerRunningStatus.Exhaust;
         public static ControllerRunningStatus Unknown => ControllerRunningStatus.Unkown;
         public static ControllerRunningStatus NONE => ControllerRunningStatus.Unkown;
+        public static ControllerRunningStatus CheckingAccumulator => ControllerRunningStatus.AccumulatorCheck;
+        public static ControllerRunningStatus Expander => ControllerRunningStatus.LoadExpanderReset;
     }
 }
 
@@ -112,6 +114,8 @@ public static class ExtendInterfaceRunningModeAliases
     {
         public static ExtendInterfaceRunningMode Expander => ExtendInterfaceRunningMode.LoadVolumeExpander;
         public static ExtendInterfaceRunningMode AutoZeroReturner => ExtendInterfaceRunningMode.ZeroReturner;
+        public static ExtendInterfaceRunningMode Time => ExtendInterfaceRunningMode.ZeroReturner;
+        public static ExtendInterfaceRunningMode GX_LineAndROOT => ExtendInterfaceRunningMode.GasLiquidSeparator;
     }
 }
 
@@ -263,6 +267,8 @@ public static class ControllerBoardTypeAliases
     extension(ControllerBoardType)
     {
         public static ControllerBoardType GasBoard => ControllerBoardType.Gas;
+        /// <summary>The product's own board name in 023; the board whose faults use the liquid table.</summary>
+        public static ControllerBoardType IXVOTRA => ControllerBoardType.Liquid;
     }
 }
 

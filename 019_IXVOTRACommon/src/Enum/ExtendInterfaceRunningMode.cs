@@ -67,8 +67,6 @@ namespace IXVOTRA.Common.Enum
         Set,
         Span,
         Manual_RemoteControl,
-        Time,
-        GX_LineAndROOT,
         硬件诊断本机排气,
     }
 }

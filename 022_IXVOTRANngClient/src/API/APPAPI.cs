@@ -15,25 +15,25 @@ namespace IXVOTRA.NngClient.API
     {
         public static bool EnterAutoStep()
         {
-            var reqMsg = ReqClient.SendAndReceive(MethodName.AHU_EnterAutoStep);
+            var reqMsg = ReqClient.SendAndReceive(MethodName.APP_AutoStep_EnterAutoStep);
             return ReqClient.AnalyzeBooleanMsg(reqMsg);
         }
 
         public static bool ExitAutoStep()
         {
-            var reqMsg = ReqClient.SendAndReceive(MethodName.AHU_ExitAutoStep);
+            var reqMsg = ReqClient.SendAndReceive(MethodName.APP_AutoStep_ExitAutoStep);
             return ReqClient.AnalyzeBooleanMsg(reqMsg);
         }
 
         public static NngAutoStepSettting GetAutoStepOption()
         {
-            var reqMsg = ReqClient.SendAndReceive(MethodName.AHU_GetAutoStepOption);
+            var reqMsg = ReqClient.SendAndReceive(MethodName.APP_AutoStep_GetAutoStepSetting);
             return reqMsg.GetNngModel<NngAutoStepSettting>();
         }
 
         public static bool SetAutoStepOption(NngAutoStepOption option)
         {
-            var reqMsg = ReqClient.SendAndReceive(MethodName.AHU_SetAutoStepOption, option);
+            var reqMsg = ReqClient.SendAndReceive(MethodName.APP_AutoStep_SetAutoStepOption, option);
             return ReqClient.AnalyzeBooleanMsg(reqMsg);
         }
 
@@ -42,25 +42,25 @@ namespace IXVOTRA.NngClient.API
         /// </summary>
         public static NngResultModel AutoStepStart()
         {
-            var reqMsg = ReqClient.SendAndReceive(MethodName.AHU_AutoStepStart);
+            var reqMsg = ReqClient.SendAndReceive(MethodName.APP_AutoStep_Start);
             return reqMsg.GetNngModel<NngResultModel>();
         }
 
         public static bool AutoStepPause()
         {
-            var reqMsg = ReqClient.SendAndReceive(MethodName.AHU_AutoStepPause);
+            var reqMsg = ReqClient.SendAndReceive(MethodName.APP_AutoStep_Pause);
             return ReqClient.AnalyzeBooleanMsg(reqMsg);
         }
 
         public static NngResultModel AutoStepContinue()
         {
-            var reqMsg = ReqClient.SendAndReceive(MethodName.AHU_AutoStepContinue);
+            var reqMsg = ReqClient.SendAndReceive(MethodName.APP_AutoStep_Continue);
             return reqMsg.GetNngModel<NngResultModel>();
         }
 
         public static bool AutoStepStop()
         {
-            var reqMsg = ReqClient.SendAndReceive(MethodName.AHU_AutoStepStop);
+            var reqMsg = ReqClient.SendAndReceive(MethodName.APP_AutoStep_Stop);
             return ReqClient.AnalyzeBooleanMsg(reqMsg);
         }
 
@@ -80,7 +80,7 @@ namespace IXVOTRA.NngClient.API
             para.RangeLower = rangeLower;
             para.RangeUpper = rangeUpper;
             para.PUnitId = pUnitId;
-            var reqMsg = ReqClient.SendAndReceive(MethodName.AHU_CalculateAutoStepPoints, para);
+            var reqMsg = ReqClient.SendAndReceive(MethodName.APP_AutoStep_CalculateAutoStepPoints, para);
             return reqMsg.GetNngModel<NngCalculateAutoStepPointsResult>();
         }
 
@@ -108,7 +108,7 @@ namespace IXVOTRA.NngClient.API
             // the call returns false.
             if (para.AutoStepPoints.Count < 2) return false;
 
-            var reqMsg = ReqClient.SendAndReceive(MethodName.AHU_SetCustomAutoStepPoints, para);
+            var reqMsg = ReqClient.SendAndReceive(MethodName.APP_AutoStep_CustomAutoStepPoints, para);
             return ReqClient.AnalyzeBooleanMsg(reqMsg);
 
         }
@@ -118,7 +118,7 @@ namespace IXVOTRA.NngClient.API
         /// <returns></returns>
         public static bool AutoStepNext()
         {
-            var reqMsg = ReqClient.SendAndReceive(MethodName.AHU_AutoStepNext);
+            var reqMsg = ReqClient.SendAndReceive(MethodName.APP_AutoStep_Next);
             return ReqClient.AnalyzeBooleanMsg(reqMsg);
         }
 
@@ -128,7 +128,7 @@ namespace IXVOTRA.NngClient.API
         /// <returns></returns>
         public static bool AutoStepPrevious()
         {
-            var reqMsg = ReqClient.SendAndReceive(MethodName.AHU_AutoStepPrevious);
+            var reqMsg = ReqClient.SendAndReceive(MethodName.APP_AutoStep_Previous);
             return ReqClient.AnalyzeBooleanMsg(reqMsg);
         }
 
@@ -149,7 +149,7 @@ namespace IXVOTRA.NngClient.API
             para.mode = 1;
             para.pressureLower = lower_kPa;
             para.PressureUpper = upper_kPa;
-            var reqMsg = ReqClient.SendAndReceive(MethodName.AHU_SetPressureSwitchStartStopState, para);
+            var reqMsg = ReqClient.SendAndReceive(MethodName.APP_PressureSwitchTest_SetParameters, para);
             return ReqClient.AnalyzeBooleanMsg(reqMsg);
         }
         public static bool PressureSwitchTestStop(double lower_kPa, double upper_kPa)
@@ -160,7 +160,7 @@ namespace IXVOTRA.NngClient.API
             para.mode = 1;
             para.pressureLower = lower_kPa;
             para.PressureUpper = upper_kPa;
-            var reqMsg = ReqClient.SendAndReceive(MethodName.AHU_SetPressureSwitchStartStopState, para);
+            var reqMsg = ReqClient.SendAndReceive(MethodName.APP_PressureSwitchTest_SetParameters, para);
             return ReqClient.AnalyzeBooleanMsg(reqMsg);
         }
 
@@ -170,7 +170,7 @@ namespace IXVOTRA.NngClient.API
         /// </summary>
         public static NngPressureUnitConvert GetNngPressureUnitConvert(NngPressureUnitConvert para)
         {
-            var reqMsg = ReqClient.SendAndReceive(MethodName.AHU_BaseCommunication_GetPressureUnitConvert, para);
+            var reqMsg = ReqClient.SendAndReceive(MethodName.NNG_METHOD_SET_PRESSURE_UNIT_CONVERTER, para);
             return reqMsg.GetNngModel<NngPressureUnitConvert>();
         }
 

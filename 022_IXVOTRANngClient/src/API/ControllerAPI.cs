@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Obdalio.DotNetEx;
 using Obdalio.Message.NNG.Serialization;
-using IXVOTRA.NngClient.NngContext;
 using System.Threading;
 using IXVOTRA.NngComm.BusinessModel;
 using IXVOTRA.NngClient.NngData;
@@ -69,7 +68,7 @@ namespace IXVOTRA.NngClient.API
         public static bool SetControllerMode(ControlWorkingPattern mode)
         {
             var sendMsg = new NngStringModel(mode.ToString());
-            var commMsg = ReqClient.SendAndReceive(MethodName.SetControlWorkingMode, sendMsg, SerializeType.JsonSerialize);
+            var commMsg = ReqClient.SendAndReceive(MethodName.SetControllerMode, sendMsg, SerializeType.JsonSerialize);
             return ReqClient.AnalyzeBooleanMsg(commMsg);
         }
 
@@ -81,7 +80,7 @@ namespace IXVOTRA.NngClient.API
         public static bool SetControllerMode_NotSave(ControlWorkingPattern mode)
         {
             var sendMsg = new NngStringModel(mode.ToString());
-            var commMsg = ReqClient.SendAndReceive(MethodName.SetControlWorkingMode_NotSave, sendMsg, SerializeType.JsonSerialize);
+            var commMsg = ReqClient.SendAndReceive(MethodName.SetControllerModeNotSave, sendMsg, SerializeType.JsonSerialize);
             return ReqClient.AnalyzeBooleanMsg(commMsg);
         }
 
@@ -328,7 +327,7 @@ namespace IXVOTRA.NngClient.API
 
         public static bool GetEnableSetPType()
         {
-            var commMsg = ReqClient.SendAndReceive(MethodName.CheckEnableSetPType, SerializeType.JsonSerialize);
+            var commMsg = ReqClient.SendAndReceive(MethodName.GetEnableSetPType, SerializeType.JsonSerialize);
             return ReqClient.AnalyzeBooleanMsg(commMsg);
         }
 
@@ -1549,7 +1548,7 @@ namespace IXVOTRA.NngClient.API
         /// <returns></returns>
         public static bool SetGasSourcePMZero(bool isPositiveSupplyPM)
         {
-            var commMsg = ReqClient.SendAndReceive(MethodName.GasSourcePMZero, new NngBooleanModel(isPositiveSupplyPM), SerializeType.JsonSerialize);
+            var commMsg = ReqClient.SendAndReceive(MethodName.SetGasSourcePMZero, new NngBooleanModel(isPositiveSupplyPM), SerializeType.JsonSerialize);
             return ReqClient.AnalyzeBooleanMsg(commMsg);
         }
 
@@ -1559,7 +1558,7 @@ namespace IXVOTRA.NngClient.API
         /// <returns></returns>
         public static bool SetGasPumpExhaustProcess()
         {
-            var commMsg = ReqClient.SendAndReceive(MethodName.GasPumpExhaustProcess, SerializeType.JsonSerialize);
+            var commMsg = ReqClient.SendAndReceive(MethodName.SetGasPumpExhaustProcess, SerializeType.JsonSerialize);
             return ReqClient.AnalyzeBooleanMsg(commMsg);
         }
 
@@ -1569,7 +1568,7 @@ namespace IXVOTRA.NngClient.API
         /// <returns></returns>
         public static bool SetGasExtPMZero()
         {
-            var commMsg = ReqClient.SendAndReceive(MethodName.GasExtPMZero, SerializeType.JsonSerialize);
+            var commMsg = ReqClient.SendAndReceive(MethodName.SetGasExtPMZero, SerializeType.JsonSerialize);
             return ReqClient.AnalyzeBooleanMsg(commMsg);
         }
 
@@ -1579,7 +1578,7 @@ namespace IXVOTRA.NngClient.API
         /// <returns></returns>
         public static NngControlRangeInfo GetRangeInfo()
         {
-            var commMsg = ReqClient.SendAndReceive(MethodName.GetControlRangeInfo, SerializeType.JsonSerialize);
+            var commMsg = ReqClient.SendAndReceive(MethodName.GetRangeInfo, SerializeType.JsonSerialize);
             var rangeInfo = commMsg.GetNngModel<NngControlRangeInfo>();
             return rangeInfo;
         }
@@ -1758,7 +1757,7 @@ namespace IXVOTRA.NngClient.API
                 Addr = addr,
                 Length = length
             };
-            var commMsg = ReqClient.SendAndReceive(MethodName.GetControllerFeRamData, sendMsg, SerializeType.JsonSerialize);
+            var commMsg = ReqClient.SendAndReceive(MethodName.GetFeRAMData, sendMsg, SerializeType.JsonSerialize);
             // The reply is deserialised twice. A null reply or a null model gives null rather than
             // an empty array.
             if (commMsg != null && commMsg.GetNngModel<NngByteArrayModel>() != null)
@@ -1788,7 +1787,7 @@ namespace IXVOTRA.NngClient.API
             datas.CopyTo(sendMsg.bytes, 0);
 
 
-            var commMsg = ReqClient.SendAndReceive(MethodName.SetControllerFeRamData, sendMsg, SerializeType.JsonSerialize);
+            var commMsg = ReqClient.SendAndReceive(MethodName.SetFeRAMData, sendMsg, SerializeType.JsonSerialize);
             // A null reply gives false instead of being passed on for analysis.
             if (commMsg != null)
             {
@@ -1915,7 +1914,7 @@ namespace IXVOTRA.NngClient.API
         public static NngProcessDiagnosticMessages GetNngProcessDiagnosticMessages(byte ProcessDiagnosticType)
         {
             var sendMsg = new NngByteModel(ProcessDiagnosticType);
-            var commMsg = ReqClient.SendAndReceive(MethodName.GetNngProcessDiagnosticMessages, sendMsg, SerializeType.JsonSerialize);
+            var commMsg = ReqClient.SendAndReceive(MethodName.GetProcessDiagnosticMessages, sendMsg, SerializeType.JsonSerialize);
             return commMsg.GetNngModel<NngProcessDiagnosticMessages>();
         }
 
@@ -2074,7 +2073,7 @@ namespace IXVOTRA.NngClient.API
         {
             var sendMsg = new NngBooleanModel(value);
             // The vent output is sent with the V6Vent method name.
-            var commMsg = ReqClient.SendAndReceive(MethodName.SetGasControlOutput_V6Vent, sendMsg, SerializeType.JsonSerialize);
+            var commMsg = ReqClient.SendAndReceive(MethodName.SetGasControlOutput_Vent, sendMsg, SerializeType.JsonSerialize);
             return ReqClient.AnalyzeBooleanMsg(commMsg);
         }
 
@@ -2332,7 +2331,7 @@ namespace IXVOTRA.NngClient.API
         {
             // VinL and VoutL are both set to 1 in a single request, in that order.
             var sendMsg = new NngListFloatModel(new List<float>() { 1, 1 });
-            var commMsg = ReqClient.SendAndReceive(MethodName.OpenVinLAndVoutL, sendMsg, SerializeType.JsonSerialize);
+            var commMsg = ReqClient.SendAndReceive(MethodName.SetLiquidCircuitVinLAndVoutL, sendMsg, SerializeType.JsonSerialize);
             return ReqClient.AnalyzeBooleanMsg(commMsg);
         }
 

@@ -85,10 +85,10 @@ namespace IXVOTRA.NngClient.API
         public static NngElectricalCalibrationChannelInfos? GetElectricalCalibrationChannelInfos(string usbDeviceID)
         {
             NngStringModel model = new NngStringModel(usbDeviceID);
-            // The wire method is GetElectricalMultipleCalibrationChannelInfo, not
+            // The wire method is GetElectricalCalibrationChannels, not
             // GetElectricalCalibrationChannelInfos, so the two names must not be assumed to match
             // when tracing requests.
-            NngCommMsg msg = ReqClient.SendAndReceive(MethodName.GetElectricalMultipleCalibrationChannelInfo,
+            NngCommMsg msg = ReqClient.SendAndReceive(MethodName.GetElectricalCalibrationChannels,
                 model, SerializeType.Json);
             // The null-forgiving operator only silences the compiler; the declared return type
             // stays nullable, so callers must still check for null.

@@ -32,7 +32,7 @@ namespace IXVOTRA.NngClient.API
             request.WarningWindowStrategy = warningWindowStrategy;
             request.DelayCloseWarningSecond = delayCloseWarningSecond;
 
-            NngCommMsg msg = ReqClient.SendAndReceive(MethodName.UiSetWarningWindowSetting,
+            NngCommMsg msg = ReqClient.SendAndReceive(MethodName.SysSettings_SetWarningWindowPromptsSetting_Enable,
                 request, SerializeType.Json);
 
             return ReqClient.AnalyzeBooleanMsg(msg);
@@ -69,7 +69,7 @@ namespace IXVOTRA.NngClient.API
         public static NngVolumeInfo GetVolumeInfo()
         {
             // 发送nng
-            var msg = ReqClient.SendAndReceive(MethodName.NGetVolumeInfo, SerializeType.Json);
+            var msg = ReqClient.SendAndReceive(MethodName.SysVolume_Get, SerializeType.Json);
 
             // Nullable at runtime despite the non-nullable return type; the ! only silences the
             // compiler warning.
@@ -92,7 +92,7 @@ namespace IXVOTRA.NngClient.API
             };
 
             // 发送nng
-            var msg = ReqClient.SendAndReceive(MethodName.SetVolumeValue, request, SerializeType.Json);
+            var msg = ReqClient.SendAndReceive(MethodName.SysVolume_Set, request, SerializeType.Json);
 
            return ReqClient.AnalyzeBooleanMsg(msg);
         }
@@ -301,7 +301,7 @@ namespace IXVOTRA.NngClient.API
        
         public static NngBrightness? GetBrightness()
         {
-            var msg = ReqClient.SendAndReceive(MethodName.GetBrightness, SerializeType.Json);
+            var msg = ReqClient.SendAndReceive(MethodName.SysSettings_GetBrightness, SerializeType.Json);
             var data = msg.GetNngModel<NngBrightness>()!;
             return data;
         }
@@ -320,7 +320,7 @@ namespace IXVOTRA.NngClient.API
             };
 
             // 发送nng
-            var msg = ReqClient.SendAndReceive(MethodName.SetBrightness, data, SerializeType.Json);
+            var msg = ReqClient.SendAndReceive(MethodName.SysSettings_SetBrightness, data, SerializeType.Json);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 

@@ -46,7 +46,7 @@ namespace IXVOTRA.NngClient.API
             // address, selects the destination.
             request.Address = 0;
 
-            NngCommMsg msg = ReqClient.SendAndReceive(MethodName.RemoteControlBoardForward, request, SerializeType.Json);
+            NngCommMsg msg = ReqClient.SendAndReceive(MethodName.Remote_ForwardController, request, SerializeType.Json);
 
             NngRemoteForwardResponse? response = msg.GetNngModel<NngRemoteForwardResponse>();
             if (response == null || !response.IsSuccess) return false;

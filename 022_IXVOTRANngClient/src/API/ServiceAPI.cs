@@ -165,7 +165,7 @@ namespace IXVOTRA.NngClient.API
         public static bool SetPressureAltitude(NngHeightCorrection altitude)
         {
             // No null check: the altitude object is passed straight through to serialization.
-            var res = ReqClient.SendAndReceive(MethodName.SetPressureAltitude, altitude, SerializeType.Json);
+            var res = ReqClient.SendAndReceive(MethodName.SetModuleHeightCorrection, altitude, SerializeType.Json);
 
             return ReqClient.AnalyzeBooleanMsg(res);
         }
@@ -176,7 +176,7 @@ namespace IXVOTRA.NngClient.API
         /// <returns></returns>
         public static NngHeightCorrection? GetPressureAltitude()
         {
-            var res = ReqClient.SendAndReceive(MethodName.GetPressureAltitude, SerializeType.Json);
+            var res = ReqClient.SendAndReceive(MethodName.GetModuleHeightCorrection, SerializeType.Json);
 
             var data = res.GetNngModel<NngHeightCorrection>()!;
             return data;
@@ -190,7 +190,7 @@ namespace IXVOTRA.NngClient.API
         public static bool SetPressureAltitudeOvertime(double overtime)
         {
             var data = new NngDoubleModel(overtime);
-            var res = ReqClient.SendAndReceive(MethodName.SetPressureAltitudeOvertime, data, SerializeType.Json);
+            var res = ReqClient.SendAndReceive(MethodName.SetACHeightCorrectionOvertimeMode, data, SerializeType.Json);
 
             return ReqClient.AnalyzeBooleanMsg(res);
         }
@@ -201,7 +201,7 @@ namespace IXVOTRA.NngClient.API
         /// <returns></returns>
         public static double GetPressureAltitudeOvertime()
         {
-            var res = ReqClient.SendAndReceive(MethodName.GetPressureAltitudeOvertime, SerializeType.Json);
+            var res = ReqClient.SendAndReceive(MethodName.GetACHeightCorrectionOvertime, SerializeType.Json);
 
             // Throws if the reply has no model instead of returning a default value.
             var data = res.GetNngModel<NngDoubleModel>()!;
@@ -230,7 +230,7 @@ namespace IXVOTRA.NngClient.API
                 IsATMRefEnable = isATMRefEnable
             };
 
-            var res = ReqClient.SendAndReceive(MethodName.DoReverseCalculation, data, SerializeType.Json);
+            var res = ReqClient.SendAndReceive(MethodName.CaculateHeightCorrectionValue, data, SerializeType.Json);
 
             var model = res.GetNngModel<NngDoubleModel>()!;
             return model.DoubleValue;

@@ -16,13 +16,13 @@ namespace IXVOTRA.NngClient.API
         {
             // Fast stability reads through the generic stability threshold method, while standard
             // stability has its own get and update methods.
-            var msg = ReqClient.SendAndReceive(MethodName.GetStabilityThreshold, SerializeType.JSON);
+            var msg = ReqClient.SendAndReceive(MethodName.GetFastStabilitySetting, SerializeType.JSON);
             return msg.GetNngModel<NngStabilitySetting>();
         }
 
         public static NngStabilitySetting GetStandardStabilitySetting()
         {
-            var msg = ReqClient.SendAndReceive(MethodName.GetStandardStabilityThreshold, SerializeType.JSON);
+            var msg = ReqClient.SendAndReceive(MethodName.GetStandardStabilitySetting, SerializeType.JSON);
             return msg.GetNngModel<NngStabilitySetting>();
         }
 
@@ -38,7 +38,7 @@ namespace IXVOTRA.NngClient.API
             stabilitySetting.StabilityValueInPercent = stabilityValueInPercent;
             stabilitySetting.StabilitySecond = stabilitySecond;
 
-            var msg = ReqClient.SendAndReceive(MethodName.UpdateStabilityThreshold, stabilitySetting, SerializeType.JSON);
+            var msg = ReqClient.SendAndReceive(MethodName.SetFastStabilitySetting, stabilitySetting, SerializeType.JSON);
             // Success is whatever the boolean reply from the controller says; no range check on
             // the percent or seconds happens on this side.
             return ReqClient.AnalyzeBooleanMsg(msg);
@@ -56,7 +56,7 @@ namespace IXVOTRA.NngClient.API
             stabilitySetting.StabilityValueInPercent = stabilityValueInPercent;
             stabilitySetting.StabilitySecond = stabilitySecond;
 
-            var msg = ReqClient.SendAndReceive(MethodName.UpdateStandardStabilityThreshold, stabilitySetting, SerializeType.JSON);
+            var msg = ReqClient.SendAndReceive(MethodName.SetStandardStabilitySetting, stabilitySetting, SerializeType.JSON);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
@@ -98,7 +98,7 @@ namespace IXVOTRA.NngClient.API
             // The property name is used exactly as the model defines it.
             stabilitySetting.StabilitySeccondUpper = secondUpper;
 
-            var msg = ReqClient.SendAndReceive(MethodName.UpdateCustomStabilityThreshold, stabilitySetting, SerializeType.JSON);
+            var msg = ReqClient.SendAndReceive(MethodName.SetCustomStabilityThreshold, stabilitySetting, SerializeType.JSON);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
@@ -110,7 +110,7 @@ namespace IXVOTRA.NngClient.API
         /// <returns></returns>
         public static NngSlewRateThreshold GetSlewRateLimitThreshold()
         {
-            var msg = ReqClient.SendAndReceive(MethodName.GetSlewRateThreshold, SerializeType.JSON);
+            var msg = ReqClient.SendAndReceive(MethodName.GetSlewRateLimit, SerializeType.JSON);
             return msg.GetNngModel<NngSlewRateThreshold>();
         }
 
@@ -124,7 +124,7 @@ namespace IXVOTRA.NngClient.API
             // sent.
             obj.PressureUnitId = ControllerAPI.GetNngLiveData().UnitID;
 
-            var msg = ReqClient.SendAndReceive(MethodName.UpdateSlewRateThreshold, obj, SerializeType.JSON);
+            var msg = ReqClient.SendAndReceive(MethodName.SetSlewRateLimit, obj, SerializeType.JSON);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
     }

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using IXVOTRA.Common.Enum;
-using IXVOTRA.Common.Log;
-using IXVOTRA.NngClient.API.Alarm;
-using IXVOTRA.NngClient.Controller;
 using IXVOTRA.NngClient.NngData;
-using IXVOTRA.NngClient.Util;
 using IXVOTRA.NngComm.BusinessModel;
 using IXVOTRA.NngComm.BusinessModel.Controller;
 using IXVOTRA.NngComm.BusinessModel.ExtensionInterface;
@@ -123,7 +119,7 @@ namespace IXVOTRA.NngClient.API
         /// </summary>
         public static List<NngLanguage> GetLanguages()
         {
-            var msg = ReqClient.SendAndReceive(MethodName.GetAllLanguages, SerializeType.MsgPack);
+            var msg = ReqClient.SendAndReceive(MethodName.SysSettings_GetLanguages_All, SerializeType.MsgPack);
             return msg.GetNngModel<List<NngLanguage>>();
 
         }
@@ -134,13 +130,13 @@ namespace IXVOTRA.NngClient.API
         /// </summary>
         public static bool GetHomeScreenState()
         {
-            var msg = ReqClient.SendAndReceive(MethodName.GetUIIsHomeScreen, SerializeType.MsgPack);
+            var msg = ReqClient.SendAndReceive(MethodName.GetHomeScreenState, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         public static bool GetLockScreenState()
         {
-            var msg = ReqClient.SendAndReceive(MethodName.GetScreenIsLocked, SerializeType.MsgPack);
+            var msg = ReqClient.SendAndReceive(MethodName.GetLockScreenState, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
@@ -153,7 +149,7 @@ namespace IXVOTRA.NngClient.API
             NngScreenState info = new NngScreenState();
             info.IsUpdateUI = isUpdateUI;
             info.IsHomeScreen = isHome;
-            var msg = ReqClient.SendAndReceive(MethodName.SetIsHomeScreen, info, SerializeType.MsgPack);
+            var msg = ReqClient.SendAndReceive(MethodName.SetHomeScreenState, info, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
@@ -162,7 +158,7 @@ namespace IXVOTRA.NngClient.API
             NngScreenState info = new NngScreenState();
             info.IsUpdateUI = isUpdateUI;
             info.IsScreenLocked = isLock;
-            var msg = ReqClient.SendAndReceive(MethodName.SetScreenLocked, info, SerializeType.MsgPack);
+            var msg = ReqClient.SendAndReceive(MethodName.SetLockScreenState, info, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
@@ -219,13 +215,13 @@ namespace IXVOTRA.NngClient.API
         public static bool SetBoardID(string ID)
         {
             NngStringModel str=new NngStringModel(ID);
-            var msg=ReqClient.SendAndReceive(MethodName.SetProductBoardID, str, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.SetBoardID, str, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
         public static bool SetProductMode(string productModel)
         {
             NngStringModel str=new NngStringModel(productModel);
-            var msg=ReqClient.SendAndReceive(MethodName.SetProductMode, str, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.SetProductModel, str, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
         public static bool SetProductTag(string productTag)
@@ -237,7 +233,7 @@ namespace IXVOTRA.NngClient.API
         public static bool SetProductFactory(string Factory)
         {
             NngStringModel str=new NngStringModel(Factory);
-            var msg=ReqClient.SendAndReceive(MethodName.SetProductFactory, str, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.SetProductFactoryName, str, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
         public static bool SetProductSN(string producSN)
@@ -253,13 +249,13 @@ namespace IXVOTRA.NngClient.API
         public static bool SetProductManufactureDate(string data)
         {
             NngStringModel str=new NngStringModel(data);
-            var msg=ReqClient.SendAndReceive(MethodName.SetManufactureDate, str, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.SetProductManufactureDate, str, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
         public static bool SetProductExfactoryDate(string data)
         {
             NngStringModel str=new NngStringModel(data);
-            var msg=ReqClient.SendAndReceive(MethodName.SetExfactoryDate, str, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.SetProductExfactoryDate, str, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
@@ -340,11 +336,11 @@ namespace IXVOTRA.NngClient.API
         }
 
         /// <summary>
-        /// Sends SetFrontDoorBreak with no payload. It returns the service's boolean verdict.
+        /// Sends BreakOpenedWaiting with no payload. It returns the service's boolean verdict.
         /// </summary>
         public static bool BreakOpenedWaiting()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.SetFrontDoorBreak, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.BreakOpenedWaiting, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
@@ -355,7 +351,7 @@ namespace IXVOTRA.NngClient.API
         public static bool SetFrontDoorOpenWaitingSeconds(int seconds)
         {
             NngIntgerModel model = new NngIntgerModel(seconds);
-            var msg = ReqClient.SendAndReceive(MethodName.SetFrontDoorWaitingTime,model , SerializeType.MsgPack);
+            var msg = ReqClient.SendAndReceive(MethodName.SetFrontDoorOpenWaitingSeconds,model , SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
@@ -410,13 +406,13 @@ namespace IXVOTRA.NngClient.API
         /// </summary>
         public static bool SetFactorySettingReset()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.SetFactoryReset, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.SetFactorySettingReset, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         public static bool SetFactorySettingAndDataReset()
         {
-            var msg = ReqClient.SendAndReceive(MethodName.SetFactoryAndDataReset, SerializeType.MsgPack);
+            var msg = ReqClient.SendAndReceive(MethodName.SetFactorySettingAndDataReset, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
         
@@ -432,52 +428,52 @@ namespace IXVOTRA.NngClient.API
 
         public static NngDiagnosisCollections GetUsersDiagnosis()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.GetUserDiagnosisCollections, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.GetUsersDiagnosis, SerializeType.MsgPack);
             return msg.GetNngModel<NngDiagnosisCollections>();
         }
         public static NngDiagnosisCollections GetFactorysDiagnosis()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.GetFactoriesDiagnosisCollections, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.GetFactorysDiagnosis, SerializeType.MsgPack);
             return msg.GetNngModel<NngDiagnosisCollections>();
         }
 
         /// <summary>
-        /// Sends the whole test description in one request under SetDiagnosisTestList.
+        /// Sends the whole test description in one request under SetDiagnosisTest.
         /// </summary>
         public static bool SetDiagnosisTest(NngDiagnosisTest test)
         {
-            var msg=ReqClient.SendAndReceive(MethodName.SetDiagnosisTestList, test, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.SetDiagnosisTest, test, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         public static string GetUsersDiagnosisPath()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.GetUserDiagnosisCollectionsPath, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.GetUsersDiagnosticPath, SerializeType.MsgPack);
             return msg.GetNngModel<NngStringModel>().StringValue;
         }
 
         public static string GetFactoryDiagnosisPath()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.GetFactoriesDiagnosisCollectionsPath, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.GetFactoryDiagnosticPath, SerializeType.MsgPack);
             return msg.GetNngModel<NngStringModel>().StringValue;
         }
 
 
         public static bool ResetPressureUnitsConfig()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.ResetPressureUnitConfig, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.SysSettings_SetPressureUnit_Reset, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         public static NngUnits GetAllPressureUnits()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.GetAllPressureUnitList, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.SysSettings_GetPressureUnit, SerializeType.MsgPack);
             return msg.GetNngModel<NngUnits>();
         }
 
         public static NngUnits GetPressureUnitsConfig()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.GetPressureUnitConfigList, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.SysSettings_GetPressureUnit_Config, SerializeType.MsgPack);
             return msg.GetNngModel<NngUnits>();
         }
 
@@ -488,24 +484,24 @@ namespace IXVOTRA.NngClient.API
         public static bool SetPressureUnitsConfig(List<string> list)
         {
             var info=new NngListStringModel(list);
-            var msg=ReqClient.SendAndReceive(MethodName.SetPressureUnitConfigList, info, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.SysSettings_SetPressureUnit_Config, info, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         /// <summary>
-        /// The medium is an int whose meaning is decided by the service. It is sent under
-        /// SetPressureType, and GetPressureMedium reads it back.
+        /// The medium is an int whose meaning is decided by the service; GetPressureMedium reads it
+        /// back.
         /// </summary>
         public static bool SetPressureMedium(int medium)
         {
             var info=new NngIntgerModel(medium);
-            var msg=ReqClient.SendAndReceive(MethodName.SetPressureType, info, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.SetPressureMedium, info, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         public static int GetPressureMedium()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.GetPressureType, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.GetPressureMedium, SerializeType.MsgPack);
             return msg.GetNngModel<NngIntgerModel>().IntgerValue;
         }
 
@@ -516,13 +512,13 @@ namespace IXVOTRA.NngClient.API
         public static bool ProcessDiagnosticUIOpen(byte processDiagnosticType)
         {
             NngByteModel nngByteModel =new NngByteModel(processDiagnosticType);
-            var msg = ReqClient.SendAndReceive(MethodName.OpenProcessUIPage, nngByteModel, SerializeType.MsgPack);
+            var msg = ReqClient.SendAndReceive(MethodName.ProcessDiagnosticUIOpen, nngByteModel, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         public static bool ProcessDiagnosticUIClose()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.CloseProcessUIPage, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.ProcessDiagnosticUIClose, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
         /// <summary>
@@ -531,7 +527,7 @@ namespace IXVOTRA.NngClient.API
         /// </summary>
         public static bool ProcessDiagnosticUIStartOrStop()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.StartOrStopProcessUIWork, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.ProcessDiagnosticUIStartOrStop, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
         /// <summary>
@@ -540,36 +536,36 @@ namespace IXVOTRA.NngClient.API
         /// </summary>
         public static bool  SCPICALibrationAutoStart(NngCalibrationRole role)
         {
-            var msg=ReqClient.SendAndReceive(MethodName.SetFlowAutoCalibrationStart, new NngIntgerModel((int)role), SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.SCPICALibrationAutoStart, new NngIntgerModel((int)role), SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         public static bool SCPICALibrationAutoStop(NngCalibrationRole role)
         {
-            var msg=ReqClient.SendAndReceive(MethodName.SetFlowAutoCalibrationStop, new NngIntgerModel((int)role), SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.SCPICALibrationAutoStop, new NngIntgerModel((int)role), SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
         public static bool SCPICalibrationSensorStart(NngCalibrationRole role)
         {
-            var msg=ReqClient.SendAndReceive(MethodName.SetFlowSensorCalibrationStart, new NngIntgerModel((int)role), SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.SCPICalibrationSensorStart, new NngIntgerModel((int)role), SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         public static bool SCPICalibrationSensorStop(NngCalibrationRole role)
         {
-            var msg=ReqClient.SendAndReceive(MethodName.SetFlowSensorCalibrationStop, new NngIntgerModel((int)role), SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.SCPICalibrationSensorStop, new NngIntgerModel((int)role), SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         public static bool SCPIExhaustStart()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.SetFlowDrainStart, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.SCPIExhaustStart, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         public static bool SCPIExhaustStop()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.SetFlowDrainStop, SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.SCPIExhaustStop, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
         
@@ -601,7 +597,7 @@ namespace IXVOTRA.NngClient.API
         public static NngDiagnosisCollections GetFactoryDiagnosticLiveData()
         {
             var msg = ReqClient.SendAndReceive(MethodName.
-            GetProductionDiagnosisLiveData, SerializeType.MsgPack);
+            GetFactoryDiagnosticLiveData, SerializeType.MsgPack);
             return msg.GetNngModel<NngDiagnosisCollections>();
         }
 
@@ -611,7 +607,7 @@ namespace IXVOTRA.NngClient.API
         /// </summary>
         public static int GetPowerOnSeflTestProgress()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.GetElectricPidProgress);
+            var msg=ReqClient.SendAndReceive(MethodName.GetPowerOnSeflTestProgress);
             if (msg == null)
                 return 0;
             return msg.GetNngModel<NngIntgerModel>().IntgerValue;
@@ -644,20 +640,20 @@ namespace IXVOTRA.NngClient.API
 
         public static string GetAuthorizationCode(string id)
         {
-            var msg = ReqClient.SendAndReceive(MethodName.GetAuthorizationCode, new NngStringModel(id), SerializeType.MsgPack);
+            var msg = ReqClient.SendAndReceive(MethodName.GetAuthorizationID, new NngStringModel(id), SerializeType.MsgPack);
             var model=msg.GetNngModel<NngStringModel>();
             return model.StringValue;
         }
 
         public static bool IsNeedAuthorizationPassword()
         {
-            var msg = ReqClient.SendAndReceive(MethodName.GetIsNeedAuthorizationPassword).GetNngModel<NngBooleanModel>();
+            var msg = ReqClient.SendAndReceive(MethodName.IsNeedAuthorizationPassword).GetNngModel<NngBooleanModel>();
             return msg.BooleanValue;
         }
         
         public static bool IsNeedAuthorizationPrompt()
         {
-            var msg = ReqClient.SendAndReceive(MethodName.GetIsNeedAuthorizationPrompt).GetNngModel<NngBooleanModel>();
+            var msg = ReqClient.SendAndReceive(MethodName.IsNeedAuthorizationPrompt).GetNngModel<NngBooleanModel>();
             return msg.BooleanValue;
         }
 
@@ -669,7 +665,7 @@ namespace IXVOTRA.NngClient.API
         {
             NngIntgerModel model = new NngIntgerModel();
             model.IntgerValue = id;
-            var msg = ReqClient.SendAndReceive(MethodName.SetAuthorizationResetDate,model).GetNngModel<NngBooleanModel>();
+            var msg = ReqClient.SendAndReceive(MethodName.ResetAuthorizationDate,model).GetNngModel<NngBooleanModel>();
             return msg.BooleanValue;
         }
 
@@ -686,11 +682,11 @@ namespace IXVOTRA.NngClient.API
         }
 
         /// <summary>
-        /// Sends GetIsAuthorizationExpired and returns its flag.
+        /// Sends AuthorizeRemindDate and returns its flag.
         /// </summary>
         public static bool AuthorizeRemindDate()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.GetIsAuthorizationExpired).GetNngModel<NngBooleanModel>();
+            var msg=ReqClient.SendAndReceive(MethodName.AuthorizeRemindDate).GetNngModel<NngBooleanModel>();
             return msg.BooleanValue;
         }
 
@@ -764,7 +760,7 @@ namespace IXVOTRA.NngClient.API
 
         public static bool SetBgLogo(string fileName)
         {
-            var msg=ReqClient.SendAndReceive(MethodName.SetBackGroundImage, new NngStringModel(fileName), SerializeType.MsgPack);
+            var msg=ReqClient.SendAndReceive(MethodName.SetBgLogo, new NngStringModel(fileName), SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
@@ -773,13 +769,13 @@ namespace IXVOTRA.NngClient.API
         /// </summary>
         public static NngCleaningValveResult GetCleaningValveResut()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.GetCleaningValveResult);
+            var msg=ReqClient.SendAndReceive(MethodName.GetCleaningValveResut);
             return msg?.GetNngModel<NngCleaningValveResult>();
         }
 
         public static bool DOCleaningValve()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.CleaningValve);
+            var msg=ReqClient.SendAndReceive(MethodName.DOCleaningValve);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
@@ -795,25 +791,25 @@ namespace IXVOTRA.NngClient.API
         /// </summary>
         public static string GetSSDModel()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.GetHardDiskModel);
+            var msg=ReqClient.SendAndReceive(MethodName.GetSSDModel);
             return msg?.GetNngModel<NngStringModel>().StringValue;
         }
 
         public static string GetSSDSN()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.GetHardDiskSN);
+            var msg=ReqClient.SendAndReceive(MethodName.GetSSDSerialNumber);
             return msg?.GetNngModel<NngStringModel>().StringValue;
         }
 
         public static string GetSystemSoftwareVersion()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.GetIXVOTRAVersion);
+            var msg=ReqClient.SendAndReceive(MethodName.GetSystemSoftwareVersion);
             return msg?.GetNngModel<NngStringModel>().StringValue;
         }
 
         public static bool LoadVolumeExpanderReset()
         {
-            var msg=ReqClient.SendAndReceive(MethodName.LVEReset);
+            var msg=ReqClient.SendAndReceive(MethodName.LoadVolumeExpanderReset);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
@@ -861,13 +857,13 @@ namespace IXVOTRA.NngClient.API
         public static bool OpenVerificationCodeWindow(string showInfo)
         {
             NngStringModel info = new NngStringModel(showInfo);
-            var msg = ReqClient.SendAndReceive(MethodName.OpenCloudServiceVerificationWindow, info, SerializeType.MsgPack);
+            var msg = ReqClient.SendAndReceive(MethodName.StartVerifyWindow, info, SerializeType.MsgPack);
             return msg.GetNngModel<NngBooleanModel>().BooleanValue;
         }
 
         public static bool ShutdownVerificationCodeWindow()
         {
-            var msg = ReqClient.SendAndReceive(MethodName.ShutdownCloudServiceVerificationWindow, SerializeType.MsgPack);
+            var msg = ReqClient.SendAndReceive(MethodName.ShutdownVerifyWindow, SerializeType.MsgPack);
             return msg.GetNngModel<NngBooleanModel>().BooleanValue;
         }
 
@@ -887,19 +883,19 @@ namespace IXVOTRA.NngClient.API
         public static bool SetFactoryRequestFlag(bool flag)
         {
             NngBooleanModel model = new NngBooleanModel(flag);
-            var msg = ReqClient.SendAndReceive(MethodName.SetFactoryRequestFlag, model, SerializeType.MsgPack);
+            var msg = ReqClient.SendAndReceive(MethodName.SetFactoryFlag, model, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         public static bool GetFactoryRequestFlag()
         {
-            var msg = ReqClient.SendAndReceive(MethodName.GetFactoryRequestFlag, SerializeType.MsgPack);
-            return ReqClient.AnalyzeBooleanMsg(msg);
+            var msg = ReqClient.SendAndReceive(MethodName.GetFactoryFlag, SerializeType.MsgPack);
+            return bool.TryParse(msg?.GetNngModel<NngStringModel>()?.StringValue, out var flag) && flag;
         }
 
         /// <summary>
         /// Convenience overload that builds the config from separate flags and limits. It sends
-        /// under the same SetConst850Config method as the overload below. lowLim and highLim are
+        /// under the same SetConST850Config method as the overload below. lowLim and highLim are
         /// not checked for lowLim &lt;= highLim.
         /// </summary>
         public static bool SetConst850Config(bool expansionInterfaceEnabled, 
@@ -917,13 +913,13 @@ namespace IXVOTRA.NngClient.API
                 AllowedPrecisionHighLimit = highLim,
 
             };
-            var msg = ReqClient.SendAndReceive(MethodName.SetConst850Config, config, SerializeType.MsgPack);
+            var msg = ReqClient.SendAndReceive(MethodName.SetConST850Config, config, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         public static bool SetConst850Config(NngConST850Config config)
         {
-            var msg = ReqClient.SendAndReceive(MethodName.SetConst850Config, config, SerializeType.MsgPack);
+            var msg = ReqClient.SendAndReceive(MethodName.SetConST850Config, config, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
@@ -934,7 +930,7 @@ namespace IXVOTRA.NngClient.API
         public static NngConST850Config GetConst850Config()
         {
             NngConST850Config configList = new NngConST850Config();
-            var msg = ReqClient.SendAndReceive(MethodName.GetConst850Config, SerializeType.MsgPack);
+            var msg = ReqClient.SendAndReceive(MethodName.GetConST850Config, SerializeType.MsgPack);
             configList = msg.GetNngModel<NngConST850Config>();
             return configList;
         }
@@ -1000,14 +996,14 @@ namespace IXVOTRA.NngClient.API
         public static bool SetExtendInterfaceDOIsOn(ExtendInterfaceType type, bool isOn)
         {
             var obj = new NngExtendInterfaceType { Type = type, IsOn = isOn, IsRemoteMode = false };
-            var msg = ReqClient.SendAndReceive(MethodName.SetExtendInterfaceTestSetDO, obj, SerializeType.MsgPack);
+            var msg = ReqClient.SendAndReceive(MethodName.SetExtendInterfaceDOIsOn, obj, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         public static bool SetExtendInterfaceRemoteModeDOIsOn(ExtendInterfaceType type, bool isOn)
         {
             var obj = new NngExtendInterfaceType { Type = type, IsOn = isOn, IsRemoteMode = true };
-            var msg = ReqClient.SendAndReceive(MethodName.SetExtendInterfaceTestSetDO, obj, SerializeType.MsgPack);
+            var msg = ReqClient.SendAndReceive(MethodName.SetExtendInterfaceDOIsOn, obj, SerializeType.MsgPack);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 

@@ -105,7 +105,7 @@ namespace IXVOTRA.NngClient.API.Module
             
             // The null-conditional call returns null when no reply message comes back. That is why
             // the return type is nullable, unlike the other getters in this class.
-            var customUnitsModel = ReqClient.SendAndReceive(MethodName.GetCustomUnits)?.GetNngModel<NngCustomPressureUnitList>();
+            var customUnitsModel = ReqClient.SendAndReceive(MethodName.GetCurrentPressureUnitList)?.GetNngModel<NngCustomPressureUnitList>();
 
             return customUnitsModel;
         }
@@ -132,7 +132,7 @@ namespace IXVOTRA.NngClient.API.Module
                 RefFactor = reffactor,
             };
 
-            var msg = ReqClient.SendAndReceive(MethodName.SetCustomUnits, param);
+            var msg = ReqClient.SendAndReceive(MethodName.SetCustomPressureUnit, param);
 
             // The reply is returned as a result model rather than a boolean, so the caller reads
             // the outcome from NngResultModel itself.
@@ -148,7 +148,7 @@ namespace IXVOTRA.NngClient.API.Module
         /// <returns></returns>
         public static NngUnits GetRateUnits()
         {
-            var flowRateUnits = ReqClient.SendAndReceive(MethodName.GetRateUnits).GetNngModel<NngUnits>();
+            var flowRateUnits = ReqClient.SendAndReceive(MethodName.GetRateUnit).GetNngModel<NngUnits>();
 
             return flowRateUnits;
         }
@@ -174,7 +174,7 @@ namespace IXVOTRA.NngClient.API.Module
             // dictionary. It is not sent as a typed integer model like the pressure unit setters
             // use.
             param.Parameters["Id"] = id;
-            var msg = ReqClient.SendAndReceive(MethodName.SetRateUnits, param);
+            var msg = ReqClient.SendAndReceive(MethodName.SetRateUnit, param);
             return ReqClient.AnalyzeBooleanMsg(msg);
 
         }
@@ -188,7 +188,7 @@ namespace IXVOTRA.NngClient.API.Module
             var param = new NngSetupParameters();
             param.Parameters["Id"] = id;
             // This uses the same "Id" key convention as SetRateUnits.
-            var msg = ReqClient.SendAndReceive(MethodName.SetTUnits, param);
+            var msg = ReqClient.SendAndReceive(MethodName.SetTUnit, param);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
         #endregion
@@ -284,7 +284,7 @@ namespace IXVOTRA.NngClient.API.Module
             param.Gravity = gravity;
             param.Temperature = temperature;
             param.TemperatureUnitId = temperatureUnitId;
-            var msg = ReqClient.SendAndReceive(MethodName.SetRangeHeightCorrection, param);
+            var msg = ReqClient.SendAndReceive(MethodName.SetHeightCorrection, param);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
@@ -326,7 +326,7 @@ namespace IXVOTRA.NngClient.API.Module
             param.Enabled = enabled;
             param.TareValue = tareValue;
             param.TareUnitId = tareUnitId;
-            var msg = ReqClient.SendAndReceive(MethodName.SetRangeTare, param);
+            var msg = ReqClient.SendAndReceive(MethodName.SetTare, param);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
@@ -353,7 +353,7 @@ namespace IXVOTRA.NngClient.API.Module
             param.StabilityValue = stabilityValue;
             param.StabilityUnitId = stabilityUnitId;
             param.StabilityTime = stabilityTime;
-            var msg = ReqClient.SendAndReceive(MethodName.SetRangeStability, param);
+            var msg = ReqClient.SendAndReceive(MethodName.SetStability, param);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
@@ -455,7 +455,7 @@ namespace IXVOTRA.NngClient.API.Module
         /// <returns></returns>
         public static bool SetZeroByModule(int moduleIndex)
         {
-            var msg = ReqClient.SendAndReceive(MethodName.SetZeroByModule, new NngIntgerModel(moduleIndex));
+            var msg = ReqClient.SendAndReceive(MethodName.NNG_METHOD_SET_ZERO_BY_MODULE, new NngIntgerModel(moduleIndex));
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
@@ -584,7 +584,7 @@ namespace IXVOTRA.NngClient.API.Module
             NngCalibrationAbsZero param = new NngCalibrationAbsZero();
             param.AbsZeroValue = value;
             param.ModuleIndex = moduleIndex;
-            var msg = ReqClient.SendAndReceive(MethodName.AbsZero_kp, param);
+            var msg = ReqClient.SendAndReceive(MethodName.NNG_METHOD_ABS_ZERO, param);
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
@@ -674,10 +674,8 @@ namespace IXVOTRA.NngClient.API.Module
         /// <param name="isMfr"></param>
         /// <param name="recordType"></param>
         /// <returns></returns>
-        public static NngCalibrationRecords DeleteCalibrationRecords(bool isMfr, CalibrationRecordType recordType)
+        public static bool DeleteCalibrationRecords(bool isMfr, CalibrationRecordType recordType)
         {
-            // The delete reply is decoded as a record list rather than a boolean, so the caller
-            // gets a record collection back instead of a success flag.
             var type = new NngCalibrationRecordType()
             {
                 Value = recordType,
@@ -685,7 +683,7 @@ namespace IXVOTRA.NngClient.API.Module
             };
 
             var msg = ReqClient.SendAndReceive(MethodName.DeleteCalibrationRecords, type);
-            return msg.GetNngModel<NngCalibrationRecords>();
+            return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         /// <summary>
@@ -774,7 +772,7 @@ namespace IXVOTRA.NngClient.API.Module
                 IsMultiRange = isMultiRange,
             };
 
-            var msg = ReqClient.SendAndReceive(MethodName.CheckAutoCalAccuracy, param);
+            var msg = ReqClient.SendAndReceive(MethodName.NNG_METHOD_CHECK_AUTO_CALIBRATION_ACCURACY, param);
             return msg.GetNngModel<NngBooleanModel>().BooleanValue;
         }
 

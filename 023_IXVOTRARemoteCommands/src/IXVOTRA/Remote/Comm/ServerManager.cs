@@ -1,6 +1,5 @@
 using System.IO.Ports;
 using IXVOTRA.CloudClient;
-using IXVOTRA.CloudClient.ProxyModel.VaildKeyModel;
 using IXVOTRA.Communication.BLE;
 using IXVOTRA.NngClient;
 using IXVOTRA.Platform;
