@@ -44,6 +44,8 @@ internal static class Net48Compat
         public static long TickCount64 => System.Diagnostics.Stopwatch.GetTimestamp() / (System.Diagnostics.Stopwatch.Frequency / 1000);
     }
     public static string[] Split(this string s, string separator) => s.Split(new[] { separator }, StringSplitOptions.None);
+    public static string[] Split(this string s, string separator, StringSplitOptions options) => s.Split(new[] { separator }, options);
+    public static string[] Split(this string s, char separator, StringSplitOptions options) => s.Split(new[] { separator }, options);
     extension(string)
     {
         public static string Join<T>(char separator, IEnumerable<T> values) => string.Join(separator.ToString(), values);
@@ -66,6 +68,9 @@ internal static class Net48Compat
     {
         while (queue.TryDequeue(out _)) { }
     }
+    // 023 SCPICommonCommand
+    public static System.Text.StringBuilder AppendJoin<T>(this System.Text.StringBuilder sb, string separator, IEnumerable<T> values)
+        => sb.Append(string.Join(separator, values));
 #if SYSTEM_MEMORY
     // Projects that reference System.Memory define SYSTEM_MEMORY (007).
     public static int Send(this System.Net.Sockets.UdpClient c, ReadOnlySpan<byte> datagram, System.Net.IPEndPoint ep)

@@ -22,10 +22,17 @@ namespace IXVOTRA.Updater
             app.InitializeComponent();
             foreach (DictionaryEntry entry in app.Resources)
                 if (entry.Value is string text) LanguageHelper.LanguageResource[entry.Key.ToString()] = text;
-            app.Run(new MainWindow(CreateEnvironment(string.Join(" ", args))));
+            string packageRoot = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ".."));
+            app.Run(new MainWindow(UpdaterStart.Create(string.Join(" ", args), packageRoot)));
         }
+    }
 
-        public static UpdaterEnvironment CreateEnvironment(string arguments)
+    /// <summary>
+    /// Reads the arguments and lists what the package at packageRoot updates.
+    /// </summary>
+    public static class UpdaterStart
+    {
+        public static UpdaterEnvironment Create(string arguments, string packageRoot)
         {
             var args = new Dictionary<string, string>();
             foreach (string pair in arguments.Split(';'))
@@ -35,7 +42,6 @@ namespace IXVOTRA.Updater
             }
 
             var config = UpgradeFirmwareConfig.Instance;
-            string packageRoot = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ".."));
             config.DeployRootPath = args.TryGetValue("DeployRoot", out string root) ? root : string.Empty;
             config.UpdateHostPath = packageRoot;
             config.UpdateControllerPath = Path.Combine(packageRoot, "controller");

@@ -79,6 +79,11 @@ public static class XResultExtensions
 	}
 }
 
+public static class XResultInstanceExtensions
+{
+	public static bool IsSuccess(this XResult result) => result == XResult.Success;
+}
+
 /// <summary>
 /// Ordering of versions by their numbers (XVersion.CompareTo), as 001 compares firmware versions.
 /// </summary>

@@ -12,7 +12,7 @@ namespace IXVOTRA.BLL
         public static void Start(BaseController controller)
         {
             Progress = 0;
-            XEnvironment.SystemStatus = SystemStatus.PowerOnSelfTest;
+            IXVOTRAEnvironment.SystemStatus = SystemStatus.PowerOnSelfTest;
             int timeout = 60000;
             // Liquid boards get 180000 ms instead of 60000 ms.
             if (controller.Board.IsLiquidControl)
@@ -24,7 +24,7 @@ namespace IXVOTRA.BLL
                 Progress = progress;
                 return Progress;
             }, Progress, 100, timeout);
-            XEnvironment.SystemStatus = SystemStatus.Normal;
+            IXVOTRAEnvironment.SystemStatus = SystemStatus.Normal;
         }
     }
 }

@@ -22,7 +22,7 @@ using System.Windows.Forms;
 using Obdalio.Business.PressureModule;
 using Obdalio.Core;
 using Obdalio.Log;
-using Obdalio.Log.Layouts;
+using NLog.Layouts;
 using Obdalio.OS;
 using Obdalio.OS.Native;
 
@@ -57,7 +57,7 @@ namespace IXVOTRA.BLL
                 }
                 catch { }
 
-                XEnvironment.SystemStatus = SystemStatus.Starting;
+                IXVOTRAEnvironment.SystemStatus = SystemStatus.Starting;
                 MfrConfigManager.LoadProduct();
                 UserConfigManager.LoadConfig();
                 // Runs before the operation data initializes. When the flag is set it deletes the

@@ -17,6 +17,7 @@ using Obdalio.Business;
 using Obdalio.Business.Pressure;
 using Obdalio.Business.PressureModule;
 using IXVOTRA.ConfigCenter.Config;
+using IXVOTRA.ConfigCenter.Config.Electrical;
 using IXVOTRA.BLL.App.Steps.Manual;
 using IXVOTRA.BLL.Controller.Gas.Board;
 using IXVOTRA.BLL.Electrical;
@@ -30,9 +31,7 @@ using Obdalio.DotNetEx;
 using IXVOTRA.Common.Enum.Device;
 using IXVOTRA.BLL.Diagnosis;
 using IXVOTRA.Common.Enum.Device.Controller;
-using IXVOTRA.BLL.Controller.FrontDoors;
 using IXVOTRA.BLL.App.Steps.Auto;
-using IXVOTRA.NngComm.BusinessModel.Common;
 using IXVOTRA.NngComm.BusinessModel.SysData;
 using NngDiagnosis = IXVOTRA.NngComm.BusinessModel.SysData.NngDiagnosis;
 using Obdalio.Platform.Aaeon;
@@ -202,7 +201,7 @@ namespace IXVOTRA.BLL.NngService
 
             PersonalizationConfig personalConfig = UserConfigManager.GetPersonalizationConfig();
 
-            liveData.SystemStatus = XEnvironment.SystemStatus;
+            liveData.SystemStatus = IXVOTRAEnvironment.SystemStatus;
             liveData.BoardType = controller.Board.IsLiquidControl ? ControllerBoardType.Liquid : ControllerBoardType.Gas;
             liveData.Medium = controller.Feature.Medium;
             liveData.ControlBoardCategory = controller.Board.Feature.BoardCategory;
@@ -532,7 +531,7 @@ namespace IXVOTRA.BLL.NngService
                         float boardAtm = 0, boardAtmAux = 0;
                         // The gas IPM value comes from a direct board command. If the read fails,
                         // no process value is set this cycle and the item keeps its last value.
-                        if (GasControlBoard.Commands.GetBoardATM(ref boardAtm, ref boardAtmAux))
+                        if (GasControlBoard.Commands.GetBoardATM(out boardAtm, out boardAtmAux))
                         {
                             atm = boardAtm;
                             ServiceManager.CalibrationPFItem.SetProcessValues(PressureType.a, PressureUnit.kPa, new double[] { atm });
@@ -946,10 +945,10 @@ namespace IXVOTRA.BLL.NngService
                 realTimeInfo.Pctl = ServiceManager.Controller.Board.UnitConvertFromKPa(liveData.SuperchargeFrontPressure, pUnit);
                 realTimeInfo.PistonPosition = liveData.PistonPosition;
                 realTimeInfo.SwitchOpenValue = ServiceManager.Controller.Board.UnitConvertFromKPa(liquid.SwitchAction.OpenValue.Value_kPa, pUnit);
-                realTimeInfo.SwitchOpenValueDecimals = liquid.SwitchAction.OpenValue.GetDecimals(ptype: pressureType, unit: pUnit);
+                realTimeInfo.SwitchOpenValueDecimals = liquid.SwitchAction.OpenValue.GetDecimals(pressureType, pUnit);
                 realTimeInfo.SwitchCloseValue = ServiceManager.Controller.Board.UnitConvertFromKPa(liquid.SwitchAction.ClosedValue.Value_kPa, pUnit);
                 realTimeInfo.SwitchCloseValueDecimals = liquid.SwitchAction.ClosedValue.GetDecimals(pressureType, pUnit);
-                realTimeInfo.SwitchingValueType = liquid.Livedata.SwitchingValueType;
+                realTimeInfo.SwitchingValueType = (int)liquid.Livedata.SwitchingValueType;
                 realTimeInfo.SwitchActionValue = ServiceManager.Controller.Board.UnitConvertFromKPa(liquid.SwitchAction.ActionValue.Value_kPa, pUnit);
                 realTimeInfo.SwitchActionValueDecimals = liquid.SwitchAction.ActionValue.GetDecimals(pressureType, pUnit);
                 realTimeInfo.SwitchStatus = liquid.SwitchStatus;
@@ -1041,7 +1040,7 @@ namespace IXVOTRA.BLL.NngService
                 realTimeInfo.S1 = ServiceManager.Controller.Board.UnitConvertFromKPa(gasBoardLiveData.PSupply_kPa, pUnit);
                 // The S1 and S2 texts use their own decimal settings, not the controller's.
                 realTimeInfo.S1ValueText = realTimeInfo.S1.ToString(ServiceManager.GetGasS1Decimals(), true);
-                realTimeInfo.SupplySourceState = gasControlBoard.Livedata.Exception?.SupplySourceState;
+                realTimeInfo.SupplySourceState = (PressureSourceState?)gasControlBoard.Livedata.Exception?.SupplySourceState;
                 realTimeInfo.S2 = ServiceManager.Controller.Board.UnitConvertFromKPa(gasBoardLiveData.VSupply_kPa, pUnit);
                 realTimeInfo.S2ValueText = realTimeInfo.S2.ToString(ServiceManager.GetGasS2Decimals(), true);
                 realTimeInfo.VacuumSourceState = gasControlBoard.Livedata.Exception?.VacuumSourceState;
@@ -1123,12 +1122,12 @@ namespace IXVOTRA.BLL.NngService
                     realTimeInfo.ExtPM_FilterPValueText = "---";
                 }
                 realTimeInfo.SwitchOpenValue = ServiceManager.Controller.Board.UnitConvertFromKPa(gasControlBoard.SwitchAction.OpenValue.Value_kPa, pUnit);
-                realTimeInfo.SwitchOpenValueDecimals = gasControlBoard.SwitchAction.OpenValue.GetDecimals(ptype: pressureType, unit: pUnit);
+                realTimeInfo.SwitchOpenValueDecimals = gasControlBoard.SwitchAction.OpenValue.GetDecimals(pressureType, pUnit);
                 realTimeInfo.SwitchCloseValue = ServiceManager.Controller.Board.UnitConvertFromKPa(gasControlBoard.SwitchAction.ClosedValue.Value_kPa, pUnit);
-                realTimeInfo.SwitchCloseValueDecimals = gasControlBoard.SwitchAction.ClosedValue.GetDecimals(ptype: pressureType, unit: pUnit);
-                realTimeInfo.SwitchingValueType = gasControlBoard.Livedata.SwitchingValueType;
+                realTimeInfo.SwitchCloseValueDecimals = gasControlBoard.SwitchAction.ClosedValue.GetDecimals(pressureType, pUnit);
+                realTimeInfo.SwitchingValueType = (int)gasControlBoard.Livedata.SwitchingValueType;
                 realTimeInfo.SwitchActionValue = ServiceManager.Controller.Board.UnitConvertFromKPa(gasControlBoard.SwitchAction.ActionValue.Value_kPa, pUnit);
-                realTimeInfo.SwitchActionValueDecimals = gasControlBoard.SwitchAction.ActionValue.GetDecimals(ptype: pressureType, unit: pUnit);
+                realTimeInfo.SwitchActionValueDecimals = gasControlBoard.SwitchAction.ActionValue.GetDecimals(pressureType, pUnit);
                 realTimeInfo.SwitchStatus = gasControlBoard.SwitchStatus;
             }
             return realTimeInfo;
@@ -1468,7 +1467,7 @@ namespace IXVOTRA.BLL.NngService
                             ExceptionCode = diagnosisItem.Value.ErrorCode,
                             ExceptionParams = diagnosisItem.Value.Params is null ? new List<string>() : diagnosisItem.Value.Params.ToList(),
                             ExceptionTriggerType = Common.Enum.TriggerType.NNGTrigger,
-                            Level = diagnosisItem.Value.ExceptionLevel,
+                            Level = (int)diagnosisItem.Value.ExceptionLevel,
                             ExceptionDateTime = diagnosisItem.Value.ExceptionDateTime,//这个参数留作保留，目前后面不考虑做历史报警
                             ExceptionSpecialFlag = diagnosisItem.Value.SpecialFlag,
                         });
@@ -1536,7 +1535,7 @@ namespace IXVOTRA.BLL.NngService
                         ExceptionCode = diagnosisItem.Value.ErrorCode,
                         ExceptionParams = diagnosisItem.Value.Params is null ? new List<string>() : diagnosisItem.Value.Params.ToList(),
                         ExceptionTriggerType = Common.Enum.TriggerType.NNGTrigger,
-                        Level = diagnosisItem.Value.ExceptionLevel,
+                        Level = (int)diagnosisItem.Value.ExceptionLevel,
                         ExceptionDateTime = diagnosisItem.Value.ExceptionDateTime,//这个参数留作保留，目前后面不考虑做历史报警
                         ExceptionSpecialFlag = diagnosisItem.Value.SpecialFlag,
                     });

@@ -1,12 +1,9 @@
-using Google.Protobuf.Collections;
 using IXVOTRA.BLL.App;
 using IXVOTRA.BLL.App.Steps;
 using IXVOTRA.BLL.Controller.Gas.Board;
 using IXVOTRA.BLL.Controller.Liquid.Board;
 using IXVOTRA.BLL.Diagnosis;
-using IXVOTRA.BLL.Diagnosis.Commands;
 using IXVOTRA.BLL.ExtInterface;
-using IXVOTRA.BLL.Liquid;
 using IXVOTRA.Common;
 using IXVOTRA.Common.Enum;
 using IXVOTRA.ConfigCenter;
@@ -19,12 +16,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.NetworkInformation;
 using Obdalio.Business;
-using Obdalio.Business.Computation;
 using Obdalio.Business.Config;
 using Obdalio.Business.PressureModule;
-using Obdalio.Calibration;
 using Obdalio.Core;
 using static IXVOTRA.BLL.NngService.RepMgr;
+using Message = Obdalio.Message;
 
 namespace IXVOTRA.BLL.NngService
 {
@@ -311,7 +307,7 @@ namespace IXVOTRA.BLL.NngService
 
                     var filterconfig = pfitem.FuncMgr.configHelper.GetFilterConfig();
                     filterconfig.Enable = moduleInfo.MeasureSetupInfo.Filter.Enabled;
-                    filterconfig.FilterType = moduleInfo.MeasureSetupInfo.Filter.FilterType;
+                    filterconfig.FilterType = (Obdalio.Business.ProcessFunctions.FilterType)moduleInfo.MeasureSetupInfo.Filter.FilterType;
                     filterconfig.FirstOrderFilterFactor = moduleInfo.MeasureSetupInfo.Filter.FirstOrderFilterFactor;
                     filterconfig.FilterTimeSeconds = moduleInfo.MeasureSetupInfo.Filter.FilterTime;
 

@@ -8,12 +8,10 @@ using global::Obdalio.Message.NNG.CommMsg;
 using global::IXVOTRA.NngComm.BusinessModel;
 using global::IXVOTRA.NngComm.BusinessModel.Module;
 using global::IXVOTRA.ConfigCenter.Config;
-using global::IXVOTRA.BLL.NngService.MenuConfigFormat;
 using global::Obdalio.Business;
 using global::Obdalio.Core;
 using global::Obdalio.Business.PressureModule;
 using global::IXVOTRA.Common.Enum;
-using static global::IXVOTRA.BLL.NngService.ConfigHelper.ConfigHelperService;
 
 namespace IXVOTRA.BLL.NngService
 {

@@ -1,19 +1,17 @@
 #define ASYN
 
 using IXVOTRA.ConfigCenter;
+using Config = IXVOTRA.ConfigCenter.Config;
 using IXVOTRA.NngComm.BusinessModel;
 using IXVOTRA.NngComm.BusinessModel.Module;
 using IXVOTRA.NngComm.BusinessModel.Remote;
 using IXVOTRA.NngComm.BusinessModel.SysData;
-using IXVOTRA.NngComm.MethodExtension;
-using IXVOTRA.NngComm.Model;
 using Obdalio.Core;
 using Obdalio.Message.NNG.CommMsg;
 using Obdalio.Platform.Aaeon;
 
 using Obdalio.OS;
 using IXVOTRA.BLL.Controller.Liquid.Board;
-using IXVOTRA.NngComm.BusinessModel.Calibration;
 using IXVOTRA.BLL.App.Steps;
 using IXVOTRA.NngComm.BusinessModel.Controller;
 using IXVOTRA.BLL.AuthoriaztionManager;

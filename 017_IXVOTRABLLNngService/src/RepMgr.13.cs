@@ -1,20 +1,14 @@
 using System;
 
 using IXVOTRA.BLL.NngService.ConfigHelper;
-using IXVOTRA.BLL.NngService.Hardwares;
-using IXVOTRA.Common.Parameters;
 using IXVOTRA.ConfigCenter;
 using IXVOTRA.ConfigCenter.Config;
 using IXVOTRA.NngComm.BusinessModel;
-using IXVOTRA.NngComm.BusinessModel.PublishModel;
-using IXVOTRA.NngComm.BusinessModel.ReportModel;
 
 
 using Obdalio.Core;
-using Obdalio.Core.Controllers;
 using Obdalio.Message.NNG.CommMsg;
 
-using static IXVOTRA.NngComm.BusinessModel.NngSearchModel;
 
 using MethodName = IXVOTRA.Common.Enum.MethodName;
 

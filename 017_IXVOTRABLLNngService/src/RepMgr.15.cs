@@ -1,5 +1,4 @@
 using IXVOTRA.ConfigCenter;
-using IXVOTRA.Diagnosis.DiagnosisDataPlayer;
 using Obdalio.Log;
 using Obdalio.Message.NNG.CommMsg;
 using System;
@@ -9,7 +8,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using IXVOTRA.NngComm.BusinessModel.SysData;
-using IXVOTRA.NngComm.CommMsg.Info;
 using IXVOTRA.NngComm.BusinessModel;
 using IXVOTRA.ConfigCenter.Config;
 using Obdalio.Business.PressureModule;
@@ -17,7 +15,6 @@ using IXVOTRA.Platform;
 using Obdalio.Core;
 using IXVOTRA.Common;
 using IXVOTRA.Common.Enum;
-using IXVOTRA.Common.FunctionalModeDefine;
 using Obdalio.OS;
 
 namespace IXVOTRA.BLL.NngService

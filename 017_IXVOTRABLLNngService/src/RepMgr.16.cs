@@ -2,8 +2,6 @@ namespace IXVOTRA.BLL.NngService {
     #region 项目命名空间
     #region Controller
     using IXVOTRA.BLL.AuthoriaztionManager;
-    using IXVOTRA.BLL.BaseService;
-    using IXVOTRA.BLL.BaseService.RepService;
     using IXVOTRA.BLL.Controller;
     using IXVOTRA.BLL.Controller.Board;
     using IXVOTRA.BLL.Controller.Liquid;

@@ -10,7 +10,6 @@ namespace IXVOTRA.BLL.NngService
     using IXVOTRA.DataCenter;
     using IXVOTRA.NngComm.BusinessModel;
     using IXVOTRA.NngComm.BusinessModel.Module;
-    using IXVOTRA.NngComm.Service.Rep;
     using Obdalio.Business;
     using Obdalio.Business.Pressure;
     using Obdalio.Business.PressureModule;

@@ -1,57 +1,31 @@
 using IXVOTRA.BLL.App.Steps;
 using IXVOTRA.BLL.Controller;
 using IXVOTRA.BLL.Controller.Gas;
-using IXVOTRA.BLL.Controller.Gas.Pump;
-using IXVOTRA.BLL.Controller.Gas.Valve;
 using IXVOTRA.BLL.Controller.Liquid;
-using IXVOTRA.BLL.Controller.Liquid.Pump;
-using IXVOTRA.BLL.Controller.Liquid.Valve;
 using IXVOTRA.BLL.Diagnosis;
-using IXVOTRA.BLL.Diagnosis.IO;
 using IXVOTRA.BLL.Electrical;
-using IXVOTRA.BLL.Electrical.Pressure;
 using IXVOTRA.BLL.ExtInterface;
-using IXVOTRA.BLL.ExtInterface.Outputs;
-using IXVOTRA.BLL.Reporting;
 using IXVOTRA.Common.Enum;
 using IXVOTRA.ConfigCenter;
 using IXVOTRA.ConfigCenter.Config;
 using IXVOTRA.ConfigCenter.Instruction;
-using IXVOTRA.ConfigCenter.Measuring;
-using IXVOTRA.ConfigCenter.PointAdapt;
-using IXVOTRA.ConfigCenter.RemoteControl;
-using IXVOTRA.Controller;
 using IXVOTRA.DataCenter.Data;
-using IXVOTRA.DataCenter.Data.Electrical;
 using IXVOTRA.NngComm.BusinessModel;
 using IXVOTRA.NngComm.BusinessModel.ConfigBackup;
 using IXVOTRA.NngComm.BusinessModel.Controller;
 using IXVOTRA.NngComm.BusinessModel.SysData;
-using IXVOTRA.NngComm.BusinessModel.SysStatus;
-using IXVOTRA.NngComm.SWFModel.SWF;
-using IXVOTRA.NngComm.UIModel;
-using IXVOTRA.NngComm.UIModel.Result;
-using IXVOTRA.NngComm.UIModel.Supervision;
-using IXVOTRA.NngComm.UIModel.TempVariables;
-using IXVOTRA.NngComm.UIModel.Ui;
-using IXVOTRA.NngComm.UIModel.USB;
-using IXVOTRA.NngComm.UIModel.Wifi;
-using IXVOTRA.PersonalSetting;
 using IXVOTRA.Platform;
-using IXVOTRA.String;
 using Newtonsoft.Json;
 using System.Collections.Concurrent;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Runtime.CompilerServices;
 using Obdalio.Business;
-using Obdalio.Business.Ability.ext;
 using Obdalio.Core;
 using Obdalio.DotNetEx;
 using Obdalio.Log;
 using Obdalio.Message.NNG;
 using Obdalio.Message.NNG.CommMsg;
-using Obdalio.Platform.Aaeon.Helpers;
 
 namespace IXVOTRA.BLL.NngService
 {
@@ -517,7 +491,7 @@ namespace IXVOTRA.BLL.NngService
         {
             // The float overload goes to the board's float conversion, keeping float results from
             // passing through double.
-            float ret = ServiceManager.Controller.Board.UnitConvert(pressure, source, des);
+            float ret = (float)ServiceManager.Controller.Board.UnitConvert(pressure, source, des);
             return ret;
         }
 

@@ -1,8 +1,8 @@
 using System.Linq;
 using IXVOTRA.BLL.Controller;
 using IXVOTRA.BLL.Controller.Calculator;
+using IXVOTRA.BLL.Controller.Board;
 using IXVOTRA.BLL.Controller.Gas.Board;
-using IXVOTRA.BLL.Controller.Gas.Modules;
 using IXVOTRA.BLL.Controller.Liquid.Board;
 using IXVOTRA.BLL.ExtInterface;
 using IXVOTRA.BLL.ExtInterface.Modes;
@@ -283,8 +283,8 @@ namespace IXVOTRA.BLL.NngService
             var cpU = Units.GetUnitById(para.ControlPressureUnitId) as PressureUnit;
             // The board takes its limits in absolute kPa as floats, so both ends are converted
             // from the caller's unit and pressure type first.
-            float v1 = CommonMethod.ConvertPValueByPUnitAndPType(para.ControlPressureLower, cpU, para.ControlPressurePType, PressureUnit.kPa, PressureType.ABS).ToFloat();
-            float v2 = CommonMethod.ConvertPValueByPUnitAndPType(para.ControlPressureUpper, cpU, para.ControlPressurePType, PressureUnit.kPa, PressureType.ABS).ToFloat();
+            float v1 = CommonMethod.ConvertPValueByPUnitAndPType(para.ControlPressureLower, cpU, para.ControlPressurePType, PressureUnit.kPa, PressureType.ABS, ServiceManager.Controller.Board.GetAtmosphere_kPa_Abs()).ToFloat();
+            float v2 = CommonMethod.ConvertPValueByPUnitAndPType(para.ControlPressureUpper, cpU, para.ControlPressurePType, PressureUnit.kPa, PressureType.ABS, ServiceManager.Controller.Board.GetAtmosphere_kPa_Abs()).ToFloat();
             // The code sent to the board depends on the board type and either the liquid medium or
             // pump support. Any medium other than water gets 2.
             byte sct = 0;

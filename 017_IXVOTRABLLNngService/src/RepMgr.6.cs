@@ -1,24 +1,19 @@
 using System;
 using IXVOTRA.BLL.Controller;
 using IXVOTRA.BLL.Controller.Calculator;
+using IXVOTRA.BLL.Controller.Board;
 using IXVOTRA.BLL.Controller.Gas.Board;
 using IXVOTRA.BLL.Controller.Liquid.Board;
 using IXVOTRA.Common;
 using IXVOTRA.Common.Enum;
-using IXVOTRA.Common.Message;
-using IXVOTRA.Common.MessageBase;
-using IXVOTRA.Common.MessageBase.Nng.Common;
-using IXVOTRA.Common.MessageBase.Nng.Controller;
 using IXVOTRA.ConfigCenter;
 using IXVOTRA.ConfigCenter.Config;
 using IXVOTRA.NngComm;
 using IXVOTRA.NngComm.BusinessModel;
 using IXVOTRA.NngComm.BusinessModel.Controller;
-using IXVOTRA.NngComm.Req;
 using Obdalio.Business;
 using Obdalio.Business.Pressure;
 using Obdalio.Core;
-using Obdalio.Core.Utility;
 using Obdalio.Log;
 using Obdalio.Message.NNG.CommMsg;
 
@@ -103,7 +98,7 @@ namespace IXVOTRA.BLL.NngService
                 if ((liquidBoardLiveData.ExpandperExecuting && liquidBoardLiveData.ExpanderErrorCode == 0) || LiquidControlBoard.Instance.ExpanderRestIsStart)//扩容程序执行中且无错误，或扩容复位已启动
                 {
                     ControllerRunningStatus alreadyCtrlStatus = ControllerRunningStatus.Unknown;
-                    if (ServiceManager.Controller.SetControlInnerTarget(pPType, paras.TargetValue, pUnit, out alreadyCtrlStatus))
+                    if (ServiceManager.Controller.SetControlInnerTarget(pPType, paras.TargetValue, pUnit, ref alreadyCtrlStatus))
                     {
                         // Keeps the running status reported by SetControlInnerTarget so it is on
                         // hand once the expander finishes.

@@ -1,29 +1,23 @@
 using IXVOTRA.BLL.App.Steps.Auto;
 using IXVOTRA.BLL.App.Steps.Manual;
-using IXVOTRA.BLL.App.Steps.Relief;
 using IXVOTRA.BLL.Controller;
 using IXVOTRA.BLL.Controller.Calculator;
 using IXVOTRA.BLL.Controller.Gas.Board;
 using IXVOTRA.BLL.Controller.Liquid.Board;
-using IXVOTRA.BLL.Diagnosis.ControllerProcessDiagnostic;
 using IXVOTRA.BLL.NngService.ConfigHelper;
-using IXVOTRA.Common.Common;
 using IXVOTRA.Common.Enum;
 using IXVOTRA.ConfigCenter;
 using IXVOTRA.ConfigCenter.Config;
 using IXVOTRA.NngComm.BusinessModel;
 using IXVOTRA.NngComm.BusinessModel.Controller;
-using IXVOTRA.NngComm.BusinessModel.OS;
 using IXVOTRA.Platform;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Obdalio.Business.Controller.ControllerInterface;
 using Obdalio.Business.ProcessFunctions;
 using Obdalio.Core;
 using Obdalio.DotNetEx;
 using Obdalio.Message.NNG.CommMsg;
-using Obdalio.Windows.Devices.IO;
 using XmasConfig = Obdalio.Business.Config;
 
 namespace IXVOTRA.BLL.NngService

@@ -3,6 +3,7 @@ using IXVOTRA.BLL.NngService.ConfigHelper;
 using IXVOTRA.Common.Enum;
 using IXVOTRA.NngComm.BusinessModel;
 using IXVOTRA.NngComm.BusinessModel.Electrical;
+using Obdalio.Message.NNG.CommMsg;
 using static Obdalio.Message.NNG.CommMsg.NngCommMsg;
 
 namespace IXVOTRA.BLL.NngService

@@ -10,7 +10,6 @@ using Obdalio.Business.PressureModule;
 using Obdalio.Core;
 using Obdalio.Message.NNG.CommMsg;
 using System.Linq;
-using Obdalio.Windows.Devices.GasLevel.Win64;
 using Obdalio.Business.ProcessFunctions;
 using IXVOTRA.BLL.Controller.Board;
 using Obdalio.Business.Pressure;
@@ -197,20 +196,20 @@ namespace IXVOTRA.BLL.NngService
             // the first external module is updated.
             if (ServiceManager.Controller.Board.IsLiquidControl)
             {
-                foreach (var fi in LiquidControlBoard.Instance.IPMH.Channel.FunctionalItems)
+                foreach (var fi in LiquidControlBoard.Instance.IPMH.Channel.PressureFunctionalItems)
                     SetRangeUnit(fi, unitModel.IntgerValue);
                 if (LiquidControlBoard.Instance.IsExternalModuleOnline)
-                    foreach (var fi in LiquidControlBoard.Instance.ExternalModules[0].Channel.FunctionalItems)
+                    foreach (var fi in LiquidControlBoard.Instance.ExternalModules[0].Channel.PressureFunctionalItems)
                     SetRangeUnit(fi, unitModel.IntgerValue);
             }
             else
             {
-                foreach (var fi in GasControlBoard.Instance.IPMH.Channel.FunctionalItems)
+                foreach (var fi in GasControlBoard.Instance.IPMH.Channel.PressureFunctionalItems)
                     SetRangeUnit(fi, unitModel.IntgerValue);
-                foreach (var fi in GasControlBoard.Instance.IPML.Channel.FunctionalItems)
+                foreach (var fi in GasControlBoard.Instance.IPML.Channel.PressureFunctionalItems)
                     SetRangeUnit(fi, unitModel.IntgerValue);
                 if (GasControlBoard.Instance.IsExternalModuleOnline)
-                    foreach (var fi in GasControlBoard.Instance.ExternalModules[0].Channel.FunctionalItems)
+                    foreach (var fi in GasControlBoard.Instance.ExternalModules[0].Channel.PressureFunctionalItems)
                         SetRangeUnit(fi, unitModel.IntgerValue);
             }
             // The reply is always true, even when some ranges rejected the unit or the module was

@@ -2,21 +2,13 @@ using System;
 using System.Net.NetworkInformation;
 
 using IXVOTRA.BLL.NngService.ConfigHelper;
-using IXVOTRA.BLL.NngService.Helpers;
-using IXVOTRA.BLL.NngService.Hardwares;
-using IXVOTRA.Common.InternalModel;
-using IXVOTRA.Common.Parameters;
 using IXVOTRA.ConfigCenter;
 using IXVOTRA.DataCenter;
 using IXVOTRA.NngComm.BusinessModel;
-using IXVOTRA.NngComm.BusinessModel.ReportModel;
 
 
 using Obdalio.Message.NNG.CommMsg;
-using Obdalio.Message.NNG.Interfaces;
-using static IXVOTRA.NngComm.BusinessModel.NngSearchModel;
 
-using static IXVOTRA.NngComm.BusinessModel.PublishModel.NngReportingModel;
 
 using MethodName = IXVOTRA.Common.Enum.MethodName;
 using AppName = IXVOTRA.Common.Enum.AppName;

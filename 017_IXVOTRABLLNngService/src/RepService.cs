@@ -5,12 +5,8 @@ using IXVOTRA.Common;
 using IXVOTRA.Common.Enum;
 using IXVOTRA.DataCenter;
 using IXVOTRA.NngComm.BusinessModel;
-using IXVOTRA.NngComm.BusinessModel.Configure;
 using IXVOTRA.NngComm.BusinessModel.Electrical;
-using IXVOTRA.NngComm.BusinessModel.Log;
-using IXVOTRA.NngComm.BusinessModel.Maintain;
 using IXVOTRA.NngComm.BusinessModel.Module;
-using IXVOTRA.NngComm.BusinessModel.NngStatic;
 using IXVOTRA.NngComm.BusinessModel.SysData;
 using IXVOTRA.Platform;
 using Obdalio.Business;
@@ -18,7 +14,6 @@ using Obdalio.Business.Pressure;
 using Obdalio.Core;
 using Obdalio.Message.NNG.CommMsg;
 using Obdalio.Message.NNG.Protocols;
-using Obdalio.OS.Os.Windows;
 
 namespace IXVOTRA.BLL.NngService;
 

@@ -473,11 +473,11 @@ namespace IXVOTRA.Common
         // The enum casts rely on PressureUnit and Unit sharing numeric values.
         if (srcPty == PressureType.Gauge && desPTye != PressureType.Gauge)
         {
-            src -= UnitConvertHelper.UnitConvert(atmValue_kPa, (Unit)PressureUnit.kPa, (Unit)srcPunit, desPTye, atmValue_kPa);
+            src += UnitConvertHelper.UnitConvert(atmValue_kPa, (Unit)PressureUnit.kPa, (Unit)srcPunit, desPTye, atmValue_kPa);
         }
         else if (srcPty != PressureType.Gauge && desPTye == PressureType.Gauge)
         {
-            src += UnitConvertHelper.UnitConvert(atmValue_kPa, (Unit)PressureUnit.kPa, (Unit)srcPunit, desPTye, atmValue_kPa);
+            src -= UnitConvertHelper.UnitConvert(atmValue_kPa, (Unit)PressureUnit.kPa, (Unit)srcPunit, desPTye, atmValue_kPa);
         }
         //单位转换
         return UnitConvertHelper.UnitConvert(src, (Unit)srcPunit, (Unit)desPunit, desPTye, atmValue_kPa);

@@ -83,6 +83,7 @@ namespace IXVOTRA.NngClient
             RegisterMessageHandler(Topic.Bluetooth, m => CommunicationAPI.NngBluetooth = m.GetNngModel<NngBluetooth>());
             RegisterMessageHandler(Topic.GPIB, m => CommunicationAPI.GPIBReceived(m.GetNngModel<NngGPIBInfo>()));
             RegisterMessageHandler(Topic.RS232, m => CommunicationAPI.RS232Received(m.GetNngModel<NngRS232>()));
+            RegisterMessageHandler(Topic.UpdateProtocol, m => CommunicationAPI.ProtocolReceived(m.GetNngModel<NngCommunicationProtocolInfo>()));
         }
     }
 }

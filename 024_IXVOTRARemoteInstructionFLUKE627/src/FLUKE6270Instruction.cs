@@ -1,7 +1,7 @@
 using IXVOTRA.Common;
 using Obdalio.Comm.Server;
 using Obdalio.Log;
-using Obdalio.Log.Layouts;
+using NLog.Layouts;
 using Obdalio.Protocols.Scpi;
 using System;
 using System.IO;

@@ -1,10 +1,8 @@
 using IXVOTRA.ConfigCenter.Config.Communication.Remote;
 using IXVOTRA.NngClient.API;
-using IXVOTRA.Remote.Instruction.PACE6000.Commands;
 using IXVOTRA.Scripts.Python;
 using System.Text;
 using Obdalio.Comm.Server;
-using Obdalio.Core.Extension;
 using Obdalio.Log;
 using Obdalio.Protocols.Scpi;
 using Obdalio.Protocols.Scpi.Command;

@@ -1,24 +1,16 @@
 using CommunityToolkit.Mvvm.Input;
 using Configuration;
 using ICSharpCode.SharpZipLib.Zip;
-using LiveChartsCore.Kernel;
-using LiveChartsCore.VisualElements;
-using MaterialDesignThemes.Wpf;
 using MaterialDesignThemesBase;
 using IXVOTRA.Common;
 using IXVOTRA.Common.Enum;
 using IXVOTRA.NngClient.API;
 using IXVOTRA.NngClient.API.Module;
 using IXVOTRA.NngClient.Model;
-using IXVOTRA.NngComm;
 using IXVOTRA.NngComm.BusinessModel;
 using IXVOTRA.NngComm.BusinessModel.Controller;
-using IXVOTRA.NngComm.MessageModel;
-using IXVOTRA.UI.Helper;
-using IXVOTRA.UI.Tools;
 using IXVOTRA.UI.Views;
 using IXVOTRA.UI.Views.Diglog;
-using IXVOTRA.UI.Views.Notification;
 using IXVOTRA.UI.MasterStyle;
 using System;
 using System.Collections.Generic;
@@ -33,7 +25,6 @@ using Obdalio.Core;
 using IXVOTRA.UI.ViewModels;
 using IXVOTRA.UI.ViewModels.Dialog;
 using Framework;
-using IXVOTRA.UI.Controls;
 using System.Text.Json.Nodes;
 
 namespace IXVOTRA.UI

@@ -1,13 +1,10 @@
 using Configuration;
 using Framework;
-using Framework.Converter;
-using MaterialDesignThemes.Wpf;
 using MaterialDesignThemesBase;
 using IXVOTRA.Common;
 using IXVOTRA.Common.Enum;
 using IXVOTRA.NngClient.API;
 using IXVOTRA.NngClient.API.Module;
-using IXVOTRA.NngClient.Tool;
 using IXVOTRA.NngComm.BusinessModel;
 using IXVOTRA.NngComm.BusinessModel.Module;
 using IXVOTRA.UI.Views;

@@ -12,7 +12,6 @@ using Microsoft.Win32;
 using System.Net.NetworkInformation;
 using Obdalio.OS;
 using Obdalio.Log;
-using Obdalio.OS.Native.PInvoke;
 using IXVOTRA.DataCenter.Data.DB;
 
 #nullable enable

@@ -2,7 +2,6 @@ using Framework;
 using System.Windows.Controls;
 using IXVOTRA.UI.ViewModels;
 using System.Windows;
-using Utils;
 using IXVOTRA.Common;
 using IXVOTRA.NngClient;
 

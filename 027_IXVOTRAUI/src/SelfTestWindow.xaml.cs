@@ -1,6 +1,4 @@
 using Framework;
-using IXVOTRA.ExternalInterface.Interface;
-using IXVOTRA.UI.Controls;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -360,5 +360,29 @@ namespace Obdalio.DotNetEx
 
 		#endregion Double&String
 
+		/// <summary>Double text cut to databits significant digits and decimals; Enhanced drops the sign padding.</summary>
+		public static string ToString(this double value, int databits, int decimals, TruncateSignificantDigitsMethod method)
+		{
+			string text = ToString(value, databits, decimals);
+			return method == TruncateSignificantDigitsMethod.Enhanced ? text.Trim() : text;
+		}
+
+		/// <summary>Float text; a float keeps at most 5 significant decimals (see the double form).</summary>
+		public static string ToString(this float value, int databits, int decimals, int maxDatabits = 5)
+		{
+			return ToString((double)value, databits, decimals, maxDatabits, '-');
+		}
+
+		public static string ToRangeString(double lrv, double urv, int databits)
+		{
+			return ToRangeString((float)lrv, (float)urv, databits);
+		}
+	}
+
+	/// <summary>How XConvert.ToString cuts a value to its significant digits.</summary>
+	public enum TruncateSignificantDigitsMethod
+	{
+		Standard,
+		Enhanced,
 	}
 }

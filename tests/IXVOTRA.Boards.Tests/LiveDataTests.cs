@@ -1,7 +1,7 @@
 using IXVOTRA.BLL.Controller.Gas.Board;
 using IXVOTRA.BLL.Controller.Liquid.Board;
 using IXVOTRA.Common.Enum;
-using IXVOTRA.Common.Protobuf;
+using CommonAbnormalState = IXVOTRA.Common.Protobuf.CommonAbnormalState;
 using Obdalio.Core;
 
 // The parse keeps the last sub-blocks in static state, as the board singletons do: one test at a time.
@@ -14,7 +14,7 @@ namespace IXVOTRA.Boards.Tests;
 /// </summary>
 public class LiveDataTests
 {
-    static IEnumerable<byte> F(params float[] values) => values.SelectMany(v => BitConverter.GetBytes(v).Reverse());
+    static IEnumerable<byte> F(params float[] values) => values.SelectMany(v => Enumerable.Reverse(BitConverter.GetBytes(v)));
 
     static byte[] Frame(params IEnumerable<byte>[] parts) => parts.SelectMany(p => p).ToArray();
 

@@ -231,8 +231,8 @@ namespace IXVOTRA.NngComm.BusinessModel.Controller
         public double VIn { get; set; }
         public double VOut { get; set; }
         public double PumpPWM { get; set; }
-        public bool DO1 { get; set; }
-        public bool DO2 { get; set; }
+        public byte DO1 { get; set; }
+        public byte DO2 { get; set; }
         public byte SwitchStatusByte { get; set; }
         public double SwitchActionValue { get; set; }
         public double ExtVentValveOpenedRatio { get; set; }
@@ -597,9 +597,9 @@ namespace IXVOTRA.NngComm.BusinessModel.Controller
         public double SlewRateValuePerTime { get; set; }
         public int PressureUnitId { get; set; }
         public int RateUnitId { get; set; }
-        public int ControlPressureRateLowerPerSecond { get; set; }
+        public double ControlPressureRateLowerPerSecond { get; set; }
         public double ControlPressureRateLowerPerTime { get; set; }
-        public int ControlPressureRateUpperPerSecond { get; set; }
+        public double ControlPressureRateUpperPerSecond { get; set; }
         public double ControlPressureRateUpperPerTime { get; set; }
         public string PressureUnitText { get; set; }
         public string RateUnitText { get; set; }
@@ -677,7 +677,7 @@ namespace IXVOTRA.NngComm.BusinessModel.Controller
     {
         public bool EditZeroReturnerLimitEnable { get; set; }
         public NngWarningWindowSetting WarningWindowSetting { get; set; } = new NngWarningWindowSetting();
-        public double ZeroReturnerLimitPressurekPa { get; set; }
+        public double? ZeroReturnerLimitPressurekPa { get; set; }
     }
     public class NngValueModeStepValue
     {

@@ -85,7 +85,7 @@ namespace IXVOTRA.NngComm.BusinessModel.Module
     }
     public class NngCalibrationRecord
     {
-        public CalibrationRecordType RecordType { get; set; }
+        public NngCalibrationRecordType RecordType { get; set; } = new NngCalibrationRecordType();
         public string CalibrationDate { get; set; }
         public string ID { get; set; }
         public string Name { get; set; }
@@ -202,6 +202,7 @@ namespace IXVOTRA.NngComm.BusinessModel.Module
         public double URV { get; set; }
         public double LRV { get; set; }
         public int PUnitId { get; set; }
+        public int RangeSelectLogicalId { get; set; } = -1;
     }
     public class NngModuleInfoList
     {

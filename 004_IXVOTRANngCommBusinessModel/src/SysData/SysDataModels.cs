@@ -44,8 +44,28 @@ namespace IXVOTRA.NngComm.BusinessModel.SysData
     }
     public class NngAAEONInfo
     {
-        public List<float> AAEONTemperatures { get; set; } = new List<float>();
-        public List<float> AAEONVoltages { get; set; } = new List<float>();
+        public NngAAEONTemperatures AAEONTemperatures { get; set; } = new NngAAEONTemperatures();
+        public NngAAEONVoltages AAEONVoltages { get; set; } = new NngAAEONVoltages();
+    }
+    /// <summary>Host board temperatures (°C) as the hardware monitor reads them (017 fills, 023 reports).</summary>
+    public class NngAAEONTemperatures
+    {
+        public int CpuCelsius { get; set; }
+        public int ChipsetCelsius { get; set; }
+        public int SystemCelsius { get; set; }
+    }
+    /// <summary>Host board voltages (mV) as the hardware monitor reads them.</summary>
+    public class NngAAEONVoltages
+    {
+        public int VCORE_mV { get; set; }
+        public int VCC5V_mV { get; set; }
+        public int VCC3V_mV { get; set; }
+        public int VBAT { get; set; }
+        public int V5_mV { get; set; }
+        public int VSB5V_mV { get; set; }
+        public int V12_mV { get; set; }
+        public int VDIMM_mV { get; set; }
+        public int VSB3V_mV { get; set; }
     }
     public class NngAuthorizationID
     {

@@ -19,7 +19,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
 		/// 默认参数只用于测试，在需要的时候进行设置
 		/// default parameters are just for test, and please set them when needed
 		/// </summary>
-		public static readonly LiquidControlSettingParameters Empty = new LiquidControlSettingParameters(PressureType.Gauge, true, 100, 500, ATMReferenceType.BMPSensorValue, VesselVolumeType.Small, 0, PressureMedium.Oil);
+		public static readonly LiquidControlSettingParameters Empty = new LiquidControlSettingParameters(PressureType.Gauge, true, 100, 500, ATMReferenceType.InternalBMP, VesselVolumeType.Small, 0, PressureMedium.Oil);
 
 		public enum ATMRefSettingType : int
 		{
@@ -206,10 +206,10 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
 			ATMRefSettingType atmRefSettingType = ATMRefSettingType.InternalBMP;
 			switch (atmRefType)
 			{
-				case ATMReferenceType.BMPPC11_0:
+				case ATMReferenceType.ExtA:
 					atmRefSettingType = ATMRefSettingType.ExtA;
 					break;
-				case ATMReferenceType.BMPPC11_2:
+				case ATMReferenceType.ExtB:
 					atmRefSettingType = ATMRefSettingType.ExtB;
 					break;
 			}

@@ -3,9 +3,7 @@ using IXVOTRA.BLL.Controller.Board;
 using IXVOTRA.BLL.Controller.Liquid.Board;
 using IXVOTRA.BLL.Controller.Gas.Board;
 using IXVOTRA.BLL.ExtInterface;
-using IXVOTRA.BLL.NngService.PressureModuleConvert;
 using IXVOTRA.Common;
-using IXVOTRA.Common.Converter;
 using IXVOTRA.Common.Enum;
 using IXVOTRA.ConfigCenter;
 using IXVOTRA.ConfigCenter.Config;
@@ -21,7 +19,6 @@ using Obdalio.Core;
 using Obdalio.DotNetEx;
 using Obdalio.Log;
 using Obdalio.Platform.Aaeon;
-using Obdalio.Windows.Devices.Dio.Driver;
 using Obdalio.Business.PressureModule;
 using System.Linq;
 
@@ -289,31 +286,31 @@ namespace IXVOTRA.BLL.NngService.ConfigHelper
             switch (Controller.Board.Feature.BoardCategory)
             {
                 case ControlBoardCategory.HHP:
-                    MfrConfigManager.SetSpecialBoardFealtConfig(ConfigFileName.BoardFeatureHHP, config);
+                    MfrConfigManager.SetSpecialBoardFealtConfig(ConfigFileName.HHP_BoardFeatureConfig, config);
                     break;
                 case ControlBoardCategory.HP:
-                    MfrConfigManager.SetSpecialBoardFealtConfig(ConfigFileName.BoardFeatureHP, config);
+                    MfrConfigManager.SetSpecialBoardFealtConfig(ConfigFileName.HP_BoardFeatureConfig, config);
                     break;
                 case ControlBoardCategory.MP:
-                    MfrConfigManager.SetSpecialBoardFealtConfig(ConfigFileName.BoardFeatureMP, config);
+                    MfrConfigManager.SetSpecialBoardFealtConfig(ConfigFileName.MP_BoardFeatureConfig, config);
                     break;
                 case ControlBoardCategory.IDP:
-                    MfrConfigManager.SetSpecialBoardFealtConfig(ConfigFileName.BoardFeatureIDP, config);
+                    MfrConfigManager.SetSpecialBoardFealtConfig(ConfigFileName.IDP_BoardFeatureConfig, config);
                     break;
                 case ControlBoardCategory.DP:
-                    MfrConfigManager.SetSpecialBoardFealtConfig(ConfigFileName.BoardFeatureDP, config);
+                    MfrConfigManager.SetSpecialBoardFealtConfig(ConfigFileName.DP_BoardFeatureConfig, config);
                     break;
                 case ControlBoardCategory.LP:
-                    MfrConfigManager.SetSpecialBoardFealtConfig(ConfigFileName.BoardFeatureLP, config);
+                    MfrConfigManager.SetSpecialBoardFealtConfig(ConfigFileName.LP_BoardFeatureConfig, config);
                     break;
                 case ControlBoardCategory.HPL:
-                    MfrConfigManager.SetSpecialBoardFealtConfig(ConfigFileName.BoardFeatureHPL, config);
+                    MfrConfigManager.SetSpecialBoardFealtConfig(ConfigFileName.HPL_BoardFeatureConfig, config);
                     break;
                 case ControlBoardCategory.BP:
-                    MfrConfigManager.SetSpecialBoardFealtConfig(ConfigFileName.BoardFeatureBP, config);
+                    MfrConfigManager.SetSpecialBoardFealtConfig(ConfigFileName.BP_BoardFeatureConfig, config);
                     break;
                 default:
-                    MfrConfigManager.SetSpecialBoardFealtConfig(ConfigFileName.BoardFeatureDefault, config);
+                    MfrConfigManager.SetSpecialBoardFealtConfig(ConfigFileName.Default_BoardFeatureConfig, config);
                     break;
             }
         }

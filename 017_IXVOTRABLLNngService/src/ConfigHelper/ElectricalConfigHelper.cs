@@ -10,7 +10,6 @@ using Obdalio.Business.ProcessFunctions;
 using IXVOTRA.BLL.Electrical.Enums;
 using IXVOTRA.BLL.Electrical;
 using IXVOTRA.Common.Enum;
-using IXVOTRA.NngComm.BusinessModel.TuneData;
 
 namespace IXVOTRA.BLL.NngService.ConfigHelper
 {

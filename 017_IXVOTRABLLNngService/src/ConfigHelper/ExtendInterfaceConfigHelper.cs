@@ -49,7 +49,7 @@ namespace IXVOTRA.BLL.NngService.ConfigHelper
             ExtendInterfaceService.Instance.SetDORunningMode("CPS", baseRunningModeCPS);
             LogHelper.Warn($"get cps config mode={baseRunningModeCPS.Mode.ToString()},running ={baseRunningModeCPS.IsOn}");
             // 取DRV1 Config
-            DRVConfig dRV1Config = UserConfigManager.GetDRVConfig(ConfigFileName.ExtendInterfaceDrvOut1Config);
+            DRVConfig dRV1Config = UserConfigManager.GetDRVConfig(ConfigFileName.DRV1);
             // Remote is forced off and the pump, supply and reciprocation parameters forced on for
             // each DRV output on every load; only the manual parameter keeps its saved state.
             dRV1Config.RemoteParameter.SwitchStatus = SwitchStatus.Off;
@@ -66,7 +66,7 @@ namespace IXVOTRA.BLL.NngService.ConfigHelper
             ExtendInterfaceService.Instance.SetDORunningMode("DRV1", baseRunningModeDRV1);
             LogHelper.Warn($"get drv1 config mode={baseRunningModeDRV1.Mode.ToString()},running ={baseRunningModeDRV1.IsOn}");
             // 取DRV2 Config
-            DRVConfig dRV2Config = UserConfigManager.GetDRVConfig(ConfigFileName.ExtendInterfaceDrvOut2Config);
+            DRVConfig dRV2Config = UserConfigManager.GetDRVConfig(ConfigFileName.DRV2);
             dRV2Config.RemoteParameter.SwitchStatus = SwitchStatus.Off;
             dRV2Config.VacuumPumpParameter.SwitchStatus = SwitchStatus.On;
             dRV2Config.PositiveSupplyParameter.SwitchStatus = SwitchStatus.On;
@@ -79,15 +79,15 @@ namespace IXVOTRA.BLL.NngService.ConfigHelper
             ExtendInterfaceService.Instance.SetDORunningMode("DRV2", baseRunningModeDRV2);
             LogHelper.Warn($"get drv2 config mode={baseRunningModeDRV2.Mode.ToString()},running ={baseRunningModeDRV2.IsOn}");
             // 取DO1 Config
-            DOConfig dO1Config = UserConfigManager.GetDOConfig(ConfigFileName.ExtendInterfaceDoOut1Config);
+            DOConfig dO1Config = UserConfigManager.GetDOConfig(ConfigFileName.DO1);
             BaseRunningMode baseRunningModeDO1 = GetDOByConfig(dO1Config);
             ExtendInterfaceService.Instance.SetDORunningMode("DO1", baseRunningModeDO1);
             // 取DO2 Config
-            DOConfig dO2Config = UserConfigManager.GetDOConfig(ConfigFileName.ExtendInterfaceDoOut2Config);
+            DOConfig dO2Config = UserConfigManager.GetDOConfig(ConfigFileName.DO2);
             BaseRunningMode baseRunningModeDO2 = GetDOByConfig(dO2Config);
             ExtendInterfaceService.Instance.SetDORunningMode("DO2", baseRunningModeDO2);
             // 取DO3 Config
-            DOConfig dO3Config = UserConfigManager.GetDOConfig(ConfigFileName.ExtendInterfaceDoOut3Config);
+            DOConfig dO3Config = UserConfigManager.GetDOConfig(ConfigFileName.DO3);
             BaseRunningMode baseRunningModeDO3 = GetDOByConfig(dO3Config);
             ExtendInterfaceService.Instance.SetDORunningMode("DO3", baseRunningModeDO3);
 
@@ -210,16 +210,16 @@ namespace IXVOTRA.BLL.NngService.ConfigHelper
             UserConfigManager.SetCPSConfig(config);
 
             DRVConfig config1 = new DRVConfig();
-            UserConfigManager.SetDRVConfig(ConfigFileName.ExtendInterfaceDrvOut1Config, config1);
+            UserConfigManager.SetDRVConfig(ConfigFileName.DRV1, config1);
             DRVConfig config2 = new DRVConfig();
-            UserConfigManager.SetDRVConfig(ConfigFileName.ExtendInterfaceDrvOut2Config, config2);
+            UserConfigManager.SetDRVConfig(ConfigFileName.DRV2, config2);
 
             DOConfig dOCconfig1 = new DOConfig();
-            UserConfigManager.SetDOConfig(ConfigFileName.ExtendInterfaceDoOut1Config, dOCconfig1);
+            UserConfigManager.SetDOConfig(ConfigFileName.DO1, dOCconfig1);
             DOConfig dOCconfig2 = new DOConfig();
-            UserConfigManager.SetDOConfig(ConfigFileName.ExtendInterfaceDoOut2Config, dOCconfig2);
+            UserConfigManager.SetDOConfig(ConfigFileName.DO2, dOCconfig2);
             DOConfig dOCconfig3 = new DOConfig();
-            UserConfigManager.SetDOConfig(ConfigFileName.ExtendInterfaceDoOut3Config, dOCconfig3);
+            UserConfigManager.SetDOConfig(ConfigFileName.DO3, dOCconfig3);
 
             SwitchConfig switchConfig = new SwitchConfig();
             UserConfigManager.SetSwitchConfig(switchConfig);

@@ -7,15 +7,12 @@ using Obdalio.Core;
 using Obdalio.Business;
 using Obdalio.Business.Pressure;
 using Obdalio.Business.ProcessFunctions;
-using IXVOTRA.NngComm.IpcService;
 using IXVOTRA.NngComm.BusinessModel.SysData;
 using IXVOTRA.Common;
 using Obdalio.Platform.Aaeon;
 using Obdalio.OS.Audio;
 using IXVOTRA.Platform;
 using IXVOTRA.Common.Enum;
-using IXVOTRA.NngComm.BusinessModel.TuneData;
-using ProductInformation = IXVOTRA.NngComm.BusinessModel.SysData.ProductInformation;
 
 namespace IXVOTRA.BLL.NngService.ConfigHelper
 {

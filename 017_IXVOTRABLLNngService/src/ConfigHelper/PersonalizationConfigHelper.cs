@@ -4,7 +4,6 @@ using Obdalio.Platform.Aaeon;
 using IXVOTRA.ConfigCenter;
 using IXVOTRA.ConfigCenter.Config;
 using IXVOTRA.Platform;
-using IXVOTRA.NngComm.BusinessModel.TuneData;
 
 namespace IXVOTRA.BLL.NngService.ConfigHelper
 {

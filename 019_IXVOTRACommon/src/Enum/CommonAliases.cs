@@ -76,6 +76,9 @@ public static class ExtendInterfaceOutputModeAliases
         public static ExtendInterfaceOutputMode ReciprocationControlModeOut => ExtendInterfaceOutputMode.ReciprocationControl;
         public static ExtendInterfaceOutputMode MeteorologicalType => ExtendInterfaceOutputMode.Meteorology;
         public static ExtendInterfaceOutputMode CPS => ExtendInterfaceOutputMode.CPSOutput;
+        public static ExtendInterfaceOutputMode VentMode => ExtendInterfaceOutputMode.CPSOutput;
+        public static ExtendInterfaceOutputMode VacuumPumpMode => ExtendInterfaceOutputMode.VacuumPump;
+        public static ExtendInterfaceOutputMode LiquidReciprocationControl => ExtendInterfaceOutputMode.ReciprocationControl;
     }
 }
 
@@ -327,5 +330,13 @@ public static class BoardPMTypeAliases
         public static BoardPMType BaroPM => BoardPMType.ATM;
         public static BoardPMType IAM => BoardPMType.ATMRefInner;
         public static BoardPMType CHS_ATM => BoardPMType.ATMRefInner;
+    }
+}
+
+public static class WarningWindowStrategyAliases
+{
+    extension(WarningWindowStrategy)
+    {
+        public static WarningWindowStrategy never => WarningWindowStrategy.NotPrompt;
     }
 }

@@ -29,6 +29,7 @@ namespace IXVOTRA.Common.Enum
         VA,
         VB,
         Vacuum,
+        TDMS_City,
         // Other spellings used as case labels (see CommonAliases.cs for the rest).
         HP = IXVOTRA_HP,
         MP = IXVOTRA_MP,

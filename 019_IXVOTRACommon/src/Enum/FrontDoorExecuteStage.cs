@@ -40,5 +40,14 @@ namespace IXVOTRA.Common.Enum
         CloseAccumulatorChecking,
 
         CloseFinished,
+
+        // The status bar (010) names the same stages in the gas front-door vocabulary, as case labels.
+        none = None,
+        due_Process = OpenWaiting,
+        gasDetecting = OpenVenting,
+        returningTemperature = OpenAccumulatorChecking,
+        detectionEnded = OpenFinished,
+        offGasDetecting = CloseAccumulatorChecking,
+        offGasDetectComplete = CloseFinished,
     }
 }

@@ -83,7 +83,7 @@ namespace IXVOTRA.ConfigCenter.Config
     {
         public StepMode ManualStepMode { get; set; }
         public int CustomPointIndex { get; set; } = -1;
-        public List<double> CustomPoints_kPa { get; set; } = new List<double>();
+        public List<List<double>> CustomPoints_kPa { get; set; } = new List<List<double>>();
         public double ValueModeStepValueKPa { get; set; } = 1;
     }
 

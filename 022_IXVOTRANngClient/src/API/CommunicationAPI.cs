@@ -21,6 +21,8 @@ namespace IXVOTRA.NngClient.API
         public static event Action<NngGPIBInfo> GPIBInserted;
         public static event Action GPIBRemoved;
         public static event Action<int, int, StopBits, Parity, bool> UpdateRS232Event;
+        /// <summary>The service switched the remote command set (its name and DLL).</summary>
+        public static event Action<NngCommunicationProtocolInfo> UpdateProtocol;
 
         public static NngEthernets NngEthernets { get; private set; }
         public static NngWifi Wifi { get; private set; }
@@ -64,6 +66,19 @@ namespace IXVOTRA.NngClient.API
         internal static void RS232Received(NngRS232 rs232)
         {
             UpdateRS232Event?.Invoke(rs232.BaudRate, rs232.DataBits, rs232.COMStopBits, rs232.COMParity, true);
+        }
+
+        internal static void ProtocolReceived(NngCommunicationProtocolInfo info)
+        {
+            UpdateProtocol?.Invoke(info);
+        }
+
+        /// <summary>
+        /// The remote command set the service's protocol setting selects.
+        /// </summary>
+        public static NngCommunicationProtocolInfo GetCommunicationProtocolInfo()
+        {
+            return ReqClient.SendAndReceive(MethodName.GetCommunicationProtocolInfo)?.GetNngModel<NngCommunicationProtocolInfo>();
         }
 
         public static NngRS232 GetRS232()

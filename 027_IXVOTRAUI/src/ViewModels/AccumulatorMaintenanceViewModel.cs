@@ -5,10 +5,8 @@ using IXVOTRA.Common.Enum;
 using IXVOTRA.NngClient;
 using IXVOTRA.NngClient.API;
 using IXVOTRA.NngClient.Model;
-using IXVOTRA.UI.Controls;
 using IXVOTRA.UI.MasterStyle;
 using IXVOTRA.UI.Views;
-using IXVOTRA.UnitSetting;
 
 namespace IXVOTRA.UI.ViewModels
 {

@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.Input;
 using IXVOTRA.NngClient.API;
 using IXVOTRA.UI.MasterStyle;
 using IXVOTRA.UI.Views;
-using IXVOTRA.UnitSetting;
 
 namespace IXVOTRA.UI.ViewModels
 {

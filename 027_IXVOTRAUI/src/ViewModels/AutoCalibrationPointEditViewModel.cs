@@ -5,7 +5,6 @@ using System.Windows.Input;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Configuration;
-using MaterialDesignThemes.Wpf;
 using MaterialDesignThemesBase;
 using IXVOTRA.Common.Enum;
 using IXVOTRA.UI.MasterStyle;

@@ -1,8 +1,4 @@
-using LiveChartsCore;
-using LiveChartsCore.Defaults;
-using LiveChartsCore.SkiaSharpView;
 using IXVOTRA.UI.MasterStyle;
-using SkiaSharp;
 
 namespace IXVOTRA.UI.ViewModels
 {

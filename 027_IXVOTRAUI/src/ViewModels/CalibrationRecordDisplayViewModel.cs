@@ -5,7 +5,6 @@ using IXVOTRA.Common.Enum;
 using IXVOTRA.NngClient.API;
 using IXVOTRA.NngClient.API.Module;
 using IXVOTRA.NngComm.BusinessModel.Module;
-using IXVOTRA.UI.Helper;
 using IXVOTRA.UI.MasterStyle;
 using IXVOTRA.UI.Views;
 using System;

@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Configuration;
 using Framework;
-using Google.Protobuf;
 using IXVOTRA.CloudClient;
 using IXVOTRA.NngClient.API;
 using IXVOTRA.NngComm.BusinessModel.SysData;

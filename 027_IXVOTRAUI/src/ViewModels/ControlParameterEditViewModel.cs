@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Configuration;
 using Framework;
-using MaterialDesignThemes.Wpf;
 using MaterialDesignThemesBase;
 using IXVOTRA.Common.Enum;
 using IXVOTRA.NngClient.API;

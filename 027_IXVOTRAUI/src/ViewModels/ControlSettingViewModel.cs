@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.Input;
 using IXVOTRA.Common.Enum;
 using IXVOTRA.NngClient.API;
-using IXVOTRA.Tool;
 using System.Windows.Input;
 using Obdalio.Core;
 

@@ -5,7 +5,6 @@ using Configuration;
 using IXVOTRA.NngClient.API;
 using IXVOTRA.UI.MasterStyle;
 using IXVOTRA.UI.Views;
-using IXVOTRA.UnitSetting;
 
 namespace IXVOTRA.UI.ViewModels
 {

@@ -12,7 +12,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Input;
 using Obdalio.Log;
-using Obdalio.Log.Config;
+using NLog.Config;
 
 namespace IXVOTRA.UI.ViewModels
 {

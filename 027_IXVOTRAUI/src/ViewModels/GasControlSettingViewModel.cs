@@ -6,9 +6,7 @@ using System.Windows.Input;
 using CommunityToolkit.Mvvm.Input;
 using MaterialDesignThemesBase;
 
-using IXVOTRA.CloudClient.Models.Controller;
 using IXVOTRA.Common.Enum;
-using IXVOTRA.UI.Common;
 using IXVOTRA.UI.Views;
 
 namespace IXVOTRA.UI.ViewModels;

@@ -3,8 +3,6 @@ using IXVOTRA.NngClient;
 using IXVOTRA.UI.MasterStyle;
 using IXVOTRA.UI.Views;
 using IXVOTRA.NngClient.Model;
-using SkiaSharp;
-using MaterialDesignThemes.Wpf;
 using IXVOTRA.NngClient.API;
 using static IXVOTRA.Common.ControllerEnum;
 

@@ -4,9 +4,7 @@ using IXVOTRA.UI.MasterStyle;
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;
-using IXVOTRA.UI.Services;
 using Framework;
-using MaterialDesignThemes.Wpf;
 using MaterialDesignThemesBase;
 using IXVOTRA.Common.Enum;
 

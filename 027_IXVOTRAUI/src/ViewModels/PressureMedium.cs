@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using Configuration;
 using Framework;
-using MaterialDesignThemes.Wpf;
 using IXVOTRA.Common.Enum;
 using IXVOTRA.NngClient.API;
 using IXVOTRA.UI.MasterStyle;

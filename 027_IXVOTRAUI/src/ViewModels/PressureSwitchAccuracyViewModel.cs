@@ -1,11 +1,8 @@
 using CommunityToolkit.Mvvm.Input;
 using Configuration;
 using Framework;
-using MaterialDesignThemes.Wpf;
 using MaterialDesignThemesBase;
-using MCT.Adapter.ViewModels.Pressure;
 using IXVOTRA.Common.Enum;
-using IXVOTRA.UI.Helpers;
 using IXVOTRA.UI.MasterStyle;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;

@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.Input;
 using Configuration;
 using Framework;
-using MCT.Adapter.ViewModels.Pressure;
 using IXVOTRA.UI.MasterStyle;
 using IXVOTRA.UI.Views;
 using System.Windows;

@@ -1,9 +1,7 @@
 using CommunityToolkit.Mvvm.Input;
 using Configuration;
 using Framework;
-using MaterialDesignThemes.Wpf;
 using MaterialDesignThemesBase;
-using MCT.Adapter.ViewModels.Pressure;
 using IXVOTRA.UI.MasterStyle;
 using IXVOTRA.UI.Views;
 using System;

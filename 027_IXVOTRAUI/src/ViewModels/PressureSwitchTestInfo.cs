@@ -1,5 +1,4 @@
 using Configuration;
-using LiveChartsCore.Kernel.Sketches;
 using IXVOTRA.DataCenter.Data.DB;
 using IXVOTRA.UI.ViewModels;
 using IXVOTRA.UI.Views;

@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using IXVOTRA.DataCenter.Data.DB;
-using IXVOTRA.UI.Models.Extend;
 
 namespace IXVOTRA.UI.ViewModels
 {

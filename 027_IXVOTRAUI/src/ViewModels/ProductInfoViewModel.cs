@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.Input;
 using Configuration;
 using Framework;
 using IXVOTRA.Common.Enum;
-using IXVOTRA.Interface;
 using IXVOTRA.NngClient.API;
 using IXVOTRA.NngClient.API.Module;
 using IXVOTRA.NngComm.BusinessModel.SysData;

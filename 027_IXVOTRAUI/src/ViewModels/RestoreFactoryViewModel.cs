@@ -3,7 +3,6 @@ using Configuration;
 using Framework;
 using IXVOTRA.Common.Enum;
 using IXVOTRA.NngClient.API;
-using IXVOTRA.UI.Controls;
 using IXVOTRA.UI.MasterStyle;
 using IXVOTRA.UI.Views;
 using System.Threading;

@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Configuration;
 using Framework;
-using IXVOTRA.NngClient.API.Calibration;
 using IXVOTRA.NngComm.BusinessModel.Module;
 using IXVOTRA.UI.Views;
 using System;

@@ -12,7 +12,6 @@ using IXVOTRA.NngClient.API;
 using IXVOTRA.NngClient.API.Module;
 using IXVOTRA.NngComm.BusinessModel.Controller;
 using IXVOTRA.NngComm.BusinessModel.Module;
-using IXVOTRA.UI.Common;
 using IXVOTRA.UI.MasterStyle;
 using IXVOTRA.UI.Views;
 using Obdalio.Core;

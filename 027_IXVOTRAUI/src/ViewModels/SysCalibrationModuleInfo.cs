@@ -1,8 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using IXVOTRA.Common.Enum;
-using IXVOTRA.NngClient.API.Calibration;
 using IXVOTRA.NngClient.API.Module;
-using IXVOTRA.NngComm.BusinessModel.Calibration;
 using IXVOTRA.NngComm.BusinessModel.Module;
 using Obdalio.DotNetEx;
 using Obdalio.Log;

@@ -2,12 +2,9 @@ using Configuration;
 using CommunityToolkit.Mvvm.Input;
 using IXVOTRA.Common.Enum;
 using IXVOTRA.UI.MasterStyle;
-using IXVOTRA.UI.Models;
-using IXVOTRA.UI.Services;
 using IXVOTRA.UI.Views;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
-using IXVOTRA.UI.Models.Setting;
 
 namespace IXVOTRA.UI.ViewModels
 {

@@ -1,6 +1,5 @@
 using Framework;
 using CommunityToolkit.Mvvm.Input;
-using Models;
 using IXVOTRA.NngClient.API;
 using IXVOTRA.NngClient.Model;
 using IXVOTRA.Common.Enum;

@@ -7,7 +7,6 @@ using IXVOTRA.NngClient.Model;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
-using Obdalio.Core.Commands;
 
 namespace IXVOTRA.UI.Views
 {

@@ -1,6 +1,7 @@
 // Stand-in for the control board's link (part of the board simulator, see BoardSimulator.cs): a TCP listener on
 // loopback that hands each iCPPI telegram it receives to the board and writes back the reply, and a 100 ms tick.
-// Disposing it drops every connection, as a pulled cable would.
+// Disposing it drops every connection; while IsLinkLost is set the requests go unanswered, as over a pulled
+// serial cable.
 using System.Net;
 using System.Net.Sockets;
 using Obdalio.Protocols.Cppi;
@@ -24,7 +25,10 @@ namespace IXVOTRA.BoardSimulator
             new Thread(Accept) { IsBackground = true }.Start();
         }
 
-        public BoardSimulator Board { get; }
+        /// <summary>The board behind the link; it can be swapped for another (gas/liquid) while connected.</summary>
+        public BoardSimulator Board { get; set; }
+
+        public bool IsLinkLost { get; set; }
 
         public int Port => ((IPEndPoint)_Listener.LocalEndpoint).Port;
 
@@ -60,7 +64,7 @@ namespace IXVOTRA.BoardSimulator
                         received.RemoveRange(0, next);
                         foreach (var request in telegrams)
                         {
-                            var reply = Board.Handle(request);
+                            var reply = IsLinkLost ? null : Board.Handle(request);
                             if (reply != null)
                                 stream.Write(reply.Telegram, 0, reply.Telegram.Length);
                         }

@@ -74,7 +74,7 @@ namespace Obdalio.Protocols.Scpi.Command
             AddCommand(new SCPICommand(header, handler));
         }
 
-        public void AddCommands(SCPICommand[] commands)
+        public void AddCommands(params SCPICommand[] commands)
         {
             if (commands != null)
             {

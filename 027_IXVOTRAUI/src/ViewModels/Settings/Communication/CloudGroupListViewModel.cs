@@ -1,6 +1,5 @@
 using Configuration;
 using Framework;
-using MaterialDesignThemes.Wpf.Converters;
 using IXVOTRA.CloudClient;
 using IXVOTRA.Common;
 using IXVOTRA.NngClient.API;
