@@ -32,7 +32,7 @@ namespace Framework
     public class InformationDialog : MessageDialog
     {
         public InformationDialog(string title, string message, bool isSuccess = true)
-            : base(title, message, isSuccess ? "✔" : "✖", Text(null, "LAN_OK"), null)
+            : base(title, message, isSuccess ? "✔" : "✖", LanguageHelper.LanguageResource["LAN_OK"], null)
         {
         }
     }
@@ -40,7 +40,7 @@ namespace Framework
     public class ErrorInfoDialog : MessageDialog
     {
         public ErrorInfoDialog(string title, string message)
-            : base(title, message, "✖", Text(null, "LAN_OK"), null)
+            : base(title, message, "✖", LanguageHelper.LanguageResource["LAN_OK"], null)
         {
         }
     }
@@ -48,7 +48,7 @@ namespace Framework
     public class WarningInfoDialog : MessageDialog
     {
         public WarningInfoDialog(string title, string message, bool isShowCancel = true)
-            : base(title, message, "⚠", Text(null, "LAN_OK"), isShowCancel ? Text(null, "LAN_Cancel") : null)
+            : base(title, message, "⚠", LanguageHelper.LanguageResource["LAN_OK"], isShowCancel ? LanguageHelper.LanguageResource["LAN_Cancel"] : null)
         {
         }
     }

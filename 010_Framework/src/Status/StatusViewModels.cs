@@ -33,7 +33,7 @@ namespace Framework
         public void SetFrontDoorState(FrontDoorExecuteStage stage)
         {
             FrontDoorState = stage;
-            Message = LanguageHelper.LanguageResource["LAN_FrontDoor_" + stage];
+            Message = LanguageHelper.LanguageResource["LAN_FrontDoor_" + (int)stage];
         }
     }
 

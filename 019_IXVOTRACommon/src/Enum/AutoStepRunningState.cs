@@ -33,5 +33,10 @@ namespace IXVOTRA.Common.Enum
         ManualStopped,
         Unprepared,
         WaitingPointReached,
+        // 027 (UI) spellings used as case labels.
+        NotInformation = Unkown,
+        Stop = Stopped,
+        InProgress = Running,
+        Pause = Pausing,
     }
 }

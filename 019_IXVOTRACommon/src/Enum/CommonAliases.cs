@@ -340,3 +340,162 @@ public static class WarningWindowStrategyAliases
         public static WarningWindowStrategy never => WarningWindowStrategy.NotPrompt;
     }
 }
+
+// Spellings of the UI (027).
+public static class BoardPMTypeUIAliases
+{
+    extension(BoardPMType)
+    {
+        public static BoardPMType Controller => BoardPMType.Controlling;
+        public static BoardPMType Main => BoardPMType.Controlling;
+        public static BoardPMType CalibrationPM => BoardPMType.Controlling;
+        public static BoardPMType Module1 => BoardPMType.PMH;
+        public static BoardPMType Module2 => BoardPMType.PML;
+        public static BoardPMType ExternalPM1 => BoardPMType.ExtA;
+        public static BoardPMType ExtPM1 => BoardPMType.ExtA;
+        public static BoardPMType EXE => BoardPMType.ExtA;
+        public static BoardPMType PM4 => BoardPMType.ExtA;
+        public static BoardPMType ExternalPM2 => BoardPMType.ExtB;
+        public static BoardPMType ExtPM2 => BoardPMType.ExtB;
+        public static BoardPMType PM4_non => BoardPMType.ExtB;
+        public static BoardPMType PM4non => BoardPMType.ExtB;
+        public static BoardPMType PM7 => BoardPMType.BPM;
+        public static BoardPMType PMC => BoardPMType.IPM;
+        public static BoardPMType PMCDualCell => BoardPMType.IPM;
+        public static BoardPMType Undefine => BoardPMType.Unknown;
+    }
+}
+
+public static class ExtendInfoTypeUIAliases
+{
+    extension(ExtendInfoType)
+    {
+        public static ExtendInfoType ExtelectricalUsbDevice => ExtendInfoType.ElectricalA;
+        public static ExtendInfoType PM5 => ExtendInfoType.S1;
+        public static ExtendInfoType PM6 => ExtendInfoType.S2;
+        public static ExtendInfoType SensorSupplyAlarm => ExtendInfoType.S1;
+        public static ExtendInfoType TestSourcePressure => ExtendInfoType.S1;
+    }
+}
+
+public static class ControllerRunningStatusUIAliases
+{
+    extension(ControllerRunningStatus)
+    {
+        public static ControllerRunningStatus ControlArriving => ControllerRunningStatus.Control;
+        public static ControllerRunningStatus Exhaust_Gas => ControllerRunningStatus.Exhaust;
+        public static ControllerRunningStatus GasExhaust => ControllerRunningStatus.Exhaust;
+        public static ControllerRunningStatus Idle => ControllerRunningStatus.Measure;
+        public static ControllerRunningStatus Standby => ControllerRunningStatus.Measure;
+        public static ControllerRunningStatus LiquidSourceModuleCalibration => ControllerRunningStatus.SupplyPressureModuleCalibration;
+        public static ControllerRunningStatus LoadVolumeExpanderOrAdapter => ControllerRunningStatus.LoadExpanderReset;
+        public static ControllerRunningStatus Newly => ControllerRunningStatus.CtrlModuleChanging;
+        public static ControllerRunningStatus ReacquireAccumulator => ControllerRunningStatus.AccumulatorCheck;
+        public static ControllerRunningStatus ReleasePressure => ControllerRunningStatus.Exhaust;
+        public static ControllerRunningStatus SystemPressureRelief => ControllerRunningStatus.Exhaust;
+    }
+}
+
+public static class ControllerBoardTypeUIAliases
+{
+    extension(ControllerBoardType)
+    {
+        public static ControllerBoardType Int => ControllerBoardType.Liquid;
+        public static ControllerBoardType INT => ControllerBoardType.Liquid;
+        public static ControllerBoardType Extd => ControllerBoardType.Liquid;
+        public static ControllerBoardType LiquidSource => ControllerBoardType.Liquid;
+        public static ControllerBoardType LiquidController => ControllerBoardType.Liquid;
+        public static ControllerBoardType Gemini_S3_1U_UAT => ControllerBoardType.Liquid;
+        public static ControllerBoardType Intg => ControllerBoardType.Gas;
+        public static ControllerBoardType EXT => ControllerBoardType.Gas;
+        public static ControllerBoardType GasSource => ControllerBoardType.Gas;
+        public static ControllerBoardType Halo_S3_UAT => ControllerBoardType.Gas;
+        public static ControllerBoardType BarometerController => ControllerBoardType.PressureBoard;
+    }
+}
+
+public static class CalibrationRecordTypeUIAliases
+{
+    extension(CalibrationRecordType)
+    {
+        public static CalibrationRecordType PRESSURE => CalibrationRecordType.Module;
+        public static CalibrationRecordType Operation => CalibrationRecordType.Module;
+        public static CalibrationRecordType LIQUID => CalibrationRecordType.PressureSource;
+        public static CalibrationRecordType CalibrationSourceModule => CalibrationRecordType.PressureSource;
+        public static CalibrationRecordType MAINTAIN => CalibrationRecordType.SelfCalibration;
+        public static CalibrationRecordType ValveSelfCalibration => CalibrationRecordType.SelfCalibration;
+    }
+}
+
+public static class NngCalibrationRoleUIAliases
+{
+    extension(NngCalibrationRole)
+    {
+        public static NngCalibrationRole Customer => NngCalibrationRole.User;
+        public static NngCalibrationRole Debug => NngCalibrationRole.Admin;
+        public static NngCalibrationRole Auto => NngCalibrationRole.Calibration;
+    }
+}
+
+public static class MeteorologyModeUIAliases
+{
+    extension(MeteorologyMode)
+    {
+        public static MeteorologyMode DirectConnect => MeteorologyMode.Standard;
+        public static MeteorologyMode StandardRevision => MeteorologyMode.Standard;
+        public static MeteorologyMode Verification => MeteorologyMode.VerificationBox;
+        public static MeteorologyMode ExternalModuleRevision => MeteorologyMode.VerificationBox;
+    }
+}
+
+public static class ControlBoardCategoryUIAliases
+{
+    extension(ControlBoardCategory)
+    {
+        public static ControlBoardCategory None => ControlBoardCategory.Unkown;
+        public static ControlBoardCategory High => ControlBoardCategory.HP;
+        public static ControlBoardCategory Medium => ControlBoardCategory.MP;
+        public static ControlBoardCategory Low => ControlBoardCategory.LP;
+    }
+}
+
+public static class ThemeTypeUIAliases
+{
+    extension(ThemeType)
+    {
+        public static ThemeType Flat => ThemeType.Dark;
+        public static ThemeType LightBlue => ThemeType.Light;
+    }
+}
+
+public static class ReciprocationExecuteStageUIAliases
+{
+    extension(ReciprocationExecuteStage)
+    {
+        public static ReciprocationExecuteStage PleaseExecuteTrigger => ReciprocationExecuteStage.Stop;
+    }
+}
+
+public static class RangeSelectionModeUIAliases
+{
+    extension(RangeSelectionMode)
+    {
+        public static RangeSelectionMode ManualRange => RangeSelectionMode.Manual;
+    }
+}
+
+public static class PasswordRoleUIAliases
+{
+    extension(PasswordRole)
+    {
+        public static PasswordRole Operator => PasswordRole.User;
+    }
+}
+
+public static class ExtendInterfaceOutputModeUIAliases
+{
+    extension(ExtendInterfaceOutputMode)
+    {
+        public static ExtendInterfaceOutputMode Fixed => ExtendInterfaceOutputMode.Constant;
+    }
+}

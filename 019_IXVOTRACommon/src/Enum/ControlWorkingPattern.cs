@@ -13,5 +13,12 @@ namespace IXVOTRA.Common.Enum
         Fast,
         Standard,
         Custom,
+        // 027 (UI) spellings used as case labels.
+        HighSpeed = Fast,
+        HighSpeedTrigerMode = Fast,
+        HighSpeedControlMode = Fast,
+        StandardControlMode = Standard,
+        CustomMode = Custom,
+        CustomControlMode = Custom,
     }
 }

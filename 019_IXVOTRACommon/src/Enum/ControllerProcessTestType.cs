@@ -52,5 +52,25 @@ namespace IXVOTRA.Common.Enum
         Unknow =201,
         // Other spellings used as case labels (see CommonAliases.cs for the rest).
         AccumulatorTest = AccumulatorChargingPressure_105,
+        // 027 (UI) names with no counterpart here: values of their own.
+        ManualPressureControl = 131,
+        CalibratedCapacitanceInitialValue = 107,
+        ValveCalibration = 140,
+        PneumaticValveCalibration = 141,
+        // 027 (UI) spellings used as case labels.
+        HighAndLoweringTest = Pressurization_100,
+        LowPressureModulePressureLeakAndDrainTest = LowLeakAndEmpty_101,
+        HighPressureModulePressureLeakAndDrainTest = HighLeakAndEmpty_102,
+        LiquidPumpEfficiencyTest = LiquidPumpEfficiency_103,
+        SpeedRegulationTestOfLiquidPumpMotor = LiquidPumpAdjustSpeed_104,
+        AccumulatorChargingPressureTest = AccumulatorChargingPressure_105,
+        CapacitanceDeletionRulerMeasurement = GridRulerMeasurement_106,
+        RunningInOfBoosterCylinderPiston = BoosterCylinderPistonRunningIn_114,
+        BoosterCylinderMotorSpeedTest = BoosterCylinderMotorSpeed_115,
+        PressureControl = PressureControl_130,
+        SensorZeroDetection = SensorZeroPointDetection_150,
+        InitialInspectionOfComponents = ComponentInitialTest_120,
+        HydraulicPlateSelfDiagnosis = LiquidSelfDiagnosis_121,
+        PumpTest = PumpTest_200,
     }
 }

@@ -14,5 +14,8 @@ namespace IXVOTRA.Common.Enum
 		Controller,
 		StandardInstrument,
 		memory,
+		// 027 (UI) spellings used as case labels.
+		Maintainer = Engineer,
+		Developer = Manufacturer,
 	}
 }

@@ -7,5 +7,7 @@ namespace IXVOTRA.Common.Enum
     {
         RoundTrip,
         OneWay,
+        // 027 (UI) spellings used as case labels.
+        SingleRoute = OneWay,
     }
 }

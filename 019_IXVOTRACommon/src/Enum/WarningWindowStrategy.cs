@@ -18,5 +18,9 @@ namespace IXVOTRA.Common.Enum
         /// 不弹窗提示
         /// </summary>
         NotPrompt,
+        // 027 (UI) spellings used as case labels.
+        ManualShutdown = ManualClose,
+        AfterDelay = DelayClose,
+        NoPopUps = NotPrompt,
     }
 }
