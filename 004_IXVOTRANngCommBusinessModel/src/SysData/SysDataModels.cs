@@ -303,7 +303,7 @@ namespace IXVOTRA.NngComm.BusinessModel.SysData
     }
     public class NngUDisksInserted
     {
-        public string DiskRoot { get; set; }
+        public List<string> DiskRoot { get; set; } = new List<string>();
         public string PNPDeviceID { get; set; }
     }
     public class NngVolumeInfo

@@ -375,6 +375,7 @@ public static class ExtendInfoTypeUIAliases
         public static ExtendInfoType PM6 => ExtendInfoType.S2;
         public static ExtendInfoType SensorSupplyAlarm => ExtendInfoType.S1;
         public static ExtendInfoType TestSourcePressure => ExtendInfoType.S1;
+        public static ExtendInfoType FluidCircuitState => ExtendInfoType.S1;
     }
 }
 

@@ -9,5 +9,6 @@ namespace IXVOTRA.Common.Enum
         OneWay,
         // 027 (UI) spellings used as case labels.
         SingleRoute = OneWay,
+        Round = RoundTrip,
     }
 }

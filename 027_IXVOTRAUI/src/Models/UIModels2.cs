@@ -22,7 +22,7 @@ namespace IXVOTRA.UI
     public class CalEditPoint
     {
         public int ID { get; set; }
-        public double Value { get; set; }
+        public string Value { get; set; }
     }
 
     /// <summary>The points to calibrate of one detected module.</summary>

@@ -98,8 +98,8 @@ namespace IXVOTRA.UI.ViewModels
             {
                 record.CalibrationValues.Add(new NngCalibrationValues()
                 {
-                    IndicatingValues = v.RealCalValue,
-                    StandardValues = v.CorrectionRefValue,
+                    IndicatingValues = v.RealCalValue.ParseValue(),
+                    StandardValues = v.CorrectionRefValue.ParseValue(),
                 });
             }
             record.RecordType.Value = CalibrationRecordType.PRESSURE;

@@ -525,7 +525,7 @@ namespace IXVOTRA.UI.ViewModels
 
             foreach (var item in MultipointCalInfos)
             {
-                record.CalibrationValues.Add(new IXVOTRA.NngComm.BusinessModel.Module.NngCalibrationValues() { IndicatingValues = item.RealCalValue, StandardValues = item.CorrectionRefValue });
+                record.CalibrationValues.Add(new IXVOTRA.NngComm.BusinessModel.Module.NngCalibrationValues() { IndicatingValues = item.RealCalValue.ParseValue(), StandardValues = item.CorrectionRefValue.ParseValue() });
             }
 
             record.RecordType.Value = CalibrationRecordType.Operation;
