@@ -1,3 +1,6 @@
+using IXVOTRA.Common.Enum;
+using IXVOTRA.NngComm.BusinessModel.SysData;
+
 namespace IXVOTRA.BLL.NngService
 {
     partial class RepMgr
@@ -21,6 +24,8 @@ namespace IXVOTRA.BLL.NngService
             InitHandler_SettingThreshold();
             InitHandler_Remote();
             InitializeSCRepMgr();
+            // The clients ask for it; the service keeps no product authorization data beyond ReadAuthorizationInfo.
+            RepService.RegisterMessageHandler(MethodName.GetProductAuthorizationInfo, msg => new NngProductAuthorizationInfo());
         }
     }
 }

@@ -2,3 +2,5 @@
 global using CommunityToolkit.Mvvm.Input;
 global using IXVOTRA.NngClient.API;
 global using IXVOTRA.NngClient.Model;
+global using CommunityToolkit.Mvvm.ComponentModel;
+global using Framework;

@@ -25,7 +25,6 @@ using Obdalio.Core;
 using IXVOTRA.UI.ViewModels;
 using IXVOTRA.UI.ViewModels.Dialog;
 using Framework;
-using System.Text.Json.Nodes;
 
 namespace IXVOTRA.UI
 {

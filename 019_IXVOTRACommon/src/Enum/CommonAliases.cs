@@ -376,6 +376,7 @@ public static class ExtendInfoTypeUIAliases
         public static ExtendInfoType SensorSupplyAlarm => ExtendInfoType.S1;
         public static ExtendInfoType TestSourcePressure => ExtendInfoType.S1;
         public static ExtendInfoType FluidCircuitState => ExtendInfoType.S1;
+        public static ExtendInfoType PistonCurPos => ExtendInfoType.PistonPosition;
     }
 }
 
@@ -474,6 +475,7 @@ public static class ReciprocationExecuteStageUIAliases
     extension(ReciprocationExecuteStage)
     {
         public static ReciprocationExecuteStage PleaseExecuteTrigger => ReciprocationExecuteStage.Stop;
+        public static ReciprocationExecuteStage Increasing => ReciprocationExecuteStage.Executing;
     }
 }
 

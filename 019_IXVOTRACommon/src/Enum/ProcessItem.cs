@@ -23,5 +23,9 @@ namespace IXVOTRA.Common.Enum
         SensorCalibration,
         Flow,
         Yoke,
+        // 027 (UI) spellings used as case labels.
+        ValvesSelfCalibration = CalibrationAuto,
+        LiquidSourceModuleCalibration = CalibrationSourceModule,
+        SystemPressureRelief = Exhaust,
     }
 }

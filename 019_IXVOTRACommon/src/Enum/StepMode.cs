@@ -14,5 +14,9 @@ namespace IXVOTRA.Common.Enum
 		PercentValue = Percent,
 		StepValue = Value,
 		CustomArray = Custom,
+		// 027 (UI) spellings used as case labels.
+		StepPoint = Point,
+		Percentage = Percent,
+		EngineeringUnit = Value,
 	}
 }

@@ -34,7 +34,6 @@ namespace IXVOTRA.UI
 
     public enum ExtendInfoShowType { ExtS1, ExtS1_WithTimeDelay, Switch }
 
-    public enum SwitchActionTypeByValue { High, Low }
 
     /// <summary>
     /// The controller's module kinds under the names the auto-step screen uses; they are the

@@ -71,8 +71,13 @@ namespace IXVOTRA.UI
     public class DigitalPressureAdjustInfo : ObservableObject
     {
         private bool _IsSelected;
+        private string _Value;
+        private bool _isVisible, _IsDot;
         public int Index { get; set; }
         public bool isEnableSelected { get; set; }
+        public string Value { get => _Value; set => SetProperty(ref _Value, value); }
+        public bool IsDot { get => _IsDot; set => SetProperty(ref _IsDot, value); }
+        public bool isVisible { get => _isVisible; set => SetProperty(ref _isVisible, value); }
         public bool IsSelected { get => _IsSelected; set => SetProperty(ref _IsSelected, value); }
     }
 

@@ -110,13 +110,6 @@ namespace IXVOTRA.UI
         public string PointValue { get; set; }
     }
 
-    /// <summary>An operation-data file offered for export.</summary>
-    public class OperationDataDBInfo
-    {
-        public string Name { get; set; }
-        public string FullPath { get; set; }
-    }
-
     /// <summary>An upgrade package found on the USB disk.</summary>
     public class SelectUpgradeFileListItem
     {

@@ -1,3 +1,4 @@
+using IXVOTRA.NngComm.BusinessModel.Controller;
 using CommunityToolkit.Mvvm.Input;
 using Configuration;
 using Framework;

@@ -118,7 +118,7 @@ namespace IXVOTRA.UI.ViewModels
                         double actual;
                         // A point is kept only if both values parse as numbers; a point with
                         // either value unparsable is dropped silently rather than shown.
-                        if (double.TryParse(value.StandardValues, out standard) && double.TryParse(value.IndicatingValues, out actual))
+                        if (double.TryParse(value.StandardValues.ToString(), out standard) && double.TryParse(value.IndicatingValues.ToString(), out actual))
                         {
                             CalibrationRecordInfo.CalibrationPoints.Add(new CalibrationRecordData(standard, actual));
                         }

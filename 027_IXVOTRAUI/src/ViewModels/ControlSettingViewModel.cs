@@ -464,7 +464,7 @@ namespace IXVOTRA.UI.ViewModels
         {
             // Failures leave the previous step mode in place; success reloads the setup so related
             // fields shown on the screen follow.
-            var stepMode = (StepMode)Enum.Parse(typeof(StepMode), strStepMode);
+            var stepMode = (Common.Enum.StepMode)Enum.Parse(typeof(Common.Enum.StepMode), strStepMode);
             var result = ControllerAPI.SetManualStepMode(stepMode);
             if (!result)
             {

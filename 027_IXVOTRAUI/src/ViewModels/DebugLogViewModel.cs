@@ -13,6 +13,7 @@ using System.Text.RegularExpressions;
 using System.Windows.Input;
 using Obdalio.Log;
 using NLog.Config;
+using LogLevel = NLog.LogLevel;
 
 namespace IXVOTRA.UI.ViewModels
 {

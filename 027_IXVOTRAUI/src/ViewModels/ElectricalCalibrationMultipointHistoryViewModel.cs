@@ -73,7 +73,7 @@ namespace IXVOTRA.UI.ViewModels
 
             if (data != null && data.HasCalibrationData)
             {
-                CalibrationUnit = "(" + data.Channel.UnitName + ")";
+                CalibrationUnit = "(" + data.Channel.Unit?.Name + ")";
                 CalibrationDate = data.CalibrationDateTime;
 
                 // Clearing happens only when new data exists; otherwise earlier rows stay, so a

@@ -833,7 +833,7 @@ public class GasControlSettingViewModel : MasterStyle.WindowViewModelBase
     /// </summary>
     private void EditManualStepMode(string strStepMode)
     {
-        StepMode mode = (StepMode)Enum.Parse(typeof(StepMode), strStepMode);
+        Common.Enum.StepMode mode = (Common.Enum.StepMode)Enum.Parse(typeof(Common.Enum.StepMode), strStepMode);
         bool isSuccess = NngClient.API.ControllerAPI.SetManualStepMode(mode);
         if (!isSuccess)
         {

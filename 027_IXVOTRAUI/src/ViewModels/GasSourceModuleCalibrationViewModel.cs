@@ -70,7 +70,7 @@ namespace IXVOTRA.UI.ViewModels
                     {
                         // Keeps the current pump and valve states from live data and forces the
                         // two flagged outputs on before zeroing.
-                        var setsucc = ControllerAPI.SetGasControlOutput_All(1, 1, gasInfo.Pump, true,
+                        var setsucc = ControllerAPI.SetGasControlOutput_All(1, 1, (float)gasInfo.Pump, true,
                             gasInfo.V1, gasInfo.V2, true, gasInfo.V4, gasInfo.V5, gasInfo.V6, gasInfo.IV);
                         // Zeroing is attempted only if setting the outputs succeeded.
                         var setsucc2 = setsucc && ControllerAPI.SetGasSourcePMZero(true);
@@ -113,7 +113,7 @@ namespace IXVOTRA.UI.ViewModels
                     var gasInfo = ControllerAPI.GetNngLiveData()?.NngGasCtrlInfo;
                     if (gasInfo != null)
                     {
-                        var setsucc = ControllerAPI.SetGasControlOutput_All(1, 1, gasInfo.Pump, true,
+                        var setsucc = ControllerAPI.SetGasControlOutput_All(1, 1, (float)gasInfo.Pump, true,
                             gasInfo.V1, gasInfo.V2, true, gasInfo.V4, gasInfo.V5, gasInfo.V6, gasInfo.IV);
                         var setsucc2 = setsucc && ControllerAPI.SetGasSourcePMZero(false);
                         if (!setsucc || !setsucc2)

@@ -4,7 +4,6 @@ using IXVOTRA.UI.MasterStyle;
 using IXVOTRA.UI.Views;
 using IXVOTRA.NngClient.Model;
 using IXVOTRA.NngClient.API;
-using static IXVOTRA.Common.ControllerEnum;
 
 namespace IXVOTRA.UI.ViewModels
 {

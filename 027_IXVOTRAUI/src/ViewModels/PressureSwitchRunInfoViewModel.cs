@@ -45,7 +45,7 @@ namespace IXVOTRA.UI.ViewModels
         /// </summary>
         public PressureSwitchRunInfoViewModel(PressureSwitchTestInfo testInfo)
         {
-            IXVOTRA.NngClient.API.ControllerAPI.SetMeasure(is_log: false);
+            IXVOTRA.NngClient.API.ControllerAPI.SetMeasure();
             
             this.TestInfo = testInfo;
             if (this.TestInfo.RunInfo == null)

@@ -338,13 +338,13 @@ namespace IXVOTRA.UI.ViewModels
             var language = LanguageHelper.LanguageResource;
             switch (pressureMedium)
             {
-                case PressureMedium.Gas:
+                case Common.Enum.PressureMedium.Gas:
                     text = language["LAN_Gas"];
                     break;
-                case PressureMedium.Water:
+                case Common.Enum.PressureMedium.Water:
                     text = language["LAN_Water"];
                     break;
-                case PressureMedium.Oil:
+                case Common.Enum.PressureMedium.Oil:
                     text = language["LAN_Oil"];
                     break;
             }

@@ -120,7 +120,7 @@ namespace IXVOTRA.UI.ViewModels
             //取消订阅
             ControllerAPI.LiveDataReceived -= ReceiveLiveData;
             //压力关闭停止测试
-            ControllerAPI.SetMeasure(isStart: false, isUserOperation: true);
+            ControllerAPI.SetMeasure();
         }
 
         private void ReDetection()

@@ -5,7 +5,7 @@ using IXVOTRA.NngClient.Model;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using static IXVOTRA.Common.Enum;
+using IXVOTRA.Common.Enum;
 
 namespace IXVOTRA.UI.ViewModels.Dialog
 {

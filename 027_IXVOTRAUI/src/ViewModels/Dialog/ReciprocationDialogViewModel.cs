@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows.Input;
-using static IXVOTRA.Common.Enum;
+using IXVOTRA.Common.Enum;
 
 namespace IXVOTRA.UI.ViewModels.Dialog
 {

@@ -291,7 +291,7 @@ namespace IXVOTRA.UI.ViewModels.Settings.SystemService.SystemCalibration
                 // Keeps the controller's current unit and pressure type and changes only the
                 // value.
                 NngTargetInfo tInfo = ControllerAPI.GetTargetInfo();
-                bool result = ControllerAPI.SetTarget(target, tInfo.UnitId, tInfo.PType);
+                bool result = ControllerAPI.SetTarget(target, tInfo.UnitId, tInfo.PType).IsSuccess;
                 return result;
             }
             catch (Exception)

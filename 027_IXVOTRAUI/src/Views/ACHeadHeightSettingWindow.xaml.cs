@@ -1,0 +1,21 @@
+using System.Collections.ObjectModel;
+using Framework;
+using IXVOTRA.Common.Enum;
+using IXVOTRA.UI.ViewModels;
+using IXVOTRA.UI.ViewModels.Dialog;
+using IXVOTRA.UI.ViewModels.Settings.Communication;
+using Obdalio.Core;
+
+namespace IXVOTRA.UI.Views
+{
+    public partial class ACHeadHeightSettingWindow : SettingWindow
+    {
+        public ACHeadHeightSettingWindow(HeightCorrection heightCorrection) : base(false)
+        {
+            InitializeComponent();
+            HeightCorrection = heightCorrection;
+        }
+
+        public HeightCorrection HeightCorrection { get; }
+    }
+}

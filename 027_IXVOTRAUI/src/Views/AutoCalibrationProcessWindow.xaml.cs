@@ -1,0 +1,19 @@
+using System.Collections.ObjectModel;
+using Framework;
+using IXVOTRA.Common.Enum;
+using IXVOTRA.UI.ViewModels;
+using IXVOTRA.UI.ViewModels.Dialog;
+using IXVOTRA.UI.ViewModels.Settings.Communication;
+using Obdalio.Core;
+
+namespace IXVOTRA.UI.Views
+{
+    public partial class AutoCalibrationProcessWindow : SettingWindow
+    {
+        public AutoCalibrationProcessWindow(AutoCalibrationModel model) : base(false)
+        {
+            InitializeComponent();
+            _ViewModel = new AutoCalibrationProcessViewModel(model);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Collections.ObjectModel;
+using Framework;
+using IXVOTRA.Common.Enum;
+using IXVOTRA.UI.ViewModels;
+using IXVOTRA.UI.ViewModels.Dialog;
+using IXVOTRA.UI.ViewModels.Settings.Communication;
+using Obdalio.Core;
+
+namespace IXVOTRA.UI.Views.Diglog
+{
+    public partial class GasExhaustDialog : SettingWindow
+    {
+        public GasExhaustDialog() : base(false)
+        {
+            InitializeComponent();
+            _ViewModel = new GasExhaustViewModel();
+        }
+    }
+}
