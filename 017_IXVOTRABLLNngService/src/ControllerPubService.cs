@@ -638,7 +638,7 @@ namespace IXVOTRA.BLL.NngService
             stepInfo.CyclesIndex = AutoStepManager.Instance.RunningInfo.CycleIndex;
             // In Round travel the list holds the up path and the down path, so the point count
             // shown is half. For example, 10 stored points show as 5.
-            stepInfo.PointCount = AutoStepManager.Instance.Option.TravelMode == TravelMode.Round
+            stepInfo.PointCount = AutoStepManager.Instance.Option.TravelMode == TravelMode.RoundTrip
                 ? AutoStepManager.Instance.RunningInfo.StepPointsCount / 2
                 : AutoStepManager.Instance.RunningInfo.StepPointsCount;
             stepInfo.PointIndex = AutoStepManager.Instance.RunningInfo.StepPointsIndex;
@@ -685,7 +685,7 @@ namespace IXVOTRA.BLL.NngService
             // In Round travel the down path is folded back onto the same numbers. For example,
             // with 10 stored points, raw index 7 becomes 8, which is above 5, so it shows as 10 -
             // 8 + 1 = 3.
-            if (AutoStepManager.Instance.Option.TravelMode == TravelMode.Round && stepInfo.PointIndex > stepInfo.PointCount)
+            if (AutoStepManager.Instance.Option.TravelMode == TravelMode.RoundTrip && stepInfo.PointIndex > stepInfo.PointCount)
             {
                 stepInfo.PointIndex = AutoStepManager.Instance.RunningInfo.StepPointsCount - stepInfo.PointIndex + 1;
             }

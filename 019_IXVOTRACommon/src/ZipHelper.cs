@@ -11,6 +11,12 @@ namespace IXVOTRA.Common
     /// </summary>
     public static class ZipHelper
     {
+        /// <summary>Packs a folder (with its subfolders) into a zip file.</summary>
+        public static void ZipFileDirectory(string directory, string zipFile)
+        {
+            new FastZip().CreateZip(zipFile, directory, true, null);
+        }
+
         public static bool UnZipWithPercent(string zipFile, string destDirectory, string password, bool overwrite, Func<double, double, double> progress, CancellationTokenSource cts)
         {
             using (var zip = new ZipFile(zipFile))

@@ -539,12 +539,12 @@ namespace IXVOTRA.UI
             switch ((int)liveData.ControllerPMType)
             {
                 case -1:
-                case (int)BoardPMType.IntPm:
+                case (int)BoardPMType.Controlling:
                     LiveData.RangeSelectIconSource = Configuration.UserConfig.Instance.Theme != ThemeType.Dark ?
                          "intModule_Black_Range_DrawingImage"
                       : "intModule_White_Range_DrawingImage";
                     break;
-                case (int)BoardPMType.PmHmAbs:
+                case (int)BoardPMType.PMH:
                     if (liveData.BoardType == ControllerBoardType.GasSource)
                     {
                         LiveData.RangeSelectIconSource = Configuration.UserConfig.Instance.Theme != ThemeType.Dark ?
@@ -556,19 +556,19 @@ namespace IXVOTRA.UI
                            "intModule_Black_Range_DrawingImage"
                         : "intModule_White_Range_DrawingImage";
                     break;
-                case (int)BoardPMType.PmLm:
+                case (int)BoardPMType.PML:
                     LiveData.RangeSelectIconSource = Configuration.UserConfig.Instance.Theme != ThemeType.Dark ?
                          "pmlModule_Black_Range_DrawingImage"
                       : "pmlModule_White_Range_DrawingImage";
                     break;
-                case (int)BoardPMType.DataAcquirerModule:
-                case (int)BoardPMType.FreeExtModule:
+                case (int)BoardPMType.ExtA:
+                case (int)BoardPMType.ExtB:
                     LiveData.RangeSelectIconSource = Configuration.UserConfig.Instance.Theme != ThemeType.Dark ?
                           "extModule_Black_Range_DrawingImage"
                        : "extModule_White_Range_DrawingImage";
                     break;
-                case (int)BoardPMType.PmHmRef:
-                case (int)BoardPMType.ReferenceExtModule:
+                case (int)BoardPMType.ATM:
+                case (int)BoardPMType.BPM:
                     LiveData.RangeSelectIconSource = Configuration.UserConfig.Instance.Theme != ThemeType.Dark ?
                             "atmModule_Black_Range_DrawingImage"
                         : "atmModule_White_Range_DrawingImage";
@@ -752,11 +752,11 @@ namespace IXVOTRA.UI
             // control onto that module's first range, in manual range mode.
             if (liveData.IsExternalModuleOnline && IsMeteorologyVersion && _IsMainViewActived)
             {
-                if (liveData.ControllerPMType != BoardPMType.DataAcquirerModule)
+                if (liveData.ControllerPMType != BoardPMType.ExtA)
                 {
                     //强制设置互为模式切换到最大量程
                     var ranges = ControllerAPI.GetRangeInfo();
-                    var pm = ranges.Modules.FirstOrDefault(o => o.BoardPMType == BoardPMType.DataAcquirerModule);
+                    var pm = ranges.Modules.FirstOrDefault(o => o.BoardPMType == BoardPMType.ExtA);
                     // Stays null when no data-acquirer module is listed, and then nothing is
                     // changed.
                     int? index = pm?.Ranges.First()?.ControlRangeIndex;

@@ -226,14 +226,14 @@ namespace IXVOTRA.UI
         {
             switch (boardPMType)
             {
-                case BoardPMType.None:
-                case BoardPMType.Orignal://绝压
+                case BoardPMType.Unknown:
+                case BoardPMType.ATMRefInner://绝压
                     break;
-                case BoardPMType.IntOne:
+                case BoardPMType.Controlling:
                     IconSource = "intModule_Range_DrawingImage";
                     SelectedIconSource = "intModule_White_Range_DrawingImage";
                     break;
-                case BoardPMType.IntTwo:
+                case BoardPMType.PMH:
                     if (controllerBoardType == ControllerBoardType.Liquid)
                     {
                         IconSource = "pmhModule_Range_DrawingImage";
@@ -245,17 +245,17 @@ namespace IXVOTRA.UI
                         SelectedIconSource = "intModule_White_Range_DrawingImage";
                     }
                     break;
-                case BoardPMType.Liquid:
+                case BoardPMType.PML:
                     IconSource = "pmlModule_Range_DrawingImage";
                     SelectedIconSource = "pmlModule_White_Range_DrawingImage";
                     break;
-                case BoardPMType.Sealevel:
-                case BoardPMType.External:
+                case BoardPMType.ExtB:
+                case BoardPMType.ExtA:
                     IconSource = "extModule_Range_DrawingImage";
                     SelectedIconSource = "extModule_White_Range_DrawingImage";
                     break;
-                case BoardPMType.AtmosphericPressure:
-                case BoardPMType.DifferentialPressure:
+                case BoardPMType.ATM:
+                case BoardPMType.BPM:
                     IconSource = "atmModule_Range_DrawingImage";
                     SelectedIconSource = "atmModule_White_Range_DrawingImage";
                     break;
@@ -307,26 +307,26 @@ namespace IXVOTRA.UI
                 string IconSource = "";
                 switch (t)
                 {
-                    case BoardPMType.IntTwo:
+                    case BoardPMType.PMH:
                         IconSource = liveData?.BoardType == ControllerBoardType.Int ? "intModule_Range_DrawingImage" : "pmhModule_Range_DrawingImage";
                         break;
-                    case BoardPMType.Liquid:
+                    case BoardPMType.PML:
                         IconSource = liveData?.BoardType == ControllerBoardType.Int ? "intModule_Range_DrawingImage" : "pmlModule_Range_DrawingImage";
                         break;
-                    case BoardPMType.Sealevel:
-                    case BoardPMType.External:
+                    case BoardPMType.ExtB:
+                    case BoardPMType.ExtA:
                         IconSource = "extModule_Range_DrawingImage";
                         break;
-                    case BoardPMType.AtmosphericPressure:
-                    case BoardPMType.DifferentialPressure:
+                    case BoardPMType.ATM:
+                    case BoardPMType.BPM:
                         IconSource = "atmModule_Range_DrawingImage";
                         break;
                 }
                 return IconSource;
             };
 
-            // Each BoardPMType value is used directly as a module index, so the enum values and
-            // the module indices must stay aligned.
+            // Each BoardPMType value (once, though several names share some) is used directly as a
+            // module index, so the enum values and the module indices must stay aligned.
             var infos = Enum.GetValues<BoardPMType>().Select(x =>
             (
                 ModuleAPI.GetModuleInfoByIndex((int)x),
@@ -344,15 +344,15 @@ namespace IXVOTRA.UI
 
                 switch (x.x)
                 {
-                    case BoardPMType.IntTwo:
-                    case BoardPMType.Liquid:
+                    case BoardPMType.PMH:
+                    case BoardPMType.PML:
                         return checkCaliDateSxpire(x.Item2, remindConfig.InnerModuleRemindTime);
-                    case BoardPMType.Sealevel:
+                    case BoardPMType.ExtB:
                         return false;//海平面无需校准
-                    case BoardPMType.External:
+                    case BoardPMType.ExtA:
                         return checkCaliDateSxpire(x.Item2, remindConfig.ExterModuleRemindTime);
-                    case BoardPMType.AtmosphericPressure:
-                    case BoardPMType.DifferentialPressure:
+                    case BoardPMType.ATM:
+                    case BoardPMType.BPM:
                         return checkCaliDateSxpire(x.Item2, remindConfig.ATMModuleRemindTime);
                 }
                 return false;

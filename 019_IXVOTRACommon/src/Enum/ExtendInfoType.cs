@@ -29,21 +29,5 @@ namespace IXVOTRA.Common.Enum
         VP = 21,
         // 027 (UI) names with no counterpart here: values of their own.
         Ac = 22,
-        // 027 (UI) spellings used as case labels.
-        Max = MaxValue,
-        Min = MinValue,
-        Avg = Average,
-        Rate = ChangeRate,
-        PP = PeakToPeak,
-        ExtS1 = S1,
-        ExtS2 = S2,
-        ExtPin = Pin,
-        ExtPctl = Pctl,
-        ExtM_H = IPMH,
-        ExtM_L = IPML,
-        ExtM = Ext,
-        BarPM = Baro,
-        Piston = PistonPosition,
-        PressureSwitch = Switch,
     }
 }

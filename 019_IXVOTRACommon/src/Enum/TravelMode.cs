@@ -7,8 +7,5 @@ namespace IXVOTRA.Common.Enum
     {
         RoundTrip,
         OneWay,
-        // 027 (UI) spellings used as case labels.
-        SingleRoute = OneWay,
-        Round = RoundTrip,
     }
 }

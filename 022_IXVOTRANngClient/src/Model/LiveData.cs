@@ -107,6 +107,21 @@ namespace IXVOTRA.NngClient.Model
         /// </summary>
         public bool MuteControlEnable { get; set; } = false;
         public bool VolumeTypeIsFixed { get; set; } = false;
+        // Display state the UI (027) keeps on its copy of the live data.
+        public string ControlModeIconSource { get; set; }
+        public string MuteControlconSource { get; set; }
+        public string RangeModeIconSource { get; set; }
+        public string RangeSelectIconSource { get; set; }
+        public string ValueTextColor { get; set; }
+        public string UnitTextColor { get; set; }
+        public bool ShowVolumeTypeIsFixed { get; set; }
+        public bool ControlPressureRateEnable { get; set; }
+        public bool VentRateEnable { get; set; }
+        public StepMode ManualStepMode { get; set; }
+        public string ManualStepValueText { get; set; }
+        public double SetPoint { get; set; }
+        public string SetPointText { get; set; }
+        public bool IsLiquid { get; set; }
         public LiquidCircuitInfo LiquidCircuitInfo { get; set; }
         public BoardLiveData BoardLiveData { get; set; }
         public GasControlInfo GasControlInfo { get; set; }

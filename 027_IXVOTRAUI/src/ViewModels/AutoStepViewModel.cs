@@ -303,10 +303,10 @@ namespace IXVOTRA.UI.ViewModels
             //行程模式
             switch (autoStepInfo.TravelMode)
             {
-                case TravelMode.Round:
+                case TravelMode.RoundTrip:
                     AutoStep.CurrentTripMode = StepTripMode.Round;
                     break;
-                case TravelMode.SingleRoute:
+                case TravelMode.OneWay:
                     AutoStep.CurrentTripMode = StepTripMode.Single;
                     break;
             }

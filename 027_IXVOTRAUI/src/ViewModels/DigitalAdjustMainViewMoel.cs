@@ -296,8 +296,8 @@ namespace IXVOTRA.UI.ViewModels
             #region 主模块显示模块图标
             switch (liveData.ControllerPMType)
             {
-                case BoardPMType.NoPM:
-                case BoardPMType.INT:
+                case BoardPMType.Unknown:
+                case BoardPMType.Controlling:
                     LiveData.RangeSelectIconSource = Configuration.UserConfig.Instance.Theme == ThemeType.LightBlue ? "intModule_Black_Range_DrawingImage" : "intModule_White_Range_DrawingImage";
                     break;
                 case BoardPMType.PMH:
@@ -311,12 +311,12 @@ namespace IXVOTRA.UI.ViewModels
                 case BoardPMType.PML:
                     LiveData.RangeSelectIconSource = Configuration.UserConfig.Instance.Theme == ThemeType.LightBlue ? "pmlModule_Black_Range_DrawingImage" : "pmlModule_White_Range_DrawingImage";
                     break;
-                case BoardPMType.EXI_A:
-                case BoardPMType.EXI_V:
+                case BoardPMType.ExtA:
+                case BoardPMType.ExtB:
                     LiveData.RangeSelectIconSource = Configuration.UserConfig.Instance.Theme == ThemeType.LightBlue ? "extModule_Black_Range_DrawingImage" : "extModule_White_Range_DrawingImage";
                     break;
-                case BoardPMType.ATM_A:
-                case BoardPMType.ATM_V:
+                case BoardPMType.ATM:
+                case BoardPMType.BPM:
                     LiveData.RangeSelectIconSource = Configuration.UserConfig.Instance.Theme == ThemeType.LightBlue ? "atmModule_Black_Range_DrawingImage" : "atmModule_White_Range_DrawingImage";
                     break;
             }

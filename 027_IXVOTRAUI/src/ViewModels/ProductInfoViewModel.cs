@@ -135,11 +135,11 @@ namespace IXVOTRA.UI.ViewModels
                                 // types isOnlie never becomes true, so this loop never ends.
                                 while (!isOnlie)
                                 {
-                                    if (boardPMType == BoardPMType.PmH)
+                                    if (boardPMType == BoardPMType.PMH)
                                     {
                                         isOnlie = ControllerAPI.GetLiveData().IPMHIsOnline;
                                     }
-                                    else if (boardPMType == BoardPMType.PmL)
+                                    else if (boardPMType == BoardPMType.PML)
                                     {
                                         isOnlie = ControllerAPI.GetLiveData().IPMLIsOnline;
                                     }
@@ -219,14 +219,14 @@ namespace IXVOTRA.UI.ViewModels
                 // is just the module word.
                 switch (productInfo.Modules[i].PMType)
                 {
-                    case BoardPMType.None:
+                    case BoardPMType.Unknown:
                         break;
-                    case BoardPMType.PmI:
+                    case BoardPMType.Controlling:
                         // 内置模块
                         moduleType = language["LAN_Pressure"];
                         productItem2.IconSource = "intModule_Range_DrawingImage";
                         break;
-                    case BoardPMType.PmH:
+                    case BoardPMType.PMH:
                         if (boardType == ControllerBoardType.LiquidController)
                         {
                             moduleType = language["LAN_ProductInfo_HighPressure"];
@@ -238,18 +238,18 @@ namespace IXVOTRA.UI.ViewModels
                             productItem2.IconSource = "intModule_Range_DrawingImage";
                         }
                         break;
-                    case BoardPMType.PmL:
+                    case BoardPMType.PML:
                         moduleType = language["LAN_ProductInfo_LowPressure"];
                         productItem2.IconSource = "pmlModule_Range_DrawingImage";
                         break;
-                    case BoardPMType.PmZ1:
-                    case BoardPMType.PmZ2:
+                    case BoardPMType.ExtA:
+                    case BoardPMType.ExtB:
                         // 扩展模块
                         moduleType = language["LAN_Extend"];
                         productItem2.IconSource = "extModule_Range_DrawingImage";
                         break;
-                    case BoardPMType.PmA1:
-                    case BoardPMType.PmA2:
+                    case BoardPMType.ATM:
+                    case BoardPMType.BPM:
                         // 大气压模块
                         moduleType = language["LAN_AtmosphericPressure"];
                         productItem2.IconSource = "atmModule_Range_DrawingImage";

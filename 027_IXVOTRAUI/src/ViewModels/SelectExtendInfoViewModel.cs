@@ -193,7 +193,7 @@ namespace IXVOTRA.UI.ViewModels
                         // the panel is hidden.
                         if (!ControllerAPI.IsLiquidControl)
                         {
-                            NngClient.Model.ExtendInfo temp = liveData.RealTimeInfo.FirstOrDefault(o => o.Type == ExtendInfoType.ExtM);
+                            NngClient.Model.ExtendInfo temp = liveData.RealTimeInfo.FirstOrDefault(o => o.Type == ExtendInfoType.Ext);
                             if(temp!=null)
                             {
                                 IsShowExtModuleInfo = true;
@@ -208,7 +208,7 @@ namespace IXVOTRA.UI.ViewModels
 
                             for (int i = 0; i < liveData.RealTimeInfo.Count; i++)
                             {
-                                if (liveData.RealTimeInfo[i].Type != ExtendInfoType.ExtM)
+                                if (liveData.RealTimeInfo[i].Type != ExtendInfoType.Ext)
                                 {
                                     RunningInfoList.Add(GetExtendInfo(liveData.RealTimeInfo[i], liveData.PressureSwitchCategory));
                                 }
@@ -230,7 +230,7 @@ namespace IXVOTRA.UI.ViewModels
                     // refreshed separately below, with only its value and colour.
                     UpdateRealTimeInfo(liveData.RealTimeInfo, liveData.PressureSwitchCategory);
 
-                    NngClient.Model.ExtendInfo tempNngExtendInfo = liveData.RealTimeInfo.FirstOrDefault(o => o.Type == ExtendInfoType.ExtM);
+                    NngClient.Model.ExtendInfo tempNngExtendInfo = liveData.RealTimeInfo.FirstOrDefault(o => o.Type == ExtendInfoType.Ext);
                     if (tempNngExtendInfo != null && !ControllerAPI.IsLiquidControl)
                     {
                         IsShowExtModuleInfo = true;
@@ -312,24 +312,24 @@ namespace IXVOTRA.UI.ViewModels
 
             switch (nngExtendInfo.Type)
             {
-                case ExtendInfoType.Max://最大值
+                case ExtendInfoType.MaxValue://最大值
                     name = "Max";
                     fullName = name + " (" + lg["LAN_RunningInfo_Max"] + ")";
                     break;
-                case ExtendInfoType.Min://最小值
+                case ExtendInfoType.MinValue://最小值
 
                     name = "Min";
                     fullName = name + " (" + lg["LAN_RunningInfo_Min"] + ")";
                     break;
-                case ExtendInfoType.Avg://平均值
+                case ExtendInfoType.Average://平均值
                     name = "Avg";
                     fullName = name + " (" + lg["LAN_RunningInfo_Avg"] + ")";
                     break;
-                case ExtendInfoType.Rate://速率
+                case ExtendInfoType.ChangeRate://速率
                     name = "Rate";
                     fullName = name + " (" + lg["LAN_RunningInfo_Rate"] + ")";
                     break;
-                case ExtendInfoType.PP://峰峰值
+                case ExtendInfoType.PeakToPeak://峰峰值
                     name = "P-P";
                     fullName = name + " (" + lg["LAN_RunningInfo_PP"] + ")";
                     break;
@@ -341,7 +341,7 @@ namespace IXVOTRA.UI.ViewModels
                     name = "I";
                     fullName = name + " (" + lg["LAN_RunningInfo_Int"] + ")";
                     break;
-                case ExtendInfoType.ExtS1://气源值
+                case ExtendInfoType.S1://气源值
                     name = "Supply";
                     fullName = name + " (" + lg["LAN_RunningInfo_S1"] + ")";
                     // Reads _NngLiveData, so a frame must already be stored; a regulator selects
@@ -349,39 +349,39 @@ namespace IXVOTRA.UI.ViewModels
                     extendInfo.ShowType = _NngLiveData.HasElecPressureRugulator ? ExtendInfoShowType.ExtS1_WithTimeDelay : ExtendInfoShowType.ExtS1;
                     break;
 
-                case ExtendInfoType.ExtS2:
+                case ExtendInfoType.S2:
                     name = "Vacuum";
                     fullName = name + " (" + lg["LAN_RunningInfo_S2"] + ")";
                     break;
-                case ExtendInfoType.ExtPin:
+                case ExtendInfoType.Pin:
                     name = "Pin";
                     fullName = name + " (" + lg["LAN_RunningInfo_Pin"] + ")";
                     break;
-                case ExtendInfoType.ExtPctl:
+                case ExtendInfoType.Pctl:
                     name = "Pctl";
                     fullName = name + " (" + lg["LAN_RunningInfo_Pctl"] + ")";
                     break;
-                case ExtendInfoType.ExtM_H://通道     
+                case ExtendInfoType.IPMH://通道     
                     name = "H";
                     fullName = name + " (" + lg["LAN_RunningInfo_IPMH"] + ")";
                     break;
-                case ExtendInfoType.ExtM_L:
+                case ExtendInfoType.IPML:
                     name = "L";
                     fullName = name + " (" + lg["LAN_RunningInfo_IPML"] + ")";
                     break;
-                case ExtendInfoType.Piston:
+                case ExtendInfoType.PistonPosition:
                     name = "Piston";
                     fullName = name + " (" + lg["LAN_RunningInfo_Piston"] + ")";
                     break;
-                case ExtendInfoType.ExtM:
+                case ExtendInfoType.Ext:
                     name = "E";
                     fullName = name + " (" + lg["LAN_RunningInfo_Ext"] + ")";
                     break;
-                case ExtendInfoType.BarPM:
+                case ExtendInfoType.Baro:
                     name = "Baro";
                     fullName = name + " (" + lg["LAN_RunningInfo_Baro"] + ")";
                     break;
-                case ExtendInfoType.PressureSwitch:
+                case ExtendInfoType.Switch:
                     name = "Switch";
                     // Any category other than NPN or PNP, including the default Null, is labelled
                     // mechanical.
@@ -464,7 +464,7 @@ namespace IXVOTRA.UI.ViewModels
 
                     // The switch category can change between frames, so state, thresholds and
                     // label are rebuilt here. The "Switch (...)" format must match GetExtendInfo.
-                    if (nngExtendInfo.Type == ExtendInfoType.PressureSwitch)
+                    if (nngExtendInfo.Type == ExtendInfoType.Switch)
                     {
                         tempExtendInfo.IsOpen = nngExtendInfo.IsOn;
                         tempExtendInfo.SwitchOpenValue = nngExtendInfo.SwitchOpenValueText;
@@ -511,7 +511,7 @@ namespace IXVOTRA.UI.ViewModels
                 if (item.IsChecked) itemList.Add(item.Type.ToString());
             }
 
-            if (ExtModuleInfo.IsChecked) itemList.Add(ExtendInfoType.ExtM.ToString());
+            if (ExtModuleInfo.IsChecked) itemList.Add(ExtendInfoType.Ext.ToString());
 
             if (CurrElectricalModuleInfo.IsChecked) itemList.Add(ExtendInfoType.ExtelectricalUsbDevice.ToString());
 

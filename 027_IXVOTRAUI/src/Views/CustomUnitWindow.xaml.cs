@@ -13,7 +13,6 @@ namespace IXVOTRA.UI.Views
         public CustomUnitWindow() : base(false)
         {
             InitializeComponent();
-            _ViewModel = new SelectUnitViewModel();
         }
     }
 }
