@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using IXVOTRA.BLL.App.Steps.Manual;
 using IXVOTRA.BLL.Controller;
+using IXVOTRA.BLL.Controller.Gas.Board;
 using IXVOTRA.BLL.NngService.ConfigHelper;
 using IXVOTRA.Common;
 using IXVOTRA.Common.Enum;
@@ -88,6 +89,7 @@ namespace IXVOTRA.BLL.NngService
         internal static TelveriaPressureModule GetPressureModuleByModuleIndex(int moduleIndex)
         {
             var board = Controller.Board;
+            var gas = board as GasControlBoard;
             switch ((BoardPMType)moduleIndex)
             {
                 case BoardPMType.Controlling: return board.ControllingModule;
@@ -95,22 +97,24 @@ namespace IXVOTRA.BLL.NngService
                 case BoardPMType.PML: return board.InternalModules.ElementAtOrDefault(1);
                 case BoardPMType.ExtA: return board.ExternalModules.ElementAtOrDefault(0);
                 case BoardPMType.ExtB: return board.ExternalModules.ElementAtOrDefault(1);
+                case BoardPMType.IPM: return gas?.InnerBPM ?? board.ATMRefModule;
+                case BoardPMType.BPM: return gas?.OuterBPM ?? board.ATMRefModule;
                 case BoardPMType.ATM:
-                case BoardPMType.ATMRefInner:
-                case BoardPMType.BPM: return board.ATMRefModule;
+                case BoardPMType.ATMRefInner: return board.ATMRefModule;
+                case BoardPMType.S1PM: return gas?.PositiveSupplyPM;
+                case BoardPMType.S2PM: return gas?.VaccumSupplyPM;
                 default: return null;
             }
         }
 
         internal static BoardPMType GetBoardPMTypeByPM(TelveriaPressureModule pm)
         {
-            var board = Controller.Board;
-            if (pm == null) return BoardPMType.Unknown;
-            int i = board.InternalModules.ToList().IndexOf(pm);
-            if (i >= 0) return i == 0 ? BoardPMType.PMH : BoardPMType.PML;
-            i = board.ExternalModules.ToList().IndexOf(pm);
-            if (i >= 0) return i == 0 ? BoardPMType.ExtA : BoardPMType.ExtB;
-            return pm == board.ATMRefModule ? BoardPMType.ATM : BoardPMType.Unknown;
+            foreach (BoardPMType type in new[] { BoardPMType.PMH, BoardPMType.PML, BoardPMType.ExtA, BoardPMType.ExtB, BoardPMType.IPM, BoardPMType.BPM, BoardPMType.S1PM, BoardPMType.S2PM })
+            {
+                if (pm != null && GetPressureModuleByModuleIndex((int)type) == pm)
+                    return type;
+            }
+            return BoardPMType.Unknown;
         }
 
         internal static PressureFunctionalItem GetMaxUrvPressureFunctionalItem(TelveriaPressureModule pm)
