@@ -13,7 +13,7 @@ namespace IXVOTRA.BLL.NngService;
 
 /// <summary>
 /// Publishes system events (language, screens, protocol, GPIB, diagnostics and SCPI pages, cloud
-/// verification window, custom units) on the SystemPub endpoints, one topic per method.
+/// verification window, custom units, the clock) on the SystemPub endpoints, one topic per method.
 /// </summary>
 internal class SystemPubService : ServiceBase
 {
@@ -35,8 +35,14 @@ internal class SystemPubService : ServiceBase
         _Instance.PubListen(ConfigDefine.SystemPubTcpURI);
     }
 
+    private static Timer s_DateTimeTimer;
+
+    /// <summary>
+    /// The clients keep the clock from this topic (status bar, SYSTem:DATE?/TIME?); it is sent each second.
+    /// </summary>
     protected override void Initialize()
     {
+        s_DateTimeTimer = new Timer(_ => Send(Topic.SystemDateTime, new NngDateTimeInfo { DateTimeNow = DateTime.Now, TimeFormat = UserConfigManager.GetPersonalizationConfig().TimeFormat }), null, 0, 1000);
     }
 
     private static int Send<T>(Topic topic, T model, SerializeType serializeType = SerializeType.Json)

@@ -1,13 +1,14 @@
-using System.Net;
-using System.Net.Sockets;
+using System.IO.Ports;
 using System.Text.RegularExpressions;
-using IXVOTRA.Common;
 using IXVOTRA.Common.Enum;
 using IXVOTRA.NngClient;
 using IXVOTRA.NngClient.API;
+using IXVOTRA.NngClient.API.Module;
 using IXVOTRA.NngComm.BusinessModel;
 using IXVOTRA.NngComm.BusinessModel.Controller;
-using Obdalio.Message.NNG.Protocols;
+using IXVOTRA.NngComm.BusinessModel.SysData;
+using IXVOTRA.Service.Tests;
+using Obdalio.Core;
 
 namespace IXVOTRA.Client.Tests;
 
@@ -37,56 +38,33 @@ public class ClientTests
         Assert.Empty(sent.Except(handled).OrderBy(n => n));
     }
 
-    static string Url()
-    {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return $"tcp://127.0.0.1:{port}";
-    }
-
-    static T WaitFor<T>(Func<T> read, Func<T, bool> done)
-    {
-        var end = DateTime.Now.AddSeconds(10);
-        T value = read();
-        while (!done(value) && DateTime.Now < end) { Thread.Sleep(100); value = read(); }
-        return value;
-    }
-
     /// <summary>
-    /// The start-up self test polls its progress until it reaches 100, and the main view follows
-    /// live data: both through ClientManager's clients, against a reply socket and a publisher.
+    /// One call per API class through ClientManager's clients against the service on the board
+    /// simulator; each answer carries what the service holds, and live data follows the setpoint.
     /// </summary>
     [Fact]
-    public void ClientReachesTheServiceAndFollowsLiveData()
+    public void EachApiClassReachesTheService()
     {
-        ConfigDefine.ReqTcpURI = Url();
-        ConfigDefine.ModuleSubTcpURI = Url();
-        ConfigDefine.SystemSubTcpURI = ConfigDefine.ScSubTcpURI = Url();
-        var rep = new Rep();
-        rep.RegisterMessageHandler(MethodName.GetPowerOnSeflTestProgress.ToString(), _ => new NngIntgerModel(100));
-        var pub = new Pub();
-        Assert.Equal(0, rep.RepListen(ConfigDefine.ReqTcpURI));
-        Assert.Equal(0, pub.PubListen(ConfigDefine.ModuleSubTcpURI));
-        rep.StartReceive();
-        try
-        {
-            ClientManager.InitializeAsync();
+        using var s = new ServiceFixture();
+        ClientManager.InitializeSync();
+        var board = s.Controller.Board;
 
-            Assert.Equal(100, WaitFor(SystemAPI.GetPowerOnSeflTestProgress, p => p == 100));
-            var live = WaitFor(() =>
-            {
-                pub.PubSend(Topic.LiveData.ToString(), new NngLiveData { Value = 12.5, UnitText = "kPa", RateUnitText = "/s" });
-                return ControllerAPI.GetLiveData();
-            }, d => d != null);
-            Assert.Equal(12.5, live?.Value);
-        }
-        finally
-        {
-            rep.StopReceive();
-            rep.Close();
-            pub.Close();
-        }
+        Assert.Equal(board.SerialNumber, SystemAPI.GetProductInfo().Controller.SN);
+        Assert.Equal(board.ControllingModule.SN, ModuleAPI.GetModuleInfoByIndex((int)BoardPMType.Controlling).SN);
+        Assert.True(ControllerAPI.SetTarget(150, PressureUnit.kPa.Id, PressureType.G).IsSuccess);
+        Assert.True(ServiceFixture.Until(() => Math.Abs((ControllerAPI.GetLiveData()?.Value ?? 0) - 150) < 1));
+        Assert.True(ControllerAPI.SetVent());
+        Assert.Equal(5, APPAPI.GetCalculateAutoStepPoints(RangeSelectionMode.Manual, s.Controller.SelectedControllingFuncItem.LogicalId,
+            StepMode.PointCount, 5, 0, 100, PressureUnit.kPa.Id).StepPoints.Points.Count);
+        Assert.Equal("EM0001", ElectricalAPI.GetElectricalInfo(s.ElectricalLink).SN);
+
+        Assert.True(ServiceAPI.SetPressureAltitude(new NngHeightCorrection { Height = 123.5, Gravity = 9.8, Density = 1.2, TemperatureUnitId = TemperatureUnit.C.Id }));
+        Assert.Equal(123.5, ServiceAPI.GetPressureAltitude().Height);
+        Assert.True(PersonalizationAPI.SetTheme(ThemeType.Dark));
+        Assert.Equal(ThemeType.Dark, PersonalizationAPI.GetTheme());
+        Assert.True(ScreenCheckAPI.ScreenCheckWriteTestResult(new NngIntgerArrayModel { Count = 4, IntgerArrayValue = new[] { 1, 2, 1, 2 } }));
+        Assert.Equal(new[] { 1, 2, 1, 2 }, ScreenCheckAPI.ScreenCheckReadTestResult().IntgerArrayValue);
+        Assert.True(CommunicationAPI.SetRS232(new NngRS232 { BaudRate = 9600, DataBits = 7, COMStopBits = StopBits.Two, COMParity = Parity.Even }));
+        Assert.Equal(9600, CommunicationAPI.GetRS232().BaudRate);
     }
 }

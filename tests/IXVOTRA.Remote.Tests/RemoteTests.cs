@@ -1,53 +1,30 @@
 using System.Collections.Concurrent;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using IXVOTRA.Common;
-using IXVOTRA.Common.Enum;
 using IXVOTRA.Communication.Bluetooth;
 using IXVOTRA.NngClient;
 using IXVOTRA.NngClient.API;
-using IXVOTRA.NngComm.BusinessModel.Controller;
 using IXVOTRA.Remote.Instruction;
 using IXVOTRA.Remote.Instruction.PACE6000;
 using IXVOTRA.Remote.Instruction.Scpi;
 using Obdalio.Comm.Server;
-using Obdalio.Message.NNG.Protocols;
+using IXVOTRA.Service.Tests;
 
 namespace IXVOTRA.Remote.Tests;
 
 /// <summary>
-/// The command sets as the remote host joins them (instruction → protocol → SCPI processor → handler →
-/// reply on the link). The controller's live data comes from a publisher standing in for the service.
+/// The command sets as the remote host joins them (client → instruction → protocol → SCPI processor → handler →
+/// reply on the link), against the service in-process on the board simulator.
 /// </summary>
+[Collection("Service")]
 public class RemoteTests
 {
-    static readonly NngLiveData Live = new NngLiveData { Value = 12.5, ValueText = " 12.50 ", Decimals = 2, UnitCommunicationText = "kPa" };
-
-    static RemoteTests()
+    static readonly Lazy<bool> s_Client = new Lazy<bool>(() =>
     {
-        ConfigDefine.ReqTcpURI = Url();
-        ConfigDefine.ModuleSubTcpURI = Url();
-        ConfigDefine.SystemSubTcpURI = ConfigDefine.ScSubTcpURI = Url();
-        var pub = new Pub();
-        Assert.Equal(0, pub.PubListen(ConfigDefine.ModuleSubTcpURI));
         ClientManager.InitializeAsync();
-        var end = DateTime.Now.AddSeconds(10);
-        while (ControllerAPI.GetNngLiveData()?.ValueText != Live.ValueText && DateTime.Now < end)
-        {
-            pub.PubSend(Topic.LiveData.ToString(), Live);
-            Thread.Sleep(100);
-        }
-    }
+        return ServiceFixture.Until(() => ControllerAPI.GetNngLiveData() != null && SystemAPI.GetDateTime() != null);
+    });
 
-    static string Url()
-    {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return $"tcp://127.0.0.1:{port}";
-    }
+    public RemoteTests(ServiceFixture fixture) => Assert.True(s_Client.Value);
 
     static string Ask(IInstruction instruction, string line)
     {
@@ -59,8 +36,9 @@ public class RemoteTests
     }
 
     /// <summary>
-    /// A header of a registered group (PRESsure?) and one registered from a handler's doc comment
-    /// (MEMory:FILE:EXIST?) reach their handlers.
+    /// Headers of the registered groups reach their handlers and, through the client, the controller: a
+    /// setpoint is set and read back, the pressure read; SYSTem:DATE? reads the clock the service publishes;
+    /// MEMory:FILE:EXIST? is registered from a handler's doc comment.
     /// </summary>
     [Fact]
     public void ScpiDispatchesRegisteredHeadersToTheirHandlers()
@@ -69,7 +47,11 @@ public class RemoteTests
         scpi.Initialize("SCPI");
         try
         {
-            Assert.Equal("12.50,kPa", Ask(scpi, "PRES?"));
+            Assert.Equal("PRES:TARG:ECHO,OK,", Ask(scpi, "PRES:TARG:ECHO 150"));
+            Assert.Equal("150,kPa", Ask(scpi, "PRES:TARG?"));
+            Assert.Matches(@"^-?\d+\.\d\d,kPa$", Ask(scpi, "PRES?"));
+            var today = DateTime.Now;
+            Assert.Equal($"{today.Year},{today.Month},{today.Day}", Ask(scpi, "SYST:DATE?"));
             Assert.Equal("1", Ask(scpi, $"MEM:FILE:EXIST? {typeof(RemoteTests).Assembly.Location}"));
         }
         finally
@@ -89,7 +71,7 @@ public class RemoteTests
         pace.Initialize("PACE6000");
         try
         {
-            Assert.Equal(":SENS:PRES 12.50", Ask(pace, ":SENSe:PRESsure?"));
+            Assert.Matches(@"^:SENS:PRES -?\d+\.\d\d$", Ask(pace, ":SENSe:PRESsure?"));
         }
         finally
         {

@@ -24,6 +24,7 @@ public static class ControllerRunningStatusAliases
         public static ControllerRunningStatus Controlling => ControllerRunningStatus.Control;
         public static ControllerRunningStatus CONTROL => ControllerRunningStatus.Control;
         public static ControllerRunningStatus VENT => ControllerRunningStatus.Vent;
+        public static ControllerRunningStatus Purge => ControllerRunningStatus.Vent;
         public static ControllerRunningStatus Measuring => ControllerRunningStatus.Measure;
         public static ControllerRunningStatus MEASURE => ControllerRunningStatus.Measure;
         public static ControllerRunningStatus Running => ControllerRunningStatus.Measure;

@@ -55,7 +55,6 @@ namespace IXVOTRA.Common.Enum
         Error = 23,
         GaugAccumulatorTest = 24,
         Normal = 25,
-        Purge = 26,
         RemoteSelfTune = 27,
         Rest = 28,
         SINGLE_END = 29,

@@ -81,6 +81,14 @@ namespace IXVOTRA.NngClient.API
             return ReqClient.SendAndReceive(MethodName.GetCommunicationProtocolInfo)?.GetNngModel<NngCommunicationProtocolInfo>();
         }
 
+        /// <summary>
+        /// Selects the remote command set by its Instruction.config name; the service publishes UpdateProtocol.
+        /// </summary>
+        public static bool SetCommunicationProtocol(string name)
+        {
+            return ReqClient.AnalyzeBooleanMsg(ReqClient.SendAndReceive(MethodName.SetCommunicationProtocol, new NngStringModel(name)));
+        }
+
         public static NngRS232 GetRS232()
         {
             return ReqClient.SendAndReceive(MethodName.GetRS232)?.GetNngModel<NngRS232>();

@@ -1,7 +1,10 @@
 // Stand-in for the control board (a device): it answers the iCPPI telegrams of the gas or the liquid code map
-// and the pressure modules behind it (internal high module 0x81 and barometer 0x85) through the board's proxy
-// code, and keeps a simple plant: run mode, target, slew rate, the pressure ramping toward the target each tick,
-// vent to ambient, module online bits, front door closed. Replies echo the code; a bad value or an unknown
+// and the pressure modules behind it (internal high module 0x81, on the liquid board also the internal low module
+// 0x82, and the barometer 0x85) through the board's proxy code, and keeps a simple plant: run mode, target, slew
+// rate, the pressure ramping toward the target each tick, vent to ambient, module online bits, front door closed,
+// a factory-set product range (CPPI 512), and on the liquid board the pump source with its gas accumulator
+// (precharge 4000 kPa): the pump started by the valve command (535) charges it, exhaust and vent drain it, and the
+// CtrlDataInfo live data carries its samples, 6 ms apart, newest first. Replies echo the code; a bad value or an unknown
 // code answers with the error bit (bit15) and a 2-byte error code (1 unknown code, 2 bad value, 107 no data).
 // The live-data replies follow the layouts written in 014 GasBoardLiveData and 015 LiquidBoardLiveData (same
 // field order, same bit meanings); keep both places in step.
@@ -28,6 +31,10 @@ namespace IXVOTRA.BoardSimulator
         byte _Mode = Measure, _Progress = 100, _CtrlModule, _PressureType, _Valves;
         bool _AutoModule = true;
         float _Pressure_kPa_G, _Start_kPa_G, _Target_kPa_G, _SlewRate = 1000, _VentRate = 1000, _ExtVentRatio, _PumpCurrent = 3;
+        const float Precharge_kPa_G = 4000, LineFill_kPa_s = 3000, GasFill_per_s = 0.03f, Relief_kPa_G = 6000, Working_kPa_G = 4500, Drain_kPa_s = 5000;
+        readonly System.Diagnostics.Stopwatch _Clock = System.Diagnostics.Stopwatch.StartNew();
+        float _Supply_kPa_G = Working_kPa_G, _PumpFrom_kPa_G;
+        long _PumpOnMs = -1, _LastSampleMs;
         string _SerialNumber = "SIM0001";
 
         public BoardSimulator(bool isLiquid)
@@ -36,7 +43,13 @@ namespace IXVOTRA.BoardSimulator
             Category = isLiquid ? "IXVOTRA-HPL" : "IXVOTRA-HP";
             MaxPressure_kPa_G = isLiquid ? 70000 : 7000;
             AddModule(new ModuleSimulator(0x81, "DPS 2:1:0", "SIM81", FormattableString.Invariant($"{(isLiquid ? 0 : -100)}KPA:{MaxPressure_kPa_G}KPA:G:3"), () => _Pressure_kPa_G));
+            if (isLiquid)
+                AddModule(new ModuleSimulator(0x82, "DPS 2:1:0", "SIM82", "0KPA:7000KPA:G:3", () => _Pressure_kPa_G));
             AddModule(new ModuleSimulator(0x85, "DPS 2:1:0", "SIM85", "70KPA:120KPA:A:3", () => Atmosphere_kPa));
+            // Product range as the factory writes it (511): kPa abs low, high, control parameter (gas 1 = pump
+            // assembly; liquid 2 = oil/other medium), CRC16 of those 9 bytes.
+            var range = Floats(isLiquid ? Atmosphere_kPa : Atmosphere_kPa - 95, MaxPressure_kPa_G + Atmosphere_kPa).Concat(new byte[] { (byte)(isLiquid ? 2 : 1) }).ToArray();
+            _Stored["512"] = range.Concat(XBitConverter.GetBytes((ushort)Obdalio.Check.CRC.CRC16.CCITT_FALSE.CheckSum(range), false)).ToArray();
         }
 
         public bool IsLiquid { get; }
@@ -67,15 +80,36 @@ namespace IXVOTRA.BoardSimulator
         {
             lock (_Lock)
             {
+                if (_PumpOnMs >= 0)
+                    _Supply_kPa_G = SupplyAt(_Clock.ElapsedMilliseconds);
                 float goal, rate;
                 if (_Mode == Control) { goal = _Target_kPa_G; rate = _SlewRate; }
                 else if (_Mode == Vent || _Mode == Exhaust) { goal = 0; rate = _VentRate; }
                 else return;
+                float drain = (float)(Drain_kPa_s * seconds), supplyGoal = _Mode == Control ? Working_kPa_G : 0;
+                _Supply_kPa_G = Math.Abs(supplyGoal - _Supply_kPa_G) <= drain ? supplyGoal : _Supply_kPa_G + Math.Sign(supplyGoal - _Supply_kPa_G) * drain;
                 float step = (float)(rate * seconds), left = goal - _Pressure_kPa_G;
                 _Pressure_kPa_G = Math.Abs(left) <= step ? goal : _Pressure_kPa_G + Math.Sign(left) * step;
                 float span = Math.Abs(goal - _Start_kPa_G);
                 _Progress = span == 0 ? (byte)100 : (byte)Math.Round(100 * (1 - Math.Abs(goal - _Pressure_kPa_G) / span));
             }
+        }
+
+        /// <summary>
+        /// Pump source pressure at a time while the pump runs: the lines fill at LineFill_kPa_s up to the precharge,
+        /// then the accumulator's gas is compressed (p_abs * volume constant, gas volume shrinking at GasFill_per_s),
+        /// up to the relief pressure.
+        /// </summary>
+        float SupplyAt(long ms)
+        {
+            if (_PumpOnMs < 0)
+                return _Supply_kPa_G;
+            double t = Math.Max(0, ms - _PumpOnMs) / 1000.0, p0 = Precharge_kPa_G + Atmosphere_kPa;
+            if (_PumpFrom_kPa_G + LineFill_kPa_s * t < Precharge_kPa_G)
+                return (float)(_PumpFrom_kPa_G + LineFill_kPa_s * t);
+            double gasT = t - Math.Max(0, Precharge_kPa_G - _PumpFrom_kPa_G) / LineFill_kPa_s
+                + (1 - p0 / (Math.Max(_PumpFrom_kPa_G, Precharge_kPa_G) + Atmosphere_kPa)) / GasFill_per_s;
+            return (float)Math.Min(p0 / Math.Max(1 - GasFill_per_s * gasT, 0.1) - Atmosphere_kPa, Relief_kPa_G);
         }
 
         /// <summary>The reply to one request telegram.</summary>
@@ -138,7 +172,7 @@ namespace IXVOTRA.BoardSimulator
                     if (data.Length < 9) { error = ErrBadValue; return null; }
                     _Stored["512"] = data;
                     return Ok;
-                case 512: return _Stored.TryGetValue("512", out var config) ? config : new byte[11];
+                case 512: return _Stored["512"];
                 case 612: return data.Length == 4 && Finite(F(data, 0)) ? Ok : Bad(ref error);
                 default: return null;
             }
@@ -156,6 +190,7 @@ namespace IXVOTRA.BoardSimulator
             if (!Finite(target_kPa_G) || !Finite(rate) || rate < 0 || target_kPa_G < -Atmosphere_kPa || target_kPa_G > MaxPressure_kPa_G)
                 return false;
             _Mode = mode;
+            _PumpOnMs = -1;
             _Start_kPa_G = _Pressure_kPa_G;
             if (mode == Control) { _Target_kPa_G = target_kPa_G; if (rate > 0) _SlewRate = rate; }
             else if (rate > 0) _VentRate = rate;
@@ -222,7 +257,7 @@ namespace IXVOTRA.BoardSimulator
                 case 517: return data.Length >= 1 && data[0] <= 6 ? LiquidLiveData(data[0]) : Bad(ref error);
                 case 500:
                     if (data.Length != 1) return Bad(ref error);
-                    if (data[0] == Measure) { _Mode = Measure; _Progress = 100; return Ok; }
+                    if (data[0] == Measure) { _Mode = Measure; _Progress = 100; _PumpOnMs = -1; return Ok; }
                     if (data[0] == Control || data[0] == Vent || data[0] == Exhaust)
                         return Start(data[0], data[0] == Control ? _Target_kPa_G : 0, 0) ? Ok : Bad(ref error);
                     return Bad(ref error);
@@ -263,11 +298,17 @@ namespace IXVOTRA.BoardSimulator
                     return Ok;
                 case 530: return _Stored.TryGetValue("530", out var offset) ? offset : new byte[8];
                 case 540: return Floats(0);
+                case 535:
+                    // switching valves u8, VinL, VoutL, VinH, VoutH, pump, piston f32: a pump output above 0 runs the pump
+                    if (data.Length != 25 || !Finite(F(data, 17))) return Bad(ref error);
+                    if (F(data, 17) <= 0) { _Supply_kPa_G = SupplyAt(_Clock.ElapsedMilliseconds); _PumpOnMs = -1; }
+                    else if (_PumpOnMs < 0) { _PumpFrom_kPa_G = _Supply_kPa_G; _PumpOnMs = _Clock.ElapsedMilliseconds; }
+                    return Ok;
                 case 622: return new byte[] { 0, 0, 0, 0 };
                 case 1020: return Ok;
                 case 1001: return ReadFeRAM(data);
                 case 1002: return WriteFeRAM(data);
-                case 520: case 521: case 524: case 526: case 528: case 531: case 535: case 536: case 539: case 541:
+                case 520: case 521: case 524: case 526: case 528: case 531: case 536: case 539: case 541:
                 case 566: case 567: case 601: case 621: case 623: case 1010:
                     return Ok;
                 default: return null;
@@ -328,13 +369,13 @@ namespace IXVOTRA.BoardSimulator
             var b = new List<byte> { type, _Mode, _Progress, _CtrlModule, modules };
             b.AddRange(Floats(_Pressure_kPa_G));
             b.Add(_PressureType);
-            b.AddRange(Floats(p, FromGauge(_Target_kPa_G), 4500, 0, 50, _Pressure_kPa_G, 0, 0, Atmosphere_kPa));
+            b.AddRange(Floats(p, FromGauge(_Target_kPa_G), FromGauge(_Supply_kPa_G), 0, 50, _Pressure_kPa_G, 0, 0, Atmosphere_kPa));
             b.AddRange(new byte[] { 0, 0 });
             b.AddRange(Floats(0, _ExtVentRatio));
             b.AddRange(new byte[] { 0, 0 });
             switch (type)
             {
-                case 1: b.AddRange(Floats(_Pressure_kPa_G, 0, Atmosphere_kPa, 4500, 0)); break;
+                case 1: b.AddRange(Floats(_Pressure_kPa_G, 0, Atmosphere_kPa, _Supply_kPa_G, 0)); break;
                 case 2: b.AddRange(Floats(24, 24, 12, 7, 5, 7, 5, 5)); break;
                 case 3: b.AddRange(Floats(35)); break;
                 case 4: b.AddRange(Floats(0, 0, 0, 0, 0, 0)); break;
@@ -344,10 +385,14 @@ namespace IXVOTRA.BoardSimulator
                     b.AddRange(Floats(0, 0, 0, 0, 0, 50, 0, 0));
                     break;
                 case 6:
-                    b.AddRange(Floats(0, _Pressure_kPa_G, 4500));
+                    b.AddRange(Floats(0, _Pressure_kPa_G, _Supply_kPa_G));
                     b.Add(0);
-                    b.AddRange(Floats(0, 0, 0, 0, 0, 0));
-                    b.Add(0);
+                    b.AddRange(Floats(0, 0, 0, 0, _PumpOnMs >= 0 ? 1 : 0, 0));
+                    long now = _Clock.ElapsedMilliseconds;
+                    int count = (int)Math.Min(255, (now - _LastSampleMs) / 6);
+                    _LastSampleMs = now;
+                    b.Add((byte)count);
+                    b.AddRange(Floats(Enumerable.Range(0, count).Select(n => SupplyAt(now - 6 * n)).ToArray()));
                     break;
             }
             return b.ToArray();
