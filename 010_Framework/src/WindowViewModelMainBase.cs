@@ -17,14 +17,10 @@ namespace Framework
         public Action<Key> KeyDownAction { get; set; }
         public Action RefreshThemeAction { get; set; }
 
-        public IRelayCommand GoBackCommand { get; }
-        public IRelayCommand GoHomepageCommand { get; }
         public IRelayCommand WindowCloseCommand { get; }
 
         public WindowViewModelMainBase()
         {
-            GoBackCommand = new RelayCommand(GoBack);
-            GoHomepageCommand = new RelayCommand(GoHomepage);
             WindowCloseCommand = new RelayCommand(WindowClose);
         }
 

@@ -491,7 +491,7 @@ namespace IXVOTRA.BLL.NngService
         {
             // The float overload goes to the board's float conversion, keeping float results from
             // passing through double.
-            float ret = (float)ServiceManager.Controller.Board.UnitConvert(pressure, source, des);
+            float ret = ServiceManager.Controller.Board.UnitConvert(pressure, source, des);
             return ret;
         }
 

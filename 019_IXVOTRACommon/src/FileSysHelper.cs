@@ -24,6 +24,23 @@ namespace IXVOTRA.Common
             }
         }
 
+        /// <summary>Copies a folder's files (and with recursive its sub folders) into the destination.</summary>
+        public static void CopyDirectory(string sourcePath, string destinationPath, bool recursive, bool overwrite)
+        {
+            Directory.CreateDirectory(destinationPath);
+            foreach (var file in Directory.GetFiles(sourcePath))
+                File.Copy(file, Path.Combine(destinationPath, Path.GetFileName(file)), overwrite);
+            if (recursive)
+                foreach (var dir in Directory.GetDirectories(sourcePath))
+                    CopyDirectory(dir, Path.Combine(destinationPath, Path.GetFileName(dir)), true, overwrite);
+        }
+
+        public static bool DirectoryDelete(string path)
+        {
+            double deleted = 0;
+            return DirectoryDelete(path, 0, ref deleted, null, null, null);
+        }
+
         public static double GetDirectorySize(string path)
         {
             double size = 0;

@@ -28,11 +28,8 @@ namespace Framework
 
     public class OpenFrontDoorDetectionViewModel : StatusViewModel
     {
-        public FrontDoorExecuteStage FrontDoorState { get; private set; }
-
         public void SetFrontDoorState(FrontDoorExecuteStage stage)
         {
-            FrontDoorState = stage;
             Message = LanguageHelper.LanguageResource["LAN_FrontDoor_" + (int)stage];
         }
     }

@@ -637,6 +637,7 @@ namespace IXVOTRA.BLL.Controller.Board
 
         #region Units
         public double UnitConvert(double value, Unit from, Unit to) => Units.Convert(value, from, to);
+        public float UnitConvert(float value, Unit from, Unit to) => (float)Units.Convert(value, from, to);
         public double UnitConvertToKPa(double value, Unit from) => Units.Convert(value, from, PressureUnit.kPa);
         public double UnitConvertFromKPa(double value_kPa, Unit to) => Units.Convert(value_kPa, PressureUnit.kPa, to);
         #endregion

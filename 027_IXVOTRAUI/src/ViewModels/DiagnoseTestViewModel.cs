@@ -891,14 +891,14 @@ namespace IXVOTRA.UI.ViewModels
                     // levels up, not to the executable's location.
                     string logPath = System.IO.Path.Combine("..\\..\\..\\", "Logs");
                     //运行日志
-                    Framework.FileSysHelper.CopyDirectory(logPath, zipPath, true, true);
+                    IXVOTRA.Common.FileSysHelper.CopyDirectory(logPath, zipPath, true, true);
 
                     //压缩文件
                     string zipFullPath = zipPath + ".zip";
                     IXVOTRA.Common.ZipHelper.ZipFileDirectory(zipPath, zipFullPath);
                     // The temporary copy is deleted only after zipping succeeds. If zipping fails,
                     // the catch runs and the copy stays on the drive.
-                    Framework.FileSysHelper.DirectoryDelete(zipPath);
+                    IXVOTRA.Common.FileSysHelper.DirectoryDelete(zipPath);
 
                     IsLoadingWait = false;
 
