@@ -1,11 +1,17 @@
 using IXVOTRA.BLL.AuthoriaztionManager;
+using IXVOTRA.Common.Enum;
 using IXVOTRA.ConfigCenter.Config;
 using IXVOTRA.NngComm.BusinessModel.SysData;
 
 namespace IXVOTRA.Service.Tests;
 
+[Collection("Service")]
 public class AuthorizationTests
 {
+    readonly ServiceFixture _S;
+
+    public AuthorizationTests(ServiceFixture fixture) => _S = fixture;
+
     static AuthorizationExpirationManager Manager(int daysLeft, bool authorized = false, bool enable = true)
     {
         var config = new AuthorizationExpirationConfig { Enable = enable, AdvancePrompt = 7 };
@@ -45,19 +51,18 @@ public class AuthorizationTests
     }
 
     [Fact]
-    public void SettingTheClockBack_GainsNoTime_UntilReset()
+    public void SettingTheDate_WhenTheClockDidNotMove_LeavesAnExpiredTierExpired()
     {
-        var manager = Manager(5);
-        var today = DateTime.Today;
-        var back = today.AddDays(-30);
-        manager.OnDateTimeSettingChanged_Handler(new NngSystemDateChange
+        var dates = Enumerable.Repeat(DateTime.MaxValue, 5).ToList();
+        dates[2] = DateTime.Today.AddDays(-1);
+        Assert.True(_S.Ok(MethodName.SetAuthorizationInfo, new NngAuthorizationInfo
         {
-            OldSystemDate = new NngSystemDate { Year = today.Year, Month = today.Month, Day = today.Day },
-            NewSystemDate = new NngSystemDate { Year = back.Year, Month = back.Month, Day = back.Day },
-        });
-        Assert.Equal(today.AddDays(-25), manager.GetDateByNumber(2));
-        Assert.Equal(DateTime.MaxValue, manager.GetDateByNumber(0));
-        manager.ResetSingleDate(2);
-        Assert.Equal(today.AddDays(5), manager.GetDateByNumber(2));
+            Enabled = true, Index = 3, AuthorizedDates = dates, AuthorizedList = Enumerable.Repeat(false, 5).ToList()
+        }));
+        Assert.True(_S.Ok(MethodName.IsNeedAuthorizationPassword));
+        var later = DateTime.Today.AddYears(5);
+        Assert.True(_S.Ok(MethodName.SetSystemDate, new NngSystemDate { Year = later.Year, Month = later.Month, Day = later.Day }));
+        Assert.True(_S.Ok(MethodName.IsNeedAuthorizationPassword));
+        Assert.Equal(dates[2], _S.Call<NngAuthorizationInfo>(MethodName.ReadAuthorizationInfo).AuthorizedDates[2]);
     }
 }

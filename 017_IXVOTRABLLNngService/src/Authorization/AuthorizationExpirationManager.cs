@@ -8,8 +8,8 @@ namespace IXVOTRA.BLL.AuthoriaztionManager
     /// Time-limited authorization over the tiers T0-T4 of AuthorizationExpirationConfig. A tier that
     /// is not authorized expires on its date: from AdvancePrompt days before it the user is prompted,
     /// from the date on a password (authorization code) is needed. The date set for a tier is kept as
-    /// its Old date; changing the system date moves the dates of unauthorized tiers by the same
-    /// amount, so setting the clock back gains no time, and a reset puts a tier back to its Old date.
+    /// its Old date; changing the system date moves the dates of unauthorized tiers by the amount the
+    /// clock really moved, so setting the clock back gains no time, and a reset puts a tier back to its Old date.
     /// The code that turns an ID into an authorization code is not part of this program: none is
     /// made, so no entered code matches.
     /// </summary>
@@ -145,7 +145,8 @@ namespace IXVOTRA.BLL.AuthoriaztionManager
 
         public void OnDateTimeSettingChanged_Handler(NngSystemDateChange change)
         {
-            var days = (new DateTime(change.NewSystemDate.Year, change.NewSystemDate.Month, change.NewSystemDate.Day)
+            // The change the clock really made: none where setting it had no effect.
+            var days = (DateTime.Today
                 - new DateTime(change.OldSystemDate.Year, change.OldSystemDate.Month, change.OldSystemDate.Day)).TotalDays;
             for (int i = 0; i < TierCount; i++)
             {
