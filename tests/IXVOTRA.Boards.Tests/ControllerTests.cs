@@ -1,3 +1,5 @@
+using System.Reflection;
+using IXVOTRA.BLL;
 using IXVOTRA.BLL.Controller;
 using IXVOTRA.BLL.Controller.Board;
 using IXVOTRA.BLL.Controller.Gas;
@@ -80,18 +82,32 @@ public class ControllerTests
     [Fact]
     public void ALiquidControllerReachesTheSetpointAndVents() => ControlThenVent(Connect(true), 5000);
 
-    [Fact]
-    public void ALostLinkTurnsTheConnectionBroken()
+    /// <summary>
+    /// A lost link drops the board below Connected, so 012's status handler (as its connection watcher
+    /// subscribes it) signals the check that takes the board back.
+    /// </summary>
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ALostLinkMakesTheWatcherCheckAgain(bool isLiquid)
     {
-        var controller = Connect(true);
+        var flags = BindingFlags.NonPublic | BindingFlags.Static;
+        var handler = (Action<ControlBoard, BoardConnectionStatus>)Delegate.CreateDelegate(typeof(Action<ControlBoard, BoardConnectionStatus>),
+            typeof(ControllerManager).GetMethod("ControlBoard_OnControlBoardConnectionStatusChanged", flags));
+        var recheck = (ManualResetEvent)typeof(ControllerManager).GetField("s_CtrolBoardReconnectionEvent", flags).GetValue(null);
+        var controller = Connect(isLiquid);
+        ControlBoard.OnControlBoardConnectionStatusChanged += handler;
         try
         {
             Assert.True(controller.Board.ConnectionStatus >= BoardConnectionStatus.Connected);
+            recheck.Reset();
             s_Server.IsLinkLost = true;
             Assert.True(Until(() => controller.Board.ConnectionStatus == BoardConnectionStatus.ConnectionBreak));
+            Assert.True(recheck.WaitOne(0));
         }
         finally
         {
+            ControlBoard.OnControlBoardConnectionStatusChanged -= handler;
             s_Server.IsLinkLost = false;
             controller.UnInitialize();
         }

@@ -41,8 +41,10 @@ namespace IXVOTRA.Common.Enum
         /// 运行过程中，部分板卡丢失连接
         /// </summary>
         RunningWithoutDiscovered ,
-        // Used by the project's other parts; appended, so earlier values stay.
-        Reconnecting = 14,
+        // Used by the project's other parts; appended, so earlier values stay. A lost link
+        // (Reconnecting, ConnectionBreak) compares below RunningWithStarted, as 012's connection
+        // watcher expects.
+        Reconnecting = 2,
         FirmwareUpgrading = 15,
     }
 }

@@ -135,7 +135,7 @@ public static class BoardConnectionStatusAliases
         public static BoardConnectionStatus Suspent => BoardConnectionStatus.RunningWithSuspend;
         public static BoardConnectionStatus Disconnected => BoardConnectionStatus.RunningWithoutDiscovered;
         public static BoardConnectionStatus Disconnect => BoardConnectionStatus.RunningWithoutDiscovered;
-        public static BoardConnectionStatus ConnectionBreak => BoardConnectionStatus.RunningWithoutDiscovered;
+        public static BoardConnectionStatus ConnectionBreak => BoardConnectionStatus.Reconnecting;
         public static BoardConnectionStatus None => BoardConnectionStatus.Unkown;
     }
 }
