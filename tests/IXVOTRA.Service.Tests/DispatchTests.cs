@@ -51,6 +51,29 @@ public class DispatchTests
     }
 
     [Fact]
+    public void Controller_PressureTypeChangesInMeasureOnly()
+    {
+        Assert.True(_S.Call<NngResultModel>(MethodName.SetTarget, new NngSetTarget { TargetValue = 100, UnitId = PressureUnit.kPa.Id, PType = PressureType.G }).IsSuccess);
+        Assert.True(ServiceFixture.Until(() => _S.Controller.Status == ControllerRunningStatus.Control));
+        Assert.False(_S.Ok(MethodName.SetPressureType, new NngSetPType { PType = PressureType.A }));
+        Assert.True(_S.Ok(MethodName.SetMeasure, new NngCtrlStatusOption()));
+        Assert.True(ServiceFixture.Until(() => _S.Controller.Board.BoardLiveData.ControlStatus == ControllerRunningStatus.Measure));
+        Assert.True(_S.Ok(MethodName.SetPressureType, new NngSetPType { PType = PressureType.A }));
+        Assert.Equal(PressureType.A, _S.Controller.ControlOption.PressureType);
+        Assert.True(_S.Ok(MethodName.SetPressureType, new NngSetPType { PType = PressureType.G }));
+    }
+
+    [Fact]
+    public void ManualStep_BeyondTheRangeAnswersOverRange()
+    {
+        Assert.True(_S.Call<NngResultModel>(MethodName.SetTarget, new NngSetTarget { TargetValue = 1e6, UnitId = PressureUnit.kPa.Id, PType = PressureType.G }).IsSuccess);
+        var r = _S.Call<NngResultModel>(MethodName.SetMoveToTheNext);
+        Assert.True(_S.Ok(MethodName.SetVent));
+        Assert.False(r.IsSuccess);
+        Assert.Equal((int)APIResultCode.SetPoint_OverRange, r.Code);
+    }
+
+    [Fact]
     public void Module_UnitChangeReachesTheController()
     {
         Assert.True(_S.Ok(MethodName.SetCurrentRangeUnit, new NngIntgerModel(PressureUnit.psi.Id)));
@@ -105,6 +128,15 @@ public class DispatchTests
         var info = _S.Call<NngEletricalInfo>(MethodName.GetElectricalInfo, new NngStringModel(_S.ElectricalLink));
         Assert.Equal("EM0001", info.SN);
         Assert.Null(_S.Call<NngEletricalInfo>(MethodName.GetElectricalInfo, new NngStringModel("COM9")).SN);
+    }
+
+    [Fact]
+    public void Electrical_CalibrationChannelsCarryTheirUnit()
+    {
+        Assert.Equal(ElectricUnit.mA, _S.Call<NngElectricalCalibrationChannelInfos>(MethodName.GetElectricalCalibrationChannels, new NngStringModel(_S.ElectricalLink)).Channels.Last().Unit);
+        var channel3 = new NngElectricalCalibrationParameter { ElectricalUsbDeviceID = _S.ElectricalLink, ChannelType = ElectricalCalibrationChannelType.Channel3, Role = NngCalibrationRole.User };
+        Assert.Equal(new List<double> { -20, 0, 20 }, _S.Call<NngElectricalCalibrationPoints>(MethodName.GetElectricalCalibrationPoints, channel3).Points);
+        Assert.Equal("mA", _S.Call<NngElectricalHistoricalCalibrationData>(MethodName.GetElectricalHistoricalCalibrationData, channel3).Channel.Unit.Name);
     }
 
     [Fact]

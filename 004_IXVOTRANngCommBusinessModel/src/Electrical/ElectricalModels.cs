@@ -11,12 +11,15 @@ namespace IXVOTRA.NngComm.BusinessModel.Electrical
         public string Name { get; set; }
         public int Lower { get; set; }
         public int Upper { get; set; }
-        public ElectricUnit Unit { get; set; }
+        public int ElectricUnitId { get; set; }
+        public string UnitText { get; set; }
+        /// <summary>The unit travels by id and text (as in NngElectricalRange); this reads it back.</summary>
+        public ElectricUnit Unit => Units.GetUnitById(ElectricUnitId) as ElectricUnit;
         public int Digitals { get; set; }
         public NngElectricalCalibrationChannel() { }
         public NngElectricalCalibrationChannel(ElectricalCalibrationChannelType channelType, ElectricalCategory category, string name, int lower, int upper, ElectricUnit unit)
         {
-            ChannelType = channelType; Category = category; Name = name; Lower = lower; Upper = upper; Unit = unit;
+            ChannelType = channelType; Category = category; Name = name; Lower = lower; Upper = upper; ElectricUnitId = unit.Id; UnitText = unit.Name;
         }
         public NngElectricalCalibrationChannel(ElectricalCalibrationChannelType channelType, ElectricalCategory category, string name, int lower, int upper, ElectricUnit unit, int digitals)
             : this(channelType, category, name, lower, upper, unit) { Digitals = digitals; }

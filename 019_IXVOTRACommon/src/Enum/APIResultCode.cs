@@ -39,7 +39,6 @@ namespace IXVOTRA.Common.Enum
         ExternalModuleOffline = 5007,
         IHMIsOffline = 5008,
         ILMIsOffline = 5009,
-        ManualSteItemsetExceed = 5010,
         PRESSURE_UNIT_NAME_CONFLICT = 5011,
         PRESSURE_UNIT_NOT_EXISTS = 5012,
     }

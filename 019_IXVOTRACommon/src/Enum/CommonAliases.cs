@@ -17,6 +17,14 @@ public static class RemindTypeAliases
     }
 }
 
+public static class APIResultCodeAliases
+{
+    extension(APIResultCode)
+    {
+        public static APIResultCode ManualSteItemsetExceed => APIResultCode.SetPoint_OverRange;
+    }
+}
+
 public static class ControllerRunningStatusAliases
 {
     extension(ControllerRunningStatus)
@@ -28,6 +36,7 @@ public static class ControllerRunningStatusAliases
         public static ControllerRunningStatus Measuring => ControllerRunningStatus.Measure;
         public static ControllerRunningStatus MEASURE => ControllerRunningStatus.Measure;
         public static ControllerRunningStatus Running => ControllerRunningStatus.Measure;
+        public static ControllerRunningStatus Closed => ControllerRunningStatus.Measure;
         public static ControllerRunningStatus EXHAUST => ControllerRunningStatus.Exhaust;
         public static ControllerRunningStatus Exhausting => ControllerRunningStatus.Exhaust;
         public static ControllerRunningStatus Unknown => ControllerRunningStatus.Unkown;

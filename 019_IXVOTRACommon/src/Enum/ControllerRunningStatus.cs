@@ -50,7 +50,6 @@ namespace IXVOTRA.Common.Enum
         AccumulatorCheck = 18,
         CalibrationMeasure = 19,
         CalibrationPrepareMeasure = 20,
-        Closed = 21,
         ControlExhaust = 22,
         Error = 23,
         GaugAccumulatorTest = 24,
