@@ -327,7 +327,7 @@ namespace IXVOTRA.UI
 
             // Each BoardPMType value (once, though several names share some) is used directly as a
             // module index, so the enum values and the module indices must stay aligned.
-            var infos = Enum.GetValues<BoardPMType>().Select(x =>
+            var infos = Enum.GetValues<BoardPMType>().Distinct().Select(x =>
             (
                 ModuleAPI.GetModuleInfoByIndex((int)x),
                 ModuleAPI.GetCalDateWithoutRole((int)x),

@@ -9,7 +9,7 @@ namespace Framework
     /// <summary>
     /// Base of the application's windows: the view model in _ViewModel is the DataContext, its close request
     /// closes the window (setting the dialog result when shown as a dialog), key presses go to its
-    /// KeyDownAction. The window opening it (the active one) becomes the owner.
+    /// KeyDownAction.
     /// </summary>
     public class WindowBase : Window
     {
@@ -34,7 +34,6 @@ namespace Framework
 
         public WindowBase()
         {
-            Owner = ActiveWindow;
             PreviewKeyDown += (s, e) => _viewModel?.KeyDownAction?.Invoke(e.Key);
             Loaded += (s, e) => { if (_IsUpdateWindow) Configuration.SystemConfig.Instance.IsUpgrading = true; };
         }

@@ -125,6 +125,7 @@ namespace IXVOTRA.NngClient.Model
         public LiquidCircuitInfo LiquidCircuitInfo { get; set; }
         public BoardLiveData BoardLiveData { get; set; }
         public GasControlInfo GasControlInfo { get; set; }
+        public BoardLiveData GasBoardLiveData { get; set; }
         /// <summary>
         /// 累积次数
         /// </summary>

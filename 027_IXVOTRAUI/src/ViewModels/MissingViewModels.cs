@@ -13,13 +13,23 @@ namespace IXVOTRA.UI.ViewModels
         public bool IsCanSetting { get => _IsCanSetting; set => SetProperty(ref _IsCanSetting, value); }
     }
 
-    /// <summary>Product authorization prompt: the authorization periods of the info read at start.</summary>
+    /// <summary>
+    /// Product authorization prompt: the authorization periods of the info read at start. Inside the warning days the
+    /// prompt is acknowledged; once a password is needed, the entered code must equal the service's code for the
+    /// product's ID (the service makes none, so every code is refused and the window stays).
+    /// </summary>
     public class ProductAuthorizationViewModel : WindowViewModelBase
     {
         public ObservableCollection<AuthorizationEditInfo> AuthorizationInfos { get; } = new ObservableCollection<AuthorizationEditInfo>();
+        public bool IsNeedPassword { get; } = SystemAPI.IsNeedAuthorizationPassword();
+        public string AuthorizationCode { get; set; }
+        public IRelayCommand AcknowledgeCommand { get; }
+        public IRelayCommand AuthorizeCommand { get; }
 
         public ProductAuthorizationViewModel(NngAuthorizationInfo info)
         {
+            AcknowledgeCommand = new RelayCommand(() => { if (SystemAPI.AuthorizeRemindDate()) RaiseCloseRequest(true); }, () => !IsNeedPassword);
+            AuthorizeCommand = new RelayCommand(Authorize);
             if (info == null) return;
             for (int i = 0; i < info.AuthorizedDates.Count; i++)
             {
@@ -33,6 +43,14 @@ namespace IXVOTRA.UI.ViewModels
                     IsAuthorized = (i < info.AuthorizedList.Count && info.AuthorizedList[i]).ToString(),
                 });
             }
+        }
+
+        private void Authorize()
+        {
+            var host = SystemAPI.GetProductInfo()?.Host;
+            var code = SystemAPI.GetAuthorizationCode(SystemAPI.GetAuthorizationIDCode(IsNeedPassword, host?.SN, host?.Model));
+            if (!string.IsNullOrEmpty(code) && code == AuthorizationCode)
+                RaiseCloseRequest(true);
         }
     }
 
