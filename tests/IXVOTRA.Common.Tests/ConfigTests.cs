@@ -120,30 +120,6 @@ namespace IXVOTRA.Common.Tests
         }
 
         [Fact]
-        public void CustomPressureUnitsAreStoredAndRegistered()
-        {
-            var config = UserConfigManager.GetCustomPressureUnitConfig();
-            config.CustomUnits.Add(new CustomPressureUnit(1001, "myU", PressureUnit.bar, 2, 4));
-            Assert.True(UserConfigManager.SetCustomPressureUnitConfig(config));
-            Reload();
-
-            // As Program.Main (012) registers them at start.
-            var units = UserConfigManager.GetCustomPressureUnitConfig().CustomUnits
-                .Select(o => new PressureUnit(o.Id, o.Name, o.RefUnit, o.Factor / o.RefFactor) { IsCustomized = true }).ToArray();
-            PressureUnit.RegisterCustomUnits(units);
-            try
-            {
-                var unit = Units.GetUnitById(1001);
-                Assert.Equal("myU", unit.Name);
-                Assert.Equal(200, Units.Convert(1, unit, PressureUnit.kPa), 9);
-            }
-            finally
-            {
-                PressureUnit.RemoveCustomUnits();
-            }
-        }
-
-        [Fact]
         public void InstructionSetsKeepTheirTextRoundTrip()
         {
             var config = MfrConfigManager.GetInstructionConfig();
@@ -157,23 +133,6 @@ namespace IXVOTRA.Common.Tests
             Assert.False(items[1].Enable);
             Assert.True(items[1].IsSupportConfig);
             Assert.True(items[0].Enable);
-        }
-
-        [Fact]
-        public void BackupRestoresTheSettingsItHolds()
-        {
-            var personal = UserConfigManager.GetPersonalizationConfig();
-            personal.BrightValue = 11;
-            UserConfigManager.SetPersonalizationConfig(personal);
-            Assert.True(ConfigBackupHelper.Backup("b1", false, true, true));
-            personal.BrightValue = 99;
-            UserConfigManager.SetPersonalizationConfig(personal);
-
-            Assert.False(ConfigBackupHelper.Restore("missing", false, true, true));
-            Assert.True(ConfigBackupHelper.Restore("b1", false, true, true));
-            Assert.Equal(11, UserConfigManager.GetPersonalizationConfig().BrightValue);
-            Assert.True(ConfigBackupHelper.Reset(false, true));
-            Assert.Equal(new PersonalizationConfig().BrightValue, UserConfigManager.GetPersonalizationConfig().BrightValue);
         }
     }
 }

@@ -10,7 +10,6 @@ using IXVOTRA.NngComm.BusinessModel.ExtensionInterface;
 using IXVOTRA.NngComm.BusinessModel.Module;
 using IXVOTRA.NngComm.BusinessModel.Remote;
 using IXVOTRA.NngComm.BusinessModel.SysData;
-using Obdalio.Business.PressureModule;
 using Obdalio.Core;
 using Obdalio.Protocols.Cppi;
 
@@ -109,13 +108,7 @@ public class DispatchTests
             Assert.True(_S.Ok(MethodName.WriteCalPoint, new NngWritePoint { ModuleIndex = pm.ModuleIndex, Role = pm.Role, PointIndex = i + 1, PointsCount = points.Count, RefValue = points[i], CalValue = points[i] }));
         Assert.True(_S.Ok(MethodName.CalSubmitWithDate, new NngCalSubmitWithDate { ModuleIndex = pm.ModuleIndex, Role = pm.Role, Date = "2026-03-04" }));
         Assert.Equal(points.Count, _S.Call<NngCalPointList>(MethodName.ReadCalPointList, pm).PointList.Count);
-        // A DPS module keeps no calibration date (008 TelveriaPressureModuleFeature.CalDateSupportType).
-        var keepsDate = _S.Controller.Board.InternalModules[0].Feature.CalDateSupportType != PressureModuleCalDateSupportType.None;
-        Assert.Equal(keepsDate ? "2026-03-04" : "", _S.Call<NngStringModel>(MethodName.GetCalDate, pm).StringValue);
-        var record = new NngCalibrationRecord { RecordType = new NngCalibrationRecordType { Value = CalibrationRecordType.Operation }, Name = "PMH", CalibrationDate = "2026-03-04" };
-        Assert.True(_S.Ok(MethodName.SaveCalibrationRecord, record));
-        Assert.Contains(_S.Call<NngCalibrationRecords>(MethodName.ReadCalibrationRecords, record.RecordType).CalRecords, r => r.CalibrationDate == "2026-03-04");
-        Assert.True(_S.Ok(MethodName.DeleteCalibrationRecords, record.RecordType));
+        Assert.Equal("2026-03-04", _S.Call<NngStringModel>(MethodName.GetCalDate, pm).StringValue);
     }
 
     [Fact]

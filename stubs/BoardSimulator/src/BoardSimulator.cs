@@ -42,9 +42,9 @@ namespace IXVOTRA.BoardSimulator
             IsLiquid = isLiquid;
             Category = isLiquid ? "IXVOTRA-HPL" : "IXVOTRA-HP";
             MaxPressure_kPa_G = isLiquid ? 70000 : 7000;
-            AddModule(new ModuleSimulator(0x81, "DPS 2:1:0", "SIM81", FormattableString.Invariant($"{(isLiquid ? 0 : -100)}KPA:{MaxPressure_kPa_G}KPA:G:3"), () => _Pressure_kPa_G));
+            AddModule(new ModuleSimulator(0x81, "CDP 7:6:0", "SIM81", FormattableString.Invariant($"{(isLiquid ? 0 : -100)}KPA:{MaxPressure_kPa_G}KPA:G:3"), () => _Pressure_kPa_G));
             if (isLiquid)
-                AddModule(new ModuleSimulator(0x82, "DPS 2:1:0", "SIM82", "0KPA:7000KPA:G:3", () => _Pressure_kPa_G));
+                AddModule(new ModuleSimulator(0x82, "CDP 7:6:0", "SIM82", "0KPA:7000KPA:G:3", () => _Pressure_kPa_G));
             AddModule(new ModuleSimulator(0x85, "DPS 2:1:0", "SIM85", "70KPA:120KPA:A:3", () => Atmosphere_kPa));
             // Product range as the factory writes it (511): kPa abs low, high, control parameter (gas 1 = pump
             // assembly; liquid 2 = oil/other medium), CRC16 of those 9 bytes.
@@ -61,18 +61,10 @@ namespace IXVOTRA.BoardSimulator
 
         public ushort ModuleProxyCode => (ushort)(IsLiquid ? 0x15 : 100);
 
-        public bool IsFrontDoorOpened { get; set; }
-
         public void AddModule(ModuleSimulator module)
         {
             lock (_Lock)
                 _Modules[module.Address] = module;
-        }
-
-        public void RemoveModule(byte address)
-        {
-            lock (_Lock)
-                _Modules.Remove(address);
         }
 
         /// <summary>Advances the plant by seconds: the pressure moves toward the goal of the run mode at its rate.</summary>
@@ -348,7 +340,7 @@ namespace IXVOTRA.BoardSimulator
             var b = new List<byte> { type, _Mode, _Progress, _CtrlModule, modules, _PressureType };
             b.AddRange(Floats(FromGauge(_Target_kPa_G), p, p, p, FromGauge(MaxPressure_kPa_G + 500), FromGauge(-90), 0,
                 Atmosphere_kPa, 0, 0, 0));
-            b.AddRange(new byte[] { _Valves, 0, (byte)(IsFrontDoorOpened ? 1 : 0), 0 });
+            b.AddRange(new byte[] { _Valves, 0, 0, 0 });
             b.AddRange(Floats(0, _ExtVentRatio));
             bool all = type == 6;
             if (all || type == 1) b.AddRange(Floats(_Pressure_kPa_G, _Pressure_kPa_G, Atmosphere_kPa, MaxPressure_kPa_G + 500, -90, 0));
@@ -365,7 +357,7 @@ namespace IXVOTRA.BoardSimulator
             float p = FromGauge(_Pressure_kPa_G);
             // ModulesStatus: 0 IPMH, 1 IPML, 2 EPM A, 3 barometer (0x85), 5 front door open, 6 auto module, 7 changing
             byte modules = (byte)(ModuleBit(0x81, 0) | ModuleBit(0x82, 1) | ModuleBit(0x83, 2) | ModuleBit(0x85, 3)
-                | (IsFrontDoorOpened ? 0x20 : 0) | (_AutoModule ? 0x40 : 0));
+                | (_AutoModule ? 0x40 : 0));
             var b = new List<byte> { type, _Mode, _Progress, _CtrlModule, modules };
             b.AddRange(Floats(_Pressure_kPa_G));
             b.Add(_PressureType);

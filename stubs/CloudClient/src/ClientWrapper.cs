@@ -23,17 +23,12 @@ namespace IXVOTRA.CloudClient
         /// <summary>The server reports an unbinding (Base.MQResult).</summary>
         public static Action<MqttSubscribeParm> UnBindAction;
 
-        public static string SN { get; private set; }
-        public static string ProductID { get; private set; }
-
         /// <summary>Never true: there is no cloud server to reach.</summary>
         public static bool IsOnline { get; private set; }
 
-        /// <summary>Keeps the device identity for the link; the link itself can't be made.</summary>
+        /// <summary>The link for the device's identity can't be made.</summary>
         public static void Enable(string sn, string productId)
         {
-            SN = sn;
-            ProductID = productId;
             IsOnline = false;
         }
 

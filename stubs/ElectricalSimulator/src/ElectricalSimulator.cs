@@ -18,7 +18,7 @@ namespace IXVOTRA.ElectricalSimulator
         byte _Item = 1, _Config = 2;
         double _ZeroOffset;
 
-        public string SerialNumber { get; set; } = "EM0001";
+        public string SerialNumber { get; } = "EM0001";
 
         public ElectricalSimulator(int port)
         {
