@@ -313,6 +313,8 @@ namespace IXVOTRA.BLL.Controller.Gas
                 }
 
                 Board.RangeSelectionMode = ControlOption.RangeSelectionMode;
+                Board.VentConvertMeasure_Enable = ControlOption.VentConvertMeasure_Enable;
+                Board.VentConvertMeasure_DwellSeconds = ControlOption.VentConvertMeasure_DwellSeconds;
             }
 
             return isSettedSuccessfully;

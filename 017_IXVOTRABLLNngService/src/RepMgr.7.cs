@@ -336,8 +336,8 @@ namespace IXVOTRA.BLL.NngService
             var opt = ServiceManager.Controller.ControlOption.Clone();
             opt.VentConvertMeasure_Enable = para.Enable;
 
-            // The dwell time is clamped to the bounds carried in the same message, e.g. 0–60 turns
-            // 75 into 60.
+            // The dwell time is clamped to the bounds carried in the same message, e.g. 0–600 turns
+            // 750 into 600.
             if (para.DwellSeconds < para.DwellSecondsLower) para.DwellSeconds = para.DwellSecondsLower;
             if (para.DwellSeconds > para.DwellSecondsUpper) para.DwellSeconds = para.DwellSecondsUpper;
             opt.VentConvertMeasure_DwellSeconds = para.DwellSeconds;

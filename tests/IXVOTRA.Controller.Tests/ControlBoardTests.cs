@@ -1,3 +1,4 @@
+using IXVOTRA.BLL.Controller.Board;
 using IXVOTRA.Common.Enum;
 
 namespace IXVOTRA.Controller.Tests;
@@ -31,13 +32,17 @@ public class ControlBoardTests
     }
 
     [Fact]
-    public void AStableVentTurnsToMeasureAfterTheDwellWhenEnabled()
+    public void OnlyACommandedStableVentTurnsToMeasureAfterTheDwell()
     {
         var board = new TestBoard { VentConvertMeasure_Enable = true, VentConvertMeasure_DwellSeconds = 0 };
         board.SetControlStabilityConfig(0.05, 1);
 
+        // A purge step of a board task (the board vents without SetVent) stays a vent.
         Frames(board, ControllerRunningStatus.Vent, 0, 14);
+        Assert.DoesNotContain("Measure", board.Sent);
 
+        board.SetVent(new VentSettings());
+        Frames(board, ControllerRunningStatus.Vent, 0, 3);
         Assert.Contains("Measure", board.Sent);
     }
 

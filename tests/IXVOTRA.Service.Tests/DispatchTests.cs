@@ -51,6 +51,23 @@ public class DispatchTests
     }
 
     [Fact]
+    public void Controller_AskedDwellIsKeptAndAStableVentTurnsIntoMeasure()
+    {
+        try
+        {
+            Assert.True(_S.Ok(MethodName.SetVentConvertMeasure, new NngVentConvertMeasure { Enable = true, DwellSeconds = 2 }));
+            Assert.Equal(2, _S.Call<NngControlSetupInfo>(MethodName.GetControlSetupInfo).VentConvertMeasure.DwellSeconds);
+            Assert.True(_S.Ok(MethodName.SetVent));
+            Assert.True(ServiceFixture.Until(() => _S.Controller.Status == ControllerRunningStatus.Vent));
+            Assert.True(ServiceFixture.Until(() => _S.Controller.Status == ControllerRunningStatus.Measure, 30000));
+        }
+        finally
+        {
+            _S.Ok(MethodName.SetVentConvertMeasure, new NngVentConvertMeasure { Enable = false, DwellSeconds = 10 });
+        }
+    }
+
+    [Fact]
     public void Controller_PressureTypeChangesInMeasureOnly()
     {
         Assert.True(_S.Call<NngResultModel>(MethodName.SetTarget, new NngSetTarget { TargetValue = 100, UnitId = PressureUnit.kPa.Id, PType = PressureType.G }).IsSuccess);

@@ -688,8 +688,8 @@ namespace IXVOTRA.NngComm.BusinessModel.Controller
     {
         public bool Enable { get; set; }
         public int DwellSeconds { get; set; }
-        public int DwellSecondsLower { get; set; }
-        public int DwellSecondsUpper { get; set; }
+        public int DwellSecondsLower { get; set; } = 0;
+        public int DwellSecondsUpper { get; set; } = 600;
     }
     public class NngVentPressure
     {

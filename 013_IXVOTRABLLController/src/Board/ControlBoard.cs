@@ -318,14 +318,15 @@ namespace IXVOTRA.BLL.Controller.Board
         public bool VentConvertMeasure_Enable { get; set; }
         public int VentConvertMeasure_DwellSeconds { get; set; } = 10;
         long _VentStableSinceTick = -1;
+        bool _IsVentCommanded;
 
         /// <summary>
-        /// Per frame: once venting has been stable for VentConvertMeasure_DwellSeconds, the board is put into
-        /// measure mode (when enabled).
+        /// Per frame: once a vent commanded through SetVent has been stable for VentConvertMeasure_DwellSeconds,
+        /// the board is put into measure mode (when enabled). A vent or purge step of a board task is left alone.
         /// </summary>
         protected void OnStabilizing()
         {
-            if (!VentConvertMeasure_Enable || !IsVentingStabled)
+            if (!VentConvertMeasure_Enable || !_IsVentCommanded || IsControlTaskRunning || !IsVentingStabled)
             {
                 _VentStableSinceTick = -1;
                 return;
@@ -596,6 +597,7 @@ namespace IXVOTRA.BLL.Controller.Board
                 if (!ControlCommands.SetToControl((float)target_kPa, (float)ts.ControlSlewRate.SlewRate_kPa_sec_ForControlCommand))
                     return false;
                 ctrlStatus = ControllerRunningStatus.Control;
+                _IsVentCommanded = false;
             }
             TargetParams.LastTargetSettings = TargetParams.TargetSettings;
             TargetParams.TargetSettings = ts;
@@ -605,12 +607,17 @@ namespace IXVOTRA.BLL.Controller.Board
             return true;
         }
 
-        public bool SetMeasure(bool saveStatus) => ControlCommands.SetToMeasure(saveStatus);
+        public bool SetMeasure(bool saveStatus)
+        {
+            _IsVentCommanded = false;
+            return ControlCommands.SetToMeasure(saveStatus);
+        }
 
         public bool SetVent(VentSettings ventSettings)
         {
             if (!ControlCommands.SetToVent(ventSettings))
                 return false;
+            _IsVentCommanded = true;
             if (TargetParams.NominalTargetPressureUnit != null)
                 TargetParams.ResetToVent(IsLiquidControl, ControllingFunctionItem, GetAtmosphere_kPa_Abs());
             return true;
@@ -625,7 +632,11 @@ namespace IXVOTRA.BLL.Controller.Board
             return true;
         }
 
-        public bool SetExhaust() => ControlCommands.SetToExhaust();
+        public bool SetExhaust()
+        {
+            _IsVentCommanded = false;
+            return ControlCommands.SetToExhaust();
+        }
 
         /// <summary>Zeroes the controlling module at value (in its unit).</summary>
         public bool Zero(double value)
