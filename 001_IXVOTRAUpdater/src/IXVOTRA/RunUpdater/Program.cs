@@ -24,9 +24,8 @@ namespace IXVOTRA.RunUpdater
 
 				for (int i = 0; i < args.Length; i++)
 				{
-					// Arguments are joined with no separator, so "a" and "b" reach the updater as
-					// "ab".
-					arguments += args[i];
+					// Arguments are joined with a single space between them.
+					arguments += (i > 0 ? " " : string.Empty) + args[i];
 				}
 
 				System.Diagnostics.Process proIXVOTRA = new System.Diagnostics.Process();
