@@ -117,7 +117,7 @@ namespace IXVOTRA.Updater
                 // Every failure path leaves bResult false. A false return is logged with code 100,
                 // a TallaViaException keeps its own code, and any other exception is logged with
                 // code 100.
-                if (upgradeBoard.UpgradeFirmware(_UpgradeFileName, new UpgradeOption(false), updateProgress.Invoke))
+                if (upgradeBoard.UpgradeFirmware(_UpgradeFileName, new UpgradeOption(false), updateProgress is null ? null : updateProgress.Invoke))
                 {
                     bResult = true;
                 }
