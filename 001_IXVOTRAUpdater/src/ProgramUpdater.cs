@@ -131,7 +131,7 @@ namespace IXVOTRA.Updater
                 updateInfo(Application.Current.Resources["BackingUpSW"].ToString());
                 // The running program is moved to a numbered backup before the new files are
                 // copied into current.
-                MoveCurrentProramToRecover();
+                try { MoveCurrentProramToRecover(); } catch (Exception) { return false; }
                 updateInfo(Application.Current.Resources["UpgradeMainSW"].ToString());
                 if (!CopyUpdatingProgramToCurrent(UpdatingProgramPath, CurrentDirPath, updateProgress)) return false;
             }
@@ -175,8 +175,8 @@ namespace IXVOTRA.Updater
             ++maxIndex;
             string destPath = Path.Combine(RecoveryDirPath, FormatPrefixText(maxIndex) + "_" + versionName);
             LogHelper.Info($"CurrentDirPath={CurrentDirPath}, destPath={destPath} maxindex={maxIndex}");
-            // A failed move is only logged. The copy that follows still writes into
-            // CurrentDirPath.
+            // A failed move is logged. If CurrentDirPath still exists, the error is rethrown
+            // so that no copy writes into it.
             try
             {
                 DirectoryHelper.Move(CurrentDirPath, destPath);
@@ -184,6 +184,7 @@ namespace IXVOTRA.Updater
             catch (Exception e)
             {
                 LogHelper.Info(e.ToString());
+                if (Directory.Exists(CurrentDirPath)) throw;
             }
             LogHelper.Info("move complete soruce=" + CurrentDirPath);
         }
