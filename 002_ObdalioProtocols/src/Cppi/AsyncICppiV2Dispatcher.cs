@@ -115,6 +115,7 @@ namespace Obdalio.Protocols.Cppi
         {
             // While the link is closed, partial bytes are dropped so that a stale fragment cannot
             // join the first bytes after a reopen.
+            lock (_RcvList)
             if (!_Client!.IsOpen)
             {
                 _RcvList.Clear();
@@ -211,7 +212,7 @@ namespace Obdalio.Protocols.Cppi
                                 if (_funCode == ContinousCode)
                                     AddBurstData(gram);
                                 else
-                                    _CommandResponses.Add(gram);
+                                    lock (_CommandResponses) _CommandResponses.Add(gram);
 
                                 // The state is reset and the next frame is searched from just past
                                 // this one, so several frames in one read are all taken.
@@ -301,9 +302,12 @@ namespace Obdalio.Protocols.Cppi
         /// </summary>
         public void ClearReceived()
         {
-            _CommandResponses.Clear();
-            _BurstDataList.Clear();
-            _RcvList.Clear();
+            lock (_RcvList)
+            {
+                lock (_CommandResponses) _CommandResponses.Clear();
+                lock (_syncBurstDataListObj) _BurstDataList.Clear();
+                _RcvList.Clear();
+            }
         }
 
         /// <summary>
@@ -312,16 +316,19 @@ namespace Obdalio.Protocols.Cppi
         /// </summary>
         private iCppiV2Telegram? FindLastResponse(ushort code)
         {
-            int cnt = _CommandResponses.Count;
-
-            for (int i = cnt - 1; i >= 0; i--)
+            lock (_CommandResponses)
             {
-                iCppiV2Telegram response = _CommandResponses[i];
-                if (response.Code == code)
-                    return response;
-            }
+                int cnt = _CommandResponses.Count;
 
-            return null;
+                for (int i = cnt - 1; i >= 0; i--)
+                {
+                    iCppiV2Telegram response = _CommandResponses[i];
+                    if (response.Code == code)
+                        return response;
+                }
+
+                return null;
+            }
         }
 
         /// <summary>
@@ -368,12 +375,13 @@ namespace Obdalio.Protocols.Cppi
 
                 // Older replies are cleared before sending so that a leftover reply with the same
                 // code cannot be taken as this one's answer.
-                _CommandResponses.Clear();
+                lock (_CommandResponses) _CommandResponses.Clear();
 
                 client.Send(gram.Telegram);
 
                 int idleTime = Environment.TickCount;
-                int rcvCnt = _CommandResponses.Count;
+                int rcvCnt;
+                lock (_CommandResponses) rcvCnt = _CommandResponses.Count;
 
                 // Nothing is read here. The receive thread fills _CommandResponses, and this loop
                 // polls every 20 ms for a new entry carrying the sent code.
@@ -381,7 +389,8 @@ namespace Obdalio.Protocols.Cppi
                 {
                     Thread.Sleep(20);
 
-                    int rcvCnt2 = _CommandResponses.Count;
+                    int rcvCnt2;
+                    lock (_CommandResponses) rcvCnt2 = _CommandResponses.Count;
                     if (rcvCnt2 != rcvCnt)
                     {
                         rcvCnt = rcvCnt2;
