@@ -85,6 +85,11 @@ namespace Obdalio.Protocols.Cppi
         /// <param name="policy">執行方式</param>
         public IResponse Execute(ICommClient client, ICommand command, IPolicy policy)
         {
+            if (client is null)
+            {
+                // Invalid Parameter: 傳入參數物件不合法
+                return new iCppiTelegram();
+            }
             lock (client.Locker)
             {
                 // 發送資料 + 接收回應處理，若指令物件、策略物件
@@ -97,6 +102,7 @@ namespace Obdalio.Protocols.Cppi
                 }
                 // Old bytes are dropped and the device input is flushed before sending, so only
                 // the reply to this command is collected.
+                List<byte> data = new List<byte>(64);
                 data.Clear();
 
                 // clear input buffer before output data
