@@ -16,7 +16,7 @@ namespace Obdalio.Protocols.Cppi
         public static readonly byte[] TRAILER = new byte[] { 0xDD, 0xCC, 0xBB, 0xAA };
 
         /// <summary>
-        /// Frame size without the two CRC bytes. Parse uses it when control bit 0x02 is clear.
+        /// Frame size without the two CRC bytes. Parse uses it as the shortest range worth scanning.
         /// </summary>
         public const int MIN_LENGTH_NOCRC = 14;
         public const int MIN_LENGTH_CRC = 16;
@@ -308,22 +308,11 @@ namespace Obdalio.Protocols.Cppi
                             break;
 
                         case ParseStatus.CheckContentAndTailer:
-                            // Control bit 0x02 selects the 16-byte CRC layout over the 14-byte
-                            // layout.
-                            bool IsCrc = (bytes[headerStart + 5] & 0x02) == 0x02;
-                            int MinlengthWithCRC = MIN_LENGTH_NOCRC;
-
-                            if (IsCrc)
-                            {
-                                MinlengthWithCRC = MIN_LENGTH_CRC;
-                            }
-
+                            // Every frame carries the CRC, so the 16-byte layout applies whatever
+                            // control bit 0x02 says; the trailer sits at headerStart + 12 + dataLength.
                             int dataLength = (bytes[headerStart + 8] << 8) + bytes[headerStart + 9];
-                            int packageLength = MinlengthWithCRC + dataLength;
-                            // Either frame length is checked to cover the trailer, which always
-                            // sits at headerStart + 12 + dataLength.
-                            if (bufferEnd - headerStart < packageLength ||
-                                bufferEnd - headerStart < dataLength + 12 + TRAILER.Length)// check if total length of telegram is enough, otherwise waiting for more arriving data 
+                            int packageLength = MIN_LENGTH_CRC + dataLength;
+                            if (bufferEnd - headerStart < packageLength)// check if total length of telegram is enough, otherwise waiting for more arriving data 
                                 status = ParseStatus.CheckEnd;
                             else if (ArrayCompare(TRAILER, 0, bytes, headerStart + dataLength + 12, TRAILER.Length) == false)
                             {
