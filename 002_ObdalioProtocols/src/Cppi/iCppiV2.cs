@@ -86,7 +86,9 @@ namespace Obdalio.Protocols.Cppi
         /// <param name="policy">執行方式</param>
         public IResponse Execute(ICommClient client, ICommand command, IPolicy policy)
         {
+            if (client is null) return new iCppiV2Telegram();
             lock (client.Locker)
+            lock (data)
             {
                 // 發送資料 + 接收回應處理，若指令物件、策略物件
                 iCppiV2Telegram Res = new iCppiV2Telegram();
