@@ -682,11 +682,11 @@ namespace Obdalio.Protocols.CppiV3
             List<byte> result = new List<byte>();
             result.Add(HEADER);
             result.Add(this.ControlField);
-            // Take keeps the first addressLength big-endian bytes of the 4-byte value. For V3.0
-            // that is the upper 2 bytes, not the low 2, and the parsers read it back
-            // symmetrically.
-            result.AddRange(XBitConverter.GetBytes(this.TargetAddress, true).Take(addressLength));
-            result.AddRange(XBitConverter.GetBytes(this.SourceAddress, true).Take(addressLength));
+            // For V3.0 the low 2 big-endian bytes of the 4-byte value are kept, for V3.1 the
+            // upper 3 bytes, and the parsers read them back symmetrically.
+            int addressSkip = addressLength == TELEGRAM_HEAD_ADDRESS_LENGTH ? TELEGRAM_HEAD_ADDRESS_LENGTH : 0;
+            result.AddRange(XBitConverter.GetBytes(this.TargetAddress, true).Skip(addressSkip).Take(addressLength));
+            result.AddRange(XBitConverter.GetBytes(this.SourceAddress, true).Skip(addressSkip).Take(addressLength));
             result.AddRange(XBitConverter.GetBytes(this.FunctionCode, true));
             result.Add(this.SerialNumber);
             result.AddRange(XBitConverter.GetBytes(this.Length, true));
