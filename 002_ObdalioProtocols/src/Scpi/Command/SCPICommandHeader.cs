@@ -127,7 +127,7 @@ namespace Obdalio.Protocols.Scpi.Command
                 if (tempNodeText.EndsWith('[')) //optional flag at end
                 {
                     nextIsOptional = true;
-                    curNodeText = tempNodeText.TrimEnd('[');
+                    curNodeText = curNodeText.TrimEnd('[');
                 }
 
 
