@@ -160,6 +160,7 @@ namespace Obdalio.Protocols.Scpi
             if (_ListeningThread == null)
             {
                 // Calling this twice starts only one listening thread, and later calls do nothing.
+                _ListenThreadExitFlag = false;
                 _ListeningThread = new Thread(OnListenning);
                 _ListeningThread.Start();
             }
@@ -180,6 +181,7 @@ namespace Obdalio.Protocols.Scpi
                 _ListeningThread.Join(100);
                 _ListeningThread = null;
                 _ListenEvent.Dispose();
+                _ListenEvent = new AutoResetEvent(false);
             }
             Commands.Clear();
             ErrorMgr.ClearErrorStack();
@@ -283,7 +285,8 @@ namespace Obdalio.Protocols.Scpi
                     {
                         // The head of the queue is only read here. The finally block removes it,
                         // so a command that throws is still taken off and cannot block the queue.
-                        Command cmdMsg = _CommandList[0];
+                        Command cmdMsg;
+                        lock (syncObj) cmdMsg = _CommandList[0];
                         bool handled = false;
                         if (ProcessCommandHandle != null)
                         {
@@ -310,7 +313,7 @@ namespace Obdalio.Protocols.Scpi
                     }
                     finally
                     {
-                        _CommandList.RemoveAt(0);
+                        lock (syncObj) _CommandList.RemoveAt(0);
                     }
                     // This waits 10 ms after each command by reusing the queue size as a
                     // millisecond count.
