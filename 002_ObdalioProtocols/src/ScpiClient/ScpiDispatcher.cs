@@ -71,9 +71,9 @@ namespace Obdalio.Protocols.ScpiClient
                 ScpiCommand? scpiCmd = command as ScpiCommand;
                 ScpiPolicy? scpiPolicy = policy as ScpiPolicy;
                 if (client == null || !client.IsOpen || scpiCmd == null || scpiPolicy == null) return ScpiResponse.Empty;
-                // The shared buffer makes each dispatcher one call at a time across clients as
-                // well.
-                data.Clear();
+                // Each call fills its own buffer, so calls on different clients do not share
+                // replies.
+                var data = new System.Collections.Generic.List<byte>(64);
                 string resultStr = null;
 
                 try
