@@ -152,6 +152,7 @@ namespace Obdalio.Windows.Devices.Bluetooth
             // Added events.
             _DeviceInfoList.Clear();
             FirstConnectedDeviceInfo = null;
+            IsConnected = false;
         }
 
         private void Watcher_Removed(DeviceWatcher sender, DeviceInformationUpdate devUpdate)
