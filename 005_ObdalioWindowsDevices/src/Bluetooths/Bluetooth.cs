@@ -94,9 +94,10 @@ namespace Obdalio.Windows.Devices.Bluetooths
             IsOnline = isOnline;
             if (IsOnline)
             {
-                // The radio is fetched only once; after a remove and re-insert the earlier Radio
-                // object is kept.
-                if (Radio == null)
+                // The radio is fetched again on each online change, so after a remove and re-insert
+                // the new adapter's radio replaces the earlier one.
+                if (Radio != null)
+                    Radio.StateChanged -= Radio_StateChanged;
                 {
                     DefaultAdpater = await BluetoothAdapter.GetDefaultAsync();
                     if (DefaultAdpater != null)
