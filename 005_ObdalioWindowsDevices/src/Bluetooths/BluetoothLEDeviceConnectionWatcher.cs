@@ -111,8 +111,8 @@ namespace Obdalio.Windows.Devices.Bluetooths
                     {
                         BluetoothLEDevice dev = await BluetoothLEDevice.FromIdAsync(deviceInfo.Id);
 
-                        System.Diagnostics.Debug.WriteLine("Add: " + dev.Name);
-                        name = dev.Name;
+                        System.Diagnostics.Debug.WriteLine("Add: " + dev?.Name);
+                        name = dev?.Name ?? string.Empty;
                     }
                     var newInfo = new LEConnectedDeviceInfo()
                     {
@@ -143,7 +143,7 @@ namespace Obdalio.Windows.Devices.Bluetooths
                 // than Added.
                 BluetoothLEDevice dev = await BluetoothLEDevice.FromIdAsync(devUpdate.Id);
 
-                info.Name = dev.Name;
+                info.Name = dev?.Name ?? info.Name;
                 OnLEDeviceConnectionStatusChanged?.Invoke(this, info, BluetoothLEDeviceConnectionStatus.Updated);
 
 
