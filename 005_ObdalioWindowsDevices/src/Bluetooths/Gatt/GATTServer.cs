@@ -66,7 +66,7 @@ namespace Obdalio.Windows.Devices.Bluetooths.Gatt {
         // Shorter arrays are zero-padded at the end, so {0x12, 0x34} becomes 12 34 00 00.
         byte[] temp = productCodes;
         productCodes = new byte[4];
-        Array.Copy(temp, productCodes, temp.Length);
+        Array.Copy(temp, productCodes, Math.Min(temp.Length, productCodes.Length));
       }
 
       advData.AddRange(productCodes);
@@ -277,6 +277,9 @@ namespace Obdalio.Windows.Devices.Bluetooths.Gatt {
         string deviceId = item.Session.DeviceId.Id;
 
         BluetoothLEDevice bluetoothLeDevice = await BluetoothLEDevice.FromIdAsync(deviceId);
+        if (bluetoothLeDevice == null) {
+          continue;
+        }
 
         // The address is printed as hex without separators.
         System.Diagnostics.Debug.WriteLine(bluetoothLeDevice.Name + $", {deviceId}, {Convert.ToString((long)bluetoothLeDevice.BluetoothAddress, 16)}, {bluetoothLeDevice.ConnectionStatus}");
