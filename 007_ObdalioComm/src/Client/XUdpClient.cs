@@ -169,12 +169,12 @@ namespace Obdalio.Comm.Client
 		}
 
 		/// <summary>
-		/// Each call waits for a new datagram even when bytes are already buffered.
+		/// Waits for a new datagram only when no bytes are already buffered.
 		/// </summary>
 		public int Receive(byte[] buffer, int offset, int size)
 		{
 			int cnt = 0;
-			int rcvlen = InternalReceive();
+			int rcvlen = _RcvBuffer.Count > 0 ? _RcvBuffer.Count : InternalReceive();
 			if (rcvlen > 0)
 			{
 				// Copies at most what is buffered, fits after offset, and was asked for; e.g. 10
