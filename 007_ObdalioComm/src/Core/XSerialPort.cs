@@ -38,6 +38,7 @@ namespace Obdalio.Comm.Core
             DCB tempDCB = new DCB();
             if (!GetCommState(Handle, ref tempDCB))
             {
+                Close();
                 return false;
             }
             // Takes the driver's current values for everything except BaudRate, ByteSize, Parity
@@ -57,6 +58,7 @@ namespace Obdalio.Comm.Core
 
             if (!SetCommState(Handle, ref _DCB))
             {
+                Close();
                 return false;
             }
             // -1 reaches the driver as 0xFFFFFFFF (MAXDWORD). The write timeout is multiplier
@@ -69,6 +71,7 @@ namespace Obdalio.Comm.Core
             timeouts.WriteTotalTimeoutConstant = 4000;
             if (!SetCommTimeouts(Handle, ref timeouts))
             {
+                Close();
                 return false;
             }
             return true;
@@ -1023,7 +1026,7 @@ namespace Obdalio.Comm.Core
             if ((Handle != INVALID_HANDLE_VALUE) && (WriteBytes != null))
             {
                 int NumBytes = 0;
-                WriteFile(Handle, WriteBytes, length, ref NumBytes, 0);
+                WriteFile(Handle, WriteBytes, Math.Min(length, WriteBytes.Length), ref NumBytes, 0);
                 return NumBytes;
             }
             else
@@ -1042,7 +1045,7 @@ namespace Obdalio.Comm.Core
             else if ((Handle != INVALID_HANDLE_VALUE) && (WriteBytes != null))
             {
                 int NumBytes = 0;
-                if (offset == 0)
+                if (offset == 0 && length <= WriteBytes.Length)
                     WriteFile(Handle, WriteBytes, length, ref NumBytes, 0);
                 else
                 {
