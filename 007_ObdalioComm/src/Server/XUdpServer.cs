@@ -30,6 +30,8 @@ namespace Obdalio.Comm.Server
         private bool _IsThreadExit = false;
         /// <summary> 本机监听的IP地址 </summary>
         private IPAddress _LocalIP = IPAddress.Any;
+        /// <summary> 当前监听使用的UdpClient </summary>
+        private UdpClient _UdpClient = null;
 
 
         /// <summary>
@@ -73,6 +75,7 @@ namespace Obdalio.Comm.Server
             try
             {
                 _IsThreadExit = true;
+                _UdpClient?.Close();
                 _OngoingThread?.Join(200);
             }
             finally
@@ -87,7 +90,8 @@ namespace Obdalio.Comm.Server
         private void Ongoing()
         {
             IPEndPoint remote = new IPEndPoint(IPAddress.Any, 0);   //远程请求端,用于缓存请求的远程IPEndPoint
-            UdpClient udpClient = new UdpClient(Port);   //本地监听端口
+            UdpClient udpClient = new UdpClient(new IPEndPoint(LocalIP, Port));   //本地监听端口
+            _UdpClient = udpClient;
             while (!_IsThreadExit)
             {
                 try
