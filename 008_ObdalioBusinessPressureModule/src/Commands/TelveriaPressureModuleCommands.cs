@@ -2,6 +2,7 @@ using Obdalio.Comm.Dispatcher;
 using Obdalio.Core;
 using Obdalio.Log;
 using Obdalio.Protocols.Ascii;
+using System.Globalization;
 using System.Text;
 
 using C = Obdalio.Core;
@@ -147,8 +148,8 @@ public partial class TelveriaPressureModuleCommands : IModuleCommands
                     pressureUnitId = pUnit.Id;
                     // TryParse results are ignored. A field that will not parse sets the bound to
                     // 0, not NaN.
-                    float.TryParse(items[0].Trim().Replace(pUnitString, string.Empty), out lower);
-                    float.TryParse(items[1].Trim().Replace(pUnitString, string.Empty), out upper);
+                    float.TryParse(items[0].Trim().Replace(pUnitString, string.Empty), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out lower);
+                    float.TryParse(items[1].Trim().Replace(pUnitString, string.Empty), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out upper);
 
                     if (items.Length >= 3)
                         type = PressureTypeConverter.Convert(items[2].Trim());
@@ -330,7 +331,7 @@ public partial class TelveriaPressureModuleCommands : IModuleCommands
             if (items.Length >= 2)
             {
                 if (items[0].IsNumber())
-                    value[0] = float.Parse(items[0]);
+                    value[0] = float.Parse(items[0], CultureInfo.InvariantCulture);
                 else
                     value[0] = float.NaN;
                 unit = items[1];
@@ -341,7 +342,7 @@ public partial class TelveriaPressureModuleCommands : IModuleCommands
                     for (int i = 1; i < 5; i++)
                     {
                         if (items[i].IsNumber())
-                            value[i] = float.Parse(items[i]);
+                            value[i] = float.Parse(items[i], CultureInfo.InvariantCulture);
                         else
                             value[i] = float.NaN;
                     }
@@ -361,7 +362,7 @@ public partial class TelveriaPressureModuleCommands : IModuleCommands
         {
             // The last two characters of the reply data are dropped before parsing. Data shorter
             // than two characters throws here.
-            if (float.TryParse(response.Data[..^2], out value))
+            if (float.TryParse(response.Data[..^2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
                 return true;
         }
         return false;
@@ -436,10 +437,10 @@ public partial class TelveriaPressureModuleCommands : IModuleCommands
                 var strSubItem = strItems[i].Trim(' ').Split(' ');
                 if (strSubItem.Length >= 3)
                 {
-                    if (float.TryParse(strSubItem[0], out float kpa))
+                    if (float.TryParse(strSubItem[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float kpa))
                     {
                         // Parse failures leave zeros here. A year or month of 0 makes the DateTime
-                        // constructor throw, and no catch is present. A date field shorter than 8
+                        // constructor throw, and such a record is skipped. A date field shorter than 8
                         // characters also throws.
                         int.TryParse(strSubItem[1][..4], out int year);
                         int.TryParse(strSubItem[1].Substring(4, 2), out int month);
@@ -449,7 +450,12 @@ public partial class TelveriaPressureModuleCommands : IModuleCommands
                         int.TryParse(strSubItem[2].Substring(2, 2), out int min);
                         int.TryParse(strSubItem[2].Substring(4, 2), out int sec);
 
-                        items.Add(new PMOverPressureRecordItem(kpa, new DateTime(year, month, day, hour, min, sec), true));
+                        try
+                        {
+                            items.Add(new PMOverPressureRecordItem(kpa, new DateTime(year, month, day, hour, min, sec), true));
+                        }
+                        catch (ArgumentOutOfRangeException)
+                        { }
                     }
                 }
             }
@@ -1049,8 +1055,8 @@ public partial class TelveriaPressureModuleCommands : IModuleCommands
             {
                 try
                 {
-                    ref_kPa = float.Parse(items[1].Trim());
-                    cal_kPa = float.Parse(items[2].Trim());
+                    ref_kPa = float.Parse(items[1].Trim(), CultureInfo.InvariantCulture);
+                    cal_kPa = float.Parse(items[2].Trim(), CultureInfo.InvariantCulture);
                 }
                 catch
                 {
@@ -1255,8 +1261,8 @@ public partial class TelveriaPressureModuleCommands : IModuleCommands
             {
                 try
                 {
-                    ref_kPa = float.Parse(items[1].Trim());
-                    cal_kPa = float.Parse(items[2].Trim());
+                    ref_kPa = float.Parse(items[1].Trim(), CultureInfo.InvariantCulture);
+                    cal_kPa = float.Parse(items[2].Trim(), CultureInfo.InvariantCulture);
                 }
                 catch
                 {
@@ -1533,12 +1539,12 @@ public partial class TelveriaPressureModuleCommands : IModuleCommands
             return false;
         }
 
-        if (!double.TryParse(items[1], out lrv))
+        if (!double.TryParse(items[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out lrv))
         {
             return false;
         }
 
-        if (!double.TryParse(items[2], out urv))
+        if (!double.TryParse(items[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out urv))
         {
             return false;
         }
