@@ -273,9 +273,9 @@ namespace Obdalio.Business.PressureModule
 
                     else if (PrimaryRangeInH2ODic.ContainsKey(functionalItem.Range.Unit.Id))
                     {
-                        double[] map = pm.Channel.Range.Unit.Id == PressureUnit.inH2O_4C.Id ? mBarRangeMap : InH2ORangeMap;
-                        int lrvIndex = Array.IndexOf(PrimaryRangeInH2ODic[pm.Channel.Range.Unit.Id], lrvV);
-                        int urvIndex = Array.IndexOf(PrimaryRangeInH2ODic[pm.Channel.Range.Unit.Id], urvV);
+                        double[] map = functionalItem.Range.Unit.Id == PressureUnit.inH2O_4C.Id ? mBarRangeMap : InH2ORangeMap;
+                        int lrvIndex = Array.IndexOf(PrimaryRangeInH2ODic[functionalItem.Range.Unit.Id], lrvV);
+                        int urvIndex = Array.IndexOf(PrimaryRangeInH2ODic[functionalItem.Range.Unit.Id], urvV);
                         if (lrvIndex != -1 && urvIndex != -1)
                         {
                             //获取映射关系
