@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 using Obdalio.Business.PressureModule.Commands;
 using Obdalio.Comm.Client;
@@ -310,7 +311,7 @@ namespace Obdalio.Business.PressureModule
                 }
             }
             // TryParse writes 0 on failure, so a group without a number yields 0, not NaN.
-            float.TryParse(sbTemp.ToString(), out pv[0]);
+            float.TryParse(sbTemp.ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out pv[0]);
             // With fewer than five groups, pv[1] to pv[4] stay NaN. Groups past the fifth are
             // ignored.
             if (groups.Length >= 5)
@@ -327,7 +328,7 @@ namespace Obdalio.Business.PressureModule
                         if (ch == '-' || ch == '.' || (ch >= '0' && ch <= '9'))
                             sbTemp.Append(ch);
                     }
-                    float.TryParse(sbTemp.ToString(), out pv[j]);
+                    float.TryParse(sbTemp.ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out pv[j]);
                 }
             }
         }
