@@ -91,6 +91,7 @@ namespace Obdalio.Business.PressureModule
             Channel = new PressureChannel(Guid.Empty, ChannelType.Pressure, $"{nameof(PressureChannel)}", this, Channel.AutoRangeType);
             base.Channels = new PressureChannel[] { Channel };
             Channel.SetFunctionalItems(new IFunctionalItem[] { new PressureFunctionalItem(Guid.NewGuid(), Channel, TPressureRange.Empty) });
+            base.OnMoudleStatusChanged -= PressureModule_OnMoudleStatusChanged;
             base.OnMoudleStatusChanged += PressureModule_OnMoudleStatusChanged;
             Channel.OnOverRangeStatusChanged += Channel_OnOverRangeStatusChanged;
             Channel.OnStableStatusChanged += Channel_OnStableStatusChanged;
