@@ -328,8 +328,8 @@ namespace Obdalio.Business
             }
             else if (Category == AccuracyCategory.Reading)
             {
-                // Can be negative for negative readings and is NaN when no reading is passed.
-                return readingValue * Value;
+                // Uses the reading's magnitude and is NaN when no reading is passed.
+                return Math.Abs(readingValue * Value);
             }
             else if (Category == AccuracyCategory.Absolute)
             {
