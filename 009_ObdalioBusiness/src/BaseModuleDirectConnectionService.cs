@@ -28,8 +28,13 @@ namespace Obdalio.Business
         }
 
         private Action<IModuleDirectConnectionService>? _OnServiceStoppedHandler = null;
+        private Task? _CleanupTask = null;
         public bool Start(Action<IModuleDirectConnectionService>? onServiceStopped, int intervalMillseconds = -1)
         {
+            // After a Stop, lets the previous worker finish its cleanup before starting again.
+            var cleanupTask = _CleanupTask;
+            if (!IsRunning && cleanupTask != null && Task.CurrentId != cleanupTask.Id) cleanupTask.Wait();
+
             _OnServiceStoppedHandler = onServiceStopped;
             // -1 means the default 200 ms.
             _RunningIntervalMilliseconds = intervalMillseconds == -1 ? 200 : intervalMillseconds;
@@ -45,7 +50,7 @@ namespace Obdalio.Business
                 _RunningThread.Start();
                 // Waits for the thread to end, then disposes the token and disconnects, so cleanup
                 // runs on a pool thread after Stop.
-                Task.Run(() =>
+                _CleanupTask = Task.Run(() =>
                 {
                     _RunningThread.Join();
                     _RunningThread = null;
