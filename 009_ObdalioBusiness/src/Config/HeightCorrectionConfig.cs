@@ -41,6 +41,7 @@ public class HeightCorrectionConfig
     public HeightCorrectionConfig(HeightCorrectionConfig config) : this()
     {
         Enable = config.Enable;
+        UnitsType = config.UnitsType;
         Density = config.Density;
         Gravity = config.Gravity;
         Height = config.Height;
