@@ -85,6 +85,10 @@ namespace Obdalio.Business.Output
             // The flag and the Unkown state are set before both events are signalled, so the woken
             // loop sees them and leaves. Join waits at most one second, and the events are
             // disposed after that either way.
+            _OutputTimeoutTimer?.Dispose();
+            _OutputTimeoutTimer = null;
+            _OutputDwellTimer?.Dispose();
+            _OutputDwellTimer = null;
             _ExitThreadFlag = true;      //退出处理循环
             InnerOutputState = OutputState.Unkown;     //结束处理中的处理
             _ThreadPollingEvent?.Set();    //通知处理循环继续，以退出处理循环
@@ -186,7 +190,7 @@ namespace Obdalio.Business.Output
         {
             // Parks the polling loop before raising the timeout callback, so no more state
             // handling happens until the output is restarted. The callback runs on a timer thread.
-            _ThreadWaitingEvent.Reset();
+            _ThreadWaitingEvent?.Reset();
             _Param.OnTargetArriveTimeout?.Invoke(this, _Param);
         }
 
@@ -216,7 +220,7 @@ namespace Obdalio.Business.Output
         {
             // Same pattern as the timeout: the loop is parked first, then the arrival callback
             // runs on a timer thread.
-            _ThreadWaitingEvent.Reset();
+            _ThreadWaitingEvent?.Reset();
             _Param.OnTargetArrived?.Invoke(this, _Param);
         }
 
