@@ -328,7 +328,7 @@ namespace Obdalio.Business.Pressure
 
                 // Limits are written only to a non-empty option, so the shared Empty option is
                 // never changed.
-                if (destRange.Option != TRangeOption.Empty) destRange.Option.SetRangeLimit(lowLimit, highLimit);
+                if (destRange.Option != TRangeOption.Empty && destRange.PressureOption != TPressureRangeOption.Empty) destRange.Option.SetRangeLimit(lowLimit, highLimit);
             }
         }
 
