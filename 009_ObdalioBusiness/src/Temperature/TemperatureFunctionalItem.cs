@@ -79,24 +79,23 @@ namespace Obdalio.Business.Temperature
                     TTemperatureVar rawVar = VarMgr["SensorRaw"] as TTemperatureVar;
                     if (rawVar != null)
                     {
-                        tVarList.Add(rawVar);
-                        // Each variable and its Celsius value are added together, so the two lists
-                        // stay paired by index. They are captured before any variable is reset to
-                        // the new unit.
-                        pVarList.Add(rawVar.Value_C);
+                        // The sensor-side variables keep the sensor unit and resolution.
+                        rawVar.Reset(InnerRange.TUnit, InnerRange.Digits, InnerRange.Decimals, rawVar.Value_C, TemperatureUnit.C);
                     }
 
                     TTemperatureVar sensorTrimmedVar_I = VarMgr["SensorTrimmed_InnerTypeAndUnit"] as TTemperatureVar;
                     if (sensorTrimmedVar_I != null)
                     {
-                        tVarList.Add(sensorTrimmedVar_I);
-                        pVarList.Add(sensorTrimmedVar_I.Value_C);
+                        sensorTrimmedVar_I.Reset(InnerRange.TUnit, InnerRange.Digits, InnerRange.Decimals, sensorTrimmedVar_I.Value_C, TemperatureUnit.C);
                     }
 
                     TTemperatureVar sensorTrimmedVar = VarMgr["SensorTrimmed"] as TTemperatureVar;
                     if (sensorTrimmedVar != null)
                     {
                         tVarList.Add(sensorTrimmedVar);
+                        // Each variable and its Celsius value are added together, so the two lists
+                        // stay paired by index. They are captured before any variable is reset to
+                        // the new unit.
                         pVarList.Add(sensorTrimmedVar.Value_C);
                     }
 
@@ -326,7 +325,7 @@ namespace Obdalio.Business.Temperature
 
             // Statistics runs after the variables are written, so it sees this reading's PV,
             // whether that is Tared or Scaled.
-            _StatisticsFunction?.Execute(VarMgr.Ref.PV.Value);
+            _StatisticsFunction?.Execute(VarMgr.Ref.PV is TTemperatureVar pvVar ? pvVar.Value_C : VarMgr.Ref.PV.Value);
 
             return true;
         }
