@@ -157,7 +157,7 @@ namespace Obdalio.Business.Temperature
         destRange.Digits = newDigits;
         // The Empty option is shared, so writing limits into it would change every range that uses
         // it.
-        if (destRange.Option != TRangeOption.Empty) destRange.Option.SetRangeLimit(lowLimit, highLimit);
+        if (destRange.Option != TTemperatureRangeOption.Empty) destRange.Option.SetRangeLimit(lowLimit, highLimit);
       }
     }
     public static (double lowLimit_C, double highLimit_C) CalculateOverrangeLimits(TemperatureUnit tUnit, double lrv, double urv)
