@@ -120,7 +120,7 @@ namespace Obdalio.Business.XferFunction
             // The inside curve applies within [InputLrv, InputUrv]. The outside curve applies
             // beyond either end, so extrapolation may follow a different shape.
             XferFunType functionType = _InsideFunType;
-            if (XMath.IsLess(input, _InputLrv) || XMath.IsGreater(input, _InputUrv))
+            if (XMath.IsLess(input, Math.Min(_InputLrv, _InputUrv)) || XMath.IsGreater(input, Math.Max(_InputLrv, _InputUrv)))
             {
                 functionType = _OutsideFunType;
             }
@@ -131,7 +131,7 @@ namespace Obdalio.Business.XferFunction
             // 0.01*16=0.16, so the output is 4-0.16=3.84.
             double d1 = PowerN((input - _InputLrv) / deltaIn, functionType);
             double d2 = d1 * deltaOut;
-            return _OutputLrv + ((XMath.IsLess(input, _InputLrv)) ? (-d2) : d2);
+            return _OutputLrv + (((input - _InputLrv) / deltaIn < 0) ? (-d2) : d2);
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace Obdalio.Business.XferFunction
             double deltaOut = _OutputUrv - _OutputLrv;
 
             XferFunType functionType = _InsideFunType;
-            if (XMath.IsLess(output, _OutputLrv) || XMath.IsGreater(output, _OutputUrv))
+            if (XMath.IsLess(output, Math.Min(_OutputLrv, _OutputUrv)) || XMath.IsGreater(output, Math.Max(_OutputLrv, _OutputUrv)))
             {
                 functionType = _OutsideFunType;
             }
@@ -159,7 +159,7 @@ namespace Obdalio.Business.XferFunction
             // 0.5, so the input is 50.
             double d1 = AntiPowerN((output - _OutputLrv) / deltaOut, functionType);
             double d2 = d1 * deltaIn;
-            return _InputLrv + ((XMath.IsLess(output, _OutputLrv)) ? (-d2) : d2);
+            return _InputLrv + (((output - _OutputLrv) / deltaOut < 0) ? (-d2) : d2);
         }
 
         /// <summary>
