@@ -512,8 +512,7 @@ namespace Framework
         }
 
         /// <summary>
-        /// True opens a new lock window each time and false closes the one last stored. If true
-        /// arrives twice, the first window is no longer referenced by this field.
+        /// True opens a lock window unless one is already open, and false closes the one stored.
         /// </summary>
         private void SystemAPI_LockScreenChangedHandle(bool state)
         {
@@ -521,9 +520,12 @@ namespace Framework
             {
                 System.Windows.Application.Current.Dispatcher.Invoke(new System.Action(() =>
                 {
-                    lockScreenWindow = new LockScreenWindow();
-                    lockScreenWindow.IsShow = true;
-                    lockScreenWindow.Show();
+                    if (lockScreenWindow == null)
+                    {
+                        lockScreenWindow = new LockScreenWindow();
+                        lockScreenWindow.IsShow = true;
+                        lockScreenWindow.Show();
+                    }
                 }));
             }
             else
@@ -568,6 +570,13 @@ namespace Framework
                             window.Close();
                         }
                     }
+                    doorDetectionWindow = null;
+                    ventCountdownWindow = null;
+                    doorDetectionLiquidWindow = null;
+                    doorDetectionGasWindow = null;
+                    systemWarningDialog = null;
+                    systemImportentWarningDialog = null;
+                    lockScreenWindow = null;
                 }
             }));
         }
@@ -855,9 +864,9 @@ namespace Framework
             {
                 // The file work is sent back to the UI thread through Dispatcher.Invoke. Task.Run
                 // only keeps the caller's await from blocking inside the dispatcher.
-                await System.Threading.Tasks.Task.Run(() =>
+                bool needRepair = await System.Threading.Tasks.Task.Run(() =>
                 {
-                    System.Windows.Application.Current.Dispatcher.Invoke(() =>
+                    return System.Windows.Application.Current.Dispatcher.Invoke(() =>
                     {
                         string fileName = DateTime.Now.ToString("yyyy-MM-dd-hh-mm-ss-fff") + ".txt";
                         string path = System.IO.Path.Combine(drive, fileName);
@@ -877,15 +886,17 @@ namespace Framework
                                 return true;
                             }
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
-                            return false;
+                            Obdalio.Log.LogHelper.Error(ex);
+                            UDiskConnection = "usb_Repair_DrawingImage";
+                            return true;
                         }
                     });
                 });
-                // The outer method returns false whenever the probe finishes, whatever the inner
-                // lambda returned. It returns true only when the Task.Run call itself throws.
-                return false;
+                // The outer method returns the inner lambda's result, and true when the Task.Run
+                // call itself throws.
+                return needRepair;
             }
             catch (Exception ex)
             {
