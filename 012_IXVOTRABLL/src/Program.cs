@@ -154,9 +154,12 @@ namespace IXVOTRA.BLL
             // end the process.
             if (s_MainForm != null)
             {
-                s_MainForm.FormClosed -= MainForm_FormClosed;
-                s_MainForm.Close();
-                s_MainForm.Dispose();
+                Form oldForm = s_MainForm;
+                oldForm.FormClosed -= MainForm_FormClosed;
+                if (oldForm.IsHandleCreated && oldForm.Visible)
+                    oldForm.Invoke(new Action(() => { oldForm.Close(); oldForm.Dispose(); }));
+                else
+                    oldForm.Dispose();
                 s_MainForm = null;
             }
 
