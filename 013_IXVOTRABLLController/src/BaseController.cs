@@ -754,10 +754,9 @@ namespace IXVOTRA.BLL.Controller
                 // 匹配了两种情况，手动时量程+液柱压力的情况和内置绝对压力量程作用的情况
                 TPressureRange autoRange = null;
                 // ppc is null when the item's channel is not a PressureChannel; that case uses the
-                // item's own inner range below, but the liquid-control branch dereferences ppc
-                // first.
+                // item's own inner range below.
                 var ppc = pFuncItem.Channel as PressureChannel;
-                if (Board.IsLiquidControl)
+                if (Board.IsLiquidControl && ppc != null)
                 {
                     autoRange = SetpointRangeCalculator.CalculateTPRangeSetpointRange(
                          ppc.CalculateUnionRange(atmosphere),
@@ -788,7 +787,7 @@ namespace IXVOTRA.BLL.Controller
 
                         autoRange = new TPressureRange("", pressType, pUnit, lrv, urv, Digits);
                     }
-                    else
+                    else if (ppc != null)
                     {
                         autoRange = SetpointRangeCalculator.CalculateTPRangeSetpointRange(
                          ppc.CalculateUnionRange(atmosphere),
