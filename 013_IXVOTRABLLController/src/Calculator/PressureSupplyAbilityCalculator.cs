@@ -207,8 +207,8 @@ namespace IXVOTRA.BLL.Controller.Calculator
                 case PressureSupplyAbilityCalcType.Extend:
                     if (targetPType == PressureType.A)
                     {
-                        // This 100 is assigned as is, without conversion to targetUnit.
-                        pumpAbilityLower = 100;
+                        // This 100 kPa is converted to targetUnit.
+                        pumpAbilityLower = this.Board.UnitConvertFromKPa(100, targetUnit);
                         pumpAbilityUpper = this.Board.UnitConvertFromKPa(InternalpumpHighabilityAbs_kPa, targetUnit);
                     }
                     else
@@ -220,7 +220,7 @@ namespace IXVOTRA.BLL.Controller.Calculator
                 case PressureSupplyAbilityCalcType.Norminal:
                     if (targetPType == PressureType.A)
                     {
-                        pumpAbilityLower = 100;
+                        pumpAbilityLower = this.Board.UnitConvertFromKPa(100, targetUnit);
                         pumpAbilityUpper = this.Board.UnitConvertFromKPa(InternalpumpHighabilityAbs_kPa, targetUnit);
                     }
                     else
