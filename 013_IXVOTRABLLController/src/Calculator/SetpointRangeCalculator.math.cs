@@ -111,10 +111,10 @@ namespace IXVOTRA.BLL.Controller.Calculator
             abilityUpper = XMath.Floor(abilityUpper, digits);
             //根据：传感器量程 与 气源范围对设定范围进行约束
 
-            var lrv_WithSetpointLimit = lrv > abilityLower ? lrv : abilityLower;
+            var lrv_WithSetpointLimit = abilityLower > lrv ? abilityLower : lrv;
             lrv = lrv_WithSetpointLimit;
 
-            var urv_WithSetpointLimit = urv < abilityUpper ? urv : abilityUpper;
+            var urv_WithSetpointLimit = abilityUpper < urv ? abilityUpper : urv;
             urv = urv_WithSetpointLimit;
 
             // Infinite alarm bounds mean no alarm limits when setpoint limits are absent or
