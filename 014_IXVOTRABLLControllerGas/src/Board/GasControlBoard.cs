@@ -281,6 +281,7 @@ namespace IXVOTRA.BLL.Controller.Gas.Board
                             {
                                 SetControlRunningStatus(ControllerRunningStatus.Venting, 10);
                                 bool isAborted = false;
+                                bool isTimeout = false;
                                 int waitCount = 0;
                                 var cts = ctrlTaskData.CancellationTokenSource;
                                 int waitIntervalMilliseconds = 200;
@@ -292,6 +293,7 @@ namespace IXVOTRA.BLL.Controller.Gas.Board
                                 {
                                     if (waitCount++ > maxWaitCount)
                                     {
+                                        isTimeout = true;
                                         invokeResult = XResult.Failed_By_ControlModuleChange_Vent;
                                         break;
                                     }
@@ -326,7 +328,7 @@ namespace IXVOTRA.BLL.Controller.Gas.Board
                                     // example, poll 150 of 300 gives 10 + 150*60/300 = 40.
                                     SetControlRunningStatus(ControllerRunningStatus.Venting, 10 + waitCount * 60 / maxWaitCount);
                                 }
-                                if (!isAborted)
+                                if (!isAborted && !isTimeout)
                                 {
                                     // One extra second of settling inside the range before
                                     // switching. A signal during this wait also aborts.
@@ -348,6 +350,7 @@ namespace IXVOTRA.BLL.Controller.Gas.Board
                                         {
                                             TargetParams.ResetToVent(IsLiquidControl, ControllingFunctionItem, GetAtmosphere_kPa_Abs());
                                             ControllingFunctionItem = pFuncItem;
+                                            _ChangeToThePressureFunctionalItem = null;
                                             invokeResult = XResult.Success;
                                         }
                                         // Gives the board time to apply the module change before
@@ -368,7 +371,10 @@ namespace IXVOTRA.BLL.Controller.Gas.Board
                             if (XResult.IsSuccess(invokeResult))
                                 SetControlRunningStatus(ControllerRunningStatus.Venting, 100);
                             else
+                            {
+                                _ChangeToThePressureFunctionalItem = null;
                                 SetControlRunningStatus(ControllerRunningStatus.Venting, 105);
+                            }
                             return new ControlTaskResult(ctrlTaskData.TaskId, invokeResult);
                         });
                         // A null task means no control task could be started, so the pending item
@@ -759,7 +765,17 @@ namespace IXVOTRA.BLL.Controller.Gas.Board
         public override bool StartDaemon()
         {
             // The exit flags are cleared before starting, so a restart after StopDaemon does not
-            // exit at once. Threads are created only if none exist.
+            // exit at once. Threads are created only if none exist; a poller still ending after
+            // StopDaemon is waited for first.
+            if (_IsExitCommunicatingThreadFlag && _CommunicatingThread != null)
+            {
+                while (!_CommunicatingThread.Join(100))
+                {
+                    _SuspendEvent.Set();
+                    _CommunicatingIntervalEvent.Set();
+                }
+                _CommunicatingThread = null;
+            }
             _IsExitCommunicatingThreadFlag = false;
             // Setting the suspend event lets the communicating loop run past its suspend gate.
             _SuspendEvent.Set();
@@ -791,15 +807,17 @@ namespace IXVOTRA.BLL.Controller.Gas.Board
             StopPressureChangeCalculatorUpdateTimer();
             StopControlTaskDaemon();
             // Both wait events are set so each thread wakes and sees its exit flag. The joins wait
-            // at most 100 ms, then the references are dropped regardless.
+            // at most 100 ms; the communicating thread is kept until it ends, and StartDaemon
+            // waits for it.
             _IsExitCommunicatingThreadFlag = true;
             _SuspendEvent.Set();
+            _CommunicatingIntervalEvent.Set();
             _IsExitRunningThreadFlag = true;
             _RunningWaitEvent.Set();
             _RunningThread?.Join(100);
             _RunningThread = null;
-            _CommunicatingThread?.Join(100);
-            _CommunicatingThread = null;
+            if (_CommunicatingThread?.Join(100) == true)
+                _CommunicatingThread = null;
             ConnectionStatus = BoardConnectionStatus.Disconnected;
             return true;
         }
@@ -1679,11 +1697,11 @@ namespace IXVOTRA.BLL.Controller.Gas.Board
                         SetControlRunningStatus(ControllerRunningStatus.Exhausting, 105);
                         return new ControlTaskResult(ctrlTaskData.TaskId, invokeResult);
                     }
-                    if (Livedata.VSupply_kPa > targetPressure - 5 && Livedata.PSupply_kPa < targetPressure + 5)
+                    if (Livedata.VSupply_kPa > targetPressure - 5 && Livedata.VSupply_kPa < targetPressure + 5)
                     {
                         break;
                     }
-                    else if (upwm >= 1 && Livedata.PSupply_kPa > hisPSupply_kPa * 0.9 && Livedata.PSupply_kPa < hisPSupply_kPa * 1.1)
+                    else if (upwm >= 1 && Livedata.VSupply_kPa > hisVSupply_kPa * 0.9 && Livedata.VSupply_kPa < hisVSupply_kPa * 1.1)
                     {
                         break;
                     }
