@@ -174,9 +174,9 @@ namespace IXVOTRA.BLL.Controller.Gas
             }
             else
             {
-                // Removal drops only non-auto-range items, matching what the internal modules
-                // added.
-                foreach (var pf in pm.Channel.PressureFunctionalItems.Where(o => !(o is PressureFunctionalItem_AutoRange)))
+                // Removal drops the items each module added: non-auto-range items for internal
+                // modules, all items for external ones.
+                foreach (var pf in pm.Channel.PressureFunctionalItems.Where(o => !pm.IsInnerModule || !(o is PressureFunctionalItem_AutoRange)))
                     _ControlableFuncItems.Remove(pf);
 
                 // When a removed external PM is the currently selected controlling port,
