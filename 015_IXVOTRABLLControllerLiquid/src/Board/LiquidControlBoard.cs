@@ -558,10 +558,19 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
 
         public override bool StartDaemon()
         {
+            if (this._IsExitCommunicatingThreadFlag && this._CommunicatingThread != null)
+            {
+                while (!this._CommunicatingThread.Join(100))
+                {
+                    this._SuspendEvent.Set();
+                    this._CommunicatingIntervalEvent.Set();
+                }
+                this._CommunicatingThread = null;
+            }
             this._IsExitCommunicatingThreadFlag = false;
             this._SuspendEvent.Set();
-            // The threads are created only once. A second start only clears the exit flags and
-            // resumes.
+            // A thread is created only when none is left running; after StopDaemon the old
+            // poller is waited for above.
             if (this._CommunicatingThread == null)
             {
                 _CommunicatingThread = new Thread(this.OnCommunicating);
@@ -591,12 +600,13 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
             // Each join waits at most 100 ms.
             this._IsExitCommunicatingThreadFlag = true;
             this._SuspendEvent.Set();
+            this._CommunicatingIntervalEvent.Set();
             this._IsExitRunningThreadFlag = true;
             _RunningWaitEvent.Set(); // 设置IsExitFlag为True后，发送信号激活线程，以退出线程
             _RunningThread?.Join(100);
             _RunningThread = null;
-            _CommunicatingThread?.Join(100);
-            _CommunicatingThread = null;
+            if (_CommunicatingThread?.Join(100) == true)
+                _CommunicatingThread = null;
             return true;
         }
 
