@@ -145,9 +145,9 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
 
                 // 盔璃沥康 眉农
                 LiquidControlBoard.Instance.AddOperationDataCommand(500, value.ToString() ?? "", isRspOk);
-                if (isRspOk && IsSave)
+                if (isRspOk)
                 {
-                    if (value == ControllerRunningStatus.CONTROL || value == ControllerRunningStatus.VENT || value == ControllerRunningStatus.MEASURE)
+                    if (IsSave && (value == ControllerRunningStatus.CONTROL || value == ControllerRunningStatus.VENT || value == ControllerRunningStatus.MEASURE))
                     {
                         // EXHAUST is never remembered here. LastExecutCtrlStatus keeps the last
                         // CONTROL, VENT or MEASURE that succeeded with IsSave set.
