@@ -173,6 +173,7 @@ namespace IXVOTRA.BLL.ExtInterface
         /// </summary>
         private ZeroReturnOption(PressureMedium medium)
         {
+            Medium = medium;
             if (medium == PressureMedium.Liquid)
             {
                 OpenedLimitPressurekPa = 500;
