@@ -181,7 +181,7 @@ namespace IXVOTRA.BLL.NngService
             else
                 return new NngBooleanModel(false);
 
-            bool retvalue = true;
+            bool retvalue = false;
 
             NngCalModule data = msg.GetNngModel<NngCalModule>();
             TelveriaPressureModule selectedPM = ServiceManager.GetPressureModuleByModuleIndex(data.ModuleIndex);
@@ -200,6 +200,7 @@ namespace IXVOTRA.BLL.NngService
                 // check, so a list with no parsable points passes.
                 if (CheckRange(functionalitem, selectedPM) && pointList.IsOK && pointList.PointList.Count > 0)
                 {
+                    retvalue = true;
                     for (int i = 0; i < pointList.PointList.Count; i++)
                     {
                         double stdPoint;
