@@ -44,7 +44,7 @@ namespace IXVOTRA.BLL.NngService
             }
             bool slvCtrlMeteorologyModeResult = false;
             bool gasParaResult = false;
-            bool shootThroughResult = false;
+            bool shootThroughResult = true;
             DOInterface drv1 = ExtendInterfaceService.Instance.DOs["DRV1"];
             DOInterface drv2 = ExtendInterfaceService.Instance.DOs["DRV2"];
             // This works on a clone, so the live option changes only through SetControlOption and
@@ -71,7 +71,7 @@ namespace IXVOTRA.BLL.NngService
                 gasParaResult = ServiceManager.Controller.SetControlOption(op);
             }
             // Shoot-through exists only on gas boards that report support for it. Otherwise
-            // shootThroughResult stays false.
+            // shootThroughResult stays true.
             if (!ServiceManager.Controller.Board.IsLiquidControl && ServiceManager.Controller.Feature.IsSupportElectronicDecompressorShootThrough)
             {
                 // Shoot-through is switched on only for high precision mode and off for every
@@ -86,8 +86,8 @@ namespace IXVOTRA.BLL.NngService
                     ControllerConfigHelper.SaveCommonBoardFeatureConfig();
                 }
             }
-            // The reply is true only when the drives, the control option and shoot-through all
-            // succeeded.
+            // The reply is true only when the drives, the control option and shoot-through (where
+            // supported) all succeeded.
             return slvCtrlMeteorologyModeResult && gasParaResult && shootThroughResult;
         }
         private static NngControllerRange GetCalculatePressureSupplyAbility(NngCommMsg msg)
