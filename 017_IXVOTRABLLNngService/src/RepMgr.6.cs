@@ -290,7 +290,7 @@ namespace IXVOTRA.BLL.NngService
         static NngBooleanModel SetResetCtrlModuleZero(NngCommMsg msg)
         {
             bool result = ServiceManager.Controller.ResetZero();
-            return new NngBooleanModel(true);
+            return new NngBooleanModel(result);
         }
 
         /// <summary>
