@@ -524,7 +524,7 @@ namespace IXVOTRA.BLL.NngService
 
         /// <summary>
         /// When saving, both the controller config and the range selection config for the selected
-        /// item's LogicalId are written. This requires a selected controlling function item.
+        /// item's LogicalId are written. The latter is written only when an item is selected.
         /// </summary>
         private static bool SetRangeSelectionMode(RangeSelectionMode mode, bool Save = true)
         {
@@ -534,7 +534,8 @@ namespace IXVOTRA.BLL.NngService
             if (success && Save)
             {
                 ConfigHelper.ControllerConfigHelper.SaveControllerConfig();
-                ConfigHelper.ControllerConfigHelper.SaveRangeSlectionConfig(ServiceManager.Controller.SelectedControllingFuncItem.LogicalId);
+                if (ServiceManager.Controller.SelectedControllingFuncItem != null)
+                    ConfigHelper.ControllerConfigHelper.SaveRangeSlectionConfig(ServiceManager.Controller.SelectedControllingFuncItem.LogicalId);
             }
             return success;
         }
