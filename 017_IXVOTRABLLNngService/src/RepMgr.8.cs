@@ -199,17 +199,17 @@ namespace IXVOTRA.BLL.NngService
         private static NngBooleanModel SetVentPressure(NngCommMsg msg)
         {
             var message = msg.GetNngModel<NngVentPressure>();
-            var value = message.VentPressureValue;
+            var value = UnitConvertToKPa(message.VentPressureValue, Units.GetUnitById(message.UnitId) as PressureUnit);
             if (message.PType == PressureType.Sealed)
             {
-                // Sealed values arrive offset by 100 in the message unit and are stored without
-                // that offset. The same 100 is added back in GetCustomStepPointsSetting and
-                // removed in SetCustomStepPoints, so the three places must stay in step.
+                // Sealed values arrive offset by 100 kPa, removed after conversion to kPa. The same
+                // 100 is added back in GetCustomStepPointsSetting and removed in SetCustomStepPoints,
+                // so the three places must stay in step.
                 value = value - 100;
             }
 
             var option = ServiceManager.Controller.ControlOption.Clone();
-            option.AutoVentPressurekPa = UnitConvertToKPa(value, Units.GetUnitById(message.UnitId) as PressureUnit);
+            option.AutoVentPressurekPa = value;
             var re = ServiceManager.Controller.SetControlOption(option, false);
             if (re)
             {
@@ -356,14 +356,13 @@ namespace IXVOTRA.BLL.NngService
             re.Decimals = ServiceManager.Controller.Decimals;
 
             var manualStepConfig = UserConfigManager.GetControllerManualStepConfig();
-            // A null point list makes the first comparison false, so the index is kept and the
-            // indexer below yields null through the null-conditional operator. The reset to 0 is
-            // only applied to the returned copy and is not saved.
+            // A null or empty point list gives no points. The reset to 0 is only applied to the
+            // returned copy and is not saved.
             if (manualStepConfig.CustomPointIndex >= manualStepConfig.CustomPoints_kPa?.Count || manualStepConfig.CustomPointIndex < 0)
             {
                 manualStepConfig.CustomPointIndex = 0;
             }
-            var customPoints = manualStepConfig.CustomPoints_kPa?[manualStepConfig.CustomPointIndex];
+            var customPoints = manualStepConfig.CustomPoints_kPa?.Count > 0 ? manualStepConfig.CustomPoints_kPa[manualStepConfig.CustomPointIndex] : null;
             if (customPoints?.Count > 0)
             {
                 foreach (var item in customPoints)
