@@ -268,7 +268,7 @@ namespace IXVOTRA.BLL.NngService
                             // before this switch. First() throws if the module has no non-auto
                             // range.
                             ret.Modules.Clear();
-                            SetRangeSelectedIndex(mc.Ranges.First().RangeIndex);
+                            SetRangeSelectedIndex(mc.Ranges.First().ControlRangeIndex);
                         }
                         ret.Modules.Add(mc);
                     }
