@@ -125,11 +125,11 @@ namespace IXVOTRA.BLL.NngService
             // from GetNngAutoStepPointCollections.
             r.AutoStepPoints.Points = new List<NngAutoStepPoint>();
 
-            // Points are built from the clamped range, already in the controller unit, but the
-            // step value is the one held in the running option and the unit id is the option's
-            // range unit, so for Custom mode the saved points are converted into that unit, not
-            // into the unit the range was rounded in.
-            r.AutoStepPoints = GetNngAutoStepPointCollections(autoStepOption.StepMode, autoStepOption.RangeUnit.Id, option.RangeLower, option.RangeUpper, autoStepOption.StepValue);
+            // Points are built from the clamped range, already in the controller unit; a pressure
+            // step value is converted into that unit and the unit id is the controller unit, so
+            // for Custom mode the saved points are converted into the unit the range was rounded in.
+            r.AutoStepPoints = GetNngAutoStepPointCollections(autoStepOption.StepMode, pUnit.Id, option.RangeLower, option.RangeUpper,
+                autoStepOption.StepMode == StepMode.StepValue ? UnitConvert(autoStepOption.StepValue, autoStepOption.RangeUnit, pUnit) : autoStepOption.StepValue);
 
             return r;
         }
