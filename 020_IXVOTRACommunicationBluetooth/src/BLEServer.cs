@@ -170,7 +170,11 @@ namespace IXVOTRA.Communication.Bluetooth
                 {
                     // Replies accumulate here across calls, so several responses sent before one
                     // read are returned together as one value.
-                    _ReadBuffer.AddRange(data.ToArray());
+                    var queued = data.ToArray();
+                    lock (syncObj)
+                    {
+                        _ReadBuffer.AddRange(queued);
+                    }
                 }
             }
         }
@@ -188,6 +192,7 @@ namespace IXVOTRA.Communication.Bluetooth
                 {
                     // When nothing is queued the request gets no value, so the deferral completes
                     // without RespondWithValue being called.
+                    lock (syncObj)
                     if (this._ReadBuffer.Count > 0)
                     {
                         var data = this._ReadBuffer.ToArray();
