@@ -2191,12 +2191,12 @@ namespace IXVOTRA.ConfigCenter
         }
 
         /// <summary>
-        /// The vent pressure bounds are not written here, so the file keeps whatever it already
-        /// holds for those two keys. SupplySource limits are written even for models whose getters
-        /// never read them.
+        /// SupplySource limits are written even for models whose getters never read them.
         /// </summary>
         public static void SetSpecialBoardFealtConfig(ConfigFileName fileName, SpecialBoardFeatureConfig config)
         {
+            SetSetting(fileName, "Feature_VentPressureLower_KPa", config.VentPressureLower_KPa.ToString());
+            SetSetting(fileName, "Feature_VentPressureUpper_KPa", config.VentPressureUpper_KPa.ToString());
             SetSetting(fileName, "Feature_VentRateLower_KPaPreSecond", config.VentRateLower_KPaPreSecond.ToString());
             SetSetting(fileName, "Feature_VentRateUpper_KPaPreSecond", config.VentRateUpper_KPaPreSecond.ToString());
             SetSetting(fileName, "Feature_ControlRateLower_kPaPreSecond", config.ControlRateLower_kPaPreSecond.ToString());
