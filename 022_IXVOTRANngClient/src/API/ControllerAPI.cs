@@ -463,7 +463,15 @@ namespace IXVOTRA.NngClient.API
                             // Conversion runs on this background thread, so LiveDataReceived
                             // handlers are called off the caller's thread. Any UI work inside them
                             // must marshal back itself.
-                            var liveData = LiveDataConvert(NngControllerData.NngLiveData);
+                            LiveData liveData;
+                            try
+                            {
+                                liveData = LiveDataConvert(NngControllerData.NngLiveData);
+                            }
+                            catch
+                            {
+                                continue;
+                            }
                             // The converted model is stored before the event is raised, so a
                             // handler that calls GetLiveData sees the same object it was passed.
                             NngControllerData.LiveData = liveData;
@@ -631,7 +639,7 @@ namespace IXVOTRA.NngClient.API
                 liveData.ElectricalInfo = ElectricalInfoConvert(nngLiveData);
                 // ElectricalIsOnline is true only when at least one electrical device is reported.
                 // Its USB device ids are then collected in reply order.
-                liveData.ElectricalIsOnline = nngLiveData?.ElectricalInfo?.Electricals.Count > 0;
+                liveData.ElectricalIsOnline = nngLiveData?.ElectricalInfo?.Electricals?.Count > 0;
                 if (liveData.ElectricalIsOnline)
                 {
                     foreach (var item in nngLiveData?.ElectricalInfo?.Electricals)
