@@ -217,7 +217,7 @@ namespace IXVOTRA.NngClient.API
                 , double temperature, double pressure_Kpa
                 , double atm_Kpa, bool isATMRefEnable)
         {
-            // pressure_Kpa is never copied into the request, so it has no effect on the result.
+            // All caller values, including pressure_Kpa, are copied into the request.
             NngACHeightCorrection data = new NngACHeightCorrection()
             {
                 IsLiquid = isLiquid,
@@ -226,6 +226,7 @@ namespace IXVOTRA.NngClient.API
                 Density = density,
                 Gravity = Gravity,
                 Temperature_Celsius = temperature,
+                Pressure_Kpa = pressure_Kpa,
                 ATM_Kpa = atm_Kpa,
                 IsATMRefEnable = isATMRefEnable
             };
