@@ -101,7 +101,11 @@ namespace IXVOTRA.NngClient
 
         internal static void UpdateCache(ControllerRunningStatus status)
         {
-            StateCache.UpdateCacheStatus(status);
+            // Takes the live-data lock first, the same order as LiveDataReceived uses.
+            lock (livedataLockObj)
+            {
+                StateCache.UpdateCacheStatus(status);
+            }
         }
     }
 }
