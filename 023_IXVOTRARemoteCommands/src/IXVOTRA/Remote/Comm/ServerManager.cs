@@ -121,8 +121,10 @@ namespace IXVOTRA.Remote.Comm
         {
             LogHelper.Info("Local: Initialize NetSocket");
             s_UdpServer = new XUdpServer(null, 8000);
+            s_UdpServer.Protocol = s_CurrentProtocol;
             s_UdpServer.Start();
             s_TcpServer = new XTcpServer(null, 8000);
+            s_TcpServer.Protocol = s_CurrentProtocol;
             s_TcpServer.Start();
         }
 
@@ -133,8 +135,10 @@ namespace IXVOTRA.Remote.Comm
         private static void InitializeLongTermNetSocket()
         {
             s_UdpServer_LongTermInstruction = new XUdpServer(null, 8008);
+            s_UdpServer_LongTermInstruction.Protocol = s_LongTermProtocol;
             s_UdpServer_LongTermInstruction.Start();
             s_TcpServer_LongTermInstruction = new XTcpServer(null, 8008);
+            s_TcpServer_LongTermInstruction.Protocol = s_LongTermProtocol;
             s_TcpServer_LongTermInstruction.Start();
         }
 
@@ -157,10 +161,11 @@ namespace IXVOTRA.Remote.Comm
         public static void InitializeSerialport(int baudRate, int databits, StopBits stopBits, Parity parity, bool isSave = true)
         {
             // The first call opens COM1. Later calls only change the line settings on the port
-            // that is already open, so it is never reopened.
+            // that is already open, so it is not reopened until UninitializeSerialport runs.
             if (s_SerialServer == null)
             {
                 s_SerialServer = new XSerialServer(null, "COM1", baudRate, databits, stopBits, parity);
+                s_SerialServer.Protocol = s_CurrentProtocol;
                 s_SerialServer.Start();
             }
             else
@@ -178,6 +183,7 @@ namespace IXVOTRA.Remote.Comm
         public static void UninitializeSerialport()
         {
             s_SerialServer?.Stop();
+            s_SerialServer = null;
         }
         #endregion
 
@@ -244,6 +250,7 @@ namespace IXVOTRA.Remote.Comm
             {
                 LogHelper.Debug("new BLEServer()");
                 s_BleServer = new BLEServer(null);
+                s_BleServer.Protocol = s_CurrentProtocol;
             }
 
 
@@ -361,8 +368,17 @@ namespace IXVOTRA.Remote.Comm
                         var rs232 = API.CommunicationAPI.GetRS232();
                         // The port is opened lazily on first use with the current RS232 settings.
                         // Later RS232 changes are applied through FowWardSP_UpdateRS232Event.
-                        _ForWardSP = new SerialPort("COM1", rs232.BaudRate, rs232.COMParity, rs232.DataBits, rs232.COMStopBits);
-                        _ForWardSP.Open();
+                        var sp = new SerialPort("COM1", rs232.BaudRate, rs232.COMParity, rs232.DataBits, rs232.COMStopBits);
+                        try
+                        {
+                            sp.Open();
+                        }
+                        catch
+                        {
+                            sp.Dispose();
+                            throw;
+                        }
+                        _ForWardSP = sp;
                         API.CommunicationAPI.UpdateRS232Event -= FowWardSP_UpdateRS232Event;
                         API.CommunicationAPI.UpdateRS232Event += FowWardSP_UpdateRS232Event;
                     }
@@ -419,6 +435,7 @@ namespace IXVOTRA.Remote.Comm
             {
                 _ForWardSP?.Close();
                 _ForWardSP?.Dispose();
+                _ForWardSP = null;
             }
         }
 
