@@ -548,8 +548,13 @@ namespace IXVOTRA.Remote.Commands
 
             string? upgradePackagePath = string.Empty;
 
+            string updateDir = Path.GetFullPath(Path.Combine(ConfigDefine.Path_IXVOTRA_Home, "update"));
             if (argsCnt >= 1)
-                upgradePackagePath = Path.Combine(ConfigDefine.Path_IXVOTRA_Home, "update", request.ParameterInfo.Params[0]);
+                upgradePackagePath = Path.GetFullPath(Path.Combine(updateDir, request.ParameterInfo.Params[0]));
+
+            if (!string.IsNullOrEmpty(upgradePackagePath)
+                && !upgradePackagePath.StartsWith(updateDir.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+                upgradePackagePath = string.Empty;
 
             if (string.IsNullOrEmpty(upgradePackagePath))
             {
