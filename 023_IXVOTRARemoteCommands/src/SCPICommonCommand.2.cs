@@ -186,6 +186,8 @@ namespace IXVOTRA.Remote.Commands
             return ControllerAPI.SetControlSerialNumber(sn) ? CommandResponse.Success : new CommandResponse(ExecutionError.ExecutionINOperation);
         }
 
+        private static CommandRequest s_UploadRequest;
+
         /// <summary>
         /// 设置数据上送
         /// </summary>
@@ -202,6 +204,7 @@ namespace IXVOTRA.Remote.Commands
                 {
                     if (period >= 20 && period <= 60000)
                     {
+                        s_UploadRequest = request;
                         if (s_UploadTimer == null)//未初始化则进行初始化操作
                         {
                             s_UploadTimer = new System.Timers.Timer(period);
@@ -212,7 +215,7 @@ namespace IXVOTRA.Remote.Commands
                             
                             if (s_UploadTimer.Enabled)
                             {
-                                s_UploadTimer.Elapsed += ( s, e ) => LiveDataUploader(s, e, request);
+                                s_UploadTimer.Elapsed += ( s, e ) => LiveDataUploader(s, e, s_UploadRequest);
                             }
 
                         }
