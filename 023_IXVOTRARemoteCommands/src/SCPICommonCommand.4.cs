@@ -347,7 +347,7 @@ namespace IXVOTRA.Remote.Commands
             var messageBuilder = new StringBuilder();
             foreach (var drive in driveList)
             {
-                if (drive.DriveType == System.IO.DriveType.Fixed || drive.DriveType == System.IO.DriveType.Removable)
+                if (drive.IsReady && (drive.DriveType == System.IO.DriveType.Fixed || drive.DriveType == System.IO.DriveType.Removable))
                 {
                     var freeSpace = (drive.AvailableFreeSpace / MB).ToString("f2");
                     var totalSpace = (drive.TotalSize / MB).ToString("f2");
