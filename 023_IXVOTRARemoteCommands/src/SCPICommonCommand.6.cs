@@ -84,9 +84,10 @@ namespace IXVOTRA.Remote.Commands
         {
             if (request.ParameterInfo.Params.Length == 1)
             {
-                // int.Parse throws on text that is not a number; only 0 (Auto) and 1 (Manual) are
+                // Text that is not a number gives Esetting; only 0 (Auto) and 1 (Manual) are
                 // accepted, any other value gives Esetting.
-                int modeIndex = int.Parse(request.ParameterInfo.Params[0]);
+                if (!int.TryParse(request.ParameterInfo.Params[0], out int modeIndex))
+                    return new CommandResponse(CommandError.Esetting);
 
                 if (modeIndex >= 0 && modeIndex <= 1)
                 {
@@ -575,9 +576,9 @@ namespace IXVOTRA.Remote.Commands
 
         private static CommandResponse SetPressureRange(CommandRequest req)
         {
-            // The first parameter is read with no check on the parameter count; the index is
+            // A missing parameter gives Esetting; the index is
             // passed to the controller, which decides whether it is valid.
-            if (int.TryParse(req.ParameterInfo.Params[0], out int rangeIndex))
+            if (req.ParameterInfo.Params.Length > 0 && int.TryParse(req.ParameterInfo.Params[0], out int rangeIndex))
             {
                 return ControllerAPI.SetRangeSelectedIndex(rangeIndex) ? CommandResponse.Success : new CommandResponse(ExecutionError.ExecutionError);
             }
