@@ -313,8 +313,8 @@ namespace IXVOTRA.Remote.Commands
                 double upperHeight = isMetric ? 1000 : Math.Floor(UnitsConverter.ToBIHeight(1000));
                 double lowerDensity = isMetric ? 0.01 : Math.Round(UnitsConverter.ToBIDensity(0.01),3);
                 double upperDensity = isMetric ? 2000 : Math.Round(UnitsConverter.ToBIDensity(2000),3);
-                double lowerGravity = isMetric ? 9 : Math.Round(UnitsConverter.ToBIDensity(9), 3);
-                double upperGravity = isMetric ? 10: Math.Round(UnitsConverter.ToBIDensity(10), 3);
+                double lowerGravity = isMetric ? 9 : Math.Round(UnitsConverter.ToBIGravity(9), 3);
+                double upperGravity = isMetric ? 10: Math.Round(UnitsConverter.ToBIGravity(10), 3);
                 // Temperature limits come from the stored setup, and the value is always sent as
                 // Celsius whatever isMetric says.
                 double lowertemperature = controlSetup.HeightCorrection.TemperatureLowerLimit;
