@@ -408,7 +408,7 @@ namespace IXVOTRA.Remote.Commands
             var ble = IXVOTRA.NngClient.API.CommunicationAPI.NngBluetooth;
             if (ble != null)
             {
-                string status = ble.Name + "," + ble.MAC + "}"; ;
+                string status = ble.Name + "," + ble.MAC; ;
                 return new Obdalio.Protocols.Scpi.CommandResponse(status);
             }
             return new Obdalio.Protocols.Scpi.CommandResponse(Obdalio.Protocols.Scpi.ExecutionError.Hardware_missing);
@@ -635,7 +635,7 @@ namespace IXVOTRA.Remote.Commands
 
             // An empty version, from an unknown selector or a missing product info, is reported as
             // Hardware_error.
-            return version != string.Empty ? new Obdalio.Protocols.Scpi.CommandResponse(version) : new Obdalio.Protocols.Scpi.CommandResponse(Obdalio.Protocols.Scpi.ExecutionError.Hardware_error);
+            return !string.IsNullOrEmpty(version) ? new Obdalio.Protocols.Scpi.CommandResponse(version) : new Obdalio.Protocols.Scpi.CommandResponse(Obdalio.Protocols.Scpi.ExecutionError.Hardware_error);
         }
     }
 }
