@@ -28,6 +28,8 @@ internal static class Net48Compat
     extension(Convert)
     {
         public static string ToHexString(byte[] bytes) => BitConverter.ToString(bytes).Replace("-", "");
+        public static byte[] FromHexString(string s) => s.Length % 2 != 0 ? throw new FormatException()
+            : Enumerable.Range(0, s.Length / 2).Select(i => Convert.ToByte(s.Substring(i * 2, 2), 16)).ToArray();
     }
     extension(File)
     {

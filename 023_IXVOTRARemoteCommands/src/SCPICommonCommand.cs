@@ -397,7 +397,7 @@ namespace IXVOTRA.Remote.Commands
                     if (isB64)
                         data = Convert.FromBase64String(param[3]);
                     else
-                        data = Encoding.ASCII.GetBytes(param[3]);
+                        data = Convert.FromHexString(param[3].Replace(" ", ""));
                     return ControllerAPI.SetControllerFeRamData(boardId, address, data) ? CommandResponse.Success : new CommandResponse(ExecutionError.CommandFailed);
                 }
             }
