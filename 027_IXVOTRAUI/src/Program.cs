@@ -56,7 +56,7 @@ namespace IXVOTRA.UI
                 appInitializer.Initialize();
                 // Application.Current is null until an Application object exists, so these
                 // subscriptions depend on one being created by the initialization above.
-                System.Windows.Application.Current.Startup += Current_Startup;
+                Current_Startup(System.Windows.Application.Current, null!);
                 System.Windows.Application.Current.Exit += Current_Exit;
                 appInitializer.SettingsInitialize();
 
@@ -143,7 +143,7 @@ namespace IXVOTRA.UI
             System.Windows.Application.Current.DispatcherUnhandledException += Current_DispatcherUnhandledException;
             System.Threading.Tasks.TaskScheduler.UnobservedTaskException += TaskScheduler_UnobservedTaskException;
 
-            // These handlers are only attached once the Startup event fires.
+            // These handlers are only attached once this method runs.
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
         }
 
