@@ -107,9 +107,13 @@ namespace IXVOTRA.UI.UserControls.LongPressBehavior
             if (sender is UIElement element)
             {
                 var timer = GetTimer(element);
-                // Stopping before the interval elapses cancels the action; after it fired, this
-                // does nothing further.
+                // Stopping before the interval elapses cancels the action; after it fired, the
+                // release is marked handled so the normal click does not also run.
                 timer?.Stop();
+                if (GetIsLongPressTriggered(element))
+                {
+                    e.Handled = true;
+                }
 
                 element?.ReleaseMouseCapture();
             }
