@@ -141,7 +141,7 @@ namespace IXVOTRA.UI.ViewModels
         /// </summary>
         private void StartTest()
         {
-            ControllerAPI.SetMeasure(false, true);
+            StopTest();
             RaiseCloseRequest(true);
         }
 
@@ -166,6 +166,7 @@ namespace IXVOTRA.UI.ViewModels
                 var ret = question.ShowDialog();
                 if (ret == true)
                 {
+                    StopTest();
                     RaiseCloseRequest(false);
                 }
             }
