@@ -94,6 +94,7 @@ namespace IXVOTRA.UI.ViewModels
                     {
                         isFirst = false;
                         IsInProgress = false;
+                        ControllerAPI.LiveDataReceived -= ReceiveLiveData;
                     }
                     else if (ControlExecutinngProgress > 100)
                     {
