@@ -138,8 +138,8 @@ namespace IXVOTRA.UI.ViewModels
             string value = point;
             double val;
 
-            // A null or non-numeric point passes through as text. Later, EditAutoCalPoint's
-            // double.Parse fails on it, and the process step drops it.
+            // A null or non-numeric point passes through as text. Later, EditAutoCalPoint
+            // skips it, and the process step drops it.
             if (point != null && double.TryParse(point, out val))
             {
                 // The upper bound is applied first and the lower bound last. If lrv > urv, the
@@ -169,8 +169,13 @@ namespace IXVOTRA.UI.ViewModels
                     // The keypad allows ±10% of the narrowed span around the current value, which
                     // can fall outside the control range. Example: Lrv 0, Urv 1000, point 500
                     // gives 400..600.
-                    double Lrv = double.Parse(point.Value) - (item.Urv - item.Lrv) * 0.10;//标定点值 - (urv - lrv)*10%
-                    double Urv = double.Parse(point.Value) + (item.Urv - item.Lrv) * 0.10;//标定点值 + (urv - lrv)*10%
+                    double pointValue;
+                    if (!double.TryParse(point.Value, out pointValue))
+                    {
+                        break;
+                    }
+                    double Lrv = pointValue - (item.Urv - item.Lrv) * 0.10;//标定点值 - (urv - lrv)*10%
+                    double Urv = pointValue + (item.Urv - item.Lrv) * 0.10;//标定点值 + (urv - lrv)*10%
                     ValueRangeType TypeRang = new ValueRangeType(Lrv, Urv, Unit);
                     DigitalKeyboard dk = new DigitalKeyboard("", TypeRang, point.Value.ToString(), 6);
                     var result = dk.ShowDialog();
