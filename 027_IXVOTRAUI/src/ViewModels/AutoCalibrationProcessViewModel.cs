@@ -158,8 +158,8 @@ namespace IXVOTRA.UI.ViewModels
         public ICommand ContinueAutoCalCommand { get; set; }
 
         /// <summary>
-        /// The correction offset must be worked out before the worker starts, because the first
-        /// written point already uses it. The live-data handler is attached first so that stability
+        /// The correction offset is worked out for each module before its first point is written,
+        /// because every written point uses it. The live-data handler is attached first so that stability
         /// flags arrive while the first target is being driven.
         /// </summary>
         public AutoCalibrationProcessViewModel(AutoCalibrationModel model)
@@ -176,9 +176,7 @@ namespace IXVOTRA.UI.ViewModels
             this.heightCorrection = model.HeightCorrection;
             _CancellationToken = new CancellationTokenSource();
             ControllerAPI.LiveDataReceived += ReceiveLiveData;
-            // CurrentDetectedModule is still the empty placeholder at this point, so its UnitId
-            // decides the unit the offset is converted to.
-            InitCorrectionAltitudePressure();
+            // The offset is converted to each module's unit once that module becomes current.
             StartAutoCalibration();
 
         }
@@ -289,9 +287,12 @@ namespace IXVOTRA.UI.ViewModels
                 //遍历每一个检定点，依次进行标定
                 foreach (var module in DetectedCalibrationModules)   //外侧for,发现的标定模块遍历
                 {
+                    if (_CancellationToken.IsCancellationRequested)
+                        break;
                     // Sets CurrentDetectedModule and rebuilds the point rows. GridSelIndex is
                     // reset so each module starts at its first point.
                     InitCalibraitonPoint(module);
+                    InitCorrectionAltitudePressure();
                     this.GridSelIndex = 0;
                     //步骤1: 启动标定(将标定点数写入Module)
                     if (!NngClient.API.Module.ModuleAPI.CalStart(this.CurrentDetectedModule.ModuleIndex, this.Role, false, this.CurrentDetectedModule.IsMultiRange, true, 0.05, 15))
