@@ -256,18 +256,32 @@ namespace IXVOTRA.UI.ViewModels
         /// <param name="state"></param>
         private void RefreshSupplyAlarm(object state)
         {
-            // The timer callback runs on a thread-pool thread and reads ExtendInfoList, which the
-            // dispatcher may be changing at the same time.
-            ExtendInfo supplyAlarm = ExtendInfoList.FirstOrDefault(o => o.Type == Common.Enum.ExtendInfoType.SensorSupplyAlarm);
-            if (supplyAlarm != null)
+            // The timer callback runs on a thread-pool thread, so ExtendInfoList is read on the
+            // dispatcher, where the list is also changed.
+            Application.Current.Dispatcher.Invoke(() =>
             {
-                // 实现闪烁
-                supplyAlarm.IsShowSupplyAlarm = !supplyAlarm.IsShowSupplyAlarm;
-            }
+                ExtendInfo supplyAlarm = ExtendInfoList.FirstOrDefault(o => o.Type == Common.Enum.ExtendInfoType.SensorSupplyAlarm);
+                if (supplyAlarm != null)
+                {
+                    // 实现闪烁
+                    supplyAlarm.IsShowSupplyAlarm = !supplyAlarm.IsShowSupplyAlarm;
+                }
+            });
             // The timer is one-shot and is re-armed only after the work is done, so ticks never
-            // overlap. It is not stopped in GoBack/GoHomepage and keeps re-arming after the screen
-            // is left.
-            _SupplyAlarmTimer.Change(500, Timeout.Infinite);
+            // overlap; it is disposed when the window closes.
+            try
+            {
+                _SupplyAlarmTimer.Change(500, Timeout.Infinite);
+            }
+            catch (ObjectDisposedException)
+            {
+            }
+        }
+
+        public override void OnClosed(EventArgs e)
+        {
+            _SupplyAlarmTimer.Dispose();
+            base.OnClosed(e);
         }
 
 
@@ -703,11 +717,13 @@ namespace IXVOTRA.UI.ViewModels
                 ret = IXVOTRA.NngClient.API.APPAPI.AutoStepStart();
             }
 
-            // A null result takes this branch too, and then ret.Code is read from it.
+            // A null result takes this branch too and shows a generic failure message.
             if (ret == null || !ret.IsSuccess)
             {
                 LanguageResource languageResource = LanguageHelper.LanguageResource;
-                ErrorInfoDialog err = new ErrorInfoDialog(languageResource["LAN_AutoStep"], NngMutualInfoHelper.GetSystemErrorMessage(ret.Code));
+                ErrorInfoDialog err = new ErrorInfoDialog(languageResource["LAN_AutoStep"], ret != null
+                    ? NngMutualInfoHelper.GetSystemErrorMessage(ret.Code)
+                    : this.CombineMultiLanguage(new List<string>() { languageResource["LAN_Execute"], languageResource["LAN_Failed"] }));
                 err.ShowDialog();
             }
         }
