@@ -127,7 +127,13 @@ namespace IXVOTRA.UI.ViewModels
                 }
             }
             // Re-armed even when no Bluetooth info is available, so polling keeps going.
-            _BluetoothTimer.Change(_BluetoothInterval, Timeout.Infinite);
+            try
+            {
+                _BluetoothTimer.Change(_BluetoothInterval, Timeout.Infinite);
+            }
+            catch (ObjectDisposedException)
+            {
+            }
         }
 
         private void OpenBluetooth()
@@ -168,6 +174,12 @@ namespace IXVOTRA.UI.ViewModels
         {
             SaveData();
             base.GoHomepage();
+        }
+
+        public override void OnClosed(EventArgs e)
+        {
+            _BluetoothTimer.Dispose();
+            base.OnClosed(e);
         }
 
         public class DeviceInfo : ObservableObject
