@@ -92,6 +92,8 @@ namespace IXVOTRA.UI.ViewModels
 
                 CloudServiceInfo.IsConnected = ClientWrapper.IsOnline;
                 CloudServiceInfo.Enable = cloudService.Enable;
+                CloudServiceInfo.Group = cloudService.GroupName ?? string.Empty;
+                CloudServiceInfo.Tenant = cloudService.TenantName ?? string.Empty;
 
             }
             // Shown as off without a network, whatever is stored; closing the window then saves it
@@ -121,6 +123,7 @@ namespace IXVOTRA.UI.ViewModels
             {
                 //关闭客户端
                 if (ClientWrapper.IsOnline) ClientWrapper.OffOline();
+                CloudServiceInfo.IsConnected = ClientWrapper.IsOnline;
             }
         }
         /// <summary>
