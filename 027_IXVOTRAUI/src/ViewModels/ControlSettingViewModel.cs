@@ -169,7 +169,7 @@ namespace IXVOTRA.UI.ViewModels
                 {
                     // On cancel the setup is reloaded from the device so any radio button the
                     // operator clicked snaps back to the real pressure type.
-                    ControlSetupInfo = CommonData.GetControlSetupInfo();
+                    ReloadControlSetupInfo();
                     return;
                 }
             }
@@ -184,7 +184,7 @@ namespace IXVOTRA.UI.ViewModels
             }
             // Reloaded on both success and failure, so the view always shows what the device holds
             // rather than the rejected choice.
-            ControlSetupInfo = CommonData.GetControlSetupInfo();
+            ReloadControlSetupInfo();
         }
 
         //修改控制模式
@@ -254,7 +254,7 @@ namespace IXVOTRA.UI.ViewModels
                 }
                 else
                 {
-                    ControlSetupInfo = CommonData.GetControlSetupInfo();
+                    ReloadControlSetupInfo();
                 }
             }
         }
@@ -325,9 +325,19 @@ namespace IXVOTRA.UI.ViewModels
             {
                 // After a reload SlewRate is a fresh object, so the rate text must be rebuilt;
                 // without RefreshSlewRateText it would stay empty or stale.
-                ControlSetupInfo = CommonData.GetControlSetupInfo();
-                RefreshSlewRateText();
+                ReloadControlSetupInfo();
             }
+        }
+        /// <summary>
+        /// Reloads the setup from the device with the mode rule of the constructor applied and
+        /// the rate text rebuilt.
+        /// </summary>
+        private void ReloadControlSetupInfo()
+        {
+            ControlSetupInfo = CommonData.GetControlSetupInfo();
+            if (ControlSetupInfo.ControllerMode == ControlWorkingPattern.HighSpeedTrigerMode || ControlSetupInfo.ControllerMode == ControlWorkingPattern.StandardControlMode)
+                ControlSetupInfo.SlewRate.Enabled = false;
+            RefreshSlewRateText();
         }
         /// <summary>
         /// Builds the rate text shown on the screen from the current SlewRate state; it must be
@@ -355,7 +365,7 @@ namespace IXVOTRA.UI.ViewModels
             {
                 // The head-height window sends its change itself; a reload brings the new values
                 // into this screen. A cancelled dialog leaves everything as it was.
-                ControlSetupInfo = CommonData.GetControlSetupInfo();
+                ReloadControlSetupInfo();
             }
         }
 
@@ -365,7 +375,7 @@ namespace IXVOTRA.UI.ViewModels
             IXVOTRA.UI.Views.TareSettingWindow dialog = new();
             if (dialog.ShowDialog()!.Value)
             {
-                ControlSetupInfo = CommonData.GetControlSetupInfo();
+                ReloadControlSetupInfo();
             }
         }
 
@@ -454,7 +464,7 @@ namespace IXVOTRA.UI.ViewModels
                 }
                 else
                 {
-                    ControlSetupInfo = CommonData.GetControlSetupInfo();
+                    ReloadControlSetupInfo();
                 }
             }
         }
@@ -474,7 +484,7 @@ namespace IXVOTRA.UI.ViewModels
                 return;
             }
 
-            ControlSetupInfo = CommonData.GetControlSetupInfo();
+            ReloadControlSetupInfo();
         }
 
         //切换设定模式
@@ -492,7 +502,7 @@ namespace IXVOTRA.UI.ViewModels
                 return;
             }
 
-            ControlSetupInfo = CommonData.GetControlSetupInfo();
+            ReloadControlSetupInfo();
         }
     }
 }
