@@ -302,14 +302,14 @@ namespace IXVOTRA.UI.ViewModels
             if (list.Count > 0)
             {
                 // The lowest ordinal among the first rule's levels is taken as the current minimum
-                // level. With no rules, CurrentLevel keeps its default value and no tab may be
+                // level. With no rules, CurrentLevel keeps its default value and no tab is
                 // checked.
                 CurrentLevel = list[0].Levels.OrderBy(p => p.Ordinal).FirstOrDefault();
             }
 
             // Ordinals 0 to 5 run from Trace to Fatal. Any other ordinal, such as Off, leaves
             // every tab unchecked.
-            switch (CurrentLevel.Ordinal)
+            switch (CurrentLevel?.Ordinal)
             {
                 case 0:
                     TraceLogIsChecked = true;
