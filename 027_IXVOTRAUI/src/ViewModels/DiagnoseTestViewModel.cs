@@ -842,9 +842,16 @@ namespace IXVOTRA.UI.ViewModels
             startInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Maximized;
             startInfo.WorkingDirectory = IXVOTRA.Common.ConfigDefine.ForwardToolPath;
             startInfo.Arguments = arguments;
-            // This call is outside any try block, so a missing executable throws straight out of
+            // A start failure, such as a missing executable, is logged and not thrown out of
             // Click.
-            System.Diagnostics.Process.Start(startInfo);
+            try
+            {
+                System.Diagnostics.Process.Start(startInfo);
+            }
+            catch (Exception ex)
+            {
+                Obdalio.Log.LogHelper.Error(ex);
+            }
         }
 
         #endregion 正向工装
