@@ -494,14 +494,14 @@ namespace IXVOTRA.UI.ViewModels
         {
 
             // The first tap on a digit only moves the selection to it. A second tap on the already
-            // selected digit steps the value. Sign and dot cells skip straight to stepping because
+            // selected digit steps the value. Sign and dot cells do nothing because
             // they are never selectable.
             if (info.isEnableSelected && !info.IsSelected)
             {
                 ResetSelectOfDigitalPressureAdjustInfo();
                 info.IsSelected = true;
             }
-            else
+            else if (info.isEnableSelected)
             {
                 double slew = 0;
                 // The step size comes from the cell's position in the padded text, which is the
@@ -550,7 +550,7 @@ namespace IXVOTRA.UI.ViewModels
                 ResetSelectOfDigitalPressureAdjustInfo();
                 info.IsSelected = true;
             }
-            else
+            else if (info.isEnableSelected)
             {
                 double slew = 0;
 
