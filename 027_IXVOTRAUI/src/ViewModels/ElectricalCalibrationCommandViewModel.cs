@@ -63,15 +63,11 @@ namespace IXVOTRA.UI.ViewModels
             // false.
             if (dlg.ShowDialog().Value)
             {
-                // With no module info the failure message is shown; a false result from the API
-                // shows nothing.
-                if (_ModuleInfo != null)
+                // With no module info or a false result from the API the failure message is shown.
+                if (_ModuleInfo != null && ElectricalAPI.SetElectricalCancelZero(_ModuleInfo.ModuleId, _ModuleInfo.Category))
                 {
-                    if (ElectricalAPI.SetElectricalCancelZero(_ModuleInfo.ModuleId, _ModuleInfo.Category))
-                    {
-                        InformationDialog dialog = new InformationDialog(languageResource["LAN_Tip"], languageResource["LAN_CancelZeroDone"], true);
-                        dialog.ShowDialog();
-                    }
+                    InformationDialog dialog = new InformationDialog(languageResource["LAN_Tip"], languageResource["LAN_CancelZeroDone"], true);
+                    dialog.ShowDialog();
                 }
                 else
                 {
