@@ -247,6 +247,7 @@ namespace IXVOTRA.UI.ViewModels
             }
             else
             {
+                ControllerAPI.ExitSelfCalibration();
                 ControllerAPI.LiveDataReceived -= ReceiveLiveData;
                 base.GoBack();
             }
@@ -268,6 +269,7 @@ namespace IXVOTRA.UI.ViewModels
             }
             else
             {
+                ControllerAPI.ExitSelfCalibration();
                 ControllerAPI.LiveDataReceived -= ReceiveLiveData;
                 base.GoHomepage();
             }
