@@ -327,12 +327,12 @@ public class GasControlSettingViewModel : MasterStyle.WindowViewModelBase
     #region 切换压力类型
     private void EditPressureType(string strPressureType)
     {
-        // A null live-data result counts as "not controlling", so the operator is asked to
-        // confirm.
+        // A null live-data result counts as "not controlling", so no confirmation is
+        // asked.
         var controllerStatus = NngClient.API.ControllerAPI.GetLiveData()?.ControlStatus;
-        // The confirmation is skipped only while the controller is actively controlling or
-        // arriving. In every other state the operator must confirm the switch.
-        if (controllerStatus != ControllerRunningStatus.Controling && controllerStatus != ControllerRunningStatus.ControlArriving)
+        // The operator must confirm only while the controller is actively controlling or
+        // arriving. In every other state the confirmation is skipped.
+        if (controllerStatus == ControllerRunningStatus.Controling || controllerStatus == ControllerRunningStatus.ControlArriving)
         {
             var lan = Configuration.LanguageHelper.LanguageResource;
             var cusDialog = new Framework.QuestionDialog(lan["LAN_Tip"], lan["LAN_SwitchPressureType"],"");
