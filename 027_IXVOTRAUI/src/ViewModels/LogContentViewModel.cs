@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.Input;
 using IXVOTRA.UI.MasterStyle;
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
@@ -97,7 +98,16 @@ namespace IXVOTRA.UI.ViewModels
                 {
                     // Each term is used as a regular expression, so characters such as '.', '*' or
                     // '(' keep their regex meaning rather than matching literally.
-                    if (Regex.IsMatch(tempListItem.AllContent, item))
+                    bool isMatch;
+                    try
+                    {
+                        isMatch = Regex.IsMatch(tempListItem.AllContent, item);
+                    }
+                    catch (ArgumentException)
+                    {
+                        isMatch = tempListItem.AllContent.Contains(item);
+                    }
+                    if (isMatch)
                     {
                         SearchedList.Add(tempListItem);
                     }
@@ -123,7 +133,7 @@ namespace IXVOTRA.UI.ViewModels
                     while ((s = sr.ReadLine()) != null)
                     {
                         num++;
-                        string[] str = s.Split(':');
+                        string[] str = s.IndexOf(':') >= 0 ? s.Split(new[] { ':' }, 2) : new[] { s, string.Empty };
                         if (num == 1)
                         {
                             if (!Regex.IsMatch(s, patten))
