@@ -79,7 +79,8 @@ namespace IXVOTRA.UI.ViewModels
                             return;
                         }
                         // Matching is a case-insensitive substring test. Any process whose name
-                        // contains "IXVOTRA.UI" is killed, including this one if its name matches.
+                        // contains "IXVOTRA.UI" is killed except this one, which exits through
+                        // the exit notice (its ApplicationExitWatcher calls Environment.Exit).
                         KillProcess("IXVOTRA.UI");
                         ApplicationExitWatcher.NotifyAppExit("IXVOTRA.UI");
                     }
@@ -93,10 +94,11 @@ namespace IXVOTRA.UI.ViewModels
         private void KillProcess(string strProcessesByName)
         {
             System.Diagnostics.Process[] myproc = System.Diagnostics.Process.GetProcesses();
+            int currentId = System.Diagnostics.Process.GetCurrentProcess().Id;
 
             foreach (System.Diagnostics.Process item in myproc)
             {
-                if (item.ProcessName.ToUpper().Contains(strProcessesByName.ToUpper()))
+                if (item.Id != currentId && item.ProcessName.ToUpper().Contains(strProcessesByName.ToUpper()))
                 {
                     try
                     {
