@@ -131,6 +131,7 @@ namespace IXVOTRA.UI.ViewModels
                     var dialog = new InformationDialog(title, message, isSuccessed);
                     dialog.ShowDialog();
                 });
+                return;
             }
 
             if (this.LiveData.ControlStatus == ControllerRunningStatus.SystemPressureRelief)
