@@ -131,8 +131,8 @@ namespace IXVOTRA.UI.ViewModels
                             Task.Run(() =>
                             {
                                 Thread.Sleep(4000);
-                                // Only PmH and PmL have an online flag here; for other module
-                                // types isOnlie never becomes true, so this loop never ends.
+                                // Only PmH and PmL have an online flag here; other module types
+                                // have nothing to poll, so the loop ends after the first pass.
                                 while (!isOnlie)
                                 {
                                     if (boardPMType == BoardPMType.PMH)
@@ -142,6 +142,10 @@ namespace IXVOTRA.UI.ViewModels
                                     else if (boardPMType == BoardPMType.PML)
                                     {
                                         isOnlie = ControllerAPI.GetLiveData().IPMLIsOnline;
+                                    }
+                                    else
+                                    {
+                                        isOnlie = true;
                                     }
                                     Thread.Sleep(200);
                                 }
