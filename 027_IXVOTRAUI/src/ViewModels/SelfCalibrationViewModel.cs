@@ -199,7 +199,7 @@ public class SelfCalibrationViewModel : WindowViewModelBase
 			DateText = ((!calibrationDate.HasValue) ? "----/--/--" : calibrationDate.Value.ToString("yyyy/MM/dd"));
 		}
 		// The controller enters self-calibration mode as soon as the screen opens, and leaves it
-		// only through the confirmed stop path in GoBack or GoHomepage.
+		// when the screen is left through GoBack or GoHomepage.
 		ControllerAPI.EntrySelfCalibration();
 		// This subscription is removed in GoBack and GoHomepage; any other way of leaving keeps
 		// the handler alive.
@@ -434,6 +434,7 @@ public class SelfCalibrationViewModel : WindowViewModelBase
 		}
 		else
 		{
+			ControllerAPI.ExitSelfCalibration();
 			ControllerAPI.LiveDataReceived -= ReceiveLiveData;
 			base.GoBack();
 		}
@@ -454,6 +455,7 @@ public class SelfCalibrationViewModel : WindowViewModelBase
 		}
 		else
 		{
+			ControllerAPI.ExitSelfCalibration();
 			ControllerAPI.LiveDataReceived -= ReceiveLiveData;
 			base.GoHomepage();
 		}
