@@ -125,12 +125,11 @@ namespace IXVOTRA.UI.ViewModels.Settings.SystemService.SystemCalibration
                     }
                 }
 
-                // Blocks while paused; cancellation is checked only after this returns, so Cancel
-                // alone does not wake a paused run.
-                _PauseEvent.WaitOne();
+                // Blocks while paused; Cancel also wakes a paused run so the loop can exit.
+                WaitHandle.WaitAny(new WaitHandle[] { _PauseEvent, _CancellationToken.Token.WaitHandle });
             }
             //校准提交或者取消
-            if (GridSelIndex == CalpointList.Count - 1)
+            if (GridSelIndex == CalpointList.Count)
             {
                 // Example: 2024-03-05 style date is submitted with the calibration.
                 string caldate= DateTime.Now.ToString("yyyy-MM-dd");
@@ -306,9 +305,13 @@ namespace IXVOTRA.UI.ViewModels.Settings.SystemService.SystemCalibration
         {
             // Timeout is measured from before the set, so the one-second settle counts toward it.
             DateTime dt = DateTime.Now;
-            SetTareget(target);
+            bool isSet = SetTareget(target);
             //确保值已经完全变化
             Thread.Sleep(1000);
+            if (!isSet)
+            {
+                return false;
+            }
             bool isStable = false;
             // Busy-polls the flag with no sleep until stable or more than 10 seconds pass.
             while (!isStable)
@@ -351,9 +354,12 @@ namespace IXVOTRA.UI.ViewModels.Settings.SystemService.SystemCalibration
 
             LanguageResource lang = LanguageHelper.LanguageResource;
             string statue = res ? lang["Successful"].ToString() : lang["Failed"].ToString();
-            InformationDialog informationDialog = new InformationDialog(lang["Calibration"].ToString(), lang["Calibration"].ToString() + statue.ToString(), true);
-            // Modal dialog shown from the calling thread, which blocks that thread until closed.
-            informationDialog.ShowDialog();
+            // Modal dialog shown on the UI thread; the calling thread blocks until it is closed.
+            System.Windows.Application.Current.Dispatcher.Invoke(() =>
+            {
+                InformationDialog informationDialog = new InformationDialog(lang["Calibration"].ToString(), lang["Calibration"].ToString() + statue.ToString(), true);
+                informationDialog.ShowDialog();
+            });
             return res;
         }
 
