@@ -88,7 +88,7 @@ namespace IXVOTRA.UI.ViewModels
             }
 
             //气源压力设置不为空，气源压力大于气源检测上限
-            if (!double.IsNaN(liveData.SupplySourceUpperLimit) && _S1Value > liveData.SupplySourceTestUpperLimit)
+            if (!double.IsNaN(liveData.SupplySourceTestUpperLimit) && _S1Value > liveData.SupplySourceTestUpperLimit)
             {
                 IsOverUpperLimit = true;
                 var languageResourceModel = LanguageHelper.LanguageResource;
