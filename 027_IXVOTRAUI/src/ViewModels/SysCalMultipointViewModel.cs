@@ -484,6 +484,8 @@ namespace IXVOTRA.UI.ViewModels
 
                     thisPoint.CorrectionRefValue = (float.Parse(thisPoint.StandardCalValue) - CorrectionAltitudePressure).ToString();
                     var result = ModuleAPI.WriteCalPoint(point);
+                    if (!CheckCalibrationRes(result, false))
+                        return;
                 }
                 // The row is deactivated before submitting, so live updates stop overwriting its
                 // indicating value.
