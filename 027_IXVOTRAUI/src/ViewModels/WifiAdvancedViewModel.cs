@@ -92,11 +92,12 @@ namespace IXVOTRA.UI.ViewModels
             SetSubnetMaskCommand = new RelayCommand(SetSubnetMask);
             SetGateWayCommand = new RelayCommand(SetGateWay);
 
-            // With no Wi-Fi data the wait indicator stays on and no update handler is added.
+            // With no Wi-Fi data the wait indicator stays on until the first update fills the fields.
             if (IXVOTRA.NngClient.API.CommunicationAPI.Wifi == null || IXVOTRA.NngClient.API.CommunicationAPI.Wifi.Ethernet == null)
             {
                 IsWait = true;
                 LogHelper.Warn("CommunicationAPI.Wifi Error");
+                IXVOTRA.NngClient.API.CommunicationAPI.WifiReceivedChanged += CommunicationAPI_WifiReceivedChanged;
             }
             else
             {
@@ -135,10 +136,20 @@ namespace IXVOTRA.UI.ViewModels
         {
             if (wifi?.Ethernet != null)
             {
+                bool isFirstData = AdapterName == null && IsWait;
                 AdapterName = wifi.WlanInterfaceGuid;
+                // The first data received while waiting fills all fields and ends the wait.
+                if (isFirstData)
+                {
+                    this.IsSelectedDHCP = wifi.Ethernet.DhcpEnabled;
+                    this.IPAddress = IsSelectedDHCP ? wifi.Ethernet.DhcpIpAddress : wifi.Ethernet.IpAddress;
+                    this.SubnetMask = IsSelectedDHCP ? wifi.Ethernet.DhcpSubnetMask : wifi.Ethernet.SubnetMask;
+                    this.GateWay = IsSelectedDHCP ? wifi.Ethernet.DhcpGateway : wifi.Ethernet.Gateway;
+                    IsWait = false;
+                }
                 // Updates overwrite the fields only while DHCP is selected, so manual edits are
                 // kept.
-                if (wifi.Ethernet.DhcpEnabled && this.IsSelectedDHCP)
+                else if (wifi.Ethernet.DhcpEnabled && this.IsSelectedDHCP)
                 {
                     this.IsSelectedDHCP = wifi.Ethernet.DhcpEnabled;
                     this.IPAddress = wifi.Ethernet.DhcpIpAddress;
@@ -158,8 +169,8 @@ namespace IXVOTRA.UI.ViewModels
         /// </summary>
         public void SelectedDHCP()
         {
-            // Wi-Fi is read without a null check here, unlike in the constructor.
-            var etherNet = NngClient.API.CommunicationAPI.Wifi.Ethernet;
+            // Wi-Fi may not have been received yet.
+            var etherNet = NngClient.API.CommunicationAPI.Wifi?.Ethernet;
             if (etherNet != null && etherNet.AdapterName == AdapterName)
             {
                 if (IsSelectedDHCP)
