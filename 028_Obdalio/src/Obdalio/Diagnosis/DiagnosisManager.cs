@@ -57,11 +57,16 @@ namespace Obdalio.Diagnosis
             _ExitThreadFlag = true;
             // Wakes the loop from its polling sleep so it sees the exit flag.
             _ThreadSuspendEvent?.Set();
+            _WaitingEvent.Set();
             if (_DiagnosisMgrThread != null)
             {
                 // Waits at most 200 ms for the loop to finish.
                 _DiagnosisMgrThread?.Join(200);
                 _DiagnosisMgrThread = null;
+            }
+            lock (_DiagMgrLocker)
+            {
+                if (_DiagnosisableList.Count == 0) _WaitingEvent.Reset();
             }
 
             _ThreadSuspendEvent?.Close();
@@ -69,7 +74,7 @@ namespace Obdalio.Diagnosis
         }
         public void Suspend()
         {
-            _LastThreadPollingIntervalMilliseconds = _ThreadPollingIntervalMilliseconds;
+            if (_ThreadPollingIntervalMilliseconds != -1) _LastThreadPollingIntervalMilliseconds = _ThreadPollingIntervalMilliseconds;
             // -1 makes the loop's sleep wait without limit until Resume or Stop sets the event. A
             // pass already under way still completes.
             _ThreadPollingIntervalMilliseconds = -1;
@@ -91,6 +96,7 @@ namespace Obdalio.Diagnosis
                 // This event stays set while at least one check is registered, so an empty manager
                 // blocks here instead of looping.
                 _WaitingEvent.WaitOne();
+                if (_ExitThreadFlag) break;
                 // A throw from a check or a listener ends this pass for the remaining checks. The
                 // empty catch keeps the thread alive.
                 try
