@@ -22,10 +22,10 @@ namespace Obdalio.DotNetEx
 
 			// Spaces are stripped first, so "0A 1B" and "0A1B" both give {0x0A, 0x1B}.
 			hexString = hexString.Replace(" ", "");
-			// An odd-length string gets a space appended, so its last pair is a digit followed by
-			// a space when parsed.
+			// An odd-length string gets a zero inserted before its last digit, so the lone final
+			// digit is parsed as one byte.
 			if (hexString.Length % 2 != 0)
-				hexString += " ";
+				hexString = hexString.Insert(hexString.Length - 1, "0");
 
 			byte[] returnBytes = new byte[hexString.Length / 2];
 			for (int i = 0; i < returnBytes.Length; i++)
