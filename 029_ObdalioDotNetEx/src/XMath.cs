@@ -525,7 +525,7 @@ namespace Obdalio.DotNetEx
 				// ceiled as 1.1 and not as 1.10000002.
 				Double tmpValue = Math.Round((Double)value, 7);
 				tmpValue *= Math.Pow(10, decimals);
-				tmpValue = Math.Ceiling(tmpValue);
+				tmpValue = AlmostEqual(tmpValue, Math.Round(tmpValue)) ? Math.Round(tmpValue) : Math.Ceiling(tmpValue);
 				// Scales back by 0.1^decimals and rounds again to clear the products' error, e.g.
 				// 1.231 at 2 decimals gives 124, then 1.24.
 				tmpValue *= Math.Pow(0.1, decimals);
@@ -548,9 +548,9 @@ namespace Obdalio.DotNetEx
 				decimals >= 0 && decimals <= MAX_Range_Double_Decimals)
 			{
 				value *= Math.Pow(10, decimals);
-				value = Math.Ceiling(value);
-				// The double version has no pre-rounding, so a value stored just above a step,
-				// like 1.1 at 1 decimal times 10, can ceil one step higher.
+				value = AlmostEqual(value, Math.Round(value)) ? Math.Round(value) : Math.Ceiling(value);
+				// A scaled value almost equal to a whole step is taken as that step, so a value
+				// stored just above a step, like 1.1 at 1 decimal times 10, does not ceil one step higher.
 				value *= Math.Pow(0.1, decimals);
 				return Math.Round(value, decimals);
 			}
@@ -571,7 +571,7 @@ namespace Obdalio.DotNetEx
 				Double tmpValue = Math.Round((Double)value, 7);
 				tmpValue *= Math.Pow(10, decimals);
 				// Floor rounds toward negative infinity, so -1.231 at 2 decimals gives -1.24.
-				tmpValue = Math.Floor(tmpValue);
+				tmpValue = AlmostEqual(tmpValue, Math.Round(tmpValue)) ? Math.Round(tmpValue) : Math.Floor(tmpValue);
 				tmpValue *= Math.Pow(0.1, decimals);
 				return (float)Math.Round(tmpValue, decimals);
 			}
@@ -590,7 +590,7 @@ namespace Obdalio.DotNetEx
 				decimals >= 0 && decimals <= MAX_Range_Double_Decimals)
 			{
 				value *= Math.Pow(10, decimals);
-				value = Math.Floor(value);
+				value = AlmostEqual(value, Math.Round(value)) ? Math.Round(value) : Math.Floor(value);
 				value *= Math.Pow(0.1, decimals);
 				return Math.Round(value, decimals);
 			}
