@@ -56,7 +56,7 @@ namespace Obdalio.Message.NNG.CommMsg
             bytes.AddRange(topicBytes);
             bytes.Add(this.HeaderLen);
             bytes.Add(this.Flag);
-            bytes.AddRange(this.Payload);
+            bytes.AddRange(this.Payload ?? new byte[0]);
             return bytes.ToArray();
         }
         /// <summary>
