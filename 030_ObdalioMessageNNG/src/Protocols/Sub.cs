@@ -77,11 +77,12 @@ namespace Obdalio.Message.NNG.Protocols
         public void StartReceive()
         {
             _CancellationToken = new CancellationTokenSource();
+            CancellationToken token = _CancellationToken.Token;
             Task.Run(() =>
             {
                 // Cancellation is checked only between receives, so a blocked receive delays
                 // stopping.
-                while (!_CancellationToken.IsCancellationRequested)
+                while (!token.IsCancellationRequested)
                 {
                     NngPubSubCommMsg msg = null;
                     int rtn = SubRecv(ref msg);
