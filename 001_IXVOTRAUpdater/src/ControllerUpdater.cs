@@ -64,9 +64,7 @@ namespace IXVOTRA.Updater
             IUpgrader upgrader = new ControllerUpgrader_CSTLoaderV2();
             try
             {
-                // updateProgress is called without a null check here. If it is null, the exception
-                // is caught below and logged with code 100.
-                if (upgrader.UpgradeFirmware(_UpgradeFileName, new UpgradeOption(false), updateProgress.Invoke))
+                if (upgrader.UpgradeFirmware(_UpgradeFileName, new UpgradeOption(false), updateProgress is null ? null : updateProgress.Invoke))
                 {
                     ret = true;
                 }
