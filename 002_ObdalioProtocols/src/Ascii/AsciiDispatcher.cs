@@ -43,8 +43,9 @@ namespace Obdalio.Protocols.Ascii
 
         public virtual IResponse Execute(ICommClient client, ICommand command, IPolicy policy) 
         {
-            // The client lock serialises exchanges, so replies from concurrent commands cannot
-            // interleave in the shared buffer.
+            // The client lock serialises exchanges on the link, and each call fills its own
+            // buffer, so replies from concurrent commands cannot interleave.
+            if (client == null) return AsciiResponse.Empty;
             lock (client.Locker)
             {
                 AsciiCommand cmd = command as AsciiCommand;
@@ -52,7 +53,7 @@ namespace Obdalio.Protocols.Ascii
 
                 if (client == null || client.IsOpen == false || cmd == null || plc == null) return AsciiResponse.Empty;
 
-                data.Clear();
+                List<byte> data = new List<byte>(64);
                 // Stale input is discarded first, so an older reply cannot be mistaken for this
                 // one.
                 client.DiscardInputBuffer();
