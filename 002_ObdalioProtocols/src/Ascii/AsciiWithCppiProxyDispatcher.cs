@@ -27,6 +27,7 @@ namespace Obdalio.Protocols.Ascii
 
         public override IResponse Execute(ICommClient client, ICommand command, IPolicy policy)
         {
+            if (client == null) return AsciiResponse.Empty;
             lock (client.Locker)
             {
                 AsciiCommand cmd = command as AsciiCommand;
@@ -35,7 +36,7 @@ namespace Obdalio.Protocols.Ascii
                 if (client == null || client.IsOpen == false || cmd == null || plc == null) return AsciiResponse.Empty;
 
                 iCppiTelegram reqTelegram = new iCppiTelegram(_ProxyAddress, _ProxyFunCode, cmd.GetBytes());
-                data.Clear();
+                List<byte> data = new List<byte>(64);
                 client.DiscardInputBuffer();
                 client.Send(reqTelegram.Telegram);
                 
