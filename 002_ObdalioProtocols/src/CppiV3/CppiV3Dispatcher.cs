@@ -85,7 +85,7 @@ namespace Obdalio.Protocols.CppiV3
                 if ((client.IsOpen == false) || (cmd == null) || (local == null))
                     return new CppiV3Telegram();
 
-                data.Clear();
+                List<byte> data = new List<byte>(128);
 
                 // Drops stale bytes so an earlier late reply is not parsed as the answer to this
                 // command.
