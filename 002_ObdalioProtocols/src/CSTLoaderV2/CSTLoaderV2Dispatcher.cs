@@ -73,7 +73,7 @@ namespace Obdalio.Protocols.CSTLoaderV2
                 CSTLoaderV2Policy? dispatcherPolicy = policy as CSTLoaderV2Policy;
                 if (!client.IsOpen || cmd == null || dispatcherPolicy == null) return new CSTLoaderV2Response(null);
 
-                data.Clear();
+                List<byte> data = new List<byte>(128);
                 client.DiscardInputBuffer();
                 client.Send(cmd.Telegram);
                 // The optional delay gives the device time to respond before polling starts.
