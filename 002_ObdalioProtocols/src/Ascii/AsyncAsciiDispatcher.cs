@@ -129,14 +129,14 @@ namespace Obdalio.Protocols.Ascii
             }
         }
 
-        /// <summary>
-        /// This clears without taking _syncBurstDataListObj, unlike the burst readers.
-        /// </summary>
         public void ClearReceived()
         {
-            _CommandResponses.Clear();
-            _BurstDataList.Clear();
-            _RcvList.Clear();
+            lock (_RcvList)
+            {
+                lock (_CommandResponses) _CommandResponses.Clear();
+                lock (_syncBurstDataListObj) _BurstDataList.Clear();
+                _RcvList.Clear();
+            }
         }
 
 
@@ -185,6 +185,7 @@ namespace Obdalio.Protocols.Ascii
 
         private void _Client_OnDataReceived(ICommClient client)
         {
+            lock (_RcvList)
             if (_Client.IsOpen == false)
             {
                 _RcvList.Clear();
@@ -192,6 +193,7 @@ namespace Obdalio.Protocols.Ascii
             }
 
             int availableDataSize = client.Available;
+            lock (_RcvList)
             if (availableDataSize > 0)
             {
                 byte[] buffer = new byte[availableDataSize];
@@ -230,7 +232,7 @@ namespace Obdalio.Protocols.Ascii
                             else
                             {
                                 AsciiResponse rcvData = AsciiResponse.Parse(rcvText, _ResponseDelimiter);
-                                _CommandResponses.Add(rcvData);
+                                lock (_CommandResponses) _CommandResponses.Add(rcvData);
                             }
                         }
                         int readLength = n + _ResponseDelimiter.Length;
@@ -265,8 +267,8 @@ namespace Obdalio.Protocols.Ascii
                     cmdText = cmdArray[1];
                 }
 
-                int cnt = _CommandResponses.Count;
-                for (int i = cnt - 1; i >= 0; i--)
+                lock (_CommandResponses)
+                for (int i = _CommandResponses.Count - 1; i >= 0; i--)
                 {
                     AsciiResponse response = _CommandResponses[i];
                     if (cmdText.Equals(response.Command))
@@ -288,6 +290,7 @@ namespace Obdalio.Protocols.Ascii
 
         public virtual IResponse Execute(ICommClient client, ICommand command, IPolicy policy) 
         {
+            if (client == null) return AsciiResponse.Empty;
             lock (client.Locker)
             {
                 AsciiCommand cmd = command as AsciiCommand;
@@ -296,7 +299,7 @@ namespace Obdalio.Protocols.Ascii
                 if (client == null || client.IsOpen == false || cmd == null || plc == null) return AsciiResponse.Empty;
                 // Replies are cleared before sending, so only replies arriving afterward can
                 // match.
-                _CommandResponses.Clear();
+                lock (_CommandResponses) _CommandResponses.Clear();
                 client.Send(cmd.GetBytes());
 
                 AsciiResponse rcv = null;
