@@ -362,6 +362,7 @@ namespace Obdalio.Protocols.Cppi
         {
             // Holding client.Locker keeps concurrent Execute calls on one link from interleaving
             // sends and mixing up replies.
+            if (client is null) return new iCppiV2Telegram();
             lock (client.Locker)
             {
                 iCppiV2Telegram Res = new iCppiV2Telegram();
