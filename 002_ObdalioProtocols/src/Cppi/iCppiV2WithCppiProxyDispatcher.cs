@@ -116,7 +116,8 @@ namespace Obdalio.Protocols.Cppi
         {
             // The client lock is taken here while the wrapped dispatcher takes the same lock
             // again. Monitor locks are reentrant on one thread, so this does not block.
-            lock (client!.Locker)
+            if (client is null) return new iCppiV2Telegram();
+            lock (client.Locker)
             {
                 // 發送資料 + 接收回應處理，若指令物件、策略物件
                 iCppiV2Telegram Res = new iCppiV2Telegram();
