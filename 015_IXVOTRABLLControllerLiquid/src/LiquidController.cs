@@ -232,8 +232,7 @@ namespace IXVOTRA.BLL.Controller.Liquid
             }
             else
             {
-                // Auto-range items are not removed from the controllable list.
-                var delFuncs = pm.Channel.PressureFunctionalItems.Where(o => !(o is PressureFunctionalItem_AutoRange)).ToList();
+                var delFuncs = pm.Channel.PressureFunctionalItems.ToList();
                 foreach (PressureFunctionalItem func in delFuncs)
                 {
                     _ControlableFuncItems.Remove(func);
