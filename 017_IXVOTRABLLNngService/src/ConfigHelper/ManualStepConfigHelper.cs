@@ -36,7 +36,7 @@ namespace IXVOTRA.BLL.NngService.ConfigHelper
                     // point; with no points the index becomes 0 and the point passed is null.
                     if (i >= (mconfig.CustomPoints_kPa?.Count ?? 0) || i < 0)
                         i = 0;
-                    currentManualStep = new CustomStep(ServiceManager.Controller, mconfig.CustomPoints_kPa?[i], ServiceManager.Controller.ControlOption.PressureType);
+                    currentManualStep = new CustomStep(ServiceManager.Controller, mconfig.CustomPoints_kPa?.Count > 0 ? mconfig.CustomPoints_kPa[i] : null, ServiceManager.Controller.ControlOption.PressureType);
                     break;
                 default:
                     // Any mode other than Custom is stored as Percent, so the manager never
