@@ -127,6 +127,8 @@ namespace IXVOTRA.Remote.Commands
             else return new CommandResponse(ExecutionError.Parameter_not_allowed);
         }
 
+        private static CommandRequest s_ControllerSampleRequest;
+
         /// <summary>
         /// 设置自动上传
         /// </summary>
@@ -146,17 +148,18 @@ namespace IXVOTRA.Remote.Commands
                     if (IntervalMs >= 20 && IntervalMs <= 60000)
                     {
                         // The timer and its handler are set up only on the first call. Later calls
-                        // change only the interval and running state, so samples keep going to the
-                        // client of the request that first created the timer.
+                        // change the interval and running state, and samples go to the client of
+                        // the latest request.
+                        s_ControllerSampleRequest = request;
                         if (s_ControllerSampleTimer == null)
                         {
                             s_ControllerSampleTimer = new System.Timers.Timer(IntervalMs);
                             s_ControllerSampleTimer.AutoReset = true;
                             s_ControllerSampleTimer.Enabled = true;
-                            s_ControllerSampleTimer.Elapsed -= new System.Timers.ElapsedEventHandler((s, e) => ControllerSampleUploader(s, e, request));
+                            s_ControllerSampleTimer.Elapsed -= new System.Timers.ElapsedEventHandler((s, e) => ControllerSampleUploader(s, e, s_ControllerSampleRequest));
                             if (s_ControllerSampleTimer.Enabled)
                             {
-                                s_ControllerSampleTimer.Elapsed += new System.Timers.ElapsedEventHandler((s, e) => ControllerSampleUploader(s, e, request));
+                                s_ControllerSampleTimer.Elapsed += new System.Timers.ElapsedEventHandler((s, e) => ControllerSampleUploader(s, e, s_ControllerSampleRequest));
                             }
                         }
                         // The interval is reapplied on every call, so a later command can change
