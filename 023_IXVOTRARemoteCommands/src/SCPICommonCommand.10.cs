@@ -270,9 +270,11 @@ namespace IXVOTRA.Remote.Commands
             bool result = false;
             if (request.ParameterInfo.Params.Length == 3)
             {
-                dateTime.Year = int.Parse(request.ParameterInfo.Params[0]);
-                dateTime.Month = int.Parse(request.ParameterInfo.Params[1]);
-                dateTime.Day = int.Parse(request.ParameterInfo.Params[2]);
+                if (!int.TryParse(request.ParameterInfo.Params[0], out int year) || !int.TryParse(request.ParameterInfo.Params[1], out int month) || !int.TryParse(request.ParameterInfo.Params[2], out int day))
+                    return new CommandResponse(CommandError.BadParameters);
+                dateTime.Year = year;
+                dateTime.Month = month;
+                dateTime.Day = day;
                 if (dateTime.Year < 1980 || dateTime.Year > 2099 ||
                     dateTime.Month < 0 || dateTime.Month > 12 ||
                     dateTime.Day < 0 || dateTime.Day > 31)
@@ -313,9 +315,11 @@ namespace IXVOTRA.Remote.Commands
             bool result = false;
             if (request.ParameterInfo.Params.Length == 3)
             {
-                time.Hour = int.Parse(request.ParameterInfo.Params[0]);
-                time.Minute = int.Parse(request.ParameterInfo.Params[1]);
-                time.Second = int.Parse(request.ParameterInfo.Params[2]);
+                if (!int.TryParse(request.ParameterInfo.Params[0], out int hour) || !int.TryParse(request.ParameterInfo.Params[1], out int minute) || !int.TryParse(request.ParameterInfo.Params[2], out int second))
+                    return new CommandResponse(CommandError.BadParameters);
+                time.Hour = hour;
+                time.Minute = minute;
+                time.Second = second;
                 if (time.Hour < 0 || time.Hour > 24 ||
                     time.Minute < 0 || time.Minute > 60 ||
                     time.Second < 0 || time.Second > 60)
@@ -332,8 +336,7 @@ namespace IXVOTRA.Remote.Commands
         {
             if (request.ParameterInfo.Params.Length == 1)
             {
-                int pressureMedium = int.Parse(request.ParameterInfo.Params[0]);
-                if (pressureMedium >= 0 && pressureMedium <= 2)
+                if (int.TryParse(request.ParameterInfo.Params[0], out int pressureMedium) && pressureMedium >= 0 && pressureMedium <= 2)
                 {
                     return SystemAPI.SetPressureMedium(pressureMedium) ? CommandResponse.Success : new CommandResponse(ExecutionError.HardwareError);
                 }
@@ -383,13 +386,10 @@ namespace IXVOTRA.Remote.Commands
         {
             if (request.ParameterInfo.Params.Length == 4)
             {
-                byte setpointIndex = byte.Parse(request.ParameterInfo.Params[0]);
-                byte controlSignalIndex = byte.Parse(request.ParameterInfo.Params[1]);
-                if (setpointIndex <= (byte)1 && controlSignalIndex <= (byte)3)
+                if (byte.TryParse(request.ParameterInfo.Params[0], out byte setpointIndex) && byte.TryParse(request.ParameterInfo.Params[1], out byte controlSignalIndex)
+                    && setpointIndex <= (byte)1 && controlSignalIndex <= (byte)3
+                    && float.TryParse(request.ParameterInfo.Params[2], out float controlSignalLowLimit) && float.TryParse(request.ParameterInfo.Params[3], out float controlSignalHighLimit))
                 {
-                    float controlSignalLowLimit = float.Parse(request.ParameterInfo.Params[2]);
-                    float controlSignalHighLimit = float.Parse(request.ParameterInfo.Params[3]);
-
                     NngTargetInfo controllerInfo = ControllerAPI.GetTargetInfo();
                     Unit SelectUnit = Units.GetUnitById(controllerInfo.UnitId);
 
@@ -427,7 +427,8 @@ namespace IXVOTRA.Remote.Commands
             {
                 NngFanRunningMode mode = request.ParameterInfo.Params[0].Equals("0")
                      ? NngFanRunningMode.AutoMode : NngFanRunningMode.ManualMode;
-                float ratio = float.Parse(request.ParameterInfo.Params[1]);
+                if (!float.TryParse(request.ParameterInfo.Params[1], out float ratio))
+                    return new CommandResponse(CommandError.BadParameters);
 
                 return SystemAPI.SetFanInfo(mode, ratio) ? CommandResponse.Success
                     : new CommandResponse(ExecutionError.HardwareError);
