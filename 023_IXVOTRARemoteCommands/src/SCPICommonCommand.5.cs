@@ -559,16 +559,10 @@ namespace IXVOTRA.Remote.Commands
 
                         bool on = receiveParams[1].Equals("0") ? false : true;
                         NngFilterType filterType = receiveParams[2].Equals("0") ? NngFilterType.Factor : NngFilterType.Time;
-                        if (filterType == NngFilterType.Factor)
-                        {
-                            // double.Parse and int.Parse throw on text that does not parse, and
-                            // this method has no catch. The value is not range-checked here.
-                            mFactor = double.Parse(receiveParams[3]);
-                        }
-                        else
-                        {
-                            mTime = int.Parse(receiveParams[3]);
-                        }
+                        // Text that does not parse gives InvalidParameter. The value is not
+                        // range-checked here.
+                        if (filterType == NngFilterType.Factor ? !double.TryParse(receiveParams[3], out mFactor) : !int.TryParse(receiveParams[3], out mTime))
+                            return new CommandResponse(ExecutionError.InvalidParameter);
 
                         // The filter is applied by the module's filter RangeId, not by the module
                         // index.
