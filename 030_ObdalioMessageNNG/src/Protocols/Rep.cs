@@ -109,11 +109,12 @@ namespace Obdalio.Message.NNG.Protocols
         public void StartReceive()
         {
             _CancellationToken = new CancellationTokenSource();
+            CancellationToken token = _CancellationToken.Token;
             Task.Run(() =>
             {
                 // Cancellation is only seen between receives, so a blocked receive keeps the loop
                 // alive until a message or an error arrives.
-                while (!_CancellationToken.IsCancellationRequested)
+                while (!token.IsCancellationRequested)
                 {
                     NngCommMsg msg = null;
                     int rtn = RepRecv(ref msg);
