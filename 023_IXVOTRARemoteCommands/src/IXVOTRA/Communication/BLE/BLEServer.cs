@@ -68,7 +68,7 @@ namespace IXVOTRA.Communication.BLE
                     sender.NotifyValueAsync(writer.DetachBuffer());
                 }
                 else
-                    _ReadBuffer.AddRange(data);
+                    lock (_ReadBuffer) _ReadBuffer.AddRange(data);
             }
         }
 
@@ -77,7 +77,9 @@ namespace IXVOTRA.Communication.BLE
             using (args.GetDeferral())
             {
                 var request = await args.GetRequestAsync();
-                if (request != null && _ReadBuffer.Count > 0)
+                if (request != null)
+                lock (_ReadBuffer)
+                if (_ReadBuffer.Count > 0)
                 {
                     var writer = new DataWriter();
                     writer.WriteBytes(_ReadBuffer.ToArray());
