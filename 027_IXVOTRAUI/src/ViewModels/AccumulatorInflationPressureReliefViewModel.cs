@@ -110,7 +110,7 @@ namespace IXVOTRA.UI.ViewModels
             var ret = dialog.ShowDialog();
             if (ret == true)
             {
-                ControllerAPI.SetMeasure(false, true);
+                StopTest();
                 RaiseCloseRequest(true);
             }
         }
