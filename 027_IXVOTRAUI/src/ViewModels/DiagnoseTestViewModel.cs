@@ -638,8 +638,8 @@ namespace IXVOTRA.UI.ViewModels
                         if (questionDialog.ShowDialog() != true)
                             return;
                         // Explorer is started before any process is killed. The kills below match
-                        // by substring, and they can end the process running this code, after
-                        // which nothing more in this method would run.
+                        // by substring and pass over this process, which exits through the exit
+                        // notice (its ApplicationExitWatcher calls Environment.Exit).
                         System.Diagnostics.Process.Start("explorer.exe", @"C:\");
                         KillProcess("IXVOTRA.Remote");
                         KillProcess("IXVOTRA.BLL");
@@ -648,6 +648,7 @@ namespace IXVOTRA.UI.ViewModels
                         // targeted by the calls just before and after it.
                         KillProcess("IXVOTRA");
                         KillProcess("IXVOTRA.UI");
+                        Obdalio.OS.ApplicationExitWatcher.NotifyAppExit("IXVOTRA.UI");
                     }
                     break;
 
@@ -805,7 +806,7 @@ namespace IXVOTRA.UI.ViewModels
             {
                 // Both sides are upper-cased, so "ixvotra" and "IXVOTRA" match the same
                 // processes. Contains makes this a substring match, not an exact name match.
-                if (process.ProcessName.ToUpper().Contains(strProcessesByName.ToUpper()))
+                if (process.Id != System.Diagnostics.Process.GetCurrentProcess().Id && process.ProcessName.ToUpper().Contains(strProcessesByName.ToUpper()))
                 {
                     try
                     {
