@@ -88,6 +88,8 @@ public class ProcessFunctionTests
 
         Assert.Equal(12, Feed(pm, 50), 9);
         Assert.Equal("Scaled", item.VarMgr.Ref.GetReferedName("PV"));
+        item.FuncMgr.configHelper.SetScaleConfig(new ScaleConfig(true, XferFunType.Linear, 100, 0, PressureUnit.kPa, 4, 20, Unit.Empty, 3));
+        Assert.Equal(16, Feed(pm, 25), 9);
     }
 
     [Fact]

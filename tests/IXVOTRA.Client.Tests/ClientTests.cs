@@ -60,6 +60,8 @@ public class ClientTests
 
         Assert.True(ServiceAPI.SetPressureAltitude(new NngHeightCorrection { Height = 123.5, Gravity = 9.8, Density = 1.2, TemperatureUnitId = TemperatureUnit.C.Id }));
         Assert.Equal(123.5, ServiceAPI.GetPressureAltitude().Height);
+        Assert.Equal(200 - Obdalio.Business.ProcessFunctions.HeightCorrection.CalculateHeightCorrection(false, PressureType.G, 200, 1.2, 9.8, 1000, 20, 101.3, false),
+            ServiceAPI.GetHeightCorrectionValue(false, PressureType.G, 1000, 1.2, 9.8, 20, 200, 101.3, false), 6);
         Assert.True(PersonalizationAPI.SetTheme(ThemeType.Dark));
         Assert.Equal(ThemeType.Dark, PersonalizationAPI.GetTheme());
         Assert.True(ScreenCheckAPI.ScreenCheckWriteTestResult(new NngIntgerArrayModel { Count = 4, IntgerArrayValue = new[] { 1, 2, 1, 2 } }));

@@ -53,6 +53,9 @@ public class RemoteTests
             var today = DateTime.Now;
             Assert.Equal($"{today.Year},{today.Month},{today.Day}", Ask(scpi, "SYST:DATE?"));
             Assert.Equal("1", Ask(scpi, $"MEM:FILE:EXIST? {typeof(RemoteTests).Assembly.Location}"));
+            // A height correction in feet keeps its gravity in ft/s².
+            Assert.Equal("PRES:CONT:HEIG:CORR:ECHO,OK,", Ask(scpi, "PRES:CONT:HEIG:CORR:ECHO 0,0,0,62.4,32.174,20"));
+            Assert.Equal("32.174", Ask(scpi, "PRES:CONT:HEIG:CORR?").Split(',')[4]);
         }
         finally
         {

@@ -68,6 +68,21 @@ public class DispatchTests
     }
 
     [Fact]
+    public void Controller_SealedVentPressureInPsiIsKeptInKPa()
+    {
+        double before = _S.Controller.ControlOption.AutoVentPressurekPa;
+        try
+        {
+            Assert.True(_S.Ok(MethodName.SetVentPressure, new NngVentPressure { PType = PressureType.Sealed, UnitId = PressureUnit.psi.Id, VentPressureValue = 16 }));
+            Assert.Equal(Units.Convert(16, PressureUnit.psi, PressureUnit.kPa) - 100, _S.Controller.ControlOption.AutoVentPressurekPa, 3);
+        }
+        finally
+        {
+            _S.Ok(MethodName.SetVentPressure, new NngVentPressure { PType = PressureType.G, UnitId = PressureUnit.kPa.Id, VentPressureValue = before });
+        }
+    }
+
+    [Fact]
     public void Controller_PressureTypeChangesInMeasureOnly()
     {
         Assert.True(_S.Call<NngResultModel>(MethodName.SetTarget, new NngSetTarget { TargetValue = 100, UnitId = PressureUnit.kPa.Id, PType = PressureType.G }).IsSuccess);

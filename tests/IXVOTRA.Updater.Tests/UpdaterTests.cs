@@ -70,6 +70,12 @@ public class UpdaterTests
         Assert.True(File.Exists(Path.Combine(deploy, "config/settings.json")));
         Assert.Equal(new[] { "BackingUpSW", "UpgradeMainSW", "UpgradeConfig" }, texts);
         Assert.Equal(1, last);
+
+        // A file where the next backup goes: nothing is backed up, so nothing is copied over.
+        Write(deploy, "program/recover/00002_v1", "");
+        Write(package, "program/IXVOTRA.exe", "newer");
+        Assert.False(new ProgramUpdater(deploy + Path.DirectorySeparatorChar, package).Execute(texts.Add, (total, current) => 0));
+        Assert.Equal("new", File.ReadAllText(Path.Combine(deploy, "program/current/IXVOTRA.exe")));
     }
 
     /// <summary>
