@@ -24,7 +24,7 @@ internal static class Net48Compat
         public static TEnum[] GetValues<TEnum>() where TEnum : struct, Enum => (TEnum[])Enum.GetValues(typeof(TEnum));
         public static bool IsDefined<TEnum>(TEnum value) where TEnum : struct, Enum => Enum.IsDefined(typeof(TEnum), value);
     }
-    // 019 CommonMethod, IXVOTRA.Common.ConcurrentBag
+    // 008 TelveriaPressureModule, 019 CommonMethod, 023 SCPICommonCommand
     extension(Convert)
     {
         public static string ToHexString(byte[] bytes) => BitConverter.ToString(bytes).Replace("-", "");
@@ -35,10 +35,6 @@ internal static class Net48Compat
     {
         public static FileStream Open(string path, System.IO.FileStreamOptions o)
             => new FileStream(path, o.Mode, o.Access, o.Share, 4096, o.Options);
-    }
-    public static void Clear<T>(this ConcurrentBag<T> bag)
-    {
-        while (bag.TryTake(out _)) { }
     }
     // 008/009 (sample times, offline detection, accuracy text, auto-range endpoints)
     extension(Environment)
