@@ -6,7 +6,7 @@ namespace IXVOTRA.Remote.Commands
     internal static partial class SCPICommonCommand
     {
         /// <summary>
-        /// Binds the commands to scpi: the pressure commands first (as the class comment in part 5 asks),
+        /// Binds the commands to scpi: the pressure commands first (as the class comment in SCPICommonCommand.PressureCommon.cs asks),
         /// then the other groups, then the handlers whose header their doc comment gives.
         /// Handlers with no header in the code stay unregistered (README lists them).
         /// </summary>
