@@ -85,8 +85,8 @@ namespace IXVOTRA.BLL.NngService
         {
             var para = arg.GetNngModel<NngACHeightCorrection>();
             var heightCorrection = HeightCorrection.CalculateHeightCorrection(para.IsLiquid, para.PressureType, para.Pressure_Kpa, para.Density, para.Gravity, para.Height, para.Temperature_Celsius, para.ATM_Kpa,para.IsATMRefEnable);
-            // The reply carries the pressure with the height correction already taken away, not
-            // the correction itself. For example, 100 kPa with a 0.5 kPa correction returns 99.5.
+            // CalculateHeightCorrection gives the corrected pressure, so the reply carries the
+            // correction itself. For example, 100 kPa corrected to 99.5 kPa returns 0.5.
             return new NngDoubleModel(para.Pressure_Kpa - heightCorrection);
         }
 
