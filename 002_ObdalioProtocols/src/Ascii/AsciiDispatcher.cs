@@ -25,8 +25,6 @@ namespace Obdalio.Protocols.Ascii
 
         public ICommClient Client { get { return _Client; } }
         
-        private List<byte> data = new List<byte>(64);
-
         public AsciiDispatcher(ICommClient client) {
             _Client = client;
         }

@@ -17,7 +17,6 @@ namespace Obdalio.Protocols.Ascii
     {
         byte _ProxyAddress;
         ushort _ProxyFunCode;
-        List<byte> data = new List<byte>(64);
 
         public AsciiWithCppiProxyDispatcher(ICommClient client, byte proxyAddress, ushort proxyFunCode) : base(client) 
         {

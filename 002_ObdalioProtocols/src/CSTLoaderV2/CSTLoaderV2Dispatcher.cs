@@ -41,11 +41,6 @@ namespace Obdalio.Protocols.CSTLoaderV2
         private IPolicy _defaultPolicy = new CSTLoaderV2Policy();
 
         /// <summary>
-        /// Response Data Buffer
-        /// </summary>
-        private List<byte> data = new List<byte>(128);
-
-        /// <summary>
         /// CST Client Command Processor
         /// </summary>
         /// <param name="client"></param>

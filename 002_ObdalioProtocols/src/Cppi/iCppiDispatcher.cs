@@ -36,11 +36,6 @@ namespace Obdalio.Protocols.Cppi
         IPolicy _defaultPolicy = new iCppiPolicy();
 
         /// <summary>
-        /// 接收資料暫存區，陸續存放收到的位元組，直到收到完整電文
-        /// </summary>
-        private List<byte> data = new List<byte>(64);
-
-        /// <summary>
         /// 建構此物件實體
         /// </summary>
         public iCppiDispatcher()
@@ -103,7 +98,6 @@ namespace Obdalio.Protocols.Cppi
                 // Old bytes are dropped and the device input is flushed before sending, so only
                 // the reply to this command is collected.
                 List<byte> data = new List<byte>(64);
-                data.Clear();
 
                 // clear input buffer before output data
                 client.DiscardInputBuffer();

@@ -29,13 +29,6 @@ namespace Obdalio.Protocols.CppiV3
         public IPolicy DefaultPolicy { get { return this._defaultPolicy; } set { this._defaultPolicy = value; } }
 
         /// <summary>
-        /// One shared receive buffer per dispatcher. It is only touched inside the client's lock,
-        /// so two dispatchers that share this instance but use different clients could interleave
-        /// on it.
-        /// </summary>
-        List<byte> data = new List<byte>(128);
-
-        /// <summary>
         /// CppiV3Dispatcher 생성자
         /// </summary>
         /// <param name="client"></param>

@@ -41,11 +41,6 @@ namespace Obdalio.Protocols.ScpiClient
         private IPolicy _defaultPolicy = new ScpiPolicy();
 
 
-        /// <summary>
-        /// Response Data
-        /// </summary>
-        private System.Collections.Generic.List<byte> data = new System.Collections.Generic.List<byte>(64);
-
 
         public ScpiDispatcher(ICommClient client)
         {
