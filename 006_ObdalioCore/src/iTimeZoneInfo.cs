@@ -130,7 +130,7 @@ namespace Obdalio.Core
 			if (!string.IsNullOrEmpty(id))
 			{
 				id = id.Trim();
-				int index;
+				int hourOffset;
 				foreach (var item in TimeZoneInfoList)
 				{
 					// An exact Id in any case, such as "utc+08:00", matches here before any
@@ -144,24 +144,24 @@ namespace Obdalio.Core
 					// Strip "UTC" and drop everything from the first colon, so "UTC+05:30" becomes
 					// "+05" and yields UTC+05:00; minutes are discarded.
 					string _utcOffset = id.Remove(0, 3);
-					int index2 = _utcOffset.IndexOf(':', 0);
-					if (index2 != -1)
-						_utcOffset = _utcOffset.Substring(0, index2);
+					int colonIndex = _utcOffset.IndexOf(':', 0);
+					if (colonIndex != -1)
+						_utcOffset = _utcOffset.Substring(0, colonIndex);
 					if (string.IsNullOrEmpty(_utcOffset))
 					{
 						// Reached for "UTC" alone or "UTC:30".
 						return ZeroTimeZone;//UTC0
 					}
 					// int.TryParse accepts a leading sign, so "+08" and "-08" give 8 and -8.
-					if (int.TryParse(_utcOffset, out index))
+					if (int.TryParse(_utcOffset, out hourOffset))
 					{
-						return ParseId(index);
+						return ParseId(hourOffset);
 					}
 				}
 				else
 				{
-					if (int.TryParse(id, out index))
-						return ParseId(index);
+					if (int.TryParse(id, out hourOffset))
+						return ParseId(hourOffset);
 				}
 			}
 			// Null for empty input, unparseable text, or an hour outside -12 to 12.

@@ -180,30 +180,30 @@ namespace Obdalio.Business.PressureModule
         {
             if (pm != null)
             {
-                double lrv = double.Parse(pm.Channel.Range.URVText);
-                double urv = double.Parse(pm.Channel.Range.LRVText);
+                double urv = double.Parse(pm.Channel.Range.URVText);
+                double lrv = double.Parse(pm.Channel.Range.LRVText);
                 if (PrimaryRangePsiDic.ContainsKey(pm.Channel.Range.Unit.Id))
                 {
                     // The dictionary holds only psi and bar, so any key other than psi means bar,
                     // and the target table is psi.
                     double[] map = pm.Channel.Range.Unit.Id == PressureUnit.psi.Id ? BarRangeMap : PSIRangeMap;
-                    int lrvIndex = Array.IndexOf(PrimaryRangePsiDic[pm.Channel.Range.Unit.Id], lrv);
                     int urvIndex = Array.IndexOf(PrimaryRangePsiDic[pm.Channel.Range.Unit.Id], urv);
+                    int lrvIndex = Array.IndexOf(PrimaryRangePsiDic[pm.Channel.Range.Unit.Id], lrv);
                     // Returns false, without sending anything, when either limit is not an exact
                     // table entry.
-                    if (lrvIndex != -1 && urvIndex != -1)
+                    if (urvIndex != -1 && lrvIndex != -1)
                     {
                         //获取映射关系
-                        float lrvEx = Convert.ToSingle(map[lrvIndex]);
+                        float urvEx = Convert.ToSingle(map[urvIndex]);
                         // The converted limits are narrowed to float for the command, so entries
                         // such as -0.62 become the nearest float value.
-                        float urvEx = Convert.ToSingle(map[urvIndex]);
+                        float lrvEx = Convert.ToSingle(map[lrvIndex]);
 
                         // Only TelveriaPressureModuleCommands can re-range. Any other command type
                         // falls through to false.
                         if (pm.Commands is TelveriaPressureModuleCommands cmd)
                         {
-                            return cmd.ReRange(pm.Feature.Category, urvEx, lrvEx, desUnit, out string info, isReload);
+                            return cmd.ReRange(pm.Feature.Category, lrvEx, urvEx, desUnit, out string info, isReload);
                         }
                     }
 
@@ -213,17 +213,17 @@ namespace Obdalio.Business.PressureModule
                     // The dictionary holds only inH2O@4C and mbar, so a non-inH2O key means mbar,
                     // and the target table is inH2O.
                     double[] map = pm.Channel.Range.Unit.Id == PressureUnit.inH2O_4C.Id ? mBarRangeMap : InH2ORangeMap;
-                    int lrvIndex = Array.IndexOf(PrimaryRangeInH2ODic[pm.Channel.Range.Unit.Id], lrv);
                     int urvIndex = Array.IndexOf(PrimaryRangeInH2ODic[pm.Channel.Range.Unit.Id], urv);
-                    if (lrvIndex != -1 && urvIndex != -1)
+                    int lrvIndex = Array.IndexOf(PrimaryRangeInH2ODic[pm.Channel.Range.Unit.Id], lrv);
+                    if (urvIndex != -1 && lrvIndex != -1)
                     {
                         //获取映射关系
-                        float lrvEx = Convert.ToSingle(map[lrvIndex]);
                         float urvEx = Convert.ToSingle(map[urvIndex]);
+                        float lrvEx = Convert.ToSingle(map[lrvIndex]);
 
                         if (pm.Commands is TelveriaPressureModuleCommands cmd)
                         {
-                            return cmd.ReRange(pm.Feature.Category, urvEx, lrvEx, desUnit, out string info, isReload);
+                            return cmd.ReRange(pm.Feature.Category, lrvEx, urvEx, desUnit, out string info, isReload);
                         }
                     }
 
@@ -243,26 +243,26 @@ namespace Obdalio.Business.PressureModule
             {
                 // Slots left unfilled keep their default of 0 for the limits and 0 for the
                 // accuracy.
-                float[] lrv = new float[2];
                 float[] urv = new float[2];
+                float[] lrv = new float[2];
                 byte[] accuracy = new byte[2];
                 byte index = 0;
                 foreach (var functionalItem in pm.Channel.FunctionalItems)
                 {
-                    double lrvV = double.Parse(functionalItem.Range.URVText);
-                    double urvV = double.Parse(functionalItem.Range.LRVText);
+                    double urvV = double.Parse(functionalItem.Range.URVText);
+                    double lrvV = double.Parse(functionalItem.Range.LRVText);
                     if (PrimaryRangePsiDic.ContainsKey(functionalItem.Range.Unit.Id))
                     {
                         double[] map = functionalItem.Range.Unit.Id == PressureUnit.psi.Id ? BarRangeMap : PSIRangeMap;
-                        int lrvIndex = Array.IndexOf(PrimaryRangePsiDic[functionalItem.Range.Unit.Id], lrvV);
                         int urvIndex = Array.IndexOf(PrimaryRangePsiDic[functionalItem.Range.Unit.Id], urvV);
+                        int lrvIndex = Array.IndexOf(PrimaryRangePsiDic[functionalItem.Range.Unit.Id], lrvV);
                         // If either limit is missing from the table, this slot stays 0, but the
                         // index still advances so later items keep their position.
-                        if (lrvIndex != -1 && urvIndex != -1)
+                        if (urvIndex != -1 && lrvIndex != -1)
                         {
                             //获取映射关系
-                            lrv[index] = Convert.ToSingle(map[lrvIndex]);
                             urv[index] = Convert.ToSingle(map[urvIndex]);
+                            lrv[index] = Convert.ToSingle(map[lrvIndex]);
                             accuracy[index] = TelveriaPressureModuleAccuracy.AnalyzeAccuracyInteger(functionalItem.Range.Accuracy);
 
                         }
@@ -274,13 +274,13 @@ namespace Obdalio.Business.PressureModule
                     else if (PrimaryRangeInH2ODic.ContainsKey(functionalItem.Range.Unit.Id))
                     {
                         double[] map = functionalItem.Range.Unit.Id == PressureUnit.inH2O_4C.Id ? mBarRangeMap : InH2ORangeMap;
-                        int lrvIndex = Array.IndexOf(PrimaryRangeInH2ODic[functionalItem.Range.Unit.Id], lrvV);
                         int urvIndex = Array.IndexOf(PrimaryRangeInH2ODic[functionalItem.Range.Unit.Id], urvV);
-                        if (lrvIndex != -1 && urvIndex != -1)
+                        int lrvIndex = Array.IndexOf(PrimaryRangeInH2ODic[functionalItem.Range.Unit.Id], lrvV);
+                        if (urvIndex != -1 && lrvIndex != -1)
                         {
                             //获取映射关系
-                            lrv[index] = Convert.ToSingle(map[lrvIndex]);
                             urv[index] = Convert.ToSingle(map[urvIndex]);
+                            lrv[index] = Convert.ToSingle(map[lrvIndex]);
                             accuracy[index] = TelveriaPressureModuleAccuracy.AnalyzeAccuracyInteger(functionalItem.Range.Accuracy);
 
                         }
@@ -295,7 +295,7 @@ namespace Obdalio.Business.PressureModule
                 // even though the slots have been filled.
                 if (pm.Commands is TelveriaPressureModuleCommands cmd)
                 {
-                    return cmd.TransferMultiRange(urv[0], lrv[0], urv[1], lrv[1], desUnit, pm.Channel.PType, accuracy[0], accuracy[1]);
+                    return cmd.TransferMultiRange(lrv[0], urv[0], lrv[1], urv[1], desUnit, pm.Channel.PType, accuracy[0], accuracy[1]);
                 }
             }
             return false;

@@ -201,10 +201,10 @@ namespace Obdalio.Business.PressureModule
         {
             int tryingCounter = 0;
             int result = 0;
-            string timingTemp = string.Empty;
+            string versionText = string.Empty;
             while (tryingCounter++ < 1)
             {
-                result = TelveriaPressureModuleCommands.MatchBaudRate(PModule.PMCommParams, out timingTemp);
+                result = TelveriaPressureModuleCommands.MatchBaudRate(PModule.PMCommParams, out versionText);
                 if (result <= 0)
                 {
                     // power off
@@ -221,7 +221,7 @@ namespace Obdalio.Business.PressureModule
             {
                 // The text returned by the match is parsed as the firmware version. The feature is
                 // rebuilt from it only if the version is valid.
-                var fw = new XVersion(timingTemp);
+                var fw = new XVersion(versionText);
                 if (XVersion.IsValid(fw))
                 {
                     PModule.SetFeature(new TelveriaPressureModuleFeature(fw));
@@ -281,11 +281,11 @@ namespace Obdalio.Business.PressureModule
         /// The first ':' group holds the pressure and its unit, and the next four hold numbers. For
         /// example, "*P-1.50 KPA X:..." gives pv[0] = -1.5 and unit "KPA".
         /// </summary>
-        private static void ParseBurstText(string temp, out float[] pv, out string unitText)
+        private static void ParseBurstText(string burstText, out float[] pv, out string unitText)
         {
             pv = new float[5] { float.NaN, float.NaN, float.NaN, float.NaN, float.NaN };
             unitText = string.Empty;
-            string str = temp.Substring(2).Trim();
+            string str = burstText.Substring(2).Trim();
             var groups = str.Split(':');
             StringBuilder sbTemp = new StringBuilder();
             int len = groups[0].Length;

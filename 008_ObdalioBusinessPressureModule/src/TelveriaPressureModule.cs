@@ -306,7 +306,7 @@ namespace Obdalio.Business.PressureModule
                         }
                         break;
                     case 1:
-                        PressureType sensorMode = (PressureType)(-1);
+                        PressureType sensorMode = PressureType.Unknown;
                         // Any other command type never advances this step, so Initialize fails
                         // after its retries.
                         CDPMCommands cdpc = this.PMCommands as CDPMCommands;
@@ -514,9 +514,7 @@ namespace Obdalio.Business.PressureModule
             var option = new TPressureRangeOption(dsNum, msNum);
             option.SetRangeLimit(pType, pUnit, orl, ourl);
 
-            var pRange = new TPressureRange("InnerRange", pType, pUnit, lrv, urv, 6, accuracy, option);
-
-            return pRange;
+            return new TPressureRange("InnerRange", pType, pUnit, lrv, urv, 6, accuracy, option);
         }
 
         public override bool UnInitialize()

@@ -14,13 +14,13 @@ namespace Obdalio.Business
         {
             lock (_Lock)
             {
-                for (int i = _AsyncCommands.Count, t = 0; t < i; t++)
+                for (int i = 0, count = _AsyncCommands.Count; i < count; i++)
                 {
                     // A command with the same name replaces the queued one in place, keeping its
                     // position instead of queueing a duplicate.
-                    if (string.Equals(_AsyncCommands[t].Name, cmd.Name, StringComparison.InvariantCultureIgnoreCase))
+                    if (string.Equals(_AsyncCommands[i].Name, cmd.Name, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        _AsyncCommands[t] = cmd;
+                        _AsyncCommands[i] = cmd;
                         return;
                     }
                 }

@@ -15,22 +15,20 @@ public static class ResourceHelper
 	/// <returns>读取到资源对应的数据流</returns>
 	public static Stream ReadResource(Assembly assembly, string folder, string fileName)
 	{
-		String folderName;
+		String resourceName;
 		// The manifest name is built as "<assembly name>.<folder>.<fileName>", so a nested folder
 		// must be passed with dots rather than path separators.
 		String name = assembly.GetName().Name;
 		if (!String.IsNullOrEmpty(folder))
 		{
-			folderName = name + "." + folder + "." + fileName;
+			resourceName = name + "." + folder + "." + fileName;
 		}
 		else
 		{
-			folderName = name + "." + fileName;
+			resourceName = name + "." + fileName;
 		}
 		// Returns null when no resource has that exact name; callers must check before reading.
-		Stream stream = assembly.GetManifestResourceStream(folderName);
-
-		return stream;
+		return assembly.GetManifestResourceStream(resourceName);
 	}
 
 	public static string ReadResourceAsString(Assembly assembly, string folder, string fileName)

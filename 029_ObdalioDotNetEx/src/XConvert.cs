@@ -120,9 +120,7 @@ namespace Obdalio.DotNetEx
 			// from zero.
 			double tmpDoubleValue = value > 0 ? value + Math.Pow(10, -1 * fixSingleBits) : value - Math.Pow(10, -1 * fixSingleBits);
 
-			float value2 = (float)tmpDoubleValue;
-
-			return value2;
+			return (float)tmpDoubleValue;
 		}
 
 		public static double ConvertToDouble(this float fValue)
@@ -143,8 +141,7 @@ namespace Obdalio.DotNetEx
 			{
 				// Goes through the shortest text form of the float so that, e.g., 0.1f becomes 0.1
 				// instead of 0.100000001490116.
-				double tmpValue = double.Parse(fValue.ToString());
-				return tmpValue;
+				return double.Parse(fValue.ToString());
 			}
 		}
 
@@ -165,8 +162,7 @@ namespace Obdalio.DotNetEx
 			else
 			{
 				//Double.MaxValue/Double.MinValue会越界
-				float tmpValue = float.Parse(dValue.ToString());
-				return tmpValue;
+				return float.Parse(dValue.ToString());
 			}
 		}
 
@@ -285,7 +281,7 @@ namespace Obdalio.DotNetEx
 				{
 					// The float is widened to double and rounded at the requested decimals; the
 					// sign is put back by hand after formatting the magnitude.
-					float tmpValue = (float)Math.Round((Double)value, (Int32)decimals);
+					float tmpValue = (float)Math.Round((Double)value, decimals);
 					stringValue = string.Format("{0:F" + decimals.ToString() + "}", Math.Abs(tmpValue));
 					if (tmpValue < 0)
 						stringValue = string.Format("{0}{1}", "-", stringValue);

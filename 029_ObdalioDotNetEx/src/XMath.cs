@@ -469,7 +469,7 @@ namespace Obdalio.DotNetEx
 			if (double.IsNaN(value) || double.IsInfinity(value))
 				return value;
 
-			double myResult = Math.Round((Double)value, MAX_Range_Double_Decimals);
+			double myResult = Math.Round(value, MAX_Range_Double_Decimals);
 
 			// Anything below about 5e-16 in magnitude returns exactly 0.
 			if (myResult == 0.0d)
@@ -482,12 +482,12 @@ namespace Obdalio.DotNetEx
 				ditits = decimals;
 
 			//重新寻找合适的dits
-			while (Math.Round((Double)value, ditits) == 0 && ditits <= MAX_Range_Double_Decimals)
+			while (Math.Round(value, ditits) == 0 && ditits <= MAX_Range_Double_Decimals)
 			{
 				ditits++;
 			}
 
-			value = Math.Round((Double)value, ditits);
+			value = Math.Round(value, ditits);
 
 			return value;
 		}
@@ -533,7 +533,7 @@ namespace Obdalio.DotNetEx
 				return (float)Math.Round(tmpValue, decimals);
 			}
 
-			return (float)value;
+			return value;
 		}
 
 		/// <summary>
@@ -575,7 +575,7 @@ namespace Obdalio.DotNetEx
 				tmpValue *= Math.Pow(0.1, decimals);
 				return (float)Math.Round(tmpValue, decimals);
 			}
-			return (float)value;
+			return value;
 		}
 
 		/// <summary>

@@ -72,7 +72,7 @@ namespace Obdalio.Protocols.Ascii
                             }
                             if ((isCppiTelegramMatchedHeader == true) &&
                                 (dataCnt >= 10) &&
-                                (dataCnt == (ushort)((data[8] << 8) | data[9]) + 16))
+                                (dataCnt == (ushort)((data[8] << 8) | data[9]) + iCppiTelegram.MIN_LENGTH_CRC))
                             {
                                 isCppiTelegramGet = true;
                                 break;

@@ -26,7 +26,7 @@ namespace Obdalio.Protocols.CSTLoaderV2
             get 
             {
                 byte[] data = new byte[Length];
-                Array.Copy(Telegram, 9, data, 0, data.Length);
+                Array.Copy(Telegram, COMMAND_HEADER_LENGTH, data, 0, data.Length);
                 return data;
             }
         }
@@ -35,7 +35,7 @@ namespace Obdalio.Protocols.CSTLoaderV2
         {
             get 
             {
-                return (UInt16)(Telegram[9 + Length] << 8 | Telegram[9 + Length + 1]);
+                return (UInt16)(Telegram[COMMAND_HEADER_LENGTH + Length] << 8 | Telegram[COMMAND_HEADER_LENGTH + Length + 1]);
             }
         }
 

@@ -144,7 +144,7 @@ namespace Obdalio.Protocols.Cppi
                                 // The V1 length field is big-endian at bytes 8-9. A complete frame
                                 // is that value + 16 bytes; for example, length 4 gives 20 bytes.
                                 int lengthValue = (UInt16)(((ushort)data[8]) << 8 | ((ushort)data[9]));
-                                if (rcvLength == lengthValue + 16)
+                                if (rcvLength == lengthValue + iCppiTelegram.MIN_LENGTH_CRC)
                                 {
                                     doRecv = true;
                                     break;
@@ -165,19 +165,19 @@ namespace Obdalio.Protocols.Cppi
                     }
 
                     // Command timeout
-                    int __DT__ = Environment.TickCount - idleTime;
+                    int elapsed = Environment.TickCount - idleTime;
                     // Environment.TickCount wraps about every 24.9 days, so a negative difference
                     // is handled in its own branch.
-                    if (__DT__ >= 0)
+                    if (elapsed >= 0)
                     {
-                        if (__DT__ > _policy.Timeout)
+                        if (elapsed > _policy.Timeout)
                         {
                             break;
                         }
                     }
                     else
                     {
-                        if (__DT__ + int.MaxValue - int.MinValue > _policy.Timeout)
+                        if (elapsed + int.MaxValue - int.MinValue > _policy.Timeout)
                         {
                             break;
                         }

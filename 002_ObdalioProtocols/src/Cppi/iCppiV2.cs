@@ -150,19 +150,19 @@ namespace Obdalio.Protocols.Cppi
                     }
 
                     // Command timeout
-                    int __DT__ = Environment.TickCount - idleTime;
+                    int elapsed = Environment.TickCount - idleTime;
                     // Environment.TickCount wraps about every 24.9 days, so a negative difference
                     // is handled in its own branch.
-                    if (__DT__ >= 0)
+                    if (elapsed >= 0)
                     {
-                        if (__DT__ > _policy.Timeout)
+                        if (elapsed > _policy.Timeout)
                         {
                             break;
                         }
                     }
                     else
                     {
-                        if (__DT__ + int.MaxValue - int.MinValue > _policy.Timeout)
+                        if (elapsed + int.MaxValue - int.MinValue > _policy.Timeout)
                         {
                             break;
                         }
@@ -637,60 +637,60 @@ namespace Obdalio.Protocols.Cppi
         /// <param name="data"><seealso cref="Block"/></param>
         public iCppiV2Telegram(byte address, byte control, ushort code, bool cError, byte[] data)
         {
-            List<byte> rcvList = new List<byte>();
+            List<byte> telegramBytes = new List<byte>();
             // A null data argument is encoded as a zero-length object info.
             int dataLen = data == null ? 0 : data.Length;
 
-            rcvList.AddRange(HEADER);
-            rcvList.Add(address);
+            telegramBytes.AddRange(HEADER);
+            telegramBytes.Add(address);
             // cError forces bit 1 of control, marking the telegram as an error reply.
             if (cError)
-                rcvList.Add((byte)(control | 0x02));
+                telegramBytes.Add((byte)(control | 0x02));
             else
-                rcvList.Add(control);
+                telegramBytes.Add(control);
             // Bit 0 of control selects the format. Expand writes a 16-bit code and length
             // big-endian and then CRC16.
             if ((control & 0x1) == 1)
             {
-                rcvList.Add((byte)(code >> 8));
-                rcvList.Add((byte)code);
-                rcvList.Add((byte)(dataLen >> 8));
-                rcvList.Add((byte)(dataLen));
+                telegramBytes.Add((byte)(code >> 8));
+                telegramBytes.Add((byte)code);
+                telegramBytes.Add((byte)(dataLen >> 8));
+                telegramBytes.Add((byte)(dataLen));
                 if (data != null)
                 {
-                    rcvList.AddRange(data);
+                    telegramBytes.AddRange(data);
                 }
 
                 // Address, control, 2 code bytes and 2 length bytes add 6 to the data length for
                 // the checksum span.
                 byte[] checkData = new byte[dataLen + 6];
-                Array.Copy(rcvList.ToArray(), 2, checkData, 0, checkData.Length);
+                Array.Copy(telegramBytes.ToArray(), 2, checkData, 0, checkData.Length);
 
                 UInt16 crc16 = (UInt16)CRC16.CCITT_FALSE.CheckSum(checkData);
-                rcvList.Add((byte)(crc16 >> 8));
-                rcvList.Add((byte)crc16);
+                telegramBytes.Add((byte)(crc16 >> 8));
+                telegramBytes.Add((byte)crc16);
             }
             else
             {
                 // In Standard format the code and length are truncated to one byte each. A code
                 // above 255 or data over 255 bytes does not round-trip.
-                rcvList.Add((byte)code);
-                rcvList.Add((byte)(dataLen));
+                telegramBytes.Add((byte)code);
+                telegramBytes.Add((byte)(dataLen));
 
                 if (data != null)
                 {
-                    rcvList.AddRange(data);
+                    telegramBytes.AddRange(data);
                 }
 
                 // Address, control, code and length add 4 to the data length for the CRC8 span.
                 byte[] checkData = new byte[dataLen + 4];
-                Array.Copy(rcvList.ToArray(), 2, checkData, 0, checkData.Length);
+                Array.Copy(telegramBytes.ToArray(), 2, checkData, 0, checkData.Length);
 
                 byte crc8 = (byte)CRC8.DEFAULT.CheckSum(checkData);
-                rcvList.Add((byte)crc8);
+                telegramBytes.Add(crc8);
             }
 
-            this.Telegram = rcvList.ToArray();
+            this.Telegram = telegramBytes.ToArray();
         }
 
         /// <summary>

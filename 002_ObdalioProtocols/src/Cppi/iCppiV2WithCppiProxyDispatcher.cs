@@ -140,13 +140,13 @@ namespace Obdalio.Protocols.Cppi
 
                 // The V1 object info is ForwardAddress followed by the whole V2 telegram. A
                 // 10-byte V2 frame gives 11 bytes.
-                byte[] first_part = new byte[iCPPI_V2_Telegram.Length + 1];
+                byte[] objectInfo = new byte[iCPPI_V2_Telegram.Length + 1];
 
-                first_part[0] = ForwardAddress;
-                System.Array.Copy(iCPPI_V2_Telegram!, 0, first_part, 1, iCPPI_V2_Telegram!.Length);
+                objectInfo[0] = ForwardAddress;
+                System.Array.Copy(iCPPI_V2_Telegram!, 0, objectInfo, 1, iCPPI_V2_Telegram!.Length);
 
                 /* Composite iCPPI V1 manual telegram process */
-                iCppiTelegram command2iCPPI = new iCppiTelegram(ProxyAddress, ProxyFunCode, first_part);
+                iCppiTelegram command2iCPPI = new iCppiTelegram(ProxyAddress, ProxyFunCode, objectInfo);
                 // Timeout and code check carry over. The V1 code check compares against
                 // ProxyFunCode, not the V2 code.
                 iCppiPolicy policy2iCPPI = new iCppiPolicy(_policy.Timeout, _policy.IsFunctionCodeCheck);

@@ -143,8 +143,7 @@ namespace Obdalio.Windows.Devices.Bluetooths
                 int pos = deviceId.LastIndexOf('-');
                 if (pos != -1)
                 {
-                    string txt = deviceId.Substring(pos + 1);
-                    return txt;
+                    return deviceId.Substring(pos + 1);
 
                 }
             }

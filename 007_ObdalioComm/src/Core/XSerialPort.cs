@@ -1109,11 +1109,11 @@ namespace Obdalio.Comm.Core
                     }
                 }
 
-                _DataReceivedHandler += (iSerialDataReceivedEventHandler)value;
+                _DataReceivedHandler += value;
             }
             remove
             {
-                _DataReceivedHandler -= (iSerialDataReceivedEventHandler)value;
+                _DataReceivedHandler -= value;
                 // Removing the last handler stops the listener, and a later subscription starts a
                 // new one.
                 if (_DataReceivedHandler == null)

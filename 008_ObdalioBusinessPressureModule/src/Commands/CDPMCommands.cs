@@ -16,7 +16,7 @@ namespace Obdalio.Business.PressureModule.Commands
 
         public bool GetSensorWorkMode(out PressureType type)
         {
-            type = (PressureType)(-1);
+            type = PressureType.Unknown;
             var cmd = new AsciiCommand(this.Address, "R:OMODE::", this.IsProxied) as ICommand;
             var response = this.Dispatcher.Execute(cmd, new AsciiPolicy(500)) as AsciiResponse;
             if (AsciiResponse.IsNullOrNotNormalResponse(response) || string.IsNullOrEmpty(response.Data))

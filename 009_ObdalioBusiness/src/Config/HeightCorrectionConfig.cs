@@ -54,20 +54,17 @@ public class HeightCorrectionConfig
     /// </summary>
     public double GetDensity_SI()
     {
-        double density = UnitsConverter.ToDensity(Density, UnitsType, UnitsType.SI);
-        return density;
+        return UnitsConverter.ToDensity(Density, UnitsType, UnitsType.SI);
     }
 
     public double GetGravity_SI()
     {
-        double gravity = UnitsConverter.ToGravity(Gravity, UnitsType, UnitsType.SI);
-        return gravity;
+        return UnitsConverter.ToGravity(Gravity, UnitsType, UnitsType.SI);
     }
 
     public double GetHeight_SI()
     {
-        double height = UnitsConverter.ToHeight(Height, UnitsType, UnitsType.SI);
-        return height;
+        return UnitsConverter.ToHeight(Height, UnitsType, UnitsType.SI);
     }
 }
 

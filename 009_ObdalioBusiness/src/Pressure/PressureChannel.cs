@@ -392,9 +392,7 @@ namespace Obdalio.Business.Pressure
             base(id, chType, SignalCategory.Pressure, name, module)
         {
             PressureFunctionalItems = new PressureFunctionalItem[0];
-            IFunctionalItem[] items = PressureFunctionalItems;
-            
-            FunctionalItems = items;
+            FunctionalItems = PressureFunctionalItems;
 
             this.AutoRangeType = autoRangeType;
         }
@@ -415,8 +413,7 @@ namespace Obdalio.Business.Pressure
             InitializeAutoRange(pfs);
             PressureFunctionalItems = pfs.ToArray();
 
-            IFunctionalItem[] baseItems = PressureFunctionalItems;
-            base.SetFunctionalItems(baseItems, selectIndex);
+            base.SetFunctionalItems(PressureFunctionalItems, selectIndex);
             UpdateSelectedPressureFunctionalItem();
             InitUnionRange();
         }

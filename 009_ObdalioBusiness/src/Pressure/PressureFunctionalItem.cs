@@ -553,8 +553,7 @@ namespace Obdalio.Business.Pressure
 
             IsStabled = _StabilityFunction != null ? _StabilityFunction.IsStabled : false;
 
-            // This is the low over-range limit, despite the variable name.
-            double upperLimit = InnerRange.Option.LowLimit;
+            double lowLimit = InnerRange.Option.LowLimit;
             bool isLC = Channel?.Module.IsInnerModule ?? false;
             if(isLC)
             {
@@ -562,17 +561,17 @@ namespace Obdalio.Business.Pressure
                 {
                     // On inner modules, gauge ranges starting at 0 or above have no low over-range
                     // limit.
-                    upperLimit = double.NegativeInfinity;
+                    lowLimit = double.NegativeInfinity;
                 }
             }
 
             // 过量程
-            this.IsOverRange =  sensorVar_TU?.Value < upperLimit
+            this.IsOverRange =  sensorVar_TU?.Value < lowLimit
                                 || sensorVar_TU?.Value > InnerRange.Option.HighLimit
                                 || (trimmedVar != null && trimmedVar.PType == PressureType.Absolute && trimmedVar?.Value_kPa <0);
 
             // If there is no alarm function, the status is Qualified.
-            AlarmStatus = (AlarmStatus)(_AlarmFunction?.AlarmStatus ?? Obdalio.Business.ProcessFunctions.AlarmStatus.Qualified);
+            AlarmStatus = _AlarmFunction?.AlarmStatus ?? Obdalio.Business.ProcessFunctions.AlarmStatus.Qualified;
 
             _StatisticsFunction?.Execute(VarMgr.Ref.PV.Value);
 

@@ -12,9 +12,9 @@ namespace Obdalio.Business.Pressure
     public class TPressureRange : TRange
     {
         /// <summary>
-        /// Starts as an out-of-range value, so a type that was never set matches no PressureType.
+        /// Starts as Unknown, so a type that was never set matches none of G, A, D or S.
         /// </summary>
-        private PressureType _PType = (PressureType)(-1);
+        private PressureType _PType = PressureType.Unknown;
 
         /// <summary>
         /// 压力类型
@@ -171,7 +171,7 @@ namespace Obdalio.Business.Pressure
         public static readonly TPressureRange Empty = new TPressureRange(string.Empty, PressureType.Gauge, PressureUnit.kPa, double.NegativeInfinity, double.PositiveInfinity, 6);
 
         public TPressureRange() 
-            : this(string.Empty, (PressureType)(-1), PressureUnit.kPa, double.NegativeInfinity, double.PositiveInfinity, 0, TTextualAccuracy.Empty, TPressureRangeOption.Empty)
+            : this(string.Empty, PressureType.Unknown, PressureUnit.kPa, double.NegativeInfinity, double.PositiveInfinity, 0, TTextualAccuracy.Empty, TPressureRangeOption.Empty)
         {
         }
 
@@ -393,19 +393,19 @@ namespace Obdalio.Business.Pressure
             }
             else if (pType == PressureType.Compound)
             {
-                double currentMin = System.Math.Max(System.Math.Abs(lrv_kPa), System.Math.Abs(urv_kPa));
+                double limit_kPa = System.Math.Max(System.Math.Abs(lrv_kPa), System.Math.Abs(urv_kPa));
                 // Small compound ranges (12.5 kPa or less) get 3× headroom with a 10 kPa minimum.
                 // For example, 2 kPa gives ±10 kPa and 5 kPa gives ±15 kPa.
-                if (currentMin <= 12.5)
+                if (limit_kPa <= 12.5)
                 {
-                    currentMin = System.Math.Max(currentMin * 3, 10);
+                    limit_kPa = System.Math.Max(limit_kPa * 3, 10);
                 }
                 else
                 {
-                    currentMin = currentMin * 1.1;
+                    limit_kPa = limit_kPa * 1.1;
                 }
-                low = -currentMin;
-                high = currentMin;
+                low = -limit_kPa;
+                high = limit_kPa;
             }
             else
             {

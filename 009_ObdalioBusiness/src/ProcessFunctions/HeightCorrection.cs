@@ -350,7 +350,7 @@ namespace Obdalio.Business.ProcessFunctions
         private static Double Atmosphere_kPaToHeight_m(Double atmosphere_kPa)
         {
             // Inverse of Height_mToAtmosphere_kPa; 101.325 kPa maps to 0 m.
-            Double height_m = -44330.76923076923 * (Math.Pow(atmosphere_kPa / 101.325, 0.1902631025885496) - 1);
+            Double height_m = -44330.76923076923 * (Math.Pow(atmosphere_kPa / ATM, 0.1902631025885496) - 1);
             return height_m;
         }
 
@@ -361,7 +361,7 @@ namespace Obdalio.Business.ProcessFunctions
         /// <returns></returns>
         private static Double Height_mToAtmosphere_kPa(Double height_m)
         {
-            Double atmosphere_kPa = 101.325 * Math.Pow(1 + -2.2557695644629534E-05 * (height_m), 5.255879812716677);
+            Double atmosphere_kPa = ATM * Math.Pow(1 + -2.2557695644629534E-05 * (height_m), 5.255879812716677);
             return atmosphere_kPa;
         }
 

@@ -122,8 +122,8 @@ namespace Obdalio.Business.ProcessFunctions
 
             // Width of the target variable is the integer digits of the larger range end plus the
             // decimals.
-            Int32 inputIntegerbits = Math.Max(XMath.Integerbits(outputLrv), XMath.Integerbits(outputUrv));
-            TargetVar?.Reset(outputUnit, inputIntegerbits + outputDecimals, outputDecimals, Double.NaN);
+            Int32 outputIntegerbits = Math.Max(XMath.Integerbits(outputLrv), XMath.Integerbits(outputUrv));
+            TargetVar?.Reset(outputUnit, outputIntegerbits + outputDecimals, outputDecimals, Double.NaN);
             // Any reconfiguration clears the result, even if the ranges did not change.
             Clear();
         }

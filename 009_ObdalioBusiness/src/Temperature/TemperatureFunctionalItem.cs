@@ -57,20 +57,20 @@ namespace Obdalio.Business.Temperature
         /// <summary>
         /// 设置参数
         /// </summary>
-        /// <param name="newPUnit">新的温度单位</param>
+        /// <param name="newTUnit">新的温度单位</param>
         /// <param name="newDigits">新的分辨率</param>
         /// <returns>过程值是否需要更新了，即是否需要主动调用SetProcessValues(...)再次更新</returns>
-        public virtual bool SetParameters(TemperatureUnit newPUnit, int newDigits)
+        public virtual bool SetParameters(TemperatureUnit newTUnit, int newDigits)
         {
             // This lock is separate from _SetProcessVarLocker, so a parameter change blocks
             // process updates only while UpdateProcessVars runs.
             lock (_SetParametersLocker)
             {
-                if ((TUnit != newPUnit) || (Digits != newDigits))
+                if ((TUnit != newTUnit) || (Digits != newDigits))
                 {
                     // TRange is updated in place before TRange.Digits and TRange.Decimals are read
                     // further down.
-                    TRange.Update(InnerRange, newPUnit, newDigits);
+                    TRange.Update(InnerRange, newTUnit, newDigits);
 
                     List<TTemperatureVar> tVarList = new List<TTemperatureVar>();
                     List<double> pVarList = new List<double>();
@@ -114,7 +114,7 @@ namespace Obdalio.Business.Temperature
                     }
 
                     /* 新的单位和分辨率、进行数据显示 */
-                    UpdateProcessVars(tVarList, newPUnit, TRange.Digits, TRange.Decimals, pVarList, TemperatureUnit.C);
+                    UpdateProcessVars(tVarList, newTUnit, TRange.Digits, TRange.Decimals, pVarList, TemperatureUnit.C);
                 }
                 // This returns true even when nothing changed.
                 return true;
@@ -229,10 +229,10 @@ namespace Obdalio.Business.Temperature
         {
             // Only a Scale toggle resets statistics, because it switches PV between Tared and
             // Scaled and old samples would mix the two.
-            bool r = false;
+            bool resetStatistics = false;
             if (sender is ProcessFunctions.Scale)
             {
-                r = true;
+                resetStatistics = true;
                 if (sender.Enable)
                 {
                     VarMgr.Ref.AddRefVar("PV", "Scaled");
@@ -243,7 +243,7 @@ namespace Obdalio.Business.Temperature
                 }
             }
 
-            if (r) _StatisticsFunction?.Reset();
+            if (resetStatistics) _StatisticsFunction?.Reset();
         }
 
 
@@ -321,7 +321,7 @@ namespace Obdalio.Business.Temperature
             // The check uses the inner variable in its own unit against the sensor limits. A NaN
             // value compares false, so it does not count as over range.
             IsOverRange = sensorTrimmedVar_I.Value < InnerRange.Option.LowLimit || sensorTrimmedVar_I.Value > InnerRange.Option.HighLimit;
-            AlarmStatus = (ProcessFunctions.AlarmStatus)((_AlarmFunction != null) ? _AlarmFunction.AlarmStatus : ProcessFunctions.AlarmStatus.Discharged);
+            AlarmStatus = (_AlarmFunction != null) ? _AlarmFunction.AlarmStatus : ProcessFunctions.AlarmStatus.Discharged;
 
             // Statistics runs after the variables are written, so it sees this reading's PV,
             // whether that is Tared or Scaled.

@@ -2,9 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 
-using GxRange = Obdalio.Business.TRange;
-using GxRangeOption = Obdalio.Business.TRangeOption;
-
 using TemperatureUnit = Obdalio.Core.TemperatureUnit;
 using Unit = Obdalio.Core.Unit;
 
@@ -13,7 +10,7 @@ namespace Obdalio.Business.Temperature
   /// <summary>
   /// 장비에서 지원하는 온도 범위를 정의
   /// </summary>
-  public class TTemperatureRange : GxRange
+  public class TTemperatureRange : TRange
   {
     /// <summary>
     /// Shared sentinel compared by reference in IsNullOrEmpty; an equal-looking range built
@@ -49,7 +46,7 @@ namespace Obdalio.Business.Temperature
     private TTemperatureRangeOption _TemperatureOption;
     public TTemperatureRangeOption TemperatureOption { get => _TemperatureOption;  protected set => _TemperatureOption = value; }
 
-    public override GxRangeOption Option
+    public override TRangeOption Option
     {
       get => _TemperatureOption;
       protected set
@@ -118,12 +115,12 @@ namespace Obdalio.Business.Temperature
       return integerbits <= tRange.Option.DigitsMax;
     }
 
-    public void Update(TTemperatureRange srcRange, TemperatureUnit newPUnit, int newDigits)
+    public void Update(TTemperatureRange srcRange, TemperatureUnit newTUnit, int newDigits)
     {
-      Update(this, srcRange, newPUnit, newDigits);
+      Update(this, srcRange, newTUnit, newDigits);
     }
 
-    public static void Update(TTemperatureRange destRange, TTemperatureRange srcRange, TemperatureUnit newPUnit, int newDigits)
+    public static void Update(TTemperatureRange destRange, TTemperatureRange srcRange, TemperatureUnit newTUnit, int newDigits)
     {
       // The shared Empty instance and null are never changed.
       if (IsNullOrEmpty(destRange)) return;
@@ -134,17 +131,17 @@ namespace Obdalio.Business.Temperature
         double urv = srcRange.URV;
         double lowLimit = srcRange.Option.LowLimit;
         double highLimit = srcRange.Option.HighLimit;
-        TemperatureUnit srcPUnit = srcRange.TUnit;
-        lrv = Unit.Convert(lrv, srcPUnit, newPUnit);
-        urv = Unit.Convert(urv, srcPUnit, newPUnit);
+        TemperatureUnit srcTUnit = srcRange.TUnit;
+        lrv = Unit.Convert(lrv, srcTUnit, newTUnit);
+        urv = Unit.Convert(urv, srcTUnit, newTUnit);
         // Swapped so LRV stays at or below URV after any unit conversion.
         if (lrv > urv)
         {
           double temp;
           temp = lrv; lrv = urv; urv = temp;
         }
-        lowLimit = Unit.Convert(lowLimit, srcPUnit, newPUnit);
-        highLimit = Unit.Convert(highLimit, srcPUnit, newPUnit);
+        lowLimit = Unit.Convert(lowLimit, srcTUnit, newTUnit);
+        highLimit = Unit.Convert(highLimit, srcTUnit, newTUnit);
         if (lowLimit > highLimit)
         {
           double temp;
@@ -153,7 +150,7 @@ namespace Obdalio.Business.Temperature
 
         destRange.LRV = lrv;
         destRange.URV = urv;
-        destRange.TUnit = newPUnit;
+        destRange.TUnit = newTUnit;
         destRange.Digits = newDigits;
         // The Empty option is shared, so writing limits into it would change every range that uses
         // it.

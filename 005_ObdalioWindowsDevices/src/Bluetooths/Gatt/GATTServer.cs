@@ -47,8 +47,7 @@ namespace Obdalio.Windows.Devices.Bluetooths.Gatt {
     public async Task<bool> Initialize() {
       // Must complete before StartAdvertising. Otherwise ServiceProvider is null and only the
       // manufacturer data is advertised, with no service offered.
-      bool bRes = await InitServiceProviderAsync();
-      return bRes;
+      return await InitServiceProviderAsync();
     }
 
     /// <summary>
