@@ -778,8 +778,7 @@ namespace Framework
                         else
                         {
                             UDiskDrive = e.DiskRoot[0].ToString();
-                            var th = await CheckUDiskIsNeedRepair(UDiskDrive);
-                            UDiskIsNeedRepair = th;
+                            UDiskIsNeedRepair = await CheckUDiskIsNeedRepair(UDiskDrive);
                         }
                         UDiskInsterted?.Invoke(this, new UDiskInstertedEventArgs(UDiskDrive));
                         IXVOTRA.Platform.SoundManager.PlayDeviceOnline();
@@ -981,14 +980,14 @@ namespace Framework
                     WifiName = wifi.ConnectedSsid;
                     // Signal levels 0 to 3 map to their own icons, and any value of 4 or more uses
                     // the full-strength icon.
-                    uint qOr = wifi.SignalStrength;
-                    if (qOr == 0)
+                    uint signalStrength = wifi.SignalStrength;
+                    if (signalStrength == 0)
                         WiFiSignalStrength = "wifi_Open_Strength0_DrawingImage";
-                    else if (qOr == 1)
+                    else if (signalStrength == 1)
                         WiFiSignalStrength = "wifi_Open_Strength1_DrawingImage";
-                    else if (qOr == 2)
+                    else if (signalStrength == 2)
                         WiFiSignalStrength = "wifi_Open_Strength2_DrawingImage";
-                    else if (qOr == 3)
+                    else if (signalStrength == 3)
                         WiFiSignalStrength = "wifi_Open_Strength3_DrawingImage";
                     else
                         WiFiSignalStrength = "wifi_Open_Strength4_DrawingImage";

@@ -334,8 +334,7 @@ namespace IXVOTRA.BLL.Controller
                 stabOption.StablilityValuekPaInSingleSide = option.Stability;
                 stabOption.StabilityTimeSeconds = option.StabilityTimeSeconds;
 
-                var result = XResult.IsSuccess(SetControl(PressureType, targetValue, pu));
-                return result;
+                return XResult.IsSuccess(SetControl(PressureType, targetValue, pu));
             }
             else
                 return false;
@@ -743,7 +742,7 @@ namespace IXVOTRA.BLL.Controller
             PressureType pressType = ControlOption.PressureType;
             PressureUnit pUnit = PressureUnit;
             //以自动量程为基础计算
-            var oalc = new PressureSupplyAbilityCalculator(Board.IsLiquidControl,
+            var supplyAbilityCalculator = new PressureSupplyAbilityCalculator(Board.IsLiquidControl,
                                                           Feature.PressureSupplyAbility_Lower_kPa_Abs,
                                                           Feature.PressureSupplyAbility_Upper_kPa_Abs,
                                                           Board);
@@ -795,7 +794,7 @@ namespace IXVOTRA.BLL.Controller
                     }
                 }
 
-                setpointRangeInfo = SetpointRangeCalculator.CalculateSetpointRange(oalc,
+                setpointRangeInfo = SetpointRangeCalculator.CalculateSetpointRange(supplyAbilityCalculator,
                     ppc == null ? SetpointRangeCalculator.CalculateTPRangeSetpointRange(pFuncItem.InnerRange,
                                                   pressType, pUnit, Digits, atmosphere)// 给checker使用的传感器量程
                                          : autoRange,
@@ -803,7 +802,7 @@ namespace IXVOTRA.BLL.Controller
             }
             else
             {
-                setpointRangeInfo = SetpointRangeCalculator.CalculateSetpointRange(oalc,
+                setpointRangeInfo = SetpointRangeCalculator.CalculateSetpointRange(supplyAbilityCalculator,
                     SetpointRangeCalculator.CalculateTPRangeSetpointRange(pFuncItem.InnerRange,
                                           pressType, pUnit, Digits, atmosphere),
                     atmosphere, ControlOption.SetpointLimits, Board);

@@ -135,7 +135,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 {
                     // The position mismatch carries the range texts of both modules, the mixed one
                     // first and then the low one, with an empty string where a range text is null.
-                    var pair = GasDiagnosicException.GetPair(322);
+                    var pair = GasDiagnosicException.GetPair(GasDiagnosicException.ERR_CODE_HPM_LPM_Mismatch);
                     XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Stop);
                     xException.AddParam(controller.GasBoard.IPMH.Channel.UnionRange.RangeText ?? "");
                     xException.AddParam(controller.GasBoard.IPML.Channel.UnionRange.RangeText ?? "");
@@ -151,7 +151,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 {
                     if (controller.GasBoard.IPML.Channel.IsOverRange)
                     {
-                        var pair = GasDiagnosicException.GetPair(323);
+                        var pair = GasDiagnosicException.GetPair(GasDiagnosicException.ERR_CODE_IPML_OverPressure_Alarm);
                         XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Stop);
                         var varlpm = controller.GasBoard.IPML.Channel.VarMgr["Filtered"];
                         xException.AddParam(varlpm.ValueText + varlpm.UnitText);
@@ -165,7 +165,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 {
                     if (innerDiagnosis.Exception.PMLState == CommonAbnormalState.Overpressure)  //低压模块过压
                     {
-                        var pair = GasDiagnosicException.GetPair(324);
+                        var pair = GasDiagnosicException.GetPair(GasDiagnosicException.ERR_CODE_IPML_OverPressure_Protection);
                         XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Level3);
                         var varlpm = controller.GasBoard.IPML.Channel.VarMgr["Filtered"];
                         xException.AddParam(varlpm.ValueText + varlpm.UnitText);
@@ -184,7 +184,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 {
                     if (controller.GasBoard.IPMH.Channel.IsOverRange)
                     {
-                        var pair = GasDiagnosicException.GetPair(325);
+                        var pair = GasDiagnosicException.GetPair(GasDiagnosicException.ERR_CODE_IPMH_OverPressure_Alarm);
                         XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Level2);
                         var varipm = controller.GasBoard.IPMH.Channel.VarMgr["Filtered"];
                         xException.AddParam(varipm.ValueText + varipm.UnitText);
@@ -198,7 +198,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 {
                     if (innerDiagnosis.Exception.PMHState == CommonAbnormalState.Overpressure) //混合量程模块，过压
                     {
-                        var pair = GasDiagnosicException.GetPair(326);
+                        var pair = GasDiagnosicException.GetPair(GasDiagnosicException.ERR_CODE_IPMH_OverPressure_Protection);
                         XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Stop);
                         var varipm = controller.GasBoard.IPMH.Channel.VarMgr["Filtered"];
                         xException.AddParam(varipm.ValueText + varipm.UnitText);
@@ -217,7 +217,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 {
                     if (controller.GasBoard.EPM.Channel.IsOverRange)
                     {
-                        var pair = GasDiagnosicException.GetPair(327);
+                        var pair = GasDiagnosicException.GetPair(GasDiagnosicException.ERR_CODE_EPM_OverPressure_Alarm);
                         XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Level2);
                         // Electronic module findings carry two parameters, the controller pressure
                         // in its unit first and then the module's filtered reading.
@@ -233,7 +233,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 {
                     if (innerDiagnosis.Exception.EXPAState == CommonAbnormalState.Overpressure)//电子压力模块，过压
                     {
-                        var pair = GasDiagnosicException.GetPair(328);
+                        var pair = GasDiagnosicException.GetPair(GasDiagnosicException.ERR_CODE_EPM_OverPressure_Protection);
                         XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Stop);
                         xException.AddParam(pressure + controller.PressureUnitName);
                         var varethm = controller.GasBoard.EPM.Channel.VarMgr["Filtered"];
@@ -252,7 +252,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 {
                     if (controller.GasBoard.ATMRefModule.Channel.IsOverRange)
                     {
-                        var pair = GasDiagnosicException.GetPair(330);
+                        var pair = GasDiagnosicException.GetPair(GasDiagnosicException.ERR_CODE_BPM_OverPressure_Protection);
                         XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Stop);
                         var varAsp = controller.GasBoard.ATMRefModule.Channel.VarMgr["Filtered"];
                         xException.AddParam(varAsp.ValueText + varAsp.UnitText);
@@ -266,7 +266,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 // state, and it does not change the control mode.
                 if (innerDiagnosis.Controller.GasBoard.BoardLiveDiagnosis.IsSupplyOverPressure)   //气源压力模块正压高压
                 {
-                    var pair = GasDiagnosicException.GetPair(331);
+                    var pair = GasDiagnosicException.GetPair(GasDiagnosicException.Erro_CODE_SupplyPM_OverPressure_Alarm);
                     XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Level2);
                     var varasp = controller.GasBoard.PositiveSupplyPM.Channel.VarMgr["Filtered"];
                     xException.AddParam(varasp.ValueText + varasp.UnitText);
@@ -278,7 +278,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 {
                     if (innerDiagnosis.Exception.SupplyPMState == CommonAbnormalState.Overpressure)//正压气源模块，过压
                     {
-                        var pair = GasDiagnosicException.GetPair(332);
+                        var pair = GasDiagnosicException.GetPair(GasDiagnosicException.Erro_CODE_SupplyPM_OverPressure_Protection);
                         XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Stop);
                         xException.AddParam(pressure + controller.PressureUnitName);
                         var vars = controller.GasBoard.PositiveSupplyPM.Channel.VarMgr["Filtered"];
@@ -297,7 +297,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 {
                     if (innerDiagnosis.Exception.VacuumPMState == CommonAbnormalState.Overpressure)//真空压力模块，过压
                     {
-                        var pair = GasDiagnosicException.GetPair(334);
+                        var pair = GasDiagnosicException.GetPair(GasDiagnosicException.Erro_CODE_VacuumPM_OverPressure_Protection);
                         XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Stop);
                         xException.AddParam(pressure + controller.PressureUnitName);
                         // The second parameter here is read from the positive supply module, not
@@ -317,7 +317,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 {
                     if (innerDiagnosis.Exception.NeedAutoTune)
                     {
-                        var pair = GasDiagnosicException.GetPair(335);
+                        var pair = GasDiagnosicException.GetPair(GasDiagnosicException.Erro_CODE_NeedAutoTune);
                         XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Stop);
                         exceptions.Add(xException);
 
@@ -330,7 +330,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                     // treated the same as false.
                     if(controller?.GasBoard?.IsOverAutoTunningURV == true)
                     {
-                        var pair = GasDiagnosicException.GetPair(336);
+                        var pair = GasDiagnosicException.GetPair(GasDiagnosicException.Erro_CODE_OverAutoTunningURV);
                         XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Level2);
                         exceptions.Add(xException);
                     }
@@ -359,7 +359,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 #region 诊断1001001：有气源，但从控制点升控到目标点
                 if (innerDiagnosis.Controller.GasBoard.BoardLiveDiagnosis.IsControlUnstableWithSupplyEnough)  //控制不稳定，供气够
                 {
-                    var pair = GasDiagnosicException.GetPair(301);
+                    var pair = GasDiagnosicException.GetPair(GasDiagnosicException.ERR_CODE_Control_Unstable);
                     XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Level1);
                     xException.AddParam(target + controller.PressureUnitName);
                     xException.AddParam(pressure + controller.PressureUnitName);
@@ -372,7 +372,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 // S2 variant also adds the vacuum supply pressure.
                 if (innerDiagnosis.Controller.GasBoard.BoardLiveDiagnosis.IsControlUnstableWithS1NotEnough)
                 {
-                    var pair = GasDiagnosicException.GetPair(302);
+                    var pair = GasDiagnosicException.GetPair(GasDiagnosicException.ERR_CODE_Control_Unstable_S1NotEnuough);
                     XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Stop);
                     xException.AddParam(target + controller.PressureUnitName);
                     xException.AddParam(pressure + controller.PressureUnitName);
@@ -385,7 +385,7 @@ namespace IXVOTRA.BLL.Controller.Gas
 
                 if (innerDiagnosis.Controller.GasBoard.BoardLiveDiagnosis.IsControlUnstableWithS2NotEnough)
                 {
-                    var pair = GasDiagnosicException.GetPair(303);
+                    var pair = GasDiagnosicException.GetPair(GasDiagnosicException.ERR_CODE_Control_Unstable_S2NotEnuough);
                     XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Stop);
                     xException.AddParam(target + controller.PressureUnitName);
                     xException.AddParam(pressure + controller.PressureUnitName);
@@ -398,7 +398,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 #region 诊断1001003：有S1气源，但升压不到目标点压力
                 if (innerDiagnosis.Controller.GasBoard.BoardLiveDiagnosis.IsTargetUnreachableInPressureRiseWithS1Enough) //空压机打压慢
                 {
-                    var pair = GasDiagnosicException.GetPair(304);
+                    var pair = GasDiagnosicException.GetPair(GasDiagnosicException.ERR_CODE_Target_Unreachable_Rise_S1Enough);
                     XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Stop);
                     xException.AddParam(target + controller.PressureUnitName);
                     xException.AddParam(pressure + controller.PressureUnitName);
@@ -410,7 +410,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 #region 诊断1001004：无S1气源，但升压不到目标点压力
                 if (innerDiagnosis.Controller.GasBoard.BoardLiveDiagnosis.IsTargetUnreachableInPressureRiseWithS1NotEnough)  //空压机打压慢
                 {
-                    var pair = GasDiagnosicException.GetPair(305);
+                    var pair = GasDiagnosicException.GetPair(GasDiagnosicException.ERR_CODE_Target_Unreachable_Rise_S1NotEnough);
                     XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Stop);
                     xException.AddParam(target + controller.PressureUnitName);
                     xException.AddParam(pressure + controller.PressureUnitName);
@@ -421,7 +421,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 #region 诊断1001005：负压高，打压慢
                 if (innerDiagnosis.Controller.GasBoard.BoardLiveDiagnosis.IsTargetUnreachableInPressureRiseWithNegative)  //负压过高，打压慢
                 {
-                    var pair = GasDiagnosicException.GetPair(306);
+                    var pair = GasDiagnosicException.GetPair(GasDiagnosicException.ERR_CODE_Target_Unreachable_Rise_Negative);
                     XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Stop);
                     xException.AddParam(target + controller.PressureUnitName);
                     xException.AddParam(pressure + controller.PressureUnitName);
@@ -432,12 +432,12 @@ namespace IXVOTRA.BLL.Controller.Gas
                 #region 诊断1001006：高压高，打压慢
                 if (innerDiagnosis.Controller.GasBoard.BoardLiveDiagnosis.IsTargetUnreachableInPressureDropWithPositive)
                 {
-                    int tmpCode = 308;//默认传GX
+                    int tmpCode = GasDiagnosicException.ERR_CODE_Target_Unreachable_Drop_Positive;//默认传GX
                     // Code 308 is used unless the external interface runs in GX_LineAndROOT mode,
                     // in which case 307 is used. This is read from the service singleton on every
                     // pass.
                     if (ExtendInterfaceService.Instance.CPSInterface.RunningMode.Mode == Common.Enum.ExtendInterfaceRunningMode.GX_LineAndROOT)
-                        tmpCode = 307;
+                        tmpCode = GasDiagnosicException.ERR_CODE_Target_Unreachable_Drop_CPS_Uninstall;
 
                     var pair = GasDiagnosicException.GetPair(tmpCode);
                     XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Stop);
@@ -450,7 +450,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 #region 诊断1001007：有负压气源，目标点压力降不到
                 if (innerDiagnosis.Controller.GasBoard.BoardLiveDiagnosis.IsTargetUnreachableInPressureDropWithS2NotEnough)
                 {
-                    var pair = GasDiagnosicException.GetPair(309);
+                    var pair = GasDiagnosicException.GetPair(GasDiagnosicException.ERR_CODE_Target_Unreachable_Drop_S2NotEnough);
                     XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Stop);
                     xException.AddParam(target + controller.PressureUnitName);
                     xException.AddParam(pressure + controller.PressureUnitName);
@@ -462,7 +462,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 #region 诊断1001008：有负压气源,目标点压力降不到
                 if (innerDiagnosis.Controller.GasBoard.BoardLiveDiagnosis.IsTargetUnreachableInPressureDropWithS2Enough)
                 {
-                    var pair = GasDiagnosicException.GetPair(310);
+                    var pair = GasDiagnosicException.GetPair(GasDiagnosicException.ERR_CODE_Target_Unreachable_Drop_S2Enough);
                     XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Stop);
                     xException.AddParam(target + controller.PressureUnitName);
                     xException.AddParam(pressure + controller.PressureUnitName);
@@ -484,9 +484,9 @@ namespace IXVOTRA.BLL.Controller.Gas
                 // 315 follows the same running mode rule as above.
                 if (innerDiagnosis.Controller.GasBoard.BoardLiveDiagnosis.IsVentAbnormal_PressureDropSlow && innerDiagnosis.Controller.GasBoard.Feature.BoardCategory != Common.Enum.ControlBoardCategory.Simple_RACK)
                 {
-                    int tmpCode = 316;//默认传GX
+                    int tmpCode = GasDiagnosicException.ERR_CODE_Vent_Valve_Abnormal;//默认传GX
                     if (ExtendInterfaceService.Instance.CPSInterface.RunningMode.Mode == Common.Enum.ExtendInterfaceRunningMode.GX_LineAndROOT)
-                        tmpCode = 315;
+                        tmpCode = GasDiagnosicException.ERR_CODE_Vent_CPS_Uninstall;
 
                     var pair = GasDiagnosicException.GetPair(tmpCode);
                     XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Stop);
@@ -498,7 +498,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 if (innerDiagnosis.Controller.GasBoard.BoardLiveDiagnosis.IsVentAbnormal_VentValveAbnormal && innerDiagnosis.Controller.GasBoard.Feature.BoardCategory != Common.Enum.ControlBoardCategory.Simple_RACK)
                 {
                     // The vent valve case always uses 316 and ignores the running mode.
-                    int tmpCode = 316;//默认传GX
+                    int tmpCode = GasDiagnosicException.ERR_CODE_Vent_Valve_Abnormal;//默认传GX
                     var pair = GasDiagnosicException.GetPair(tmpCode);
                     XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Stop);
                     xException.AddParam(pressure + controller.PressureUnitName);
@@ -508,7 +508,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 #region 诊断1001012：正压气源欠压
                 if (innerDiagnosis.Controller.GasBoard.BoardLiveDiagnosis.IsPSupplyInsufficient)
                 {
-                    int tmpCode = 337;
+                    int tmpCode = GasDiagnosicException.Erro_CODE_PSupplyInsufficient;
                     var pair = GasDiagnosicException.GetPair(tmpCode);
                     XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Stop);
                     xException.AddParam(pressure + controller.PressureUnitName);
@@ -519,7 +519,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 #region 诊断1001013：负压气源欠压
                 if (innerDiagnosis.Controller.GasBoard.BoardLiveDiagnosis.IsVSupplyInsufficient)
                 {
-                    int tmpCode = 338;
+                    int tmpCode = GasDiagnosicException.Erro_CODE_VSupplyInsufficient;
                     var pair = GasDiagnosicException.GetPair(tmpCode);
                     XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Error, ExceptionLevel.Stop);
                     xException.AddParam(pressure + controller.PressureUnitName);
@@ -532,7 +532,7 @@ namespace IXVOTRA.BLL.Controller.Gas
                 // is the only finding logged as Warn.
                 if (innerDiagnosis.Controller.GasBoard.Livedata.Exception.PumpOverCurrent)
                 {
-                    int tmpCode = 339;
+                    int tmpCode = GasDiagnosicException.Erro_CODE_PumpOverCurrent;
                     var pair = GasDiagnosicException.GetPair(tmpCode);
                     XException xException = new XException(pair.Item1, pair.Item2, ExceptionLogLevel.Warn, ExceptionLevel.Level2);
                     // The null-conditional access means a missing board or current data yields

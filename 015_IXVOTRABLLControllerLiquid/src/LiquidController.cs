@@ -174,8 +174,8 @@ namespace IXVOTRA.BLL.Controller.Liquid
         /// </summary>
         private void SetControlFunctionItemStabilty()
         {
-            double stability_kPa = Board.UnitConvertToKPa(SelectedControllingFuncItem.Range.Span, SelectedControllingFuncItem.PUnit);
-            double step_kPaInSingle = ControlOption.StabilityOption.GetStabilityValuekPaInSingleSide(stability_kPa);
+            double span_kPa = Board.UnitConvertToKPa(SelectedControllingFuncItem.Range.Span, SelectedControllingFuncItem.PUnit);
+            double step_kPaInSingle = ControlOption.StabilityOption.GetStabilityValuekPaInSingleSide(span_kPa);
             Board.SetControlStabilityConfig(step_kPaInSingle, ControlOption.StabilityOption.StabilityTimeSeconds);
             if (LiquidBoard.IPMH.IsOnline)
             {

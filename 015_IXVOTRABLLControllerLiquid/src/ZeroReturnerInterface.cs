@@ -251,8 +251,7 @@ namespace IXVOTRA.BLL.Controller.Liquid
         public override bool GetStatus()
         {
             // Any nonzero opening ratio counts as open, including the partial low-power opening.
-            bool isRunning = ExternlVentValveOpendRatio == 0 ? false : true;
-            return isRunning;
+            return ExternlVentValveOpendRatio != 0;
         }
 
         /// <summary>

@@ -225,9 +225,7 @@ namespace IXVOTRA.BLL.Controller.Board
         /// <returns></returns>
         public List<ValueSample> GetSamples()
         {
-            var arrs = _SampleQueue.ToList();
-            
-            return arrs;
+            return _SampleQueue.ToList();
         }
 
         /// <summary>
@@ -240,9 +238,7 @@ namespace IXVOTRA.BLL.Controller.Board
             if (milliseconds <= 0) return new List<ValueSample>();
             var arrs = _SampleQueue.ToList();
             var tickNow = Environment.TickCount64;
-            var samples = arrs.Where(o => tickNow - o.Tick < milliseconds).ToList();
-
-            return samples;
+            return arrs.Where(o => tickNow - o.Tick < milliseconds).ToList();
         }
 
         /// <summary>
@@ -267,12 +263,12 @@ namespace IXVOTRA.BLL.Controller.Board
                     // Two samples with the same tick give ms_i = 0. The rate then becomes infinity
                     // or NaN, and a NaN rate fails the comparison and does not cause a false
                     // return.
-                    var dd = item_i * 1000 / ms_i;
-                    if (dd <= para)
+                    var rate = item_i * 1000 / ms_i;
+                    if (rate <= para)
                     {
                         return false;
                     }
-                    strb.Append($"value: {samples[i].SampleValue}  tick: {samples[i].Tick} rate:{dd}  ");
+                    strb.Append($"value: {samples[i].SampleValue}  tick: {samples[i].Tick} rate:{rate}  ");
                 }
             }
             else
@@ -297,8 +293,7 @@ namespace IXVOTRA.BLL.Controller.Board
 
             if (samples?.Count >= 2)
             {
-                var result = samples[samples.Count - 1].SampleValue - samples[0].SampleValue;
-                return result;
+                return samples[samples.Count - 1].SampleValue - samples[0].SampleValue;
             }
             else
             {

@@ -9,6 +9,6 @@ namespace IXVOTRA.BLL.Controller.Board
     public static class PressureUnitMap
     {
         public static short GetSystemUnitId(byte boardUnitCode)
-            => (short)(Units.GetUnitById(boardUnitCode) is PressureUnit pu && pu.Id != PressureUnit.Empty.Id ? pu.Id : PressureUnit.kPa.Id);
+            => Units.GetUnitById(boardUnitCode) is PressureUnit pu && pu.Id != PressureUnit.Empty.Id ? pu.Id : PressureUnit.kPa.Id;
     }
 }

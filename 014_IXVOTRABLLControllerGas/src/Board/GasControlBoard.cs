@@ -1251,11 +1251,11 @@ namespace IXVOTRA.BLL.Controller.Gas.Board
                     _IsHPMAndLPMRangeMismatch = value;
                     if (value)
                     {
-                        ControlAbnormal.Add(GasDiagnosicException.GetPair(322));
+                        ControlAbnormal.Add(GasDiagnosicException.GetPair(GasDiagnosicException.ERR_CODE_HPM_LPM_Mismatch));
                     }
                     else
                     {
-                        ControlAbnormal.Remove(322);
+                        ControlAbnormal.Remove(GasDiagnosicException.ERR_CODE_HPM_LPM_Mismatch);
                     }
                 }
             }
@@ -1359,7 +1359,7 @@ namespace IXVOTRA.BLL.Controller.Gas.Board
         {
             if (isToOnline)
             {
-                byte proxyAddress = (byte)(pm == _OuterBPM ? (byte)0x85 : (byte)0x86);
+                byte proxyAddress = pm == _OuterBPM ? (byte)0x85 : (byte)0x86;
                 pm.SetCommParams(new PMCommParams(new AsciiWithCppiProxyDispatcher(ControlBoard.CommClient, 1, InnerPressureModuleProxyFunCode), proxyAddress, true));
                 //Regist Command
                 pm.Channel.MethodMgr.Register<IZeroMethod>(pm);
@@ -1388,7 +1388,7 @@ namespace IXVOTRA.BLL.Controller.Gas.Board
         {
             if (isOnline)
             {
-                byte proxyAddress = (byte)(pm == PositiveSupplyPM ? (byte)0x87 : (byte)0x88);
+                byte proxyAddress = pm == PositiveSupplyPM ? (byte)0x87 : (byte)0x88;
                 pm.SetCommParams(new PMCommParams(new AsciiWithCppiProxyDispatcher(ControlBoard.CommClient, 1, InnerPressureModuleProxyFunCode), proxyAddress, true));
                 //Regist Command
                 pm.Channel.MethodMgr.Register<IZeroMethod>(pm);
@@ -1885,8 +1885,8 @@ namespace IXVOTRA.BLL.Controller.Gas.Board
         OperationSetting GetOperationDataSetting()
         {
             var data = new OperationSetting();
-            var cconfig = UserConfigManager.GetControllerConfig();
-            var ccconfig = MfrConfigManager.GetCommonBoardFeatureConfig();
+            var controllerConfig = UserConfigManager.GetControllerConfig();
+            var boardFeatureConfig = MfrConfigManager.GetCommonBoardFeatureConfig();
             var slewRateConfig = UserConfigManager.GetControllerSlewRateConfig();
             var ventSlewRateConfig = UserConfigManager.GetVentSlewRateConfig();
             var volumeConfig = UserConfigManager.GetVolumeOptionConfig();
@@ -1896,18 +1896,18 @@ namespace IXVOTRA.BLL.Controller.Gas.Board
             if (Instance.GasFeature.HardwareInfo.Major >= 5)
             {
                 if (Instance.GasFeature.HardwareInfo.HasElecPressureRugulator)
-                    shootThrough = ccconfig.ElectronicDecompressorShootThrough;
+                    shootThrough = boardFeatureConfig.ElectronicDecompressorShootThrough;
             }
-            data.RangeSelectionMode = (byte)cconfig.RangeSelectionMode;
-            data.PressureType = (byte)cconfig.PressureType;
+            data.RangeSelectionMode = (byte)controllerConfig.RangeSelectionMode;
+            data.PressureType = (byte)controllerConfig.PressureType;
             data.SlewRateType = slewRateConfig.SlewRateType;
             data.SlewRatekPaPerSeconds = slewRateConfig.SlewRatekPaPerSeconds;
             data.VentSlewRateType = ventSlewRateConfig.SlewRateType;
             data.VentSlewRatekPaPerSeconds = ventSlewRateConfig.SlewRatekPaPerSeconds;
             data.VolumeType = (int)volumeConfig.VolumeType;
             data.VolumeML_Fixed = volumeConfig.VolumeML_Fixed;
-            data.MuteControlEnable = cconfig.MuteControlEnable;
-            data.DeadBandSelfAdaptiveEnable = ccconfig.DeadBandSelfAdaptiveEnable;
+            data.MuteControlEnable = controllerConfig.MuteControlEnable;
+            data.DeadBandSelfAdaptiveEnable = boardFeatureConfig.DeadBandSelfAdaptiveEnable;
             data.ElectronicDecompressorShootThrough = shootThrough;
             return data;
         }

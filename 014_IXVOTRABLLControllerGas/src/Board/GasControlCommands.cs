@@ -73,8 +73,7 @@ namespace IXVOTRA.BLL.Controller.Gas.Board
         }
         bool IControlCommands.SetToControl(float targetPressure_kPa, float slewRate_kPa_sec)
         {
-            // The float cast has no effect because the value is already a float.
-            return this.SetToControlMode((float)targetPressure_kPa, slewRate_kPa_sec);
+            return this.SetToControlMode(targetPressure_kPa, slewRate_kPa_sec);
         }
         bool IControlCommands.SetToExhaust()
         {

@@ -144,7 +144,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
         public override IControlCommands ControlCommands { get { return Commands; } }
         public override ControlBoardFeature Feature { get => LiquidFeature; }
         public override bool IsLiquidControl { get => true; }
-        public override ILiveData BoardLiveData => (ILiveData)this.Livedata;
+        public override ILiveData BoardLiveData => this.Livedata;
         /// <summary>
         /// 当前控制压力类型
         /// </summary>
@@ -878,7 +878,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                 // online checks below must read the new frame.
                 this.Livedata = newLivedata;
                 // 开关量状态更新
-                if (UpdateSwitchStatus((int)Livedata.SwitchTestSignalLevel))
+                if (UpdateSwitchStatus(Livedata.SwitchTestSignalLevel))
                 {
                     UpdateSwitchActionData(ControllingFunctionItem, SwitchStatus, Livedata.SwitchingValueType, Livedata.SwitchActionValue, Livedata.CtrllingPressureType);
                     SoundManager.SwitchActionPrompt();
@@ -1526,7 +1526,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
             ControllerConfig controllerConfig = UserConfigManager.GetControllerConfig();
             SlewRateConfig rate = UserConfigManager.GetControllerSlewRateConfig();
             SlewRateConfig ventRate = UserConfigManager.GetVentSlewRateConfig();
-            OperationSetting setting = new OperationSetting()
+            return new OperationSetting()
             {
                 RangeSelectionMode = (byte)controllerConfig.RangeSelectionMode,
                 PressureType = (byte)controllerConfig.PressureType,
@@ -1535,7 +1535,6 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                 VentSlewRateType = ventRate.SlewRateType,
                 VentSlewRatekPaPerSeconds = ventRate.SlewRatekPaPerSeconds
             };
-            return setting;
         }
 
         public void AddOperationDataCommand(int code, string para, bool result)
@@ -1736,7 +1735,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                     }
                     // WaitAny returns 0x102 (WaitHandle.WaitTimeout) when no event fires. Any
                     // other value means a cancel event was signalled, so the routine aborts.
-                    if (WaitHandle.WaitAny(waitEvents, 500) != 0x102)
+                    if (WaitHandle.WaitAny(waitEvents, 500) != WaitHandle.WaitTimeout)
                     {
                         return false;
                     }
@@ -1758,7 +1757,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                     tick = Environment.TickCount64;
                     while (true)
                     {
-                        if (WaitHandle.WaitAny(waitEvents, 300) != 0x102)
+                        if (WaitHandle.WaitAny(waitEvents, 300) != WaitHandle.WaitTimeout)
                         {
                             return false;
                         }
@@ -1820,7 +1819,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                         bool controlSuccess = false;
 
                         //先控制到第一个值7000
-                        for (int i = 0, min1 = 2; i < min1; i++)
+                        for (int i = 0, firstTargetMaxTimes = 2; i < firstTargetMaxTimes; i++)
                         {
                             Commands.SetTargetPressure((float)controlTarget);
                             Commands.SetControlStatus(ControllerRunningStatus.Control, false);
@@ -1828,7 +1827,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                             tick = Environment.TickCount64;
                             while (true)
                             {
-                                if (WaitHandle.WaitAny(waitEvents, 100) != 0x102)
+                                if (WaitHandle.WaitAny(waitEvents, 100) != WaitHandle.WaitTimeout)
                                 {
                                     return false;
                                 }
@@ -1862,7 +1861,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                                 break;
                             }
 
-                            if (!controlSuccess && i >= min1 - 1)
+                            if (!controlSuccess && i >= firstTargetMaxTimes - 1)
                             {
                                 return false;
                             }
@@ -1874,26 +1873,26 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                     setProgress(min + (int)((max - min) * 0.6));
                     bool controlSuccess2 = false;
                     //控制到第2个值外部最大压力+100kPa，IPMH会超量程所以前面先控制到7000
-                    int controlMin2 = 2;
-                    for (int i = 0; i < controlMin2; i++)
+                    int controlMaxTimes = 2;
+                    for (int i = 0; i < controlMaxTimes; i++)
                     {
                         // The final target is the higher of the two captured readings plus 100
                         // kPa. For example, IPMH 5000 and EPM 8000 give a target of 8100, and
                         // success is declared at 8000.
-                        Commands.SetTargetPressure((float)controlMax + 100);
+                        Commands.SetTargetPressure(controlMax + 100);
                         Commands.SetControlStatus(ControllerRunningStatus.Control, false);
 
                         tick = Environment.TickCount64;
                         while (true)
                         {
-                            if (WaitHandle.WaitAny(waitEvents, 100) != 0x102)
+                            if (WaitHandle.WaitAny(waitEvents, 100) != WaitHandle.WaitTimeout)
                             {
                                 return false;
                             }
 
                             if (Livedata.CtrlStatus != ControllerRunningStatus.Control)
                             {
-                                Commands.SetTargetPressure((float)controlMax + 100);
+                                Commands.SetTargetPressure(controlMax + 100);
                                 Commands.SetControlStatus(ControllerRunningStatus.Control, false);
                             }
 
@@ -1916,7 +1915,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                             break;
                         }
 
-                        if (!controlSuccess2 && i >= controlMin2 - 1)
+                        if (!controlSuccess2 && i >= controlMaxTimes - 1)
                         {
                             return false;
                         }
@@ -1983,7 +1982,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                     waitIndex = WaitHandle.WaitAny(waitEvents, 500);
                     // 258 is WaitHandle.WaitTimeout. Any other index means one of the wait events
                     // fired, and the check is abandoned.
-                    if (258 != waitIndex)
+                    if (waitIndex != WaitHandle.WaitTimeout)
                     {
                         return false;
                     }
@@ -1996,7 +1995,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                 while (Livedata.CtrlStatus == ControllerRunningStatus.Exhaust && progress < 100)
                 {
                     waitIndex = WaitHandle.WaitAny(waitEvents, 500);
-                    if (258 != waitIndex)
+                    if (waitIndex != WaitHandle.WaitTimeout)
                     {
                         return false;
                     }
@@ -2011,7 +2010,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                     // 判断控制器PS的压力，如果大于500Kpa就提示：'请打开连接到回油箱的阀门
                     Commands.SetValvesStatus(1, 1, 1, 1, 1, 0, 0);
                     waitIndex = WaitHandle.WaitAny(waitEvents, 1000);
-                    if (258 != waitIndex)
+                    if (waitIndex != WaitHandle.WaitTimeout)
                     {
                         return false;
                     }
@@ -2044,7 +2043,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                     while ((Livedata.CtrlStatus != ControllerRunningStatus.GaugAccumulatorTest || (Livedata.CtrlStatus == ControllerRunningStatus.GaugAccumulatorTest && Livedata.CtrlExecutingProgress >= 100)) && waitPurgeTimes++ < 10)
                     {
                         waitIndex = WaitHandle.WaitAny(waitEvents, 200);
-                        if (258 != waitIndex)
+                        if (waitIndex != WaitHandle.WaitTimeout)
                         {
                             return false;
                         }
@@ -2055,7 +2054,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                     while (Livedata.CtrlStatus == ControllerRunningStatus.GaugAccumulatorTest && progress < 100)
                     {
                         waitIndex = WaitHandle.WaitAny(waitEvents, 500);
-                        if (258 != waitIndex)
+                        if (waitIndex != WaitHandle.WaitTimeout)
                         {
                             return false;
                         }
@@ -2086,7 +2085,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
         {
             bool changeExpanderMode = false;
             bool changeCtrlModuleRange = false;
-            LiquidControlSettingParameters bakControlSettingParams;
+            LiquidControlSettingParameters accumulatorCheckSettingParams;
             try
             {
                 //处理阻尼，先将其切成测量再处理
@@ -2120,10 +2119,10 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                 if(waitEvents == null || waitEvents.Length ==0)
                     return false;
 
-                bakControlSettingParams = Instance.ControlSettingParams.Clone();
-                bakControlSettingParams.ControlSlewRateOption.MaxRateEnable = true;
-                bakControlSettingParams.ControlSlewRateOption.CustomSlewRate_kPa_sec = 2000;
-                Commands.SetControlParameters(bakControlSettingParams);
+                accumulatorCheckSettingParams = Instance.ControlSettingParams.Clone();
+                accumulatorCheckSettingParams.ControlSlewRateOption.MaxRateEnable = true;
+                accumulatorCheckSettingParams.ControlSlewRateOption.CustomSlewRate_kPa_sec = 2000;
+                Commands.SetControlParameters(accumulatorCheckSettingParams);
 
                 //执行3次,计算蓄能器压力值
                 var acDataList = new List<List<ValueSample>>();
@@ -2227,8 +2226,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
             // is dropped. For example, min 0, max 100, count 3, index 1 and percent 0.4 give 100/3
             // = 33, then 33 + 33*0.4 = 46.2, which becomes 46. The result is measured from zero,
             // not from min.
-            int realProgress = (int)(realMax / count * index + realMax / count * percent);
-            return realProgress;
+            return (int)(realMax / count * index + realMax / count * percent);
         }
 
         ACTestResultType ExhaustTask(EventWaitHandle[] waitEvents)
@@ -2243,7 +2241,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
             while (true)
             {
                 waitIndex = WaitHandle.WaitAny(waitEvents, 1000);
-                if (258 != waitIndex)
+                if (waitIndex != WaitHandle.WaitTimeout)
                 {
                     result = ACTestResultType.Cancel;
                     break;
@@ -2284,7 +2282,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
             while (true)
             {
                 waitIndex = WaitHandle.WaitAny(waitEvents, 1000);
-                if (258 != waitIndex)
+                if (waitIndex != WaitHandle.WaitTimeout)
                 {
                     resultType = ACTestResultType.Cancel;
                     break;
@@ -2343,7 +2341,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
             while (true)
             {
                 int waitIndex = WaitHandle.WaitAny(waitEvents, 200);
-                if (258 != waitIndex)
+                if (waitIndex != WaitHandle.WaitTimeout)
                 {
                     result = ACTestResultType.Cancel;
                     break;
@@ -2601,7 +2599,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
             // order.
             numbers.Sort();
 
-            int maxIndex = 0; // 最大数量
+            int maxCount = 0; // 最大数量
             int startIndex = 0; // 起始索引
             int firstIndex = 0;// 上一个数据下标
             //寻找最大数量的数据，开始下标与结束下标
@@ -2613,20 +2611,18 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                     firstIndex++;
                 }
 
-                var index = i - firstIndex + 1;
+                var count = i - firstIndex + 1;
                 //不小于已确定的值
-                if (index >= maxIndex)
+                if (count >= maxCount)
                 {
                     //设置最大量数据
-                    maxIndex = index;
+                    maxCount = count;
                     //设置想开始下标
                     startIndex = firstIndex;
 
                 }
             }
-            // maxIndex is the window length, not an index, so GetRange takes that many values
-            // starting at startIndex.
-            return numbers.GetRange(startIndex, maxIndex);
+            return numbers.GetRange(startIndex, maxCount);
         }
         /// <summary>
         /// 设置当前蓄能器的压力值
@@ -2757,20 +2753,20 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
 
         bool DoAuxiliaryliquidsuction(Func<int, int> setProgress, EventWaitHandle[] waitEvents)
         {
-            bool chengeControlToMeasureTemporarily = false;
+            bool isExhaustFinished = false;
             bool suc = false;
             setProgress(0);
             if (base.SetExhaust())
             {
                 setProgress(5);
-                chengeControlToMeasureTemporarily = WaitExhaustToFinish(waitEvents);
+                isExhaustFinished = WaitExhaustToFinish(waitEvents);
             }
             else
             {
-                chengeControlToMeasureTemporarily = false;
+                isExhaustFinished = false;
             }
             setProgress(20);
-            if (chengeControlToMeasureTemporarily)
+            if (isExhaustFinished)
             {
                 bool WaitFailed = false;
                 //3次机会
@@ -2785,7 +2781,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                         //等待15秒
                         int waitIndex;
                         waitIndex = WaitHandle.WaitAny(waitEvents, 15000);
-                        if (258 != waitIndex)
+                        if (waitIndex != WaitHandle.WaitTimeout)
                         {
                             //abort
                             WaitFailed = true;
@@ -2802,7 +2798,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                             while (true)
                             {
                                 waitIndex = WaitHandle.WaitAny(waitEvents, 500);
-                                if (258 != waitIndex)
+                                if (waitIndex != WaitHandle.WaitTimeout)
                                 {
                                     WaitFailed = true;
                                     break;
@@ -2844,7 +2840,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
             {
                 int waitIndex;
                 waitIndex = WaitHandle.WaitAny(waitEvents, 500);
-                if (258 != waitIndex)
+                if (waitIndex != WaitHandle.WaitTimeout)
                 {
                     return false;
                 }
@@ -2856,7 +2852,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
             {
                 int waitIndex;
                 waitIndex = WaitHandle.WaitAny(waitEvents, 500);
-                if (258 != waitIndex)
+                if (waitIndex != WaitHandle.WaitTimeout)
                 {
                     return false;
                 }
@@ -2899,7 +2895,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
 
         bool DoCleaningValve(Func<int, int> setProgress, EventWaitHandle[] waitEvents)
         {
-            bool chengeControlToMeasureTemporarily = false;
+            bool isExhaustFinished = false;
             bool suc = false;
             int waitIndex = 0;
             bool WaitFailed = false;
@@ -2912,15 +2908,15 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                 progressNumber = 30 * i;
                 if (base.SetExhaust())
                 {
-                    chengeControlToMeasureTemporarily = WaitExhaustToFinish(waitEvents);
+                    isExhaustFinished = WaitExhaustToFinish(waitEvents);
                 }
                 else
                 {
-                    chengeControlToMeasureTemporarily = false;
+                    isExhaustFinished = false;
                 }
                 progressNumber += 5;
                 setProgress(progressNumber);
-                if (chengeControlToMeasureTemporarily)
+                if (isExhaustFinished)
                 {
                     //关掉ds8和ds1.5  打开ds3
                     for (int j = 0; j < 5; j++)
@@ -2948,7 +2944,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                                     }
                                 }
                                 waitIndex = WaitHandle.WaitAny(waitEvents, 100);
-                                if (258 != waitIndex)
+                                if (waitIndex != WaitHandle.WaitTimeout)
                                 {
                                     suc = false;
                                     WaitFailed = true;
@@ -2967,7 +2963,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                                         break;
                                     }
                                     waitIndex = WaitHandle.WaitAny(waitEvents, 500);
-                                    if (258 != waitIndex)
+                                    if (waitIndex != WaitHandle.WaitTimeout)
                                     {
                                         suc = false;
                                         WaitFailed = true;
@@ -3006,7 +3002,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                                     }
                                 }
                                 waitIndex = WaitHandle.WaitAny(waitEvents, 100);
-                                if (258 != waitIndex)
+                                if (waitIndex != WaitHandle.WaitTimeout)
                                 {
                                     suc = false;
                                     WaitFailed = true;
@@ -3016,7 +3012,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                             if (suc == true)
                             {
                                 waitIndex = WaitHandle.WaitAny(waitEvents, 1500);
-                                if (258 != waitIndex)
+                                if (waitIndex != WaitHandle.WaitTimeout)
                                 {
                                     suc = false;
                                     WaitFailed = true;
@@ -3028,7 +3024,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                             {
                                 float PcBefore = Livedata.PumpSourcePressure;
                                 waitIndex = WaitHandle.WaitAny(waitEvents, 1000);
-                                if (258 != waitIndex)
+                                if (waitIndex != WaitHandle.WaitTimeout)
                                 {
                                     suc = false;
                                     WaitFailed = true;

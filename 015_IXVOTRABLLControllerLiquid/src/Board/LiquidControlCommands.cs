@@ -87,7 +87,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                 value == ControllerRunningStatus.VENT ||
                 value == ControllerRunningStatus.EXHAUST)
             {
-                #region [--- Adjustable Expander 力绢:我ামv1_053 漠府 -> JIRA - QUMAXEXT-98]
+                #region Adjustable Expander
 
                 // Slew Rate 5csea = 促弊 力茄. 
                 // 措檀.
@@ -508,10 +508,10 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
 
         public bool WriteBMPCalOffset(float offset, DateTime calDate)
         {
-            byte[] offset1 = XBitConverter.GetBytes(offset, false);
+            byte[] offsetBytes = XBitConverter.GetBytes(offset, false);
             // Layout: 4-byte offset float, then the year big-endian in two bytes, then month and
             // day. For example, offset 0.5 dated 2024-03-07 ends with 0x07, 0xE8, 0x03, 0x07.
-            byte[] cmd = new byte[] { offset1[0], offset1[1], offset1[2], offset1[3],
+            byte[] cmd = new byte[] { offsetBytes[0], offsetBytes[1], offsetBytes[2], offsetBytes[3],
                                       (byte)(calDate.Year >>8), (byte)(calDate.Year),
                                       (byte)(calDate.Month), (byte)(calDate.Day)
             };

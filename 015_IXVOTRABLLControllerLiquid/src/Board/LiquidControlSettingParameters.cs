@@ -191,7 +191,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
 						medium = 1;
 						break;
 				}
-				listBytes.Add((byte)medium);  //设置介质
+				listBytes.Add(medium);  //设置介质
 
 				return listBytes.ToArray();
 			}

@@ -28,8 +28,7 @@ namespace IXVOTRA.Common.Helper
                 PressureType_NormalPressureUnit = ptype,
                 Atmosphere_kPa = atm_kpa
             };
-            var value = Units.Convert(pressure, op);
-            return value;
+            return Units.Convert(pressure, op);
         }
         /// <summary>
         /// 单位转换
@@ -51,8 +50,7 @@ namespace IXVOTRA.Common.Helper
             };
             // This relies on Units.Convert having a float overload that returns float; otherwise
             // the return would not compile without a cast.
-            var value = Units.Convert(pressure, op);
-            return value;
+            return Units.Convert(pressure, op);
         }
     }
 }

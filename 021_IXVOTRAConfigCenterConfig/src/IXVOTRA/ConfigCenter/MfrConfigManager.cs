@@ -2752,8 +2752,7 @@ namespace IXVOTRA.ConfigCenter
         {
             return new Func<Setting?>(() =>
             {
-                Setting? _setting = GetSetting(_MfrConfigs, fileName.ToString(), keyName);
-                return _setting;
+                return GetSetting(_MfrConfigs, fileName.ToString(), keyName);
             })();
         }
 
@@ -2780,8 +2779,7 @@ namespace IXVOTRA.ConfigCenter
             Lazy<string> fileNameLazy = new Lazy<string>(() =>
             {
                 string path = ConfigDefine.ConfigPath_Current_Mfr;
-                string name = ConfigManager.GetFilePath(fileName, path);
-                return name;
+                return ConfigManager.GetFilePath(fileName, path);
             });
 
             return fileNameLazy;
