@@ -184,16 +184,16 @@ namespace IXVOTRA.BLL
                     {
                         while (true)
                         {
-                            var temp = new EventWaitHandle(false, EventResetMode.ManualReset, @"EVENT_IXVOTRA_BLL_DEBUG_SHOWFORM");
-                            if (temp != null)
+                            var showFormEvent = new EventWaitHandle(false, EventResetMode.ManualReset, @"EVENT_IXVOTRA_BLL_DEBUG_SHOWFORM");
+                            if (showFormEvent != null)
                             {
-                                if (temp.WaitOne())
+                                if (showFormEvent.WaitOne())
                                 {
                                     // ShowDialog blocks until the form closes. The reset then
                                     // makes the loop wait for the next signal.
                                     if (!mainForm.IsDisposed)
                                         mainForm.ShowDialog();
-                                    temp.Reset();
+                                    showFormEvent.Reset();
                                 }
                             }
                             else

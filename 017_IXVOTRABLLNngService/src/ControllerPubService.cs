@@ -452,31 +452,31 @@ namespace IXVOTRA.BLL.NngService
             {
                 LiquidBoardLiveData liquidBoardLiveData = LiquidControlBoard.Instance.Livedata;
                 loadVolumeExpanderInfo = new NngLoadVolumeExpanderInfo();
-                double externalPVText = double.NaN;
+                double externalPV = double.NaN;
                 // When the external module is offline, the pressure saved before expansion is
                 // shown, so the client still sees a reference value.
                 if (controller.Board.IsExternalModuleOnline)
                 {
-                    externalPVText = ServiceManager.Controller.Board.UnitConvert(LiquidControlBoard.Instance.ExternalModules[0].Channel.SelectedPressureFunctionalItem.VarMgr.Ref.PV.Value, LiquidControlBoard.Instance.ExternalModules[0].Channel.SelectedPressureFunctionalItem.VarMgr.Ref.PV.Unit, controller.PressureUnit);
+                    externalPV = ServiceManager.Controller.Board.UnitConvert(LiquidControlBoard.Instance.ExternalModules[0].Channel.SelectedPressureFunctionalItem.VarMgr.Ref.PV.Value, LiquidControlBoard.Instance.ExternalModules[0].Channel.SelectedPressureFunctionalItem.VarMgr.Ref.PV.Unit, controller.PressureUnit);
                 }
                 else
                 {
-                    externalPVText = ServiceManager.Controller.Board.UnitConvertFromKPa(LiquidControlBoard.Instance.PV_kPaBeforeExpander, controller.PressureUnit);
+                    externalPV = ServiceManager.Controller.Board.UnitConvertFromKPa(LiquidControlBoard.Instance.PV_kPaBeforeExpander, controller.PressureUnit);
                 }
 
-                loadVolumeExpanderInfo.ExternalPVText = XConvert.ToString(externalPVText, controller.Decimals, true) + " " + controller.PressureUnitName;
-                double internalPVText = LiquidControlBoard.Instance.Livedata.IPMH_kPa_InnerPType;
+                loadVolumeExpanderInfo.ExternalPVText = XConvert.ToString(externalPV, controller.Decimals, true) + " " + controller.PressureUnitName;
+                double internalPV = LiquidControlBoard.Instance.Livedata.IPMH_kPa_InnerPType;
                 double atm = controller.Board.GetAtmosphere_kPa_Abs();
                 // The inner module reading is in its own pressure type. When the controller works
                 // in absolute and the module does not, atmosphere is added so that both texts
                 // share one reference.
                 if (LiquidControlBoard.Instance.IPMH.Channel.PType != controller.PressureType && controller.PressureType == PressureType.a)
                 {
-                    internalPVText += atm;
+                    internalPV += atm;
                 }
                 // Two spaces come before the unit here, while the external text uses one. Clients
                 // that parse these strings see that difference.
-                loadVolumeExpanderInfo.InternalPVText = XConvert.ToString(ServiceManager.Controller.Board.UnitConvertFromKPa(internalPVText, controller.PressureUnit), controller.Decimals, true) + "  " + controller.PressureUnitName;
+                loadVolumeExpanderInfo.InternalPVText = XConvert.ToString(ServiceManager.Controller.Board.UnitConvertFromKPa(internalPV, controller.PressureUnit), controller.Decimals, true) + "  " + controller.PressureUnitName;
                 //LiquidControlBoard.Instance.ExpanderErrorCode：0.正常 2.压力过低 3.当前状态不满足进行扩容
                 loadVolumeExpanderInfo.ExpanderStep = (int)liquidBoardLiveData.ExpanderStep;
                 loadVolumeExpanderInfo.ExpanderErrorCode = liquidBoardLiveData.ExpanderErrorCode;
@@ -1437,9 +1437,9 @@ namespace IXVOTRA.BLL.NngService
                 ServiceManager.ExceptionDictionary[item.Key] = item.Value;
             }
             // These are stored important entries that are no longer active.
-            var destiny = ServiceManager.ExceptionDictionary.Where(o => config.ImportanceUsersDiagnosis.Contains(o.Key) && !exceptionList.Exists(t => o.Key == t.Key)).ToList();
+            var staleExceptions = ServiceManager.ExceptionDictionary.Where(o => config.ImportanceUsersDiagnosis.Contains(o.Key) && !exceptionList.Exists(t => o.Key == t.Key)).ToList();
             //清理菜单操作造成的不活跃的报警
-            foreach (var item in destiny)
+            foreach (var item in staleExceptions)
             {
                 // An inactive entry is dropped only after it was ignored through the menu. Entries
                 // not ignored stay in the shared dictionary.
@@ -1498,9 +1498,9 @@ namespace IXVOTRA.BLL.NngService
                 ServiceManager.ExceptionDictionary[item.Key] = item.Value;
 
             }
-            var destiny = ServiceManager.ExceptionDictionary.Where(o => !config.ImportanceUsersDiagnosis.Contains(o.Key) && !exceptionList.Exists(t => o.Key == t.Key)).ToList();
+            var staleExceptions = ServiceManager.ExceptionDictionary.Where(o => !config.ImportanceUsersDiagnosis.Contains(o.Key) && !exceptionList.Exists(t => o.Key == t.Key)).ToList();
             //清理菜单操作造成的不活跃的报警
-            foreach (var item in destiny)
+            foreach (var item in staleExceptions)
             {
                 if (ServiceManager.IgnoreDiagnosisCode.Contains(item.Key))
                 {

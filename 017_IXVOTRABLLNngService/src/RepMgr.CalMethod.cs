@@ -375,14 +375,14 @@ internal partial class RepMgr
 		var ret = false;
 		try
 		{
-			NngCalSubmitWithDate NngCalModule = msg.GetNngModel<NngCalSubmitWithDate>();
-			TelveriaPressureModule pressureModuleByModuleIndex = ServiceManager.GetPressureModuleByModuleIndex(NngCalModule.ModuleIndex);
+			NngCalSubmitWithDate calSubmit = msg.GetNngModel<NngCalSubmitWithDate>();
+			TelveriaPressureModule pressureModuleByModuleIndex = ServiceManager.GetPressureModuleByModuleIndex(calSubmit.ModuleIndex);
 
 			if (pressureModuleByModuleIndex != null)
 			{
 				// Submits the calibration with the module's software version and the given date,
 				// then restores the controller the same way as CalAbort.
-				ret = NngCalModule.IsMultiRange ? pressureModuleByModuleIndex.PMCommands.CalSubmitWithDatet_MultiRange(pressureModuleByModuleIndex.SWVersion, NngCalModule.Role, NngCalModule.Date) : pressureModuleByModuleIndex.PMCommands.CalSubmitWithDate(pressureModuleByModuleIndex.SWVersion, NngCalModule.Role, NngCalModule.Date);
+				ret = calSubmit.IsMultiRange ? pressureModuleByModuleIndex.PMCommands.CalSubmitWithDatet_MultiRange(pressureModuleByModuleIndex.SWVersion, calSubmit.Role, calSubmit.Date) : pressureModuleByModuleIndex.PMCommands.CalSubmitWithDate(pressureModuleByModuleIndex.SWVersion, calSubmit.Role, calSubmit.Date);
 				ServiceManager.Controller.Board.LiveDataRunningMode = 0;
 				if (ServiceManager.CalibrationBeforePType != (PressureType)(-1) && ServiceManager.CalibrationBeforePType != ServiceManager.Controller.PressureType)
 				{

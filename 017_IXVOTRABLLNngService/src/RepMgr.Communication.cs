@@ -80,8 +80,7 @@ internal partial class RepMgr
 
 		// Throws if the name is not a member of the enum.
 		var remoteProtocol = Enum.Parse<RemoteProtocolEnum>(type.StringValue);
-		var config = UserConfigManager.GetRemoteConfig<RemoteConfigBase>(remoteProtocol);
-		return config;
+		return UserConfigManager.GetRemoteConfig<RemoteConfigBase>(remoteProtocol);
 	}
 
 	private static NngBooleanModel SetCloudService(NngCommMsg msg)

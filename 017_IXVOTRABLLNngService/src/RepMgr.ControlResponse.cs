@@ -18,7 +18,6 @@ using Obdalio.Business.ProcessFunctions;
 using Obdalio.Core;
 using Obdalio.DotNetEx;
 using Obdalio.Message.NNG.CommMsg;
-using XmasConfig = Obdalio.Business.Config;
 
 namespace IXVOTRA.BLL.NngService
 {
@@ -103,7 +102,7 @@ namespace IXVOTRA.BLL.NngService
                         AutoStepManager.Instance.Stop();
                     }
 
-                    var pType = Enum.Parse<PressureType>(message.PType.ToString());
+                    var pType = message.PType;
                     var option = ServiceManager.Controller.ControlOption.Clone();
                     option.PressureType = pType;
                     re = ServiceManager.Controller.SetControlOption(option, false);
@@ -604,15 +603,15 @@ namespace IXVOTRA.BLL.NngService
             var message = msg.GetNngModel<NngIntgerModel>();
             // Integer input is parsed via its string form. IsDefined then rejects numbers that are
             // not declared modes.
-            if (Enum.TryParse(message.IntgerValue.ToString(), out StepMode re))
+            if (Enum.TryParse(message.IntgerValue.ToString(), out StepMode stepMode))
             {
-                if (Enum.IsDefined(re))
+                if (Enum.IsDefined(stepMode))
                 {
                     // The manager is rebuilt only on a real mode change, so a repeated request
                     // keeps the current step position. It still returns true.
-                    if (ServiceManager.ManualStep.ManualStepMode != re)
+                    if (ServiceManager.ManualStep.ManualStepMode != stepMode)
                     {
-                        manualStepConfig.ManualStepMode = re;
+                        manualStepConfig.ManualStepMode = stepMode;
                         ServiceManager.ManualStep = ManualStepConfigHelper.GetManualStepManager(manualStepConfig);
                         UserConfigManager.SetControllerManualStepConfig(manualStepConfig);
                     }
@@ -649,12 +648,12 @@ namespace IXVOTRA.BLL.NngService
 
         private static NngFanInfo GetFanInfo(NngCommMsg msg)
         {
-            var range = new NngFanInfo();
+            var fanInfo = new NngFanInfo();
             FanManager.GetFan1DutyRatio(out float pwm);
-            range.FanRatio = pwm;
-            range.FanRunningMode = FanManager.RunningMode == FanManager.SystemFanRunningMode.Auto
+            fanInfo.FanRatio = pwm;
+            fanInfo.FanRunningMode = FanManager.RunningMode == FanManager.SystemFanRunningMode.Auto
                 ? NngFanRunningMode.Auto : NngFanRunningMode.Manual;
-            return range;
+            return fanInfo;
         }
 
         #endregion

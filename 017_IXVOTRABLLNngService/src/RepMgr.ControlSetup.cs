@@ -85,8 +85,8 @@ namespace IXVOTRA.BLL.NngService
             var slewRateCfg = UserConfigManager.GetControllerSlewRateConfig();
             // With maximum rate enabled, the configured slew rate is reported instead of the
             // option's internal value.
-            var slewRateValue = (double)(opt.ControlSlewRateOption.MaxRateEnable ? 
-                slewRateCfg.SlewRatekPaPerSeconds : opt.ControlSlewRateOption.SlewRate_kPa_sec_ForInternalCalc);
+            var slewRateValue = opt.ControlSlewRateOption.MaxRateEnable ? 
+                slewRateCfg.SlewRatekPaPerSeconds : opt.ControlSlewRateOption.SlewRate_kPa_sec_ForInternalCalc;
             // The reported rate is clamped to the board feature limits, e.g. a lower limit of 0.01
             // and an upper limit of 10 turn a stored 20 into 10 kPa/s.
             if (slewRateValue < featConfig.ControlRateLower_kPaPreSecond) slewRateValue = featConfig.ControlRateLower_kPaPreSecond;
@@ -123,8 +123,8 @@ namespace IXVOTRA.BLL.NngService
                 result.VentSlewRate.SlewRateType = (byte)(opt.VentSlewRateOption.MaxRateEnable ? 0 : 1);
 
                 var slewRateVentCfg = UserConfigManager.GetVentSlewRateConfig();
-                var slewRateValueVent = (double)(opt.VentSlewRateOption.MaxRateEnable ? 
-                    slewRateVentCfg.SlewRatekPaPerSeconds : opt.VentSlewRateOption.SlewRate_kPa_sec_ForInternalCalc);
+                var slewRateValueVent = opt.VentSlewRateOption.MaxRateEnable ? 
+                    slewRateVentCfg.SlewRatekPaPerSeconds : opt.VentSlewRateOption.SlewRate_kPa_sec_ForInternalCalc;
                 // The vent rate is clamped to the vent limits, not to the control limits.
                 if (slewRateValueVent < featConfig.VentRateLower_KPaPreSecond) slewRateValueVent = featConfig.VentRateLower_KPaPreSecond;
                 if (slewRateValueVent > featConfig.VentRateUpper_KPaPreSecond) slewRateValueVent = featConfig.VentRateUpper_KPaPreSecond;
@@ -252,8 +252,8 @@ namespace IXVOTRA.BLL.NngService
             hResult.Temperature       = TemperatureUnit.ConvertFromCelsius(heightCorrection.TemperatureValue, PersonalizationConfig.TUnit);
             // The fixed 0–50 °C window is expressed in the user's temperature unit and rounded to
             // 2 places, e.g. 32 to 122 when that unit is Fahrenheit.
-            hResult.TemperatureLowerLimit = Math.Round((double)TemperatureUnit.ConvertFromCelsius(0f, PersonalizationConfig.TUnit), 2);
-            hResult.TemperatureUpperLimit = Math.Round((double)TemperatureUnit.ConvertFromCelsius(50f, PersonalizationConfig.TUnit), 2);
+            hResult.TemperatureLowerLimit = Math.Round(TemperatureUnit.ConvertFromCelsius(0f, PersonalizationConfig.TUnit), 2);
+            hResult.TemperatureUpperLimit = Math.Round(TemperatureUnit.ConvertFromCelsius(50f, PersonalizationConfig.TUnit), 2);
             hResult.TemperatureUnitId = PersonalizationConfig.TUnit.Id;
             hResult.TemperatureUnitText = PersonalizationConfig.TUnit.Name;
             result.HeightCorrection = hResult;
@@ -400,9 +400,8 @@ namespace IXVOTRA.BLL.NngService
             if (Enum.TryParse<ZeroPointControlStrategy>(para.StringValue, out zStrategy) &&
                 Enum.IsDefined<ZeroPointControlStrategy>(zStrategy))
             {
-                ZeroPointControlStrategy zp = zStrategy;
                 var opt = ServiceManager.Controller.ControlOption.Clone();
-                opt.ZeroPointCtrlStrategy = zp;
+                opt.ZeroPointCtrlStrategy = zStrategy;
                 // Saved only if the controller accepted the new zero point strategy.
                 result = ServiceManager.Controller.SetControlOption(opt, false);
                 if (result)

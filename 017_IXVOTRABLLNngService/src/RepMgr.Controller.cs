@@ -207,8 +207,7 @@ namespace IXVOTRA.BLL.NngService
         static CalibrationRole GetCalibrationRole(NngCalibrationRole nngRole)
         {
             // Every role other than Calibration maps to Verification.
-            CalibrationRole role = nngRole == NngCalibrationRole.Calibration ? CalibrationRole.Calibration : CalibrationRole.Verification;
-            return role;
+            return nngRole == NngCalibrationRole.Calibration ? CalibrationRole.Calibration : CalibrationRole.Verification;
         }
 
         #region control range info

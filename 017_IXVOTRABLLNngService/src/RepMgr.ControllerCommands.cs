@@ -140,8 +140,7 @@ namespace IXVOTRA.BLL.NngService
         }
         private static NngStringModel GetControllerBoardConnectionState(NngCommMsg msg)
         {
-            NngStringModel nsm = new NngStringModel(ServiceManager.Controller.Board.ConnectionStatus.ToString());
-            return nsm;
+            return new NngStringModel(ServiceManager.Controller.Board.ConnectionStatus.ToString());
         }
         private static NngBooleanModel SetGasPumpExhaustProcess(NngCommMsg msg)
         {
@@ -226,11 +225,11 @@ namespace IXVOTRA.BLL.NngService
             mftSetting.FrontDoor_OpenWaitingTimeSeconds = ServiceManager.Controller.Feature.FrontDoor_OpenWaitingTimeSeconds;
             mftSetting.DrvLowPower = InterfaceManager.DrvLowpowerPWM;
             mftSetting.CPSAutoCheckEnable = ExtendInterfaceService.Instance.CPSAutomaticCheckingEnable;
-            var v0 = ServiceManager.Controller.ControlOption.Clone();
+            var controlOption = ServiceManager.Controller.ControlOption.Clone();
             // Every volume type other than non-parametric is reported as fixed.
-            mftSetting.VolumeTypeIsFixed = v0.VolumeType != VesselVolumeType.VOLUMENO_NOPARAMETRIC;
+            mftSetting.VolumeTypeIsFixed = controlOption.VolumeType != VesselVolumeType.VOLUMENO_NOPARAMETRIC;
             // The fixed volume is truncated to int, so 50.7 mL is reported as 50.
-            mftSetting.VolumeML = (int)v0.VolumeML_Fixed;
+            mftSetting.VolumeML = (int)controlOption.VolumeML_Fixed;
             // The range can be edited on every board category except Gas3000Seconds.
             mftSetting.EditControlPressureRangeEnable = ServiceManager.Controller.Board.Feature.BoardCategory == ControlBoardCategory.Gas3000Seconds ? false : true;
             mftSetting.SystemControlPressureRange.ControlPressureLower = ServiceManager.Controller.Feature.NominalControlPressureLower;
@@ -433,12 +432,12 @@ namespace IXVOTRA.BLL.NngService
         }
         private static NngBooleanModel StartBoardLiveData(NngCommMsg msg)
         {
-            ServiceManager.Controller.Board.LiveDataRunningMode = (int)LiveDataRunningMode.Start;
+            ServiceManager.Controller.Board.LiveDataRunningMode = LiveDataRunningMode.Start;
             return new NngBooleanModel(true);
         }
         private static NngBooleanModel StopBoardLiveData(NngCommMsg msg)
         {
-            ServiceManager.Controller.Board.LiveDataRunningMode = (int)LiveDataRunningMode.Stop;
+            ServiceManager.Controller.Board.LiveDataRunningMode = LiveDataRunningMode.Stop;
             return new NngBooleanModel(true);
         }
         /// <summary>
@@ -569,9 +568,7 @@ namespace IXVOTRA.BLL.NngService
             }
             // The controller result is reduced to success or failure, so its detail does not reach
             // the reply.
-            var uu = XResult.IsSuccess(ServiceManager.Controller.SetControl());
-
-            return new NngResultModel(uu);
+            return new NngResultModel(XResult.IsSuccess(ServiceManager.Controller.SetControl()));
         }
         /// <summary>
         /// 【SPC】【API】

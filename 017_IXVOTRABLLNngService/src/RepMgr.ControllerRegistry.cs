@@ -454,8 +454,7 @@ namespace IXVOTRA.BLL.NngService
         {
             // The source unit is fixed to kPa; the PressureUnit value is cast to Unit, so both
             // enums must keep the same numbering for kPa.
-            double ret = ServiceManager.Controller.Board.UnitConvert(pressure, (Unit)PressureUnit.kPa, des);
-            return ret;
+            return ServiceManager.Controller.Board.UnitConvert(pressure, (Unit)PressureUnit.kPa, des);
         }
 
         /// <summary>
@@ -468,8 +467,7 @@ namespace IXVOTRA.BLL.NngService
         {
             // Inverse of UnitConvertFromKPa; the kPa side is fixed and the caller supplies the
             // unit the value is currently in.
-            double ret = ServiceManager.Controller.Board.UnitConvert(pressure, source, (Unit)PressureUnit.kPa);
-            return ret;
+            return ServiceManager.Controller.Board.UnitConvert(pressure, source, (Unit)PressureUnit.kPa);
         }
 
         /// <summary>
@@ -483,16 +481,14 @@ namespace IXVOTRA.BLL.NngService
         {
             // Thin pass-through to the board's converter, so every conversion in this service uses
             // the same factors the controller uses.
-            double ret = ServiceManager.Controller.Board.UnitConvert(pressure, source, des);
-            return ret;
+            return ServiceManager.Controller.Board.UnitConvert(pressure, source, des);
         }
 
         internal static float UnitConvert(float pressure, Unit source, Unit des)
         {
             // The float overload goes to the board's float conversion, keeping float results from
             // passing through double.
-            float ret = ServiceManager.Controller.Board.UnitConvert(pressure, source, des);
-            return ret;
+            return ServiceManager.Controller.Board.UnitConvert(pressure, source, des);
         }
 
         /// <summary>

@@ -62,24 +62,24 @@ namespace IXVOTRA.BLL.NngService {
                     List<string> param = null;
                     bool isSpecialFlag = false;
 
-                    string[] tmpArry1 = diagnosisItem.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+                    string[] lines = diagnosisItem.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
 
-                    if (int.TryParse(tmpArry1.FirstOrDefault(o => o.StartsWith("ErrorCode:"))?.Replace("ErrorCode:", "").Trim(), out int tmperrorcode)) {
+                    if (int.TryParse(lines.FirstOrDefault(o => o.StartsWith("ErrorCode:"))?.Replace("ErrorCode:", "").Trim(), out int tmperrorcode)) {
                         errorcode = tmperrorcode;
                     } else {
                         continue;
                     }
 
-                    string triggerTypeStr = tmpArry1.FirstOrDefault(o => o.StartsWith("TriggerType:"))?.Replace("TriggerType: ", "").Trim();
+                    string triggerTypeStr = lines.FirstOrDefault(o => o.StartsWith("TriggerType:"))?.Replace("TriggerType: ", "").Trim();
                     if (triggerTypeStr == "+") {
                         triggerType = TriggerType.Active;
-                        string paramStr = tmpArry1.FirstOrDefault(o => o.StartsWith("Params: "))?.Replace("Params: ", "").Trim();
+                        string paramStr = lines.FirstOrDefault(o => o.StartsWith("Params: "))?.Replace("Params: ", "").Trim();
                         if (paramStr != null && paramStr.EndsWith(",")) {
                             paramStr = paramStr.Substring(0, paramStr.Length - 1);
                         }
                         param = paramStr?.Split("^", StringSplitOptions.RemoveEmptyEntries)?.ToList();
 
-                        string SpecialFlagStr = tmpArry1.FirstOrDefault(o => o.StartsWith("SpecialFlag:"))?.Replace("SpecialFlag:", "").Trim();
+                        string SpecialFlagStr = lines.FirstOrDefault(o => o.StartsWith("SpecialFlag:"))?.Replace("SpecialFlag:", "").Trim();
                         if (!string.IsNullOrEmpty(SpecialFlagStr)) {
                             if (bool.TryParse(SpecialFlagStr, out bool tmpSpecialFlag)) {
                                 isSpecialFlag = tmpSpecialFlag;
@@ -91,7 +91,7 @@ namespace IXVOTRA.BLL.NngService {
                         continue;
                     }
 
-                    if (DateTime.TryParse(tmpArry1.FirstOrDefault(o => o.StartsWith("DateTime:"))?.Replace("DateTime: ", "").Trim(), out DateTime tmpDateTime)) {
+                    if (DateTime.TryParse(lines.FirstOrDefault(o => o.StartsWith("DateTime:"))?.Replace("DateTime: ", "").Trim(), out DateTime tmpDateTime)) {
                         dateTime = tmpDateTime;
                     } else {
                         continue;
@@ -133,13 +133,13 @@ namespace IXVOTRA.BLL.NngService {
         }
 
         private static NngIntgerModel GetPressureMedium(NngCommMsg msg) {
-            int nngIntgerModel = (int)ServiceManager.Controller.Feature.Medium;
-            return new NngIntgerModel(nngIntgerModel);
+            int medium = (int)ServiceManager.Controller.Feature.Medium;
+            return new NngIntgerModel(medium);
         }
 
         private static NngBooleanModel ProcessDiagnosticUIOpen(NngCommMsg msg) {
-            NngByteModel nngIntgerModel = msg.GetNngModel<NngByteModel>();
-            SystemPubService.ProcessDiagnosticUIOpen(nngIntgerModel.ByteValue);
+            NngByteModel nngByteModel = msg.GetNngModel<NngByteModel>();
+            SystemPubService.ProcessDiagnosticUIOpen(nngByteModel.ByteValue);
             return new NngBooleanModel(true);
         }
 
@@ -193,8 +193,7 @@ namespace IXVOTRA.BLL.NngService {
 
         private static NngIntgerModel GetPowerOnSeflTestProgress(NngCommMsg msg) {
             SystemInfo systemInfo = ServiceManager.DelGetSystemInfo();
-            NngIntgerModel buffer = new NngIntgerModel(systemInfo.PowerOnSeflTestProgress > 100 ? 100 : systemInfo.PowerOnSeflTestProgress);
-            return buffer;
+            return new NngIntgerModel(systemInfo.PowerOnSeflTestProgress > 100 ? 100 : systemInfo.PowerOnSeflTestProgress);
         }
 
         private static NngStringModel GetAuthorizationIDCode(NngCommMsg arg) {

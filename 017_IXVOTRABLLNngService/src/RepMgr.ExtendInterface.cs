@@ -217,19 +217,19 @@ internal partial class RepMgr
 
         if (!string.IsNullOrEmpty(doName) && ExtendInterfaceService.Instance.DOs.ContainsKey(doName))
         {
-            var board = ExtendInterfaceService.Instance.DOs[doName];
+            var doInterface = ExtendInterfaceService.Instance.DOs[doName];
             // A remote request is honoured only when the output runs in remote-control mode; a
             // local request needs manual mode or a suspended service.
             if (model.IsRemoteMode)
             {
-                if (board.RunningMode.Mode == ExtendInterfaceRunningMode.Manual_RemoteControl)
-                    result = board.SetStatus(model.IsOn);
+                if (doInterface.RunningMode.Mode == ExtendInterfaceRunningMode.Manual_RemoteControl)
+                    result = doInterface.SetStatus(model.IsOn);
                 else
                     result = false;
             }
-            else if (board.RunningMode.Mode == ExtendInterfaceRunningMode.Manual ||
+            else if (doInterface.RunningMode.Mode == ExtendInterfaceRunningMode.Manual ||
                      ExtendInterfaceService.Instance.IsSuspend)
-                result = board.SetStatus(model.IsOn);
+                result = doInterface.SetStatus(model.IsOn);
             else
                 result = false;
         }

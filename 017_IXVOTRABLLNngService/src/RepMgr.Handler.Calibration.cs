@@ -262,7 +262,7 @@ namespace IXVOTRA.BLL.NngService
                 if (GasControlBoard.Instance.IPMH.IsOnline)
                 {
                     TelveriaPressureModule pm = GasControlBoard.Instance.IPMH;
-                    double range_lrv = 0;
+                    double rangeUrv_kPa = 0;
                     PressureUnit headUnit = ServiceManager.Controller.PressureUnit;
 
                     PressureUnit rangeUnit = pm.Channel.UnionRange.Unit as PressureUnit;
@@ -275,17 +275,17 @@ namespace IXVOTRA.BLL.NngService
                     // Works in gauge kPa, using 100 kPa as the absolute-to-gauge offset, with a
                     // floor of 100 kPa. Example: a 700 kPa gauge URV gives min 700 and max
                     // max(770, 800) = 800. If the module's own type is absolute, both gain 100.
-                    range_lrv = UnitConvertToKPa(pm.Channel.UnionRange.URV, rangeUnit);
+                    rangeUrv_kPa = UnitConvertToKPa(pm.Channel.UnionRange.URV, rangeUnit);
                     if (pm.Channel.UnionRange.PType == Obdalio.Core.PressureType.Absolute)
                     {
-                        range_lrv -= 100;
+                        rangeUrv_kPa -= 100;
                     }
-                    if (range_lrv < 100d)
+                    if (rangeUrv_kPa < 100d)
                     {
-                        range_lrv = 100d;
+                        rangeUrv_kPa = 100d;
                     }
 
-                    double min_range = range_lrv;
+                    double min_range = rangeUrv_kPa;
                     if (rangUnitPType == Obdalio.Core.PressureType.Absolute)
                     {
                         min_range += 100;
@@ -293,7 +293,7 @@ namespace IXVOTRA.BLL.NngService
 
                     // The upper bound is the larger of +10% and +100 kPa. So the +100 term wins
                     // for ranges below 1000 kPa.
-                    double max_range = Math.Max(range_lrv * 1.1, range_lrv + 100);
+                    double max_range = Math.Max(rangeUrv_kPa * 1.1, rangeUrv_kPa + 100);
                     if (rangUnitPType == Obdalio.Core.PressureType.Absolute)
                     {
                         max_range += 100;

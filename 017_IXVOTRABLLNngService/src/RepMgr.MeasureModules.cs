@@ -108,37 +108,34 @@ namespace IXVOTRA.BLL.NngService
                 }
             }
             // Both stay 0 when a multirange module fails to report its range.
-            double orange = 0, mrange = 0;
+            double oranLrv = 0, oranUrv = 0;
             if (pm.Channel.IsMultirange)
             {
                 // The module reports its range in its own unit and pressure type, so it is
                 // converted to the selected unit first.
-                if(pm.PMCommands.GetRange(out float urv, out float lrv, out int unitId, out PressureType pType,out double uncertainty))
+                if(pm.PMCommands.GetRange(out float lower, out float upper, out int unitId, out PressureType pType,out double uncertainty))
                 {
-                    orange = UnitConvert(urv, Units.GetUnitById(unitId), selectedUnit);
-                    mrange = UnitConvert(lrv, Units.GetUnitById(unitId), selectedUnit);
+                    oranLrv = UnitConvert(lower, Units.GetUnitById(unitId), selectedUnit);
+                    oranUrv = UnitConvert(upper, Units.GetUnitById(unitId), selectedUnit);
                     // Moves between absolute and gauge by a fixed 100 kPa offset converted into
                     // the selected unit. A range of 100..800 kPa absolute shown on a gauge channel
                     // becomes 0..700 kPa.
                     if(pm.Channel.PType!=pType && pType==PressureType.Absolute)
                     {
-                        orange -= UnitConvertFromKPa(100.0, selectedUnit);
-                        mrange -= UnitConvertFromKPa(100.0, selectedUnit);
+                        oranLrv -= UnitConvertFromKPa(100.0, selectedUnit);
+                        oranUrv -= UnitConvertFromKPa(100.0, selectedUnit);
                     }
                     else if (pm.Channel.PType != pType && pm.Channel.PType== PressureType.Absolute)
                     {
-                        orange += UnitConvertFromKPa(100.0, selectedUnit);
-                        mrange += UnitConvertFromKPa(100.0, selectedUnit);
+                        oranLrv += UnitConvertFromKPa(100.0, selectedUnit);
+                        oranUrv += UnitConvertFromKPa(100.0, selectedUnit);
                     }
                 }
             }
             else
             {
-                // In this branch mrange holds the upper value and orange the lower. OranLRV and
-                // OranURV below therefore receive them in the reverse order of the multirange
-                // branch.
-                mrange = pm.Channel.Range.URV;
-                orange = pm.Channel.Range.LRV;
+                oranUrv = pm.Channel.Range.URV;
+                oranLrv = pm.Channel.Range.LRV;
             }
             return new NngMeasureSetupInfoModule
             {
@@ -149,8 +146,8 @@ namespace IXVOTRA.BLL.NngService
                 PUnitId = unitid,
                 ModuleLRV = Math.Round(minrange, dec),
                 ModuleURV = Math.Round(maxrange, dec),
-                OranLRV = Obdalio.DotNetEx.XMath.RoundRangeValue(orange, dec),
-                OranURV = Obdalio.DotNetEx.XMath.RoundRangeValue(mrange, dec)
+                OranLRV = Obdalio.DotNetEx.XMath.RoundRangeValue(oranLrv, dec),
+                OranURV = Obdalio.DotNetEx.XMath.RoundRangeValue(oranUrv, dec)
             };
         }
     }

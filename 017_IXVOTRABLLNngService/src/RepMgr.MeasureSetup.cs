@@ -297,9 +297,7 @@ namespace IXVOTRA.BLL.NngService
                     SetRangeUnit(pfitem,
                         moduleInfo.MeasureSetupInfo.UnitId);
 
-                    // The wire pressure type is mapped to the core enum by name. A name with no
-                    // core counterpart throws, and nothing here catches it.
-                    Obdalio.Core.PressureType ptype = (Obdalio.Core.PressureType)Enum.Parse(typeof(Obdalio.Core.PressureType), moduleInfo.PressureType.ToString());
+                    Obdalio.Core.PressureType ptype = moduleInfo.PressureType;
                     // The unit is read back from pfitem after SetRangeUnit, so the parameters keep
                     // the newly set unit and only the type and resolution change.
                     pfitem.SetParameters(ptype, pfitem.PUnit,

@@ -175,9 +175,7 @@ namespace IXVOTRA.BLL.NngService
                 LogHelper.Error(ex);
                 result = false;
             }
-            var msgReturn = new NngBooleanModel(result);
-
-            return msgReturn;
+            return new NngBooleanModel(result);
         }
 
         [SupportedOSPlatform("Windows10.0.15086.0")]
@@ -258,8 +256,7 @@ namespace IXVOTRA.BLL.NngService
             {
                 LogHelper.Error(ex);
             }
-            var msgReturn = wlanPoints;
-            return msgReturn;
+            return wlanPoints;
         }
 
         [SupportedOSPlatform("Windows10.0.15086.0")]
@@ -377,8 +374,7 @@ namespace IXVOTRA.BLL.NngService
                 LogHelper.Error(ex);
                 result = false;
             }
-            var msgReturn = new NngBooleanModel(result);
-            return msgReturn;
+            return new NngBooleanModel(result);
         }
 
         static string QuoteProfileName(string name)

@@ -193,8 +193,7 @@ namespace IXVOTRA.BLL.NngService
         private static NngBooleanModel GetAutoRunRDPServer(NngCommMsg msg)
         {
             PersonalizationConfig personalization = UserConfigManager.GetPersonalizationConfig();
-            NngBooleanModel ret = new NngBooleanModel(personalization.AutoRunRDPServer);
-            return ret;
+            return new NngBooleanModel(personalization.AutoRunRDPServer);
         }
         private static NngBooleanModel SetAutoRunRDPServer(NngCommMsg msg)
         {

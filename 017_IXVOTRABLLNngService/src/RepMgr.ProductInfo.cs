@@ -577,10 +577,10 @@ namespace IXVOTRA.BLL.NngService
         }
         private static NngDiagnosisCollections GetFactorysDiagnosis(NngCommMsg msg)
         {
-            NngDiagnosisCollections userDiagnosis = GetDiagnosis("..\\\\..\\\\..\\\\Logs\\\\DiagnosisLogs\\\\\\factorys");
+            NngDiagnosisCollections factoryDiagnosis = GetDiagnosis("..\\\\..\\\\..\\\\Logs\\\\DiagnosisLogs\\\\\\factorys");
             // 后台根据需求进行排序
-            userDiagnosis.DiagnosisList = userDiagnosis.DiagnosisList.OrderByDescending(o => o.ExceptionDateTime).ToList();
-            return userDiagnosis;
+            factoryDiagnosis.DiagnosisList = factoryDiagnosis.DiagnosisList.OrderByDescending(o => o.ExceptionDateTime).ToList();
+            return factoryDiagnosis;
         }
         /// <summary>
         /// This takes effect for the running process only; nothing is saved to config.

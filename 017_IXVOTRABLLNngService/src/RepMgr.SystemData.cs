@@ -63,25 +63,23 @@ namespace IXVOTRA.BLL.NngService
         private static NngSystemTime GetSystemTime(NngCommMsg arg)
         {
             var time = TimeUtil.GetLocalTime();
-            var ret = new NngSystemTime()
+            return new NngSystemTime()
             {
                 Hour = time.Hour,
                 Minute = time.Minute,
                 Second = time.Second
             };
-            return ret;
         }
 
         private static NngSystemDate GetSystemDate(NngCommMsg arg)
         {
             var time = TimeUtil.GetLocalTime();
-            var ret = new NngSystemDate()
+            return new NngSystemDate()
             {
                 Day = time.Day,
                 Month = time.Month,
                 Year = time.Year
             };
-            return ret;
         }
 
         private static NngBooleanModel SetSystemTime(NngCommMsg msg)
@@ -243,9 +241,7 @@ namespace IXVOTRA.BLL.NngService
         private static NngStringModel GetTheme(NngCommMsg msg)
         {
             var cfg = UserConfigManager.GetPersonalizationConfig();
-            NngStringModel nnTheme = new(cfg.Theme.ToString());
-
-            return nnTheme;
+            return new NngStringModel(cfg.Theme.ToString());
         }
 
         private static NngBooleanModel SetLanguage(NngCommMsg arg)

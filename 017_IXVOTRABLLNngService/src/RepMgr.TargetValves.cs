@@ -74,9 +74,7 @@ namespace IXVOTRA.BLL.NngService
 
             // The "as" cast gives null when the id names a unit that is not a PressureUnit.
             PressureUnit pUnit = Units.GetUnitById(paras.UnitId) as PressureUnit;
-            // The enum is parsed from the value's name, so the incoming PType must match a
-            // PressureType member name; Enum.Parse throws otherwise.
-            PressureType pPType = (PressureType)Enum.Parse(typeof(PressureType), paras.PType.ToString());
+            PressureType pPType = paras.PType;
             bool StateStrict = true;
 
             //增益模式下，如果当前未控制，忽略有效状态。
@@ -119,8 +117,7 @@ namespace IXVOTRA.BLL.NngService
             }
             //常规设置目标压力
             bool flag = ServiceManager.Controller.SetControl(pPType, paras.TargetValue, pUnit, StateStrict).IsSuccess();
-            var msgResult = new NngResultModel(flag);
-            return msgResult;
+            return new NngResultModel(flag);
         }
 
         /// <summary>
@@ -264,7 +261,7 @@ namespace IXVOTRA.BLL.NngService
             double realValueLrv = UnitConvertToKPa(paras.Lrv, UnitS);
             double realValueUrv = UnitConvertToKPa(paras.Urv, UnitS);
 
-            PressureType pType = (PressureType)Enum.Parse(typeof(PressureType), paras.PType.ToString());
+            PressureType pType = paras.PType;
             opt.SetpointLimits.SetLowerValue(realValueLrv, pType);
             opt.SetpointLimits.SetUpperValue(realValueUrv, pType);
 
@@ -653,9 +650,9 @@ namespace IXVOTRA.BLL.NngService
             NngFloatModel paras = msg.GetNngModel<NngFloatModel>();
             // Starts from the current gas outputs, so only VIn changes and the other outputs are
             // sent again as they are.
-            NngComm.BusinessModel.Controller.NngGasControlOutput paras2 = GetGasControlOutput();
-            paras2.VIn = paras.FloatModel;
-            bool result = SetGasControlOutput(paras2);
+            NngComm.BusinessModel.Controller.NngGasControlOutput output = GetGasControlOutput();
+            output.VIn = paras.FloatModel;
+            bool result = SetGasControlOutput(output);
             return new NngBooleanModel(result);
         }
 
@@ -667,10 +664,10 @@ namespace IXVOTRA.BLL.NngService
         static NngBooleanModel SetGasControlOutput_VOut(NngCommMsg msg)
         {
             NngFloatModel paras = msg.GetNngModel<NngFloatModel>();
-            NngComm.BusinessModel.Controller.NngGasControlOutput paras2 = GetGasControlOutput();
+            NngComm.BusinessModel.Controller.NngGasControlOutput output = GetGasControlOutput();
             // Only VOut changes; the other gas outputs are sent again with their current values.
-            paras2.VOut = paras.FloatModel;
-            bool result = SetGasControlOutput(paras2);
+            output.VOut = paras.FloatModel;
+            bool result = SetGasControlOutput(output);
             return new NngBooleanModel(result);
         }
 
@@ -682,11 +679,11 @@ namespace IXVOTRA.BLL.NngService
         static NngBooleanModel SetGasControlOutput_Pump(NngCommMsg msg)
         {
             NngFloatModel paras = msg.GetNngModel<NngFloatModel>();
-            NngComm.BusinessModel.Controller.NngGasControlOutput paras2 = GetGasControlOutput();
+            NngComm.BusinessModel.Controller.NngGasControlOutput output = GetGasControlOutput();
             // Only the pump output changes; the other gas outputs are sent again with their
             // current values.
-            paras2.Pump = paras.FloatModel;
-            bool result = SetGasControlOutput(paras2);
+            output.Pump = paras.FloatModel;
+            bool result = SetGasControlOutput(output);
             return new NngBooleanModel(result);
         }
 
@@ -698,11 +695,11 @@ namespace IXVOTRA.BLL.NngService
         static NngBooleanModel SetGasControlOutput_Vent(NngCommMsg msg)
         {
             NngBooleanModel paras = msg.GetNngModel<NngBooleanModel>();
-            NngComm.BusinessModel.Controller.NngGasControlOutput paras2 = GetGasControlOutput();
+            NngComm.BusinessModel.Controller.NngGasControlOutput output = GetGasControlOutput();
             // Only the vent valve changes; the other gas outputs are sent again with their current
             // values.
-            paras2.VVent = paras.BooleanValue;
-            bool result = SetGasControlOutput(paras2);
+            output.VVent = paras.BooleanValue;
+            bool result = SetGasControlOutput(output);
             return new NngBooleanModel(result);
         }
 

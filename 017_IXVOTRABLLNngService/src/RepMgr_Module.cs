@@ -226,11 +226,9 @@ namespace IXVOTRA.BLL.NngService
 
         private static NngUnits GetRangeUnits(NngCommMsg msg)
         {
-            var result = new NngUnits();
             var nn = msg.GetNngModel<NngStringModel>();
             var functionalItem = GetPressureFunctionalItemById(nn.StringValue);
-            result = GetRangeUnits(functionalItem);
-            return result;
+            return GetRangeUnits(functionalItem);
         }
 
         private static NngBooleanModel SetRangeUnit(NngCommMsg msg)

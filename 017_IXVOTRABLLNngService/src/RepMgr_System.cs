@@ -212,7 +212,7 @@ internal partial class RepMgr
         // Each field is copied onto a fresh transport model, so the reply never hands out the
         // stored config object itself.
         var config = MfrConfigManager.GetProductFeatureConfig().Const850Config;
-        var result = new NngConST850Config()
+        return new NngConST850Config()
         {
             IsExpansionInterfaceEnabled = config.IsExpansionInterfaceEnabled,
             IsCC30Enabled = config.IsCC30Enabled,
@@ -221,7 +221,6 @@ internal partial class RepMgr
             AllowedPrecisionLowLimit = config.AllowedPrecisionLowLimit,
             AllowedPrecisionHighLimit = config.AllowedPrecisionHighLimit,
         };
-        return result;
     }
 
 

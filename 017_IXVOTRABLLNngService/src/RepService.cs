@@ -21,7 +21,7 @@ internal class RepService : ServiceBase
 {
 	private sealed class _Entity
 	{
-		public static Lazy<RepService> Entity { get; } = new Lazy<RepService>((Func<RepService>)(() => new RepService()));
+		public static Lazy<RepService> Entity { get; } = new Lazy<RepService>(() => new RepService());
 	}
 
 	private bool initialized = false;

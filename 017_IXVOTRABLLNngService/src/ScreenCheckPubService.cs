@@ -10,7 +10,7 @@ internal class ScreenCheckPubService : ServiceBase
 {
 	private sealed class _Entity
 	{
-		public static Lazy<ScreenCheckPubService> Entity { get; } = new Lazy<ScreenCheckPubService>((Func<ScreenCheckPubService>)(() => new ScreenCheckPubService()));
+		public static Lazy<ScreenCheckPubService> Entity { get; } = new Lazy<ScreenCheckPubService>(() => new ScreenCheckPubService());
 	}
 
 	/// <summary>

@@ -70,9 +70,7 @@ namespace IXVOTRA.NngClient
         internal static NngCommMsg SendAndReceive(MethodName methodName, SerializeType serializeType = SerializeType.MessagePack)
         {
             // Requests without a body send an empty object as the model.
-            NngCommMsg nngMsg = SendAndReceive<Object>(methodName, new object(), serializeType);
-
-            return nngMsg;
+            return SendAndReceive<Object>(methodName, new object(), serializeType);
         }
 
         internal static NngCommMsg SendAndReceive<T>(MethodName methodName, T model, SerializeType serializeType = SerializeType.MessagePack)

@@ -59,24 +59,24 @@ namespace IXVOTRA.BLL.Test
             var c = sender as System.Windows.Forms.DataVisualization.Charting.Chart;
             if (c != null)
             {
-                var chart = c.ChartAreas[0];
-                var minx = chart.AxisX.ScaleView.ViewMinimum;
-                var maxx = chart.AxisX.ScaleView.ViewMaximum;
-                var miny = chart.AxisY.ScaleView.ViewMinimum;
-                var maxy = chart.AxisY.ScaleView.ViewMaximum;
+                var chartArea = c.ChartAreas[0];
+                var minx = chartArea.AxisX.ScaleView.ViewMinimum;
+                var maxx = chartArea.AxisX.ScaleView.ViewMaximum;
+                var miny = chartArea.AxisY.ScaleView.ViewMinimum;
+                var maxy = chartArea.AxisY.ScaleView.ViewMaximum;
                 // A wheel-up trims 10% of the visible span from each end; a view of 0–100 becomes
                 // 10–90. Any wheel-down resets the zoom fully rather than stepping back out.
                 var zx = (maxx - minx) * 0.1;
                 var zy = (maxy - miny) * 0.1;
                 if (e.Delta > 0)
                 {
-                    chart.AxisX.ScaleView.Zoom(minx + zx, maxx - zx);
-                    chart.AxisY.ScaleView.Zoom(miny + zy, maxy - zy);
+                    chartArea.AxisX.ScaleView.Zoom(minx + zx, maxx - zx);
+                    chartArea.AxisY.ScaleView.Zoom(miny + zy, maxy - zy);
                 }
                 else
                 {
-                    chart.AxisX.ScaleView.ZoomReset();
-                    chart.AxisY.ScaleView.ZoomReset();
+                    chartArea.AxisX.ScaleView.ZoomReset();
+                    chartArea.AxisY.ScaleView.ZoomReset();
                 }
             }
         }

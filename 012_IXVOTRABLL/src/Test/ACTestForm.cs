@@ -547,15 +547,15 @@ namespace IXVOTRA.BLL.Test
                 return;
             }
 
-            var b = byte.Parse(arr[0]);
-            var f1 = float.Parse(arr[1]);
-            var f2 = float.Parse(arr[2]);
-            var f3 = float.Parse(arr[3]);
-            var f4 = float.Parse(arr[4]);
-            var f5 = float.Parse(arr[5]);
-            var f6 = float.Parse(arr[6]);
+            var switchingValves = byte.Parse(arr[0]);
+            var vInL = float.Parse(arr[1]);
+            var vOutL = float.Parse(arr[2]);
+            var vInH = float.Parse(arr[3]);
+            var vOutH = float.Parse(arr[4]);
+            var pumpValue = float.Parse(arr[5]);
+            var pistonValue = float.Parse(arr[6]);
 
-            Commands.SetValvesStatus( b,  f1,  f2,  f3,  f4,  f5, f6);
+            Commands.SetValvesStatus( switchingValves,  vInL,  vOutL,  vInH,  vOutH,  pumpValue, pistonValue);
         }
     }
 }

@@ -32,8 +32,7 @@ namespace IXVOTRA.NngClient.API
         {
             // Every call is a blocking request and reply, made on the caller's thread.
             var commMsg = ReqClient.SendAndReceive(MethodName.GetControlSetupInfo, SerializeType.JsonSerialize);
-            var controlSetupInfo = commMsg.GetNngModel<NngControlSetupInfo>();
-            return controlSetupInfo;
+            return commMsg.GetNngModel<NngControlSetupInfo>();
         }
 
         /// <summary>
@@ -1436,8 +1435,7 @@ namespace IXVOTRA.NngClient.API
         public static NngTargetInfo GetTargetInfo()
         {
             var commMsg = ReqClient.SendAndReceive(MethodName.GetTargetInfo, SerializeType.JsonSerialize);
-            var targetInfo = commMsg.GetNngModel<NngTargetInfo>();
-            return targetInfo;
+            return commMsg.GetNngModel<NngTargetInfo>();
 
         }
 
@@ -1587,8 +1585,7 @@ namespace IXVOTRA.NngClient.API
         public static NngControlRangeInfo GetRangeInfo()
         {
             var commMsg = ReqClient.SendAndReceive(MethodName.GetRangeInfo, SerializeType.JsonSerialize);
-            var rangeInfo = commMsg.GetNngModel<NngControlRangeInfo>();
-            return rangeInfo;
+            return commMsg.GetNngModel<NngControlRangeInfo>();
         }
 
         /// <summary>
@@ -1745,8 +1742,7 @@ namespace IXVOTRA.NngClient.API
             var commMsg = ReqClient.SendAndReceive(MethodName.GetControlSerialNumber, SerializeType.JsonSerialize);
             // This reads StringValue straight from the model, so a missing model throws here
             // instead of returning null.
-            var nngSerialNumber = commMsg.GetNngModel<NngStringModel>().StringValue;
-            return nngSerialNumber;
+            return commMsg.GetNngModel<NngStringModel>().StringValue;
         }
 
 
@@ -1986,8 +1982,7 @@ namespace IXVOTRA.NngClient.API
         public static NngControllerValveStatus GetControllerLiquidValveStatus()
         {
             var commMsg = ReqClient.SendAndReceive(MethodName.GetControllerLiquidValveStatus, SerializeType.JsonSerialize);
-            var status = commMsg.GetNngModel<NngControllerValveStatus>();
-            return status;
+            return commMsg.GetNngModel<NngControllerValveStatus>();
         }
 
         /// <summary>

@@ -163,8 +163,7 @@ namespace IXVOTRA.NngClient.API
 
             // Unlike the neighbouring getters, this passes the nullable model through unchanged,
             // so a null result reaches the caller directly.
-            var ret = msg.GetNngModel<NngElectricalCalibrationPoints>();
-            return ret;
+            return msg.GetNngModel<NngElectricalCalibrationPoints>();
         }
 
         /// <summary>

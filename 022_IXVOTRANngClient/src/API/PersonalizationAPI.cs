@@ -73,8 +73,7 @@ namespace IXVOTRA.NngClient.API
 
             // Nullable at runtime despite the non-nullable return type; the ! only silences the
             // compiler warning.
-            var ret = msg.GetNngModel<NngVolumeInfo>()!;
-            return ret;
+            return msg.GetNngModel<NngVolumeInfo>()!;
         }
 
         /// <summary>
@@ -210,8 +209,7 @@ namespace IXVOTRA.NngClient.API
         public static NngDateTimeFormat GetDateTimeFormat()
         {
             var msg = ReqClient.SendAndReceive(MethodName.GetDateTimeFormat, SerializeType.Json);
-            var dateTimeFormat = msg.GetNngModel<NngDateTimeFormat>()!;
-            return dateTimeFormat;
+            return msg.GetNngModel<NngDateTimeFormat>()!;
         }
 
         /// <summary>
@@ -260,8 +258,7 @@ namespace IXVOTRA.NngClient.API
         public static NngSystemDate? GetSystemDate()
         {
             var msg = ReqClient.SendAndReceive(MethodName.GetSystemDate, SerializeType.Json);
-            var systemDate = msg.GetNngModel<NngSystemDate>()!;
-            return systemDate;
+            return msg.GetNngModel<NngSystemDate>()!;
            
         }
 
@@ -290,8 +287,7 @@ namespace IXVOTRA.NngClient.API
         public static NngSystemTime? GetSystemTime()
         {
             var msg = ReqClient.SendAndReceive(MethodName.GetSystemTime, SerializeType.Json);
-            var systemTime = msg.GetNngModel<NngSystemTime>()!;
-            return systemTime;
+            return msg.GetNngModel<NngSystemTime>()!;
         }
 
         /// <summary>
@@ -302,8 +298,7 @@ namespace IXVOTRA.NngClient.API
         public static NngBrightness? GetBrightness()
         {
             var msg = ReqClient.SendAndReceive(MethodName.SysSettings_GetBrightness, SerializeType.Json);
-            var data = msg.GetNngModel<NngBrightness>()!;
-            return data;
+            return msg.GetNngModel<NngBrightness>()!;
         }
 
         /// <summary>

@@ -121,8 +121,7 @@ namespace IXVOTRA.NngClient.API
             NngCommMsg msg = ReqClient.SendAndReceive(MethodName.GetAutoTuneSupplyRange, SerializeType.Json);
             // Dereferences the model at once, so a missing reply throws instead of returning null.
             // The range is returned as an unparsed string.
-            var ret = msg.GetNngModel<NngStringModel>()!.StringValue;
-            return ret;
+            return msg.GetNngModel<NngStringModel>()!.StringValue;
         }
         /// <summary>
         /// 获取方案负压压强.
@@ -133,8 +132,7 @@ namespace IXVOTRA.NngClient.API
         {
             // 发送nng
             NngCommMsg msg = ReqClient.SendAndReceive(MethodName.GetAutoTuneVaccumRange, SerializeType.Json);
-            var ret = msg.GetNngModel<NngStringModel>()!.StringValue;
-            return ret;
+            return msg.GetNngModel<NngStringModel>()!.StringValue;
         }
 
         /// <summary>
@@ -178,8 +176,7 @@ namespace IXVOTRA.NngClient.API
         {
             var res = ReqClient.SendAndReceive(MethodName.GetModuleHeightCorrection, SerializeType.Json);
 
-            var data = res.GetNngModel<NngHeightCorrection>()!;
-            return data;
+            return res.GetNngModel<NngHeightCorrection>()!;
         }
 
         /// <summary>
@@ -294,9 +291,7 @@ namespace IXVOTRA.NngClient.API
             LiveData data = ControllerAPI.GetLiveData();
             double atmKpaAbs = data.ATM_kPa_Abs;
             PressureType ptype = data.PType;
-            double cur = UnitConvertHelper.UnitConvert(value, source, des, ptype, atmKpaAbs);
-          
-            return cur;
+            return UnitConvertHelper.UnitConvert(value, source, des, ptype, atmKpaAbs);
           
         }
 
@@ -314,9 +309,7 @@ namespace IXVOTRA.NngClient.API
             LiveData data = ControllerAPI.GetLiveData();
             double atmKpaAbs = data.ATM_kPa_Abs;
             PressureType ptype = data.PType;
-            float cur = UnitConvertHelper.UnitConvert(value, source, des, ptype, atmKpaAbs);
-
-            return cur;
+            return UnitConvertHelper.UnitConvert(value, source, des, ptype, atmKpaAbs);
 
         }
 

@@ -71,8 +71,7 @@ namespace IXVOTRA.NngClient.API
         public static NngCustomStabilityThreshold GetCustomStabilityThreshold()
         {
             var msg = ReqClient.SendAndReceive(MethodName.GetCustomStabilityThreshold, SerializeType.JSON);
-            var val = msg.GetNngModel<NngCustomStabilityThreshold>();
-            return val;
+            return msg.GetNngModel<NngCustomStabilityThreshold>();
         }
 
         /// <summary>

@@ -671,8 +671,7 @@ namespace IXVOTRA.NngClient.API
 
         public static NngAuthorizationInfo ReadAuthorizationInfo()
         {
-            var msg = ReqClient.SendAndReceive(MethodName.ReadAuthorizationInfo).GetNngModel<NngAuthorizationInfo>();
-            return msg;
+            return ReqClient.SendAndReceive(MethodName.ReadAuthorizationInfo).GetNngModel<NngAuthorizationInfo>();
         }
 
         public static bool SetAuthorizationInfo(NngAuthorizationInfo info)
@@ -924,15 +923,12 @@ namespace IXVOTRA.NngClient.API
         }
 
         /// <summary>
-        /// The initial instance is always overwritten by the reply model, so the result can still
-        /// be null.
+        /// The reply model, which can be null.
         /// </summary>
         public static NngConST850Config GetConst850Config()
         {
-            NngConST850Config configList = new NngConST850Config();
             var msg = ReqClient.SendAndReceive(MethodName.GetConST850Config, SerializeType.MsgPack);
-            configList = msg.GetNngModel<NngConST850Config>();
-            return configList;
+            return msg.GetNngModel<NngConST850Config>();
         }
 
         public static NngExtendInterfaceCPSOption GetExtendInterfaceCPSOption()

@@ -15,7 +15,7 @@ namespace Obdalio.Message.NNG.CommMsg
         public NngPubSubCommMsg(byte headerLen, byte flag, string topic, byte[] payLoad)
         {
             this.TopicStr = topic;
-            this.HeaderLen = Convert.ToByte(headerLen);
+            this.HeaderLen = headerLen;
             this.Flag = flag;
             this.Payload = payLoad;
         }

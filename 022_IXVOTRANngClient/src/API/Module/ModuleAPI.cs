@@ -26,8 +26,7 @@ namespace IXVOTRA.NngClient.API.Module
         public static NngUnits GetCurrentRangeUnits()
         {
             var msg = ReqClient.SendAndReceive(MethodName.GetCurrentRangeUnits);
-            var retObj = msg.GetNngModel<NngUnits>();
-            return retObj;
+            return msg.GetNngModel<NngUnits>();
         }
 
         /// <summary>
@@ -63,8 +62,7 @@ namespace IXVOTRA.NngClient.API.Module
         {
             NngStringModel param = new(rangeId);
             var msg = ReqClient.SendAndReceive(MethodName.GetRangeUnits, param);
-            var retObj = msg.GetNngModel<NngUnits>();
-            return retObj;
+            return msg.GetNngModel<NngUnits>();
         }
 
         /// <summary>
@@ -105,9 +103,7 @@ namespace IXVOTRA.NngClient.API.Module
             
             // The null-conditional call returns null when no reply message comes back. That is why
             // the return type is nullable, unlike the other getters in this class.
-            var customUnitsModel = ReqClient.SendAndReceive(MethodName.GetCurrentPressureUnitList)?.GetNngModel<NngCustomPressureUnitList>();
-
-            return customUnitsModel;
+            return ReqClient.SendAndReceive(MethodName.GetCurrentPressureUnitList)?.GetNngModel<NngCustomPressureUnitList>();
         }
 
 
@@ -148,9 +144,7 @@ namespace IXVOTRA.NngClient.API.Module
         /// <returns></returns>
         public static NngUnits GetRateUnits()
         {
-            var flowRateUnits = ReqClient.SendAndReceive(MethodName.GetRateUnit).GetNngModel<NngUnits>();
-
-            return flowRateUnits;
+            return ReqClient.SendAndReceive(MethodName.GetRateUnit).GetNngModel<NngUnits>();
         }
 
         /// <summary>
@@ -159,8 +153,7 @@ namespace IXVOTRA.NngClient.API.Module
         /// <returns></returns>
         public static NngUnits GetTUnits()
         {
-            var tUnits = ReqClient.SendAndReceive(MethodName.GetTUnits).GetNngModel<NngUnits>();
-            return tUnits;
+            return ReqClient.SendAndReceive(MethodName.GetTUnits).GetNngModel<NngUnits>();
         }
 
         /// <summary>
@@ -240,8 +233,7 @@ namespace IXVOTRA.NngClient.API.Module
         {
             NngStringModel param = new(rangeId);
             var msg = ReqClient.SendAndReceive(MethodName.GetMeasureSetupInfo, param);
-            var retObj = msg.GetNngModel<NngMeasureSetupInfo>();
-            return retObj;
+            return msg.GetNngModel<NngMeasureSetupInfo>();
         }
 
         /// <summary>
