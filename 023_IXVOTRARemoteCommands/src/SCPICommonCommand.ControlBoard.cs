@@ -267,7 +267,7 @@ namespace IXVOTRA.Remote.Commands
         private static ProtoData.ALinkLiveData GetUploadLivedata()
         {
             var datas = ControllerAPI.GetNngLiveData();
-            var datas1 = ControllerAPI.GetLiveData();
+            var liveData = ControllerAPI.GetLiveData();
             ALinkLiveData data = new ALinkLiveData();
             data.ControlState = datas.ControlStatus;//控制状态
             data.CPS = ((datas.ExtendInterfaceStatus & 0x80) == 0x00 ? 0 : 1) == 0x01;//CPS是否在运行
@@ -277,10 +277,10 @@ namespace IXVOTRA.Remote.Commands
             data.UnitName = datas.UnitName;//压力单位名称
             data.UnitId = datas.UnitID;//压力单位Id
             data.SetPoint = datas.TargetValue;//设置值
-            data.IsExtModuleOnline = datas1.IsExternalModuleOnline;//PC外接模块是否连接
+            data.IsExtModuleOnline = liveData.IsExternalModuleOnline;//PC外接模块是否连接
             data.ControlMode = datas.ControllerMode;
             data.IsAutoRange = datas.RangeSelectionMode == RangeSelectionMode.Auto;//是否自动快慢档
-            data.IsRunCPS = datas1.ExtendInterfaceStatus.VentMode == ExtendInterfaceOutputMode.CPS;//控制过程中VESTA模块运行状态--CPS运行？charge运行？
+            data.IsRunCPS = liveData.ExtendInterfaceStatus.VentMode == ExtendInterfaceOutputMode.CPS;//控制过程中VESTA模块运行状态--CPS运行？charge运行？
             data.SystemStatus = datas.SystemStatus;//系统状态
             data.CurrentModuleInfo = new ProtoData.ControlModuleInfo()
             {
@@ -297,14 +297,14 @@ namespace IXVOTRA.Remote.Commands
                  BoardPMType.IPM_High ? datas.RealTimeInfo.IPMH_FilterPValueText : datas.RealTimeInfo.IPML_FilterPValueText,//10海帕未调零压力值（不带单位）
                 SlewRateLimitEnable = datas.SlewRateLimitEnable,//斜率设置开关,
                 VentSlewRateLimitEnable = datas.VentSlewRateLimitEnable,//VENT斜率设置开关
-                SetPointLimitsEnable = datas1.SetPointLimitsEnable//限位功能配置
+                SetPointLimitsEnable = liveData.SetPointLimitsEnable//限位功能配置
             };
             data.Measure = new ProtoData.MeasureChannel();
-            if (datas1.ElectricalIsOnline && datas1.ElectricalInfo.Count > 0)
+            if (liveData.ElectricalIsOnline && liveData.ElectricalInfo.Count > 0)
             {
-                data.Measure.Value = datas1.ElectricalInfo[0].Value;
-                data.Measure.Decimals = datas1.ElectricalInfo[0].ExectricalDecimals;
-                data.Measure.Type = (ProtoData.MeasureType)Enum.Parse(typeof(ProtoData.MeasureType), datas1.ElectricalInfo[0].CurrentCategory.ToString());
+                data.Measure.Value = liveData.ElectricalInfo[0].Value;
+                data.Measure.Decimals = liveData.ElectricalInfo[0].ExectricalDecimals;
+                data.Measure.Type = (ProtoData.MeasureType)Enum.Parse(typeof(ProtoData.MeasureType), liveData.ElectricalInfo[0].CurrentCategory.ToString());
             }
 
             switch (datas.ControllerPMType)
@@ -328,10 +328,10 @@ namespace IXVOTRA.Remote.Commands
             else
                 data.CurrentModuleInfo.MesaureState = MesaureState.Normal;
 
-            if (datas1 != null)
+            if (liveData != null)
             {
                 data.ExtendInfos = new List<ExtendInfo>();
-                foreach (var item in datas1.StatisticsInfo)
+                foreach (var item in liveData.StatisticsInfo)
                 {
                     data.ExtendInfos.Add(new ExtendStatistics()
                     {
@@ -342,7 +342,7 @@ namespace IXVOTRA.Remote.Commands
                     });
                 }
 
-                foreach (var item in datas1.RealTimeInfo)
+                foreach (var item in liveData.RealTimeInfo)
                 {
                     if (item.Type != IXVOTRA.Common.Enum.ExtendInfoType.PressureSwitch)
                     {
@@ -371,7 +371,7 @@ namespace IXVOTRA.Remote.Commands
                                 Value = item.SwitchCloseValueText,
                                 Status = SwitchState.Close
                             },
-                            Category = datas1.PressureSwitchCategory
+                            Category = liveData.PressureSwitchCategory
                         });
                     }
                 }

@@ -233,10 +233,9 @@ namespace IXVOTRA.Remote.Commands
             bool results = false;
             if (controlSetup is not null && controlSetup.Tare is not null)
             {
-                var result1 = controlSetup.Tare.Enabled ? "1" : "0";
+                var enabledText = controlSetup.Tare.Enabled ? "1" : "0";
                 // Reply is "enabled,value text", with enabled as "1" or "0".
-                var results1 = result1 + "," + controlSetup.Tare.TareValueText;
-                return new CommandResponse(results1);
+                return new CommandResponse(enabledText + "," + controlSetup.Tare.TareValueText);
             }
             else
                 return new CommandResponse(ExecutionError.ExecutionError);
@@ -458,9 +457,8 @@ namespace IXVOTRA.Remote.Commands
         {
             var controlSetup = ControllerAPI.GetControlSetupInfo();
 
-            // This is the reverse of the flag: "0" means the value is in percent, the same
-            // encoding SetStability reads.
-            string isPercent = controlSetup.Stability.IsStabilityValueInPercent ? "0" : "1"; //0:Percent  1:Pressure
+            // "0" means the value is in percent, the same encoding SetStability reads.
+            string stabilityMode = controlSetup.Stability.IsStabilityValueInPercent ? "0" : "1"; //0:Percent  1:Pressure
             string stabilityPressure = controlSetup.Stability.StabilityValue.ToString();
             string stabilityPressureUnit = controlSetup.PressureUnitCommucationText;
             string stabilityPercent = controlSetup.Stability.StabilityValueInPercent.ToString();
@@ -468,7 +466,7 @@ namespace IXVOTRA.Remote.Commands
             string stabilityTime = controlSetup.Stability.StabilityTime.ToString();
             // Both the pressure value and the percent value are reported, whichever mode is
             // active.
-            string results = $"{isPercent},{stabilityPressure},{stabilityPressureUnit},{stabilityPercent},{stabilityPrecentUnit},{stabilityTime}";
+            string results = $"{stabilityMode},{stabilityPressure},{stabilityPressureUnit},{stabilityPercent},{stabilityPrecentUnit},{stabilityTime}";
             return new CommandResponse(results);
         }
 

@@ -625,8 +625,8 @@ namespace IXVOTRA.Remote.Commands
             // The single parameter is stored as the product serial number.
             if (request.ParameterInfo.Params.Length == 1)
             {
-                var Model = request.ParameterInfo.Params[0];
-                if (API.SystemAPI.SetProductSN(Model))
+                var sn = request.ParameterInfo.Params[0];
+                if (API.SystemAPI.SetProductSN(sn))
                     return CommandResponse.Success;
                 else return new CommandResponse(ExecutionError.Parameter_not_allowed);
             }

@@ -583,15 +583,15 @@ namespace IXVOTRA.Remote.Commands
         //獲取U盤路徑
         private static CommandResponse GetUDisks(CommandRequest request) {
             var dirs = SystemAPI.GetUDisks();
-            var temp = new StringBuilder();
+            var diskList = new StringBuilder();
             foreach (var item in dirs)
             {
-                temp.Append(",");
-                temp.Append(item);
+                diskList.Append(",");
+                diskList.Append(item);
             }
-            if(temp.Length>0)
-                temp.Remove(0, 1);
-            return new CommandResponse(temp.ToString());
+            if(diskList.Length>0)
+                diskList.Remove(0, 1);
+            return new CommandResponse(diskList.ToString());
         }
 
 

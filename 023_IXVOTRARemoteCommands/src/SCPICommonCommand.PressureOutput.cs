@@ -34,7 +34,7 @@ namespace IXVOTRA.Remote.Commands
             if (moduleId == 1)
             {
                 var unit = (PressureUnit)Units.GetUnitById(liveData.UnitID);
-                var pType = (PressureType)liveData.PType;
+                var pType = liveData.PType;
                 // The ".a" suffix is added only when the reading is gauge type and the unit itself
                 // is an absolute-type unit. For example, a unit whose communication name is "X" is
                 // reported as "X.a". Every other combination sends the bare name. The same rule is
@@ -46,7 +46,7 @@ namespace IXVOTRA.Remote.Commands
             else if (moduleId == 2)
             {
                 var unit = (PressureUnit)Units.GetUnitById(liveData.RealTimeInfo.IPMH_UnitId);
-                var pType = (PressureType)liveData.RealTimeInfo.IPMH_PType;
+                var pType = liveData.RealTimeInfo.IPMH_PType;
                 string stringType = PressureType.Gauge == pType && PressureUnitType.Absolute == unit.PUnitType ? $"{unit.CommunicationName}.a" : unit.CommunicationName;
                 resValue = liveData.RealTimeInfo.IPMH_PValueText + "," + stringType;
             }
@@ -54,7 +54,7 @@ namespace IXVOTRA.Remote.Commands
             else if (moduleId == 3)
             {
                 var unit = (PressureUnit)Units.GetUnitById(liveData.RealTimeInfo.IPML_UnitId);
-                var pType = (PressureType)liveData.RealTimeInfo.IPML_PType;
+                var pType = liveData.RealTimeInfo.IPML_PType;
                 string stringType = PressureType.Gauge == pType && PressureUnitType.Absolute == unit.PUnitType ? $"{unit.CommunicationName}.a" : unit.CommunicationName;
                 resValue = liveData.RealTimeInfo.IPML_PValueText + "," + stringType;
             }
@@ -62,7 +62,7 @@ namespace IXVOTRA.Remote.Commands
             else if (moduleId == 4)
             {
                 var unit = (PressureUnit)Units.GetUnitById(liveData.RealTimeInfo.ExtPM_UnitId);
-                var pType = (PressureType)liveData.RealTimeInfo.ExtPM_Ptype;
+                var pType = liveData.RealTimeInfo.ExtPM_Ptype;
                 string stringType = PressureType.Gauge == pType && PressureUnitType.Absolute == unit.PUnitType ? $"{unit.CommunicationName}.a" : unit.CommunicationName;
                 resValue = liveData.RealTimeInfo.ExtPM_PValueText + "," + stringType;
             }
@@ -70,7 +70,7 @@ namespace IXVOTRA.Remote.Commands
             else if (moduleId == 6)
             {
                 var unit = (PressureUnit)Units.GetUnitById(liveData.RealTimeInfo.Baro_UnitId);
-                var pType = (PressureType)liveData.RealTimeInfo.Baro_PType;
+                var pType = liveData.RealTimeInfo.Baro_PType;
                 string stringType = PressureType.Gauge == pType && PressureUnitType.Absolute == unit.PUnitType ? $"{unit.CommunicationName}.a" : unit.CommunicationName;
                 resValue = liveData.RealTimeInfo.Baro_PValueText + "," + stringType;
             }
@@ -160,7 +160,7 @@ namespace IXVOTRA.Remote.Commands
             {
                 var limit = set.TargetLimit;
                 var unit = (PressureUnit)Units.GetUnitById(limit.UnitId);
-                var pType = (PressureType)limit.PType;
+                var pType = limit.PType;
                 var stringType = PressureType.Gauge == pType && PressureUnitType.Absolute == unit.PUnitType ? $"{unit.CommunicationName}.a" : unit.CommunicationName;
 
                 // The reply is "lower~upper unit". Each bound is trimmed separately, so " 0.00"
@@ -180,7 +180,7 @@ namespace IXVOTRA.Remote.Commands
             if (set != null)
             {
                 var unit = (PressureUnit)Units.GetUnitById(set.VentPressure.UnitId);
-                var pType = (PressureType)set.PType;
+                var pType = set.PType;
                 var stringType = PressureType.Gauge == pType && PressureUnitType.Absolute == unit.PUnitType ? $"{unit.CommunicationName}.a" : unit.CommunicationName;
                 // The bounds are raw doubles formatted with the current culture, not the
                 // preformatted texts used by the setpoint limit query.

@@ -214,27 +214,27 @@ namespace IXVOTRA.Remote.Commands
         private static CommandResponse SetSystemDateFormat(CommandRequest request)
         {
             bool result = false;
-            string temp = string.Empty;
+            string dateFormat = string.Empty;
             NngDateTimeFormat format = PersonalizationAPI.GetDateTimeFormat();
             if (request.ParameterInfo.Params.Length == 1)
             {
                 if (request.ParameterInfo.Params[0].Equals("1"))
                 {
-                    temp = "yyyy/MM/dd";
+                    dateFormat = "yyyy/MM/dd";
                 }
                 else if (request.ParameterInfo.Params[0].Equals("2"))
                 {
-                    temp = "MM/dd/yyyy";
+                    dateFormat = "MM/dd/yyyy";
                 }
                 else if (request.ParameterInfo.Params[0].Equals("3"))
                 {
-                    temp = "dd/MM/yyyy";
+                    dateFormat = "dd/MM/yyyy";
                 }
                 else
                 {
                     return new CommandResponse(CommandError.BadParameters);
                 }
-                format.DateFormat = temp;
+                format.DateFormat = dateFormat;
                 result = PersonalizationAPI.SetDateTimeFormat(format);
             }
             return result ? CommandResponse.Success
@@ -346,8 +346,8 @@ namespace IXVOTRA.Remote.Commands
 
         private static CommandResponse GetPressureMedium(CommandRequest request)
         {
-            var temp = SystemAPI.GetPressureMedium();
-            return new CommandResponse(temp.ToString());
+            var medium = SystemAPI.GetPressureMedium();
+            return new CommandResponse(medium.ToString());
         }
         #endregion
         #region Test

@@ -45,15 +45,14 @@ namespace IXVOTRA.Remote.Commands
         /// </summary>
         private static bool ExtractToCurrentFolder(string zipFullPath)
         {
-            var r1 = false;
+            var unzipped = false;
             try
             {
 
                 b_IsUnzip = true;
 
-                var r = ZipHelper.UnZipWithPercent(zipFullPath, ConfigDefine.UserUpgradePackage, str_ZipPassword, true, GetExtractPercent, _ExtractCancelTokenSource);
-                r1 = r;
-                if (!r)
+                unzipped = ZipHelper.UnZipWithPercent(zipFullPath, ConfigDefine.UserUpgradePackage, str_ZipPassword, true, GetExtractPercent, _ExtractCancelTokenSource);
+                if (!unzipped)
                 {
                     b_IsUnzip = false;
                     return false;
@@ -65,7 +64,7 @@ namespace IXVOTRA.Remote.Commands
                 b_IsUnzip = false;//解压文件结束
                 return false;
             }
-            return r1;
+            return unzipped;
         }
         /// <summary>
         /// 执行MPC.Updater.exe升级

@@ -77,8 +77,8 @@ namespace IXVOTRA.Remote.Commands
                 bool expensionI = (mask & 0x01) == 0x01;
                 bool extModule = (mask & 0x02) == 0x02;
                 bool em = (mask & 0x04) == 0x04;
-                bool ghgm = (mask & 0x08) == 0x08;
-                flag = SystemAPI.SetConst850Config(expensionI, extModule, em, ghgm, min, max);
+                bool highPrecisionPM = (mask & 0x08) == 0x08;
+                flag = SystemAPI.SetConst850Config(expensionI, extModule, em, highPrecisionPM, min, max);
             }
             return flag ? CommandResponse.Success : new CommandResponse(CommandError.UndefinedHeader);
         }
@@ -608,9 +608,9 @@ namespace IXVOTRA.Remote.Commands
             {
                 return new CommandResponse(ExecutionError.InvalidParameter);
             }
-            if (!float.TryParse(param[0], out var xValue)
-                || !float.TryParse(param[1], out var yValue)
-                || !float.TryParse(param[2], out var zValue)
+            if (!float.TryParse(param[0], out var vIn)
+                || !float.TryParse(param[1], out var vOut)
+                || !float.TryParse(param[2], out var pump)
                 ||
                 (param[3] != "1" && param[3] != "0")
                 || (param[4] != "1" && param[4] != "0")
@@ -624,7 +624,7 @@ namespace IXVOTRA.Remote.Commands
             {
                 return new CommandResponse(ExecutionError.InvalidParameter);
             }
-            var result = ControllerAPI.SetGasControlOutput_All(xValue, yValue, zValue,
+            var result = ControllerAPI.SetGasControlOutput_All(vIn, vOut, pump,
                  param[3] == "1",
                 param[4] == "1",
                 param[5] == "1",

@@ -401,11 +401,11 @@ namespace IXVOTRA.Remote.Comm
                             // The port is polled every 20 ms, so a reply can arrive up to one poll
                             // interval before it is noticed.
                             Thread.Sleep(20);
-                            string recvv = _ForWardSP?.ReadExisting();
-                            if (!string.IsNullOrEmpty(recvv))
+                            string chunk = _ForWardSP?.ReadExisting();
+                            if (!string.IsNullOrEmpty(chunk))
                             {
                                 currTimes = Environment.TickCount64;
-                                recv += recvv ?? string.Empty;
+                                recv += chunk ?? string.Empty;
                                 if (recv.Contains(endMark))
                                 {
                                     break;
