@@ -96,8 +96,7 @@ namespace IXVOTRA.UI
         public static AutoStepRunningStatus Parse(int id)
         {
             var list = GetTypeList();
-            var status = list.FirstOrDefault(t => t.Id == id);
-            return status;
+            return list.FirstOrDefault(t => t.Id == id);
         }
 
         public static List<AutoStepRunningStatus> GetTypeList()

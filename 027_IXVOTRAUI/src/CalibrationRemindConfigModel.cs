@@ -124,9 +124,9 @@ namespace IXVOTRA.UI
         /// Type is changed before the dialog opens, so it stays changed even if the dialog is
         /// cancelled. The display text is only refreshed when the dialog is confirmed.
         /// </summary>
-        private void onComboxItemSelected(Common.Enum.RemindType typeStr)
+        private void onComboxItemSelected(Common.Enum.RemindType remindType)
         {
-            Type = typeStr;
+            Type = remindType;
             bool isUpdate = false;
             if (Type == Common.Enum.RemindType.Period)
             {

@@ -224,7 +224,7 @@ namespace IXVOTRA.UI
                     if (args.Length > 1 && int.TryParse(args[1], out var temp))
                         time = temp;
                     var resource = LanguageHelper.LanguageResource;
-                    CloudServiceVirifyWindow = new CloudServiceVerifyWindow(resource["LAN_CloudService"], mac, (int)time);
+                    CloudServiceVirifyWindow = new CloudServiceVerifyWindow(resource["LAN_CloudService"], mac, time);
                     CloudServiceVirifyWindow.IsShow = true;
                     CloudServiceVirifyWindow.Show();
                 }
@@ -538,7 +538,7 @@ namespace IXVOTRA.UI
             // The cast to int lets -1, meaning no module type, share the internal-module icon.
             switch ((int)liveData.ControllerPMType)
             {
-                case -1:
+                case (int)BoardPMType.Unknown:
                 case (int)BoardPMType.Controlling:
                     LiveData.RangeSelectIconSource = Configuration.UserConfig.Instance.Theme != ThemeType.Dark ?
                          "intModule_Black_Range_DrawingImage"
@@ -999,7 +999,7 @@ namespace IXVOTRA.UI
                 {
                     // Code 2011 reports a target outside the range. Its parameters are joined, for
                     // example "0, 100", into the tip text.
-                    if (result.Code == 2011)
+                    if (result.Code == (int)APIResultCode.SetPoint_OverRange)
                     {
                         var para = string.Join(", ", result.Parameters); ;
 
@@ -1032,7 +1032,7 @@ namespace IXVOTRA.UI
                 var result = ControllerAPI.SetMoveToThePrevious();
                 if (!result.IsSuccess)
                 {
-                    if (result.Code == 2011)
+                    if (result.Code == (int)APIResultCode.SetPoint_OverRange)
                     {
                         var para = string.Join(", ", result.Parameters);
                         var str = string.Format(resource["LAN_SetPointOverRangeTip"], para);
@@ -1104,28 +1104,28 @@ namespace IXVOTRA.UI
         /// </summary>
         private int ConvertReciprocationErrorCode(int statecode)
         {
-            int count = 2009;
+            int errorCode = (int)APIResultCode.LoadVolumeExpander_Error;
             switch (statecode)
             {
                 case 1:
-                    count = 2005;
+                    errorCode = (int)APIResultCode.LoadVolumeExpander_ModifyXS;
                     break;
                 case 2:
-                    count = 2006;
+                    errorCode = (int)APIResultCode.LoadVolumeExpander_ModifyXF;
                     break;
                 case 3:
-                    count = 2007;
+                    errorCode = (int)APIResultCode.LoadVolumeExpander_TurnOffFail;
                     break;
                 case 4:
-                    count = 2008;
+                    errorCode = (int)APIResultCode.LoadVolumeExpander_TurnOnFail;
                     break;
                 case 5:
-                    count = 2010;
+                    errorCode = (int)APIResultCode.PositionSensor_OffLine;
                     break;
                 default:
                     break;
             }
-            return count;
+            return errorCode;
         }
 
         #endregion

@@ -65,7 +65,7 @@ namespace IXVOTRA.UI
                 _SelfTestWindow= null;
             }
             CheckCalibrationRemind();
-            HideIXVOTRA();
+            SignalUICompleted();
         }
 
         #endregion 构造方法
@@ -75,7 +75,7 @@ namespace IXVOTRA.UI
         /// <summary>
         /// Signals the named wait handle; nothing else in this window is hidden by this call.
         /// </summary>
-        private void HideIXVOTRA()
+        private void SignalUICompleted()
         {
             EventWaitUICompleted.Set();
         }

@@ -125,8 +125,7 @@ namespace IXVOTRA.UI
         public static StepMode Parse(int id)
         {
             var typelist = GetTypeList();
-            var status = typelist.FirstOrDefault(t => t.Id == id);
-            return status;
+            return typelist.FirstOrDefault(t => t.Id == id);
         }
     }
 }

@@ -107,8 +107,7 @@ namespace IXVOTRA.UI
         public static StepTripMode Parse(int id)
         {
             var typelist = GetTypeList();
-            var mode = typelist.FirstOrDefault(t => t.Id == id);
-            return mode;
+            return typelist.FirstOrDefault(t => t.Id == id);
         }
     }
 }

@@ -77,8 +77,7 @@ namespace IXVOTRA.UI
                 {
                     var processStarted = false;
                     {
-                        var s = _TouchDevice.Properties;
-                        foreach (PropertyData p in s)
+                        foreach (PropertyData p in _TouchDevice.Properties)
                         {
                             if (p.Name.Trim() == "Status")
                             {

@@ -142,9 +142,7 @@ namespace IXVOTRA.UI.ViewModels
         /// <param name="obj"></param>
         private void Click(ShowSetting obj)
         {
-            // CommandParameter must be a string or null; any other type makes the cast throw, and
-            // a null obj throws as well.
-            OpenDiagnoseTest((string)obj.CommandParameter);
+            OpenDiagnoseTest(obj.CommandParameter);
         }
 
         /// <summary>

@@ -103,9 +103,9 @@ namespace IXVOTRA.UI.ViewModels
                                 if (!double.IsNaN(controlLower) && !double.IsNaN(controlUpper))
                                 {
                                     //计算模块下限和控制下限的交集
-                                    CalEditPoints.Lrv = Math.Max(item.Lrv, (double)controlLower);
+                                    CalEditPoints.Lrv = Math.Max(item.Lrv, controlLower);
                                     //计算模块上限和控制上限的交集
-                                    CalEditPoints.Urv = Math.Min(item.Urv, (double)controlUpper);
+                                    CalEditPoints.Urv = Math.Min(item.Urv, controlUpper);
 
                                 }
                                 //将标识点根据系统控制区间构成新的检定点集合。

@@ -601,14 +601,12 @@ namespace IXVOTRA.UI.ViewModels
         /// <returns></returns>
         private bool CheckStandardDeviation(string strStandard, string strRef)
         {
-            // The names are reversed: refVal holds the standard reading, and standardVal holds the
-            // module's reading.
-            float refVal = float.Parse(strStandard);
-            float standardVal = float.Parse(strRef);
+            float standardVal = float.Parse(strStandard);
+            float refVal = float.Parse(strRef);
             double cali_interval = (this.CurrentDetectedModule.Urv - this.CurrentDetectedModule.Lrv) * AllowedCalibrationDeviation;
             // Example: span 1000 gives a limit of 100. With module 500, standard 450 and offset
             // 0.5 the deviation is 50.5, which passes. Exactly 100 fails.
-            if (cali_interval > (Math.Abs(standardVal - refVal + CorrectionAltitudePressure)))
+            if (cali_interval > (Math.Abs(refVal - standardVal + CorrectionAltitudePressure)))
             {
                 return true;
             }

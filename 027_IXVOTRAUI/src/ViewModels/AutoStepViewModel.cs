@@ -428,7 +428,7 @@ namespace IXVOTRA.UI.ViewModels
             // PointCount. Any other Id adds only the trip mode.
             switch(AutoStep.StepModeInfo.StepMode.Id)
             {
-                case 1: //step point
+                case StepMode.STEPPOINT: //step point
                     tempList.Add(resource["LAN_StepPoint"]);
                     tempList.Add(AutoStep.CycleCountText);
                     tempList.Add(AutoStep.CycleIntervalText);
@@ -436,7 +436,7 @@ namespace IXVOTRA.UI.ViewModels
                     tempList.Add(AutoStep.PointCount.ToString());
                     tempList.Add(AutoStep.Range.UnitRangDesc);
                     break;
-                case 2://Percentage
+                case StepMode.PERCENTAGE://Percentage
                     tempList.Add(resource["LAN_Percentage"]);
                     tempList.Add(AutoStep.CycleCountText);
                     tempList.Add(AutoStep.CycleIntervalText);
@@ -444,7 +444,7 @@ namespace IXVOTRA.UI.ViewModels
                     tempList.Add(AutoStep.PercentageValueText);
                     tempList.Add(AutoStep.Range.UnitRangDesc);
                     break;
-                case 3://engineering unit
+                case StepMode.ENGINEERINGUNIT://engineering unit
                     tempList.Add(resource["LAN_EngineeringUnit"]);
                     tempList.Add(AutoStep.CycleCountText);
                     tempList.Add(AutoStep.CycleIntervalText);
@@ -452,7 +452,7 @@ namespace IXVOTRA.UI.ViewModels
                     tempList.Add(AutoStep.StepValueText);
                     tempList.Add(AutoStep.Range.UnitRangDesc);
                     break;
-                case 4://Custom
+                case StepMode.CUSTOM://Custom
                     tempList.Add(resource["LAN_Custom"]);
                     tempList.Add(AutoStep.CycleCountText);
                     tempList.Add(AutoStep.CycleIntervalText);

@@ -102,7 +102,7 @@ namespace IXVOTRA.UI.ViewModels
                 LanguageResource languageResource = LanguageHelper.LanguageResource;
                 // Checked items are gathered from a deep copy so that removing from the live
                 // collection inside the loop does not disturb the enumeration.
-                var bak =(ObservableCollection<ShowSetting>)CalibrationRecordModules.DeepClone();
+                var bak =CalibrationRecordModules.DeepClone();
                 var removeRecords = bak.Where(record =>record.IsChecked).ToList();
                 // With nothing checked, a tip is shown and edit mode stays on.
                 if (removeRecords.Count ==0)

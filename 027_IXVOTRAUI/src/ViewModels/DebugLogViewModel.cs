@@ -230,13 +230,13 @@ namespace IXVOTRA.UI.ViewModels
             string[] files = Directory.GetFiles(LogPath, "*.log");
             foreach (var item in files)
             {
-                FileInfo aa = new FileInfo(item);
+                FileInfo file = new FileInfo(item);
                 // Matches anywhere in the name: "Error*" means "Erro" plus any number of "r", so
                 // names like "MyErrorLog.log" also land here. Branch order decides the tab,
                 // because a name is added to the first pattern it matches only.
-                if (Regex.IsMatch(aa.Name, @"Error*"))
+                if (Regex.IsMatch(file.Name, @"Error*"))
                 {
-                    ErrorLogsList.Add(new MaintenanceInformation(aa.Name, aa.LastWriteTime));
+                    ErrorLogsList.Add(new MaintenanceInformation(file.Name, file.LastWriteTime));
                     // Every item already in the list has its icon reset on each add, not just the
                     // new one.
                     foreach (MaintenanceInformation item1 in ErrorLogsList)
@@ -244,41 +244,41 @@ namespace IXVOTRA.UI.ViewModels
                         item1.IconPath = "journal_error_iconDrawingImage";
                     }
                 }
-                else if (Regex.IsMatch(aa.Name, @"Info*"))
+                else if (Regex.IsMatch(file.Name, @"Info*"))
                 {
-                    InfoLogsList.Add(new MaintenanceInformation(aa.Name, aa.LastWriteTime));
+                    InfoLogsList.Add(new MaintenanceInformation(file.Name, file.LastWriteTime));
                     foreach (MaintenanceInformation item1 in InfoLogsList)
                     {
                         item1.IconPath = "journal_information_iconDrawingImage";
                     }
                 }
-                else if (Regex.IsMatch(aa.Name, @"Fatal*"))
+                else if (Regex.IsMatch(file.Name, @"Fatal*"))
                 {
-                    FatalLogsList.Add(new MaintenanceInformation(aa.Name, aa.LastWriteTime));
+                    FatalLogsList.Add(new MaintenanceInformation(file.Name, file.LastWriteTime));
                     foreach (MaintenanceInformation item1 in FatalLogsList)
                     {
                         item1.IconPath = "journal_deadly_iconDrawingImage";
                     }
                 }
-                else if (Regex.IsMatch(aa.Name, @"Warn*"))
+                else if (Regex.IsMatch(file.Name, @"Warn*"))
                 {
-                    WarnLogsList.Add(new MaintenanceInformation(aa.Name, aa.LastWriteTime));
+                    WarnLogsList.Add(new MaintenanceInformation(file.Name, file.LastWriteTime));
                     foreach (MaintenanceInformation item1 in WarnLogsList)
                     {
                         item1.IconPath = "journal_warning_iconDrawingImage";
                     }
                 }
-                else if (Regex.IsMatch(aa.Name, @"Debug.*"))
+                else if (Regex.IsMatch(file.Name, @"Debug.*"))
                 {
-                    DebugLogsList.Add(new MaintenanceInformation(aa.Name, aa.LastWriteTime));
+                    DebugLogsList.Add(new MaintenanceInformation(file.Name, file.LastWriteTime));
                     foreach (MaintenanceInformation item1 in DebugLogsList)
                     {
                         item1.IconPath = "journal_debugging_iconDrawingImage";
                     }
                 }
-                else if (Regex.IsMatch(aa.Name, @"Trace*"))
+                else if (Regex.IsMatch(file.Name, @"Trace*"))
                 {
-                    TraceLogsList.Add(new MaintenanceInformation(aa.Name, aa.LastWriteTime));
+                    TraceLogsList.Add(new MaintenanceInformation(file.Name, file.LastWriteTime));
                     foreach (MaintenanceInformation item1 in TraceLogsList)
                     {
                         item1.IconPath = "journal_ordinary_iconDrawingImage";

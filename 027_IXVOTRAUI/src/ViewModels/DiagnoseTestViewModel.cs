@@ -731,22 +731,22 @@ namespace IXVOTRA.UI.ViewModels
 
         /// <summary>
         /// Copies the items of the current page into a new ShowDatas collection. The range is
-        /// half-open, [item1, item2).
+        /// half-open, [startIndex, endIndex).
         /// </summary>
         private void RefreshShowDataList()
         {
             System.Collections.Generic.List<ShowSetting> _ShowSettings = new System.Collections.Generic.List<ShowSetting>();
             // Start index, inclusive. With 6 items per page, page 2 gives (2 - 1) * 6 = 6.
-            int item1 = ((this.PagingConfig.PageNumber - 1) * this.PagingConfig.ItemsCountPerPage);
+            int startIndex = ((this.PagingConfig.PageNumber - 1) * this.PagingConfig.ItemsCountPerPage);
             // End index, exclusive. Page 2 gives 2 * 6 = 12, so indexes 6 to 11 are shown. On the
             // last page the loop bound AllDatas.Count cuts the range short: with 13 items, page 3
             // shows only index 12.
-            int item2 = (this.PagingConfig.PageNumber * this.PagingConfig.ItemsCountPerPage);
+            int endIndex = (this.PagingConfig.PageNumber * this.PagingConfig.ItemsCountPerPage);
             for (int i = 0; i < this.AllDatas.Count; i++)
             {
                 // The loop walks the whole list instead of indexing the range directly. An end
                 // index past Count therefore never reads out of bounds.
-                if (item1 <= i && i < item2)
+                if (startIndex <= i && i < endIndex)
                 {
                     _ShowSettings.Add(this.AllDatas[i]);
                 }
@@ -767,7 +767,7 @@ namespace IXVOTRA.UI.ViewModels
             // items give exactly 2 pages, and 0 items give 0 pages.
             this.PagingConfig.PageCount = (int)System.Math.Ceiling((double)this.AllDatas.Count / (double)this.PagingConfig.ItemsCountPerPage);
             // This keeps PageNumber valid when the list shrinks. With 0 pages, PageNumber becomes
-            // 0, item1 becomes -6 and item2 becomes 0, so nothing is shown.
+            // 0, startIndex becomes -6 and endIndex becomes 0, so nothing is shown.
             if (this.PagingConfig.PageNumber > this.PagingConfig.PageCount)
             {
                 this.PagingConfig.PageNumber = this.PagingConfig.PageCount;

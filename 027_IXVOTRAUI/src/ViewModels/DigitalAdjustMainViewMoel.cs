@@ -385,11 +385,11 @@ namespace IXVOTRA.UI.ViewModels
             {
                 if (liveData.ControllerPMType != BoardPMType.EXE)
                 {
-                    NngControlRangeInfo sd = ControllerAPI.GetRangeInfo();
-                    NngControlPM ax = sd.Modules.FirstOrDefault(o => o.BoardPMType == BoardPMType.EXE);
+                    NngControlRangeInfo rangeInfo = ControllerAPI.GetRangeInfo();
+                    NngControlPM externalModule = rangeInfo.Modules.FirstOrDefault(o => o.BoardPMType == BoardPMType.EXE);
                     // First() throws if the EXE module has no ranges. The null checks only cover a
                     // missing module.
-                    int? index = ax?.Ranges.First()?.ControlRangeIndex;
+                    int? index = externalModule?.Ranges.First()?.ControlRangeIndex;
                     if (index.HasValue)
                     {
                         ControllerAPI.SetRangeSelectedIndex(index.Value);
@@ -728,11 +728,11 @@ namespace IXVOTRA.UI.ViewModels
 
             if (!LiveData.ZeroEnable) return;
             #region 检查零位时调压前位压力值是否为高压(根据不同配置下的最高位压，如果大于该压力值就判定当压力时高压)
-            var result = ControllerAPI.GetVentBeforeZero(out string velocityResult, out string wendata);
+            var result = ControllerAPI.GetVentBeforeZero(out string ventPressure, out string unitText);
             if (result)
             {
                 LanguageResource lang = LanguageHelper.LanguageResource;
-                string notify = string.Format(lang["LAN_ZeroHighPressureTip"], $"({velocityResult} {wendata})");
+                string notify = string.Format(lang["LAN_ZeroHighPressureTip"], $"({ventPressure} {unitText})");
                 InformationDialog informationDialog = new InformationDialog(lang["LAN_Tip"], notify);
                 informationDialog.ShowDialog();
             }

@@ -211,8 +211,7 @@ namespace IXVOTRA.UI.ViewModels
             {
                 path = Path.Combine(path, p);
             }
-            var temp = LoadDirectory(path);
-            ItemList = new ObservableCollection<ConfigFileInfo>(temp);
+            ItemList = new ObservableCollection<ConfigFileInfo>(LoadDirectory(path));
         }
         private List<ConfigFileInfo> LoadDirectory(string path)
         {

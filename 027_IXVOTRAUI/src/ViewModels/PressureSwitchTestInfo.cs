@@ -166,8 +166,7 @@ namespace IXVOTRA.UI.ViewModels
         {
             try
             {
-                var temp = JsonConvert.DeserializeObject<PressureSwitchTestInfo>(dbTestInfo.Content);
-                return temp;
+                return JsonConvert.DeserializeObject<PressureSwitchTestInfo>(dbTestInfo.Content);
             }
             catch 
             { 

@@ -264,14 +264,14 @@ namespace IXVOTRA.UI.ViewModels
             paras.BaudRate = BaudRate;
             paras.DataBits = DataBits;
 
-            if (Enum.TryParse<StopBits>(COMStopBits, out StopBits temp1) && Enum.IsDefined(temp1))
+            if (Enum.TryParse<StopBits>(COMStopBits, out StopBits stopBits) && Enum.IsDefined(stopBits))
             {
-                paras.COMStopBits = temp1;
+                paras.COMStopBits = stopBits;
             }
 
-            if (Enum.TryParse<Parity>(COMParity, out Parity temp2) && Enum.IsDefined(temp2))
+            if (Enum.TryParse<Parity>(COMParity, out Parity parity) && Enum.IsDefined(parity))
             {
-                paras.COMParity = temp2;
+                paras.COMParity = parity;
             }
             var isSucceed = CommunicationAPI.SetRS232(paras);
 
@@ -294,14 +294,14 @@ namespace IXVOTRA.UI.ViewModels
             paras.BaudRate = BaudRate;
             paras.DataBits = DataBits;
 
-            if (Enum.TryParse<StopBits>(COMStopBits, out StopBits temp1) && Enum.IsDefined(temp1))
+            if (Enum.TryParse<StopBits>(COMStopBits, out StopBits stopBits) && Enum.IsDefined(stopBits))
             {
-                paras.COMStopBits = temp1;
+                paras.COMStopBits = stopBits;
             }
 
-            if (Enum.TryParse<Parity>(COMParity, out Parity temp2) && Enum.IsDefined(temp2))
+            if (Enum.TryParse<Parity>(COMParity, out Parity parity) && Enum.IsDefined(parity))
             {
-                paras.COMParity = temp2;
+                paras.COMParity = parity;
             }
             var isSucceed = CommunicationAPI.SetRS232(paras);
             if (!isSucceed)

@@ -199,7 +199,7 @@ namespace IXVOTRA.UI.ViewModels
             AllDatas = new ObservableCollection<UnitDataInfo>(pressureUnits);
             // Rounds up so a partial page still counts, e.g. 41 units make 3 pages; zero units
             // make 0 pages.
-            PagingConfig.PageCount = (int)Math.Ceiling((double)(AllDatas.Count / (double)PagingConfig.ItemsCountPerPage));
+            PagingConfig.PageCount = (int)Math.Ceiling(AllDatas.Count / (double)PagingConfig.ItemsCountPerPage);
             //如果新设置的页数比当前缓存的总页数小，则把showdatas设置为最大页数并重新设置ShowDatas
             if (PagingConfig.PageNumber > PagingConfig.PageCount) { PagingConfig.PageNumber = PagingConfig.PageCount; }
             RefreshShowDataList();

@@ -81,14 +81,14 @@ namespace IXVOTRA.UI.ViewModels
         /// Backing field for IsInternalPressureSouce. True means the controller is the pressure
         /// source, so the view model may drive set points.
         /// </summary>
-        private bool _IsExternalPressureSouce;
+        private bool _IsInternalPressureSouce;
         public bool IsInternalPressureSouce
         {
-            get { return _IsExternalPressureSouce; }
-            set { SetProperty(ref _IsExternalPressureSouce, value); }
+            get { return _IsInternalPressureSouce; }
+            set { SetProperty(ref _IsInternalPressureSouce, value); }
         }
 
-        private int _CalibrationMode = 1;
+        private int _CalibrationMode = (int)CalibrationType.First;
         public int CalibrationMode
         {
             get { return _CalibrationMode; }
@@ -713,7 +713,7 @@ namespace IXVOTRA.UI.ViewModels
         {
             // -1 is a placeholder meaning "no sibling module". It matches no PMType unless the
             // module is Module1 or Module2.
-            BoardPMType equalmodulehigh = (BoardPMType)(-1);
+            BoardPMType equalmodulehigh = BoardPMType.Unknown;
 
             // Controller and calibration modules, and any single-point run, get no comparison
             // modules.

@@ -61,11 +61,11 @@ namespace IXVOTRA.UI.ViewModels.Dialog
 
             // Until the status reads 255, each sample either sleeps (within 5 s) or sends another
             // reset (after 5 s). Each Sleep blocks the thread that raises LiveDataReceived.
-            if (!startVirtualProcessTest && (int)liveData.ControlStatus != 255 && Environment.TickCount64 - startResetTick < 5000) //not start running yet, wait
+            if (!startVirtualProcessTest && liveData.ControlStatus != ControllerRunningStatus.LoadExpanderReset && Environment.TickCount64 - startResetTick < 5000) //not start running yet, wait
             {
                 Thread.Sleep(1000); //wait for power on
             }
-            else if (!startVirtualProcessTest && (int)liveData.ControlStatus != 255 && Environment.TickCount64 - startResetTick > 5000) //still not running, try to reset again
+            else if (!startVirtualProcessTest && liveData.ControlStatus != ControllerRunningStatus.LoadExpanderReset && Environment.TickCount64 - startResetTick > 5000) //still not running, try to reset again
             {
                 SystemAPI.LoadVolumeExpanderReset();
                 Thread.Sleep(1000); //wait for power on
@@ -74,13 +74,13 @@ namespace IXVOTRA.UI.ViewModels.Dialog
             {
                 // Once 255 has been seen, the flag stays set, and any other status ends the dialog
                 // with false.
-                if (!startVirtualProcessTest && (int)liveData.ControlStatus == 255) //start running
+                if (!startVirtualProcessTest && liveData.ControlStatus == ControllerRunningStatus.LoadExpanderReset) //start running
                 {
                     startVirtualProcessTest = true;
                 }
                 if (startVirtualProcessTest)
                 {
-                    if ((int)liveData.ControlStatus == 255)
+                    if (liveData.ControlStatus == ControllerRunningStatus.LoadExpanderReset)
                     {
                         if (liveData.ControlExecutinngProgress == 100)
                         {

@@ -290,8 +290,7 @@ namespace IXVOTRA.UI.ViewModels.Settings.SystemService.SystemCalibration
                 // Keeps the controller's current unit and pressure type and changes only the
                 // value.
                 NngTargetInfo tInfo = ControllerAPI.GetTargetInfo();
-                bool result = ControllerAPI.SetTarget(target, tInfo.UnitId, tInfo.PType).IsSuccess;
-                return result;
+                return ControllerAPI.SetTarget(target, tInfo.UnitId, tInfo.PType).IsSuccess;
             }
             catch (Exception)
             {
