@@ -207,16 +207,16 @@ namespace IXVOTRA.Updater
                 unknownVersernInfo.Name = file;
 
                 //only check firmware.
-                if (!isMatchHardware)
+                if (!isMatchHardware && !isMatchFirmware)
                 {
-                    // With hardware matching off, every readable file qualifies whatever its
+                    // With both matchings off, every readable file qualifies whatever its
                     // firmware version. isNewFirmware is never set on this path.
                     matchVersionInfos.Add(unknownVersernInfo);
                     continue;
                 }
 
                 //check hardware.
-                if (unknownVersernInfo.HardwareVersion != currentVersionInfo.HardwareVersion)
+                if (isMatchHardware && unknownVersernInfo.HardwareVersion != currentVersionInfo.HardwareVersion)
                 {
                     continue;
                 }
@@ -238,7 +238,7 @@ namespace IXVOTRA.Updater
                 }
             }
 
-            // A newer firmware file only happens when both matches are on. In that case
+            // A newer firmware file only happens when firmware matching is on. In that case
             // matchVersionInfos is always empty.
             if (isNewFirmware)
             {

@@ -275,18 +275,18 @@ namespace IXVOTRA.Updater
                 info.FirmwareVersion = new XVersion(fileVersion);
                 info.HardwareVersion = PressureModuleVersionHelper.GetHardwareFromFirmware(info.FirmwareVersion, loaderMode);
                 info.Name = file;
-                // Selection rules: without hardware matching, every readable file qualifies. With
+                // Selection rules: without either matching, every readable file qualifies. With
                 // hardware matching, only files of the same hardware qualify. With firmware
-                // matching as well, only versions strictly greater than the current one count, and
+                // matching, only versions strictly greater than the current one count, and
                 // the greatest of these wins, so a file equal to the current version is never
                 // picked in that mode.
-                if (!isMatchHardware)
+                if (!isMatchHardware && !isMatchFirmware)
                 {
                     infos.Add(info);
                     continue;
                 }
 
-                if (info.HardwareVersion != current.HardwareVersion)
+                if (isMatchHardware && info.HardwareVersion != current.HardwareVersion)
                 {
                     continue;
                 }

@@ -75,11 +75,11 @@ namespace Obdalio.Business.PressureModule
                 {
                     while (!cts.IsCancellationRequested)
                     {
-                        double atm_kPa = (double)getAtmospherekPaFunc?.Invoke();
-                        // Exceptions from publishFunc are swallowed so that one failed publish
-                        // does not end the loop.
+                        // Exceptions from the value source and publishFunc are swallowed so that
+                        // one failed read or publish does not end the loop.
                         try
                         {
+                            double atm_kPa = (double)getAtmospherekPaFunc?.Invoke();
                             publishFunc?.Invoke(atm_kPa);
                         }
                         catch

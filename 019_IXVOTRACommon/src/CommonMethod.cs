@@ -349,7 +349,7 @@ namespace IXVOTRA.Common
             {
                 File.Delete(desPath);
             }
-            using (FileStream sourceFile = File.Open(sourcePath, new FileStreamOptions() { Access = FileAccess.ReadWrite, Mode = FileMode.OpenOrCreate, Share = FileShare.ReadWrite, Options = FileOptions.WriteThrough }))
+            using (FileStream sourceFile = File.Open(sourcePath, new FileStreamOptions() { Access = FileAccess.Read, Mode = FileMode.Open, Share = FileShare.ReadWrite, Options = FileOptions.WriteThrough }))
             {
                 using (FileStream toFile = File.Open(desPath, new FileStreamOptions() { Access = FileAccess.ReadWrite, Mode = FileMode.Create, Share = FileShare.ReadWrite, Options = FileOptions.WriteThrough }))
                 {

@@ -18,43 +18,43 @@ namespace IXVOTRA.NngClient
             // SendAndReceive returns null when the request client is not yet connected, so this
             // line throws until initialization has connected it.
             NngCommMsg reply = ReqClient.SendAndReceive(MethodName.StartUpScreenCheck);
-            return reply.GetNngModel<NngBooleanModel>().BooleanValue;
+            return ReqClient.AnalyzeBooleanMsg(reply);
         }
 
         public static bool ShutDownScreenCheck()
         {
             NngCommMsg reply = ReqClient.SendAndReceive(MethodName.ShutdownScreenCheck);
-            return reply.GetNngModel<NngBooleanModel>().BooleanValue;
+            return ReqClient.AnalyzeBooleanMsg(reply);
         }
 
         public static bool ScreenCheckMenuPage()
         {
             NngCommMsg reply = ReqClient.SendAndReceive(MethodName.GoBack);
-            return reply.GetNngModel<NngBooleanModel>().BooleanValue;
+            return ReqClient.AnalyzeBooleanMsg(reply);
         }
 
         public static bool ScreenCheckAudioTest()
         {
             NngCommMsg reply = ReqClient.SendAndReceive(MethodName.AudioTest);
-            return reply.GetNngModel<NngBooleanModel>().BooleanValue;
+            return ReqClient.AnalyzeBooleanMsg(reply);
         }
 
         public static bool ScreenCheckDeadPixelTest()
         {
             NngCommMsg reply = ReqClient.SendAndReceive(MethodName.DeadPixelsTest);
-            return reply.GetNngModel<NngBooleanModel>().BooleanValue;
+            return ReqClient.AnalyzeBooleanMsg(reply);
         }
 
         public static bool ScreenCheckLightTest()
         {
             NngCommMsg reply = ReqClient.SendAndReceive(MethodName.LightTest);
-            return reply.GetNngModel<NngBooleanModel>().BooleanValue;
+            return ReqClient.AnalyzeBooleanMsg(reply);
         }
 
         public static bool ScreenCheckTouchTest()
         {
             NngCommMsg reply = ReqClient.SendAndReceive(MethodName.TouchTest);
-            return reply.GetNngModel<NngBooleanModel>().BooleanValue;
+            return ReqClient.AnalyzeBooleanMsg(reply);
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace IXVOTRA.NngClient
         public static bool ScreenCheckWriteTestResult(NngIntgerArrayModel data)
         {
             NngCommMsg reply = ReqClient.SendAndReceive(MethodName.WriteTestResult, data);
-            return reply.GetNngModel<NngBooleanModel>().BooleanValue;
+            return ReqClient.AnalyzeBooleanMsg(reply);
         }
 
 

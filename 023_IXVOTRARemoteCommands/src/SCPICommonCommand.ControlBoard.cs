@@ -251,7 +251,7 @@ namespace IXVOTRA.Remote.Commands
                 if (request.Request.Client != null)
                 {
                     if (request.Request.Client.IsOpen)
-                        request.Request.Send(Encoding.UTF8.GetString(obj));
+                        request.Request.Send(obj);
                 }
             }
             catch(Exception ex)

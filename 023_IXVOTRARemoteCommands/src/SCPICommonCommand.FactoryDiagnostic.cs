@@ -405,41 +405,40 @@ namespace IXVOTRA.Remote.Commands
                 var OpenCheckType = int.Parse(request.ParameterInfo.Params[1]);
                 if (CheckType == 0)
                 {
-                    NngClient.ScreenCheckAPI.ShutDownScreenCheck();
-                    return CommandResponse.Success;
+                    return NngClient.ScreenCheckAPI.ShutDownScreenCheck() ? CommandResponse.Success : new CommandResponse(ExecutionError.command_not_executed);
 
                 }
                 else if (CheckType == 1)
                 {
-                    NngClient.ScreenCheckAPI.StartUpScreenCheck();
-                    return CommandResponse.Success;
+                    return NngClient.ScreenCheckAPI.StartUpScreenCheck() ? CommandResponse.Success : new CommandResponse(ExecutionError.command_not_executed);
 
                 }
                 else if (CheckType == 2)
                 {
                     // The second parameter picks the page: 0 menu, 1 dead pixel, 2 touch, 3 audio,
                     // 4 light. Any other value opens nothing but still replies with success.
+                    bool opened = true;
                     if (OpenCheckType == 0)
                     {
-                        NngClient.ScreenCheckAPI.ScreenCheckMenuPage();
+                        opened = NngClient.ScreenCheckAPI.ScreenCheckMenuPage();
                     }
                     else if (OpenCheckType == 1)
                     {
-                        NngClient.ScreenCheckAPI.ScreenCheckDeadPixelTest();
+                        opened = NngClient.ScreenCheckAPI.ScreenCheckDeadPixelTest();
                     }
                     else if (OpenCheckType == 2)
                     {
-                        NngClient.ScreenCheckAPI.ScreenCheckTouchTest();
+                        opened = NngClient.ScreenCheckAPI.ScreenCheckTouchTest();
                     }
                     else if (OpenCheckType == 3)
                     {
-                        NngClient.ScreenCheckAPI.ScreenCheckAudioTest();
+                        opened = NngClient.ScreenCheckAPI.ScreenCheckAudioTest();
                     }
                     else if (OpenCheckType == 4)
                     {
-                        NngClient.ScreenCheckAPI.ScreenCheckLightTest();
+                        opened = NngClient.ScreenCheckAPI.ScreenCheckLightTest();
                     }
-                    return CommandResponse.Success;
+                    return opened ? CommandResponse.Success : new CommandResponse(ExecutionError.command_not_executed);
                 }
                 else if (CheckType == 3)
                 {

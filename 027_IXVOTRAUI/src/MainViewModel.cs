@@ -994,7 +994,7 @@ namespace IXVOTRA.UI
             }
             else
             {
-                var result = ControllerAPI.SetMoveToTheNext();
+                var result = ControllerAPI.SetMoveToThePrevious();
                 if (!result.IsSuccess)
                 {
                     // Code 2011 reports a target outside the range. Its parameters are joined, for
@@ -1029,7 +1029,7 @@ namespace IXVOTRA.UI
             }
             else
             {
-                var result = ControllerAPI.SetMoveToThePrevious();
+                var result = ControllerAPI.SetMoveToTheNext();
                 if (!result.IsSuccess)
                 {
                     if (result.Code == (int)APIResultCode.SetPoint_OverRange)

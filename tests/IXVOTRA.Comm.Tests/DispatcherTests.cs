@@ -27,6 +27,17 @@ public class DispatcherTests
         client.Disconnect();
     }
 
+    [Fact]
+    public async Task SendFromAnOffsetSendsTheRestOfTheBuffer()
+    {
+        var (client, received) = Loopback.Peer(b => b.Count >= 3, _ => null);
+
+        client.Send(Encoding.ASCII.GetBytes("001PRES?"), 3);
+
+        Assert.Equal("PRES?", Encoding.ASCII.GetString(await received));
+        client.Disconnect();
+    }
+
     [Theory]
     [InlineData("other code", iCppiTelegramStatus.FunctionCodeMismatched)]
     [InlineData("bad crc", iCppiTelegramStatus.CRCError)]

@@ -95,6 +95,30 @@ public class NngTests
         }
     }
 
+    /// <summary>
+    /// A subscriber closed while it receives stops its loop instead of retrying the closed socket:
+    /// in one of three short windows the process is nearly idle.
+    /// </summary>
+    [Fact]
+    public void ClosingAReceivingSubscriberEndsItsLoop()
+    {
+        var sub = new Sub();
+        sub.StartReceive();
+        Thread.Sleep(100);
+        sub.Close();
+        var process = System.Diagnostics.Process.GetCurrentProcess();
+        double least = double.MaxValue;
+        for (int i = 0; i < 3; i++)
+        {
+            process.Refresh();
+            var before = process.TotalProcessorTime;
+            Thread.Sleep(300);
+            process.Refresh();
+            least = Math.Min(least, (process.TotalProcessorTime - before).TotalMilliseconds);
+        }
+        Assert.True(least < 150, $"{least} ms of CPU in 300 ms");
+    }
+
     [Fact]
     public void AFailedNngCallThrowsWithItsReason()
     {

@@ -67,6 +67,12 @@ public class ScpiServerTests : IDisposable
         Assert.Equal("0,\"No error\"", Ask("SYST:ERR?"));
     }
 
+    [Fact]
+    public void AServerOnATakenPortFailsToStart()
+    {
+        Assert.ThrowsAny<SocketException>(new XTcpServer(new AsciiProtocol(_ => { }), IPAddress.Loopback, _server.LocalPort).Start);
+    }
+
     public void Dispose()
     {
         _server.Stop();   // with the client still connected

@@ -120,6 +120,15 @@ namespace IXVOTRA.Common.Tests
         }
 
         [Fact]
+        public void AMissingFileIsNotCopied()
+        {
+            Directory.CreateDirectory(_Root);
+            string source = Path.Combine(_Root, "logo.png"), dest = Path.Combine(_Root, "main.png");
+            Assert.False(CommonMethod.FileCopy(source, dest));
+            Assert.False(File.Exists(source));
+        }
+
+        [Fact]
         public void InstructionSetsKeepTheirTextRoundTrip()
         {
             var config = MfrConfigManager.GetInstructionConfig();

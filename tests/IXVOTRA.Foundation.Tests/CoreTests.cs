@@ -125,4 +125,35 @@ public class CoreTests
         // The name is sent as text and parsed back: one name per value.
         Assert.Equal("A", PressureType.Absolute.ToString());
     }
+
+    class Check : Obdalio.Diagnosis.IDiagnosisable
+    {
+        public Func<List<Obdalio.Diagnosis.XException>?> Run = () => null;
+        public List<Obdalio.Diagnosis.XException>? Execute() => Run();
+        public int IntervalMilliseconds => 10;
+    }
+
+    /// <summary>
+    /// A check that keeps throwing does not keep the checks after it from running.
+    /// </summary>
+    [Fact]
+    public void AThrowingCheckLeavesTheOthersRunning()
+    {
+        var exceptions = new Obdalio.Diagnosis.ExceptionManager();
+        var manager = new Obdalio.Diagnosis.DiagnosisManager(exceptions, 10);
+        var error = new Obdalio.Diagnosis.XException(301, "leak", Obdalio.Diagnosis.ExceptionLogLevel.User, Obdalio.Diagnosis.ExceptionLevel.I);
+        manager.Register(new Check { Run = () => throw new InvalidOperationException() });
+        manager.Register(new Check { Run = () => new List<Obdalio.Diagnosis.XException> { error } });
+        manager.Start();
+        try
+        {
+            var until = DateTime.Now.AddSeconds(3);
+            while (!exceptions.ExceptionDictionary.ContainsKey(301) && DateTime.Now < until) Thread.Sleep(20);
+            Assert.True(exceptions.ExceptionDictionary.ContainsKey(301));
+        }
+        finally
+        {
+            manager.Stop();
+        }
+    }
 }

@@ -48,6 +48,31 @@ public class UpdaterTests
     }
 
     [Fact]
+    public void WithoutHardwareMatchingOnlyNewerFirmwareIsOffered()
+    {
+        string package = NewFolder();
+        Directory.CreateDirectory(Path.Combine(package, "program"));
+        Write(package, "controller/H2.0_FCU V1.0.bin");
+        Write(package, "controller/H1.0_FCU V2.0.bin");
+        Write(package, "modules/CSTV2/CDP V3.5.bin");
+        var config = IXVOTRA.Updater.Config.UpdateConfig.Instance;
+        config.ControllerMatchHardware = config.PressureModuleMatchHardware = false;
+        IXVOTRA.Updater.Config.UpgradeFirmwareConfig.Instance.updateItems.Clear();
+        try
+        {
+            var items = UpdaterStart.Create("DeployRoot=/opt/ixvotra/;HostApp=0.9;Controller=FCU V2.0;ControllerHardware=H1.0;" +
+                "ModuleType=PMH;ModuleVersion=CDP V3.7;ModuleSN=1;IsLiquidControl=False", package).Items;
+
+            Assert.Equal(new[] { false, false }, items.Where(i => i.Title != "MainProgram").Select(i => i.IsNeedUpgrade));
+        }
+        finally
+        {
+            config.ControllerMatchHardware = config.PressureModuleMatchHardware = true;
+            IXVOTRA.Updater.Config.UpgradeFirmwareConfig.Instance.updateItems.Clear();
+        }
+    }
+
+    [Fact]
     public void ProgramUpdaterBacksUpAndCopies()
     {
         var app = System.Windows.Application.Current ?? new System.Windows.Application();

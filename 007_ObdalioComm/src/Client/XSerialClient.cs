@@ -126,9 +126,9 @@ namespace Obdalio.Comm.Client
 			this.Client.Write(buffer, 0, buffer.Length);
 		}
 
-		public void Send(byte[] buffer, int size)
+		public void Send(byte[] buffer, int offset)
 		{
-			this.Client.Write(buffer, 0, size);
+			this.Client.Write(buffer, offset, buffer.Length - offset);
 		}
 
 		public void Send(byte[] buffer, int offset, int size)

@@ -133,9 +133,9 @@ namespace Obdalio.Comm.Client
 		{
 			this.Client.Client.Send(buffer);
 		}
-		public void Send(byte[] buffer, int size)
+		public void Send(byte[] buffer, int offset)
 		{
-			this.Client.Client.Send(buffer, size, SocketFlags.None);
+			this.Client.Client.Send(buffer, offset, buffer.Length - offset, SocketFlags.None);
 		}
 		public void Send(byte[] buffer, int offset, int size)
 		{

@@ -103,6 +103,7 @@ namespace Obdalio.Comm.Server
                 catch
                 {
                     _Server = null;
+                    throw;
                 }
             }
 

@@ -283,8 +283,8 @@ namespace Obdalio.Business.ProcessFunctions
             Double atmosphere_kPa,
             Boolean isRefATMCorrectionEnable)
         {
-            // density·gravity·height is in Pa; the extra 0.01 scale is applied as written.
-            // Example: 1000 kg/m³, 9.80665 m/s², 10 m gives 0.981 kPa in this formula.
+            // The SI height is in cm (UnitsConverter.ToSIHeight turns inches into cm), so 0.01 takes
+            // it to m and 0.001 takes Pa to kPa. Example: 1000 kg/m³, 9.80665 m/s², 10 cm gives 0.981 kPa.
             Double pKPa = density * gravity * height * 0.01 * 0.001;
             Double t = Double.NaN;
             Double vpKPa = Double.NaN;

@@ -2378,8 +2378,7 @@ namespace IXVOTRA.NngClient.API
                 PressureUnitId = pressureUnitId,
             };
             var commMsg = ReqClient.SendAndReceive(MethodName.SetValueStepModeStep, sendMsg, SerializeType.JsonSerialize);
-            // The reply is read as a bool model directly rather than through AnalyzeBooleanMsg.
-            return commMsg.GetNngModel<NngBooleanModel>().BooleanValue;
+            return ReqClient.AnalyzeBooleanMsg(commMsg);
         }
 
         /// <summary>

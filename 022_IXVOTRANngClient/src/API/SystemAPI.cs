@@ -100,9 +100,7 @@ namespace IXVOTRA.NngClient.API
         }
 
         /// <summary>
-        /// The reply is read with GetNngModel directly and not through AnalyzeBooleanMsg, so an
-        /// empty reply is not mapped to false the way the other setters map it. IsUpdateUI and
-        /// IsCustom default to false.
+        /// IsUpdateUI and IsCustom default to false.
         /// </summary>
         public static bool SetLanguage(string language,bool isUpdateUI = false,bool isCustom = false)
         {
@@ -111,7 +109,7 @@ namespace IXVOTRA.NngClient.API
             nngLanguage.IsUpdateUI = isUpdateUI;
             nngLanguage.IsCustom = isCustom;
             var msg = ReqClient.SendAndReceive(MethodName.SetLanguage, nngLanguage, SerializeType.MsgPack);
-            return msg.GetNngModel<NngBooleanModel>().BooleanValue;
+            return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         /// <summary>
@@ -850,20 +848,17 @@ namespace IXVOTRA.NngClient.API
             return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
-        /// <summary>
-        /// Like SetLanguage, this reads the boolean directly and does not use AnalyzeBooleanMsg.
-        /// </summary>
         public static bool OpenVerificationCodeWindow(string showInfo)
         {
             NngStringModel info = new NngStringModel(showInfo);
             var msg = ReqClient.SendAndReceive(MethodName.StartVerifyWindow, info, SerializeType.MsgPack);
-            return msg.GetNngModel<NngBooleanModel>().BooleanValue;
+            return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         public static bool ShutdownVerificationCodeWindow()
         {
             var msg = ReqClient.SendAndReceive(MethodName.ShutdownVerifyWindow, SerializeType.MsgPack);
-            return msg.GetNngModel<NngBooleanModel>().BooleanValue;
+            return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         /// <summary>

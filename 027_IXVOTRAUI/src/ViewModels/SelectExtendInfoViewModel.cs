@@ -179,7 +179,7 @@ namespace IXVOTRA.UI.ViewModels
                         }
                     }
                 }
-                else
+                else if (liveData.StatisticsInfo != null)
                 {
                     UpdateStatisticsInfo(liveData.StatisticsInfo);
                 }
@@ -224,7 +224,7 @@ namespace IXVOTRA.UI.ViewModels
                         }
                     }
                 }
-                else
+                else if (liveData.RealTimeInfo != null)
                 {
                     // Existing running items are refreshed by Type. The extension panel is
                     // refreshed separately below, with only its value and colour.

@@ -79,6 +79,8 @@ namespace Obdalio.Message.NNG.Protocols
         }
         public int Close()
         {
+            // The receive loop is stopped first, so the error the closed socket returns ends it.
+            StopReceive();
             return repSocket.Close();
         }
         #endregion
@@ -118,8 +120,8 @@ namespace Obdalio.Message.NNG.Protocols
                 {
                     NngCommMsg msg = null;
                     int rtn = RepRecv(ref msg);
-                    // Nonzero results are skipped without delay, so a persistent error makes this
-                    // loop spin.
+                    // Nonzero results are skipped without delay; Close stops the loop before it
+                    // closes the socket.
                     if (rtn==0)
                     {
                         HandReceivedMessage(msg);

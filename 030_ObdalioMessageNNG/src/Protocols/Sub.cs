@@ -72,6 +72,8 @@ namespace Obdalio.Message.NNG.Protocols
         }
         public int Close()
         {
+            // The receive loop is stopped first, so the error the closed socket returns ends it.
+            StopReceive();
             return subSocket.Close();
         }
         public void StartReceive()

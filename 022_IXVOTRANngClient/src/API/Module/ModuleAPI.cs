@@ -373,9 +373,7 @@ namespace IXVOTRA.NngClient.API.Module
         public static bool SetModuleInfoByIndex(NngModuleInfo moduleInfo)
         {
             var msg = ReqClient.SendAndReceive(MethodName.SetModuleInfoByIndex, moduleInfo);
-            // This reads the boolean reply model directly instead of going through
-            // AnalyzeBooleanMsg, unlike the unit setters above.
-            return msg.GetNngModel<NngBooleanModel>().BooleanValue;
+            return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         /// <summary>
@@ -397,12 +395,12 @@ namespace IXVOTRA.NngClient.API.Module
         {
             NngIntgerModel param = new(index);
             var msg = ReqClient.SendAndReceive(MethodName.SetCurrentModuleIndex, param);
-            return msg.GetNngModel<NngBooleanModel>().BooleanValue;
+            return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         /// <summary>
         /// This sets whether the module at moduleIndex picks its range automatically or uses the
-        /// range with the given logical id. The reply is read as a boolean model.
+        /// range with the given logical id.
         /// </summary>
         public static bool SetModuleFunctionItem(int moduleIndex, bool isAutoRange, int LogicalId)
         {
@@ -411,7 +409,7 @@ namespace IXVOTRA.NngClient.API.Module
             param.IsAutoRange = isAutoRange;
             param.SelectRangeLogicalId = LogicalId;
             var msg = ReqClient.SendAndReceive(MethodName.SetModuleFunctionItem, param);
-            return msg.GetNngModel<NngBooleanModel>().BooleanValue;
+            return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         /// <summary>
@@ -765,7 +763,7 @@ namespace IXVOTRA.NngClient.API.Module
             };
 
             var msg = ReqClient.SendAndReceive(MethodName.NNG_METHOD_CHECK_AUTO_CALIBRATION_ACCURACY, param);
-            return msg.GetNngModel<NngBooleanModel>().BooleanValue;
+            return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         /// <summary>
@@ -779,7 +777,7 @@ namespace IXVOTRA.NngClient.API.Module
            // Module and target unit travel together in one NngPrimaryRangeTransferInfo request.
            var msg = ReqClient.SendAndReceive(MethodName.PrimaryUnitTransfer, 
                 new NngPrimaryRangeTransferInfo() { pMType = module, UnitId = targetUnitId });
-            return msg.GetNngModel<NngBooleanModel>().BooleanValue;
+            return ReqClient.AnalyzeBooleanMsg(msg);
         }
 
         #endregion

@@ -97,8 +97,9 @@ namespace Obdalio.Diagnosis
                 // blocks here instead of looping.
                 _WaitingEvent.WaitOne();
                 if (_ExitThreadFlag) break;
-                // A throw from a check or a listener ends this pass for the remaining checks. The
-                // empty catch keeps the thread alive.
+                // A check that throws is skipped and tried again on the next pass. A throw from a
+                // listener ends this pass for the remaining checks; the empty catch keeps the
+                // thread alive.
                 try
                 {
                     // Same lock as Register and UnRegister, so the list cannot change during the
@@ -120,7 +121,9 @@ namespace Obdalio.Diagnosis
                             if (info?.NextExecutingTime <= DateTime.Now)
                             {
                                 //수행
-                                List<XException>? result = item.Execute();
+                                List<XException>? result;
+                                try { result = item.Execute(); }
+                                catch { continue; }
                                 // Must run before Update, which reads the lists this call
                                 // rebuilds.
                                 info.UpdateExceptions(result);
